@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class DamageBuffer
+{
+    public GameObject _entity;
+    public float _currentOutputBuffer;
+}

@@ -1,0 +1,408 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using Mirror;
+using UnityEngine;
+
+[Serializable]
+public class ColorAdjustShader_Profile
+{
+	[Range(-360f, 360f)]
+	public float _hue;
+
+	[Range(0f, 2f)]
+	public float _saturation;
+
+	[Range(-1f, 1f)]
+	public float _brightness;
+
+	[Range(0f, 2f)]
+	public float _contrast;
+}
+[Serializable]
+public class ServerHostSettings_Profile
+{
+	public string _serverName;
+
+	public string _serverPassword;
+
+	public string _serverMotd;
+
+	public int _maxAllowedConnections;
+
+	public BannedClientParameter[] _banList;
+}
+[Serializable]
+public class ItemStorage_Profile
+{
+	public ItemData[] _heldItemStorage;
+}
+[Serializable]
+public class Tutorial_Profile
+{
+	public string[] _tutorialTags = new string[0];
+}
+public class ProfileDataManager : MonoBehaviour
+{
+	public static ProfileDataManager _current;
+
+	[SerializeField]
+	private CharacterSelectManager _charSelectManager = null;
+
+	[Header("Data Pathing / Selection")]
+	[SerializeField]
+	private string _dataPath = string.Empty;
+
+	[SerializeField]
+	private bool _usePersistantDataPath = false;
+
+	[SerializeField]
+	private bool _wipeOnStartup = false;
+
+	private int _selectedFileIndex = 0;
+
+	public int SelectedFileIndex
+	{
+		get
+		{
+			return _selectedFileIndex;
+		}
+		set
+		{
+			if (value < 0)
+			{
+				value = 0;
+			}
+			if (value > _characterFiles.Length - 1)
+			{
+				value = _characterFiles.Length - 1;
+			}
+			_selectedFileIndex = value;
+		}
+	}
+
+	[Header("Hosting Settings File")]
+	public ServerHostSettings_Profile _hostSettingsProfile;
+
+	[Header("Tutorial File")]
+	public Tutorial_Profile _tutorialProfile;
+
+	[Header("Item Storage File")]
+	public ItemStorage_Profile _itemStorageProfile;
+
+	[Header("Saved Character Files")]
+	[SerializeField]
+	private CharacterFile[] _characterFiles = new CharacterFile[15];
+
+	[Header("Set Character File")]
+	public CharacterFile _characterFile;
+
+	private void Awake()
+	{
+		if (_current == null)
+		{
+			_current = this;
+		}
+		else
+		{
+			UnityEngine.Object.Destroy(base.gameObject);
+			return;
+		}
+		if (_usePersistantDataPath)
+		{
+			_dataPath = Application.persistentDataPath;
+		}
+		else
+		{
+			_dataPath = Application.dataPath + "/profileCollections/";
+		}
+	}
+
+	private void Start()
+	{
+		Cache_CharacterFiles();
+	}
+
+	private void Cache_CharacterFiles()
+	{
+		for (int i = 0; i < _characterFiles.Length; i++)
+		{
+			Load_ProfileData(i);
+		}
+		_charSelectManager.Initalize_CharacterFiles(_characterFiles);
+	}
+
+	public void Set_FileIndex(int _i)
+	{
+		SelectedFileIndex = _i;
+		_characterFile = _characterFiles[_selectedFileIndex];
+		MainMenuManager._current.GetComponent<CharacterSelectManager>().Apply_CharacterSelectDisplay();
+	}
+
+	[ContextMenu("Save Character Profile")]
+	public void Save_ProfileData()
+	{
+		if (!Directory.Exists(_dataPath))
+		{
+			Directory.CreateDirectory(_dataPath);
+		}
+		if ((bool)Player._mainPlayer)
+		{
+			if (Player._mainPlayer._bufferingStatus)
+			{
+				return;
+			}
+			PlayerStats component = Player._mainPlayer.GetComponent<PlayerStats>();
+			PlayerInventory component2 = Player._mainPlayer.GetComponent<PlayerInventory>();
+			PlayerEquipment component3 = Player._mainPlayer.GetComponent<PlayerEquipment>();
+			PlayerCombat component4 = Player._mainPlayer.GetComponent<PlayerCombat>();
+			PlayerCasting component5 = Player._mainPlayer.GetComponent<PlayerCasting>();
+			PlayerVisual component6 = Player._mainPlayer.GetComponent<PlayerVisual>();
+			PlayerQuesting component7 = Player._mainPlayer.GetComponent<PlayerQuesting>();
+			_characterFile._nickName = Player._mainPlayer._nickname;
+			_characterFile._version = Application.version;
+			component.Apply_ToStatProfile();
+			_characterFile._appearanceProfile._hideHelm = component6._playerAppearanceStruct._hideHelm;
+			_characterFile._appearanceProfile._hideCape = component6._playerAppearanceStruct._hideCape;
+			_characterFile._appearanceProfile._hideChest = component6._playerAppearanceStruct._hideChest;
+			_characterFile._appearanceProfile._hideLeggings = component6._playerAppearanceStruct._hideLeggings;
+			_characterFile._appearanceProfile._helmDyeIndex = component6._playerAppearanceStruct._helmDyeIndex;
+			_characterFile._appearanceProfile._capeDyeIndex = component6._playerAppearanceStruct._capeDyeIndex;
+			_characterFile._appearanceProfile._chestDyeIndex = component6._playerAppearanceStruct._chestDyeIndex;
+			_characterFile._appearanceProfile._legsDyeIndex = component6._playerAppearanceStruct._legsDyeIndex;
+			_characterFile._currency = component2._heldCurrency;
+			_characterFile._inventoryProfile = component2._heldItems.ToArray();
+			_characterFile._skillsProfile._setSkillsProfile = component5._playerSkillStructs.ToArray();
+			_characterFile._skillsProfile._bonusSkillProfile = component5._bonusSkillTags.ToArray();
+			_characterFile._isAltWeaponEquipped = component4._isUsingAltWeapon;
+			_characterFile._vanityStruct = component3._vanitySyncStruct;
+			QuestProgressStruct[] array = new QuestProgressStruct[component7._questProgressData.Count];
+			for (int i = 0; i < component7._questProgressData.Count; i++)
+			{
+				array[i] = component7._questProgressData[i];
+			}
+			_characterFile._questProgressProfile._questProgressStructs = array;
+			string[] finishedQuests = component7._finishedQuests.Keys.ToArray();
+			_characterFile._questProgressProfile._finishedQuests = finishedQuests;
+			string[] array2 = new string[5];
+			for (int j = 0; j < array2.Length; j++)
+			{
+				array2[j] = QuickItemActionBarGUI._current._quickItemSlots[j]._setItemName;
+			}
+			_characterFile._quickItemSlotProfile = array2;
+			_characterFile._dialogIntroProfile = DialogManager._current._dialogIntroductionTags.ToArray();
+			_characterFile._waypointAttunementProfile = Player._mainPlayer._waypointAttunements.ToArray();
+		}
+		else if (!(MainMenuManager._current._mainMenuCondition == MainMenuCondition.CharacterCreation))
+		{
+			return;
+		}
+		_characterFile._isEmptySlot = false;
+		IFormatter formatter = new BinaryFormatter();
+		Stream serializationStream = new FileStream(_dataPath + $"/characterProfile_{_selectedFileIndex}", FileMode.Create, FileAccess.Write);
+		formatter.Serialize(serializationStream, _characterFile);
+		serializationStream.Close();
+	}
+
+	[ContextMenu("Load Character Profile")]
+	public void Load_ProfileData(int _index)
+	{
+		if (!File.Exists(_dataPath + $"/characterProfile_{_index}"))
+		{
+			_characterFiles[_index]._isEmptySlot = true;
+			return;
+		}
+		IFormatter formatter = new BinaryFormatter();
+		Stream serializationStream = new FileStream(_dataPath + $"/characterProfile_{_index}", FileMode.Open, FileAccess.Read);
+		_characterFiles[_index] = (CharacterFile)formatter.Deserialize(serializationStream);
+		serializationStream.Close();
+		if (_wipeOnStartup && _characterFiles[_index]._version != Application.version)
+		{
+			Delete_ProfileData();
+		}
+	}
+
+	[ContextMenu("Delete Character Profile")]
+	public void Delete_ProfileData()
+	{
+		if (!File.Exists(_dataPath + $"/characterProfile_{_selectedFileIndex}"))
+		{
+			return;
+		}
+		File.Delete(_dataPath + $"/characterProfile_{_selectedFileIndex}");
+		CharacterFile obj = _characterFiles[_selectedFileIndex];
+		obj._nickName = string.Empty;
+		obj._currency = 0;
+		PlayerStats_Profile statsProfile = new PlayerStats_Profile
+		{
+			_classID = string.Empty,
+			_currentExp = 0,
+			_skillPoints = 0,
+			_classTier = 0,
+			_currentLevel = 1,
+			_attributePoints = 0,
+			_attributes = new AttributeStruct[0]
+		};
+		PlayerAppearance_Profile appearanceProfile = new PlayerAppearance_Profile
+		{
+			_setSkinColorProfile = new ColorAdjustShader_Profile(),
+			_hairColorProfile = new ColorAdjustShader_Profile(),
+			_miscColorProfile = new ColorAdjustShader_Profile(),
+			_setRaceTag = string.Empty,
+			_headWidth = 0f,
+			_displayBoobs = false,
+			_muzzleWeight = 0f,
+			_setTexture = 0,
+			_voicePitch = 1f,
+			_heightWeight = 0f,
+			_torsoWeight = 0f,
+			_boobWeight = 0f,
+			_armWeight = 0f,
+			_bellyWeight = 0f,
+			_bottomWeight = 0f,
+			_setHairStyle = 0,
+			_setEar = 0,
+			_setEye = 0,
+			_setMouth = 0,
+			_setTail = 0,
+			_setMisc = 0,
+			_capeDyeIndex = 0,
+			_chestDyeIndex = 0,
+			_hairIsBodyColor = false,
+			_helmDyeIndex = 0,
+			_hideCape = false,
+			_hideHelm = false,
+			_hideChest = false,
+			_hideLeggings = false,
+			_legsDyeIndex = 0,
+			_widthWeight = 0f
+		};
+		PlayerCasting_SkillsProfile skillsProfile = new PlayerCasting_SkillsProfile
+		{
+			_setSkillsProfile = new SkillStruct[0],
+			_bonusSkillProfile = new string[0]
+		};
+		QuestProgressProfile questProgressProfile = new QuestProgressProfile
+		{
+			_questProgressStructs = new QuestProgressStruct[0],
+			_finishedQuests = new string[0]
+		};
+		obj._inventoryProfile = new ItemData[0];
+		obj._vanityStruct = default(EquipSyncStruct);
+		obj._quickItemSlotProfile = new string[0];
+		obj._dialogIntroProfile = new string[0];
+		obj._waypointAttunementProfile = new string[0];
+		obj._statsProfile = statsProfile;
+		obj._appearanceProfile = appearanceProfile;
+		obj._skillsProfile = skillsProfile;
+		obj._questProgressProfile = questProgressProfile;
+		Cache_CharacterFiles();
+		_charSelectManager.Clear_SelectEntries();
+		_charSelectManager.Initalize_CharacterFiles(_characterFiles);
+	}
+
+	[ContextMenu("Save Item Storage Profile")]
+	public void Save_ItemStorageData()
+	{
+		if (!Directory.Exists(_dataPath))
+		{
+			Directory.CreateDirectory(_dataPath);
+		}
+		_itemStorageProfile._heldItemStorage = ItemStorageManager._current._itemDatas.ToArray();
+		IFormatter formatter = new BinaryFormatter();
+		Stream serializationStream = new FileStream(_dataPath + "/itemBank", FileMode.Create, FileAccess.Write);
+		formatter.Serialize(serializationStream, _itemStorageProfile);
+		serializationStream.Close();
+	}
+
+	[ContextMenu("Load Item Storage Profile")]
+	public void Load_ItemStorageData()
+	{
+		if (!File.Exists(_dataPath + "/itemBank"))
+		{
+			return;
+		}
+		IFormatter formatter = new BinaryFormatter();
+		Stream serializationStream = new FileStream(_dataPath + "/itemBank", FileMode.Open, FileAccess.Read);
+		_itemStorageProfile = (ItemStorage_Profile)formatter.Deserialize(serializationStream);
+		serializationStream.Close();
+	}
+
+	[ContextMenu("Save Host Settings Profile")]
+	public void Save_HostSettingsData(ServerHostSettings_Profile _newProfile)
+	{
+		if (!Directory.Exists(_dataPath))
+		{
+			Directory.CreateDirectory(_dataPath);
+		}
+		string contents = JsonUtility.ToJson(_newProfile, prettyPrint: true);
+		File.WriteAllText(_dataPath + "/hostSettings.json", contents);
+		Load_HostSettingsData();
+	}
+
+	[ContextMenu("Load Host Settings Profile")]
+	public void Load_HostSettingsData()
+	{
+		if (!File.Exists(_dataPath + "/hostSettings.json"))
+		{
+			return;
+		}
+		string json = File.ReadAllText(_dataPath + "/hostSettings.json");
+		_hostSettingsProfile = JsonUtility.FromJson<ServerHostSettings_Profile>(json);
+		if (string.IsNullOrEmpty(_hostSettingsProfile._serverName) || _hostSettingsProfile._serverName.Contains('<') || _hostSettingsProfile._serverName.Contains('>'))
+		{
+			_hostSettingsProfile._serverName = "Atlyss Server";
+		}
+		if (_hostSettingsProfile._maxAllowedConnections < 2)
+		{
+			_hostSettingsProfile._maxAllowedConnections = 2;
+		}
+		if (_hostSettingsProfile._maxAllowedConnections > 16)
+		{
+			_hostSettingsProfile._maxAllowedConnections = 16;
+		}
+		MainMenuManager._current.Load_HostSettings();
+		AtlyssNetworkManager._current._serverName = _hostSettingsProfile._serverName;
+		AtlyssNetworkManager._current._serverPassword = _hostSettingsProfile._serverPassword;
+		AtlyssNetworkManager._current._serverMotd = _hostSettingsProfile._serverMotd;
+		AtlyssNetworkManager._current.maxConnections = _hostSettingsProfile._maxAllowedConnections;
+		if (_hostSettingsProfile._banList != null)
+		{
+			for (int i = 0; i < _hostSettingsProfile._banList.Length; i++)
+			{
+				AtlyssNetworkManager._current._bannedClientList.Add(_hostSettingsProfile._banList[i]);
+			}
+		}
+	}
+
+	[ContextMenu("Save Tutorial Profile")]
+	public void Save_TutorialData()
+	{
+		if (!Directory.Exists(_dataPath))
+		{
+			Directory.CreateDirectory(_dataPath);
+		}
+		Tutorial_Profile tutorial_Profile = new Tutorial_Profile();
+		tutorial_Profile._tutorialTags = TutorialManager._current._finishedTutorialTags.ToArray();
+		string contents = JsonUtility.ToJson(tutorial_Profile, prettyPrint: true);
+		File.WriteAllText(_dataPath + "/tutorialProfile.json", contents);
+		Load_HostSettingsData();
+	}
+
+	[ContextMenu("Load Tutorial Profile")]
+	public void Load_TutorialData()
+	{
+		if (!File.Exists(_dataPath + "/tutorialProfile.json"))
+		{
+			return;
+		}
+		string json = File.ReadAllText(_dataPath + "/tutorialProfile.json");
+		_tutorialProfile = JsonUtility.FromJson<Tutorial_Profile>(json);
+		for (int i = 0; i < _tutorialProfile._tutorialTags.Length; i++)
+		{
+			TutorialManager._current._finishedTutorialTags.Add(_tutorialProfile._tutorialTags[i]);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AudioMixerManager : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

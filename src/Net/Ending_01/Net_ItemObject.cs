@@ -1,0 +1,52 @@
+using System;
+using UnityEngine;
+using Mirror;
+
+public class Net_ItemObject : NetworkBehaviour
+{
+    private NetworkTransformUnreliable _netTransform = null;
+
+    #region Network Properties
+    [Header("Network Item Object")]
+    [SyncVar] public NetworkIdentity _taggedID;
+    [SyncVar] public bool _isPickedUp = false;
+    [SyncVar] public bool _canPickUp = true;
+    #endregion
+
+    #region Item Properties
+    [Header("Item Data")]
+    [SyncVar] public int _currencyDropAmount;
+    [SyncVar] public ItemData _syncItemData = new ItemData();
+    #endregion
+
+    #region Component References
+    private ItemObject _itemObj = null;
+    #endregion
+
+    #region Unity Standard Functions
+    private void Awake()
+    {
+        _netTransform = GetComponent<NetworkTransformUnreliable>();
+        _itemObj = GetComponent<ItemObject>();
+    }
+
+    private void Update()
+    {
+        _itemObj._rb.isKinematic = !isServer;
+        _itemObj._currencyDropAmount = _currencyDropAmount;
+        _itemObj._local_itemData = _syncItemData;
+    }
+    #endregion
+
+    #region Mirror RPCs
+    [ClientRpc]
+    public void Rpc_NetItemObjectPickup(NetworkIdentity _netID)
+    {
+        _netTransform.enabled = false;
+
+        _itemObj.Server_InteractObject(_netID);
+        _itemObj.Init_ItemObjectPickup(_netID.transform);
+        _itemObj.UnspawnObject();
+    }
+    #endregion
+}
