@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
@@ -43,6 +44,7 @@ namespace UnityEngine.UI
         public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
     {
         [SerializeField] private bool m_Interactable = true;
