@@ -259,3 +259,8 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> a in Calls) a(arg0, arg1, arg2); }
     }
 }
+
+namespace UnityEngine.SocialPlatforms
+{
+    public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
+}
