@@ -4,5 +4,5 @@ using UnityEngine;
 public class WaterCamera : MonoBehaviour
 {
     public bool effectActive;
-    public Material Wobble;
+    public Material Wobble = new Material(); // blank until a real one is set
 }
