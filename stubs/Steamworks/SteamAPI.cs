@@ -7,7 +7,7 @@ namespace Steamworks
 {
     public static class SteamAPI
     {
-        static readonly Dictionary<Type, List<Delegate>> s_handlers = new();
+        static readonly Dictionary<Type, List<(object target, Action<object> call)>> s_handlers = new();
         static readonly List<(object callback, Action before)> s_pending = new();
 
         // A fresh client: nothing registered, queued or open from before.
@@ -30,19 +30,19 @@ namespace Steamworks
             {
                 before?.Invoke();
                 if (!s_handlers.TryGetValue(callback.GetType(), out var list)) continue;
-                foreach (Delegate handler in list.ToArray())
+                foreach (var (target, call) in list.ToArray())
                 {
                     // A handler of a destroyed component is not called any more.
-                    if (handler.Target is UnityEngine.Object owner && owner == null) continue;
-                    handler.DynamicInvoke(callback);
+                    if (target is UnityEngine.Object owner && owner == null) continue;
+                    call(callback);
                 }
             }
         }
 
-        internal static void Register(Type type, Delegate handler)
+        internal static void Register(Type type, object target, Action<object> call)
         {
-            if (!s_handlers.TryGetValue(type, out var list)) s_handlers[type] = list = new List<Delegate>();
-            list.Add(handler);
+            if (!s_handlers.TryGetValue(type, out var list)) s_handlers[type] = list = new();
+            list.Add((target, call));
         }
 
         internal static void Post(object callback, Action before = null) => s_pending.Add((callback, before));
@@ -54,7 +54,7 @@ namespace Steamworks
 
         public static Callback<T> Create(DispatchDelegate func)
         {
-            SteamAPI.Register(typeof(T), func);
+            SteamAPI.Register(typeof(T), func.Target, param => func((T)param));
             return new Callback<T>();
         }
     }
