@@ -1,0 +1,4 @@
+public enum AtlyssSteamLobbyTag
+{
+    PVE_LOBBY
+}

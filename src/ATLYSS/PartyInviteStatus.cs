@@ -1,0 +1,8 @@
+public enum PartyInviteStatus
+{
+    NULL,
+    INVITING,
+    INVITED,
+    ACCEPTED,
+    DECLINED
+}

@@ -1,0 +1,7 @@
+public enum PlayerAction
+{
+    IDLE,
+    ATTACKING,
+    BLOCKING,
+    CASTING
+}

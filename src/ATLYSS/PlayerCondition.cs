@@ -1,0 +1,7 @@
+public enum PlayerCondition
+{
+    NULL,
+    CONNECTING,
+    ACTIVE,
+    DEAD
+}

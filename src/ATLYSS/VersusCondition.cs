@@ -1,0 +1,5 @@
+public enum VersusCondition
+{
+    PVE,
+    PVP
+}

@@ -1,0 +1,7 @@
+public enum ZoneType
+{
+    Safe,
+    Field,
+    Dungeon,
+    Arena
+}

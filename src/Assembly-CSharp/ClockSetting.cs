@@ -1,0 +1,5 @@
+public enum ClockSetting
+{
+    AM,
+    PM
+}

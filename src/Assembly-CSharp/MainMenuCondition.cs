@@ -1,0 +1,8 @@
+public enum MainMenuCondition
+{
+    MainMenu,
+    CharacterSelect,
+    CharacterCreation,
+    ServerMenu,
+    In_Game = 5
+}

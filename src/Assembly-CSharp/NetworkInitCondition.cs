@@ -1,0 +1,6 @@
+public enum NetworkInitCondition
+{
+    Singleplayer,
+    Host_Multiplayer,
+    Join_Multiplayer
+}

@@ -1,0 +1,6 @@
+public enum WorldTime
+{
+    NULL,
+    DAY,
+    NIGHT
+}

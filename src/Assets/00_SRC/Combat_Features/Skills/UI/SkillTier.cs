@@ -1,0 +1,6 @@
+public enum SkillTier
+{
+    NOVICE,
+    CLASS,
+    TIER2
+}

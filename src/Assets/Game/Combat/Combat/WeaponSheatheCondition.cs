@@ -1,0 +1,5 @@
+public enum WeaponSheatheCondition
+{
+    PUT_AWAY,
+    TAKEN_OUT
+}

@@ -1,0 +1,6 @@
+using Mirror;
+
+public interface IInteractable
+{
+    void Server_InteractObject(NetworkIdentity _netID);
+}

@@ -1,0 +1,6 @@
+using Mirror;
+
+public struct ServerMessage : NetworkMessage
+{
+    public string servMsg;
+}

@@ -1,0 +1,5 @@
+public enum GroundMaterial
+{
+    Basic,
+    Water
+}

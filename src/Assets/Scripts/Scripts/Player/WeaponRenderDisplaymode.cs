@@ -1,0 +1,6 @@
+public enum WeaponRenderDisplaymode
+{
+    RIGHT,
+    LEFT,
+    DUAL
+}

@@ -1,0 +1,9 @@
+public enum DialogUIPrompt
+{
+    NULL,
+    QUEST,
+    SHOP,
+    STORAGE,
+    VANITY_MIRROR,
+    DUNGEON_PORTAL
+}

@@ -1,0 +1,5 @@
+public enum PeerEnterType
+{
+    ENTER,
+    EXIT
+}

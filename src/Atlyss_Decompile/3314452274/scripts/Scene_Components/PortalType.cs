@@ -1,0 +1,6 @@
+public enum PortalType
+{
+    NORMAL,
+    DUNGEON,
+    ARENA
+}

@@ -1,0 +1,6 @@
+public enum CreepSpawnOrder
+{
+    RANDOM,
+    IN_ORDER,
+    REVERSE_ORDER
+}

@@ -1,0 +1,6 @@
+public enum ItemEquipType
+{
+    MAINHAND,
+    OFFHAND,
+    ARMOR
+}

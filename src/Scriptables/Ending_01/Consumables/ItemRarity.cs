@@ -1,0 +1,8 @@
+public enum ItemRarity
+{
+    Common,
+    Rare,
+    Exotic,
+    Legendary,
+    Cosmetic
+}

@@ -1,0 +1,6 @@
+public enum ItemType
+{
+    GEAR,
+    CONSUMABLE,
+    TRADE
+}

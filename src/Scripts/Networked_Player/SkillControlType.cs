@@ -1,0 +1,9 @@
+public enum SkillControlType
+{
+    Standard,
+    AreaOfEffect,
+    Channel,
+    HoldKeyDown,
+    HoldAndReleaseKey,
+    Passive
+}

@@ -1,0 +1,5 @@
+public enum LatencyCheck
+{
+    IGNORE_LATENCY,
+    CHECK_LATENCY
+}

@@ -1,0 +1,11 @@
+public enum MovementAction
+{
+    IDLE,
+    MOVE,
+    JUMP,
+    DASH,
+    JUMPDASH,
+    FALL,
+    CLIMB,
+    LEDGEGRAB
+}

@@ -1,0 +1,7 @@
+public enum MovementLockType
+{
+    NONE,
+    SOFT_LOCK,
+    SOFTLOCK_BOUNCE,
+    HARD_LOCK
+}

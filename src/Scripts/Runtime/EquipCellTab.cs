@@ -1,0 +1,5 @@
+public enum EquipCellTab
+{
+    GEAR,
+    VANITY
+}

@@ -1,0 +1,5 @@
+public enum CombatColliderType
+{
+    OFFENSIVE,
+    SUPPORT
+}

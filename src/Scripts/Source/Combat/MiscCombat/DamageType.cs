@@ -1,0 +1,7 @@
+public enum DamageType
+{
+    Physical,
+    Ranged,
+    Magical,
+    Pure
+}

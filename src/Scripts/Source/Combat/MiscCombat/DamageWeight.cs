@@ -1,0 +1,6 @@
+public enum DamageWeight
+{
+    LIGHT,
+    MEDIUM,
+    HEAVY
+}

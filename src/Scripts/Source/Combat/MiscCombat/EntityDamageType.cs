@@ -1,0 +1,6 @@
+public enum EntityDamageType
+{
+    NULL,
+    PLAYER,
+    CREEP
+}

@@ -1,0 +1,6 @@
+public enum ZoneDifficulty
+{
+    EASY,
+    NORMAL,
+    HARD
+}

@@ -1,0 +1,7 @@
+public enum ShopTab
+{
+    GEAR,
+    CONSUMABLE,
+    TRADE,
+    BUYBACK
+}

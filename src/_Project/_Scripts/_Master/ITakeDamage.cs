@@ -1,0 +1,4 @@
+public interface ITakeDamage
+{
+    void Take_Damage(DamageStruct _dmgStruct);
+}

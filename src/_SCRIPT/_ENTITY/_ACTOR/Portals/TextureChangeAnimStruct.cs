@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public struct TextureChangeAnimStruct
+{
+    public Texture _texture;
+    public float _bufferTime;
+}

@@ -1,0 +1,5 @@
+public enum CancelConditionOnCastType
+{
+    NONE,
+    OFFENSIVE
+}

@@ -1,0 +1,9 @@
+public enum ConditionType
+{
+    BOON,
+    BLEED,
+    CURE,
+    CURSE,
+    POISON,
+    SNARE
+}

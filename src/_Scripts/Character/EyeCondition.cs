@@ -1,0 +1,12 @@
+public enum EyeCondition
+{
+    Center,
+    Up,
+    Down,
+    Left,
+    Right,
+    Hurt,
+    Happy,
+    Pissed,
+    Closed
+}

@@ -1,0 +1,8 @@
+public enum MouthCondition
+{
+    Closed,
+    Open,
+    Hurt,
+    Happy,
+    Pissed
+}

@@ -1,0 +1,6 @@
+public enum CreepCondition
+{
+    SPAWNING,
+    ACTIVE,
+    DEAD
+}

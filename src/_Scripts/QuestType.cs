@@ -1,0 +1,5 @@
+public enum QuestType
+{
+    SINGLE,
+    REPEATABLE
+}
