@@ -216,19 +216,19 @@ public class LobbyListManager : MonoBehaviour
     public void Enable_LobbyHostWindow() 
     {
         _lobbyHostWindow_element.isEnabled = true;
-        MainMenuManager._current.Set_MenuCondition((byte)MenuCondition.HOSTING);
+        MainMenuManager._current.Set_MenuCondition((byte)MainMenuCondition.MainMenu);
     }
     public void Disable_LobbyHostWindow() 
     {
         _lobbyHostWindow_element.isEnabled = false;
         MainMenuManager._current.Save_HostSettingsToProfile();
-        MainMenuManager._current.Set_MenuCondition((byte)MenuCondition.NONE);
+        MainMenuManager._current.Set_MenuCondition((byte)MainMenuCondition.MainMenu);
     }
     private void Init_HostSteamLobby()
     {
         _lobbyHostWindow_element.isEnabled = false;
-        MainMenuManager._current.Set_MenuCondition((byte)MenuCondition.STEAMHOST);
-        MainMenuManager._current.Set_HostMode((byte)HostingMode.STEAMLOBBY);
+        MainMenuManager._current.Set_MenuCondition((byte)MainMenuCondition.CharacterSelect);
+        MainMenuManager._current.Set_HostMode((byte)NetworkInitCondition.Host_Multiplayer);
     }
     #endregion
 

@@ -1250,7 +1250,7 @@ public class ItemListDataEntry : ListDataEntry, IPointerEnterHandler, IPointerEx
 			return;
 		}
 
-		if (Player._mainPlayer._currentPlayerAction != Player.PlayerActionState.NULL)
+		if (Player._mainPlayer._currentPlayerAction != PlayerAction.IDLE)
 		{
 			return;
 		}

@@ -157,7 +157,7 @@ public class ActionBarManager : MonoBehaviour
 
     public void Init_ClearSlot(int _index)
     {
-        if (_player._playerZoneType != PlayerZoneType.SAFEZONE)
+        if (_player._playerZoneType != ZoneType.Safe)
         {
             ErrorPromptTextManager.current.Init_ErrorPrompt("Cannot Clear Skill Here");
             return;
@@ -271,7 +271,7 @@ public class ActionBarManager : MonoBehaviour
             Set_InactiveActionCondition(i);
         }
 
-        if (_player._currentPlayerAction != PlayerAction.NONE)
+        if (_player._currentPlayerAction != PlayerAction.IDLE)
             Set_InactiveActionCondition(i);
 
         if (_pMove._movementLockType != MovementLockType.NONE)

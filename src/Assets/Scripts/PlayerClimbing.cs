@@ -89,7 +89,7 @@ public class PlayerClimbing : NetworkBehaviour
     void Handle_LedgeClimbControl()
     {
         if (!NetworkClient.active) { return; }
-        if(_player._currentPlayerAction != PlayerAction.NONE || _climbAttachBuffer > 0 || _ropeParent) { return; }
+        if(_player._currentPlayerAction != PlayerAction.IDLE || _climbAttachBuffer > 0 || _ropeParent) { return; }
         if(_pCombat._isAirAttacked || _pCombat._localAirAttackInput || _pCombat._isChargingWeapon || _pCombat._isBlocking || _pCombat._localBlockingInput) { return; }
         if(_pMove._lockControlMidair || _pMove._lockControlBuffer > 0) { return; }
 
@@ -223,7 +223,7 @@ public class PlayerClimbing : NetworkBehaviour
         if (!NetworkClient.active) { return; }
         if (!isLocalPlayer) { return; }
         if (_isClimbing) { return; }
-        if(_player._currentPlayerAction != PlayerAction.NONE) { return; }
+        if(_player._currentPlayerAction != PlayerAction.IDLE) { return; }
         if(_player._currentPlayerCondition != PlayerCondition.ACTIVE) { return; }
         if(_pCombat._isBlocking || _pCombat._localBlockingInput) { return; }
         if(_pCombat._isAirAttacked || _pCombat._localAirAttackInput || _pCombat._isChargingWeapon) { return; }

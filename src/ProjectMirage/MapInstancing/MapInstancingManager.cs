@@ -312,7 +312,7 @@ public class MapInstancingManager : MonoBehaviour
         _p.Network_playerZoneType = _instance._zoneType;
         
         // if new zone -- or hub -- heal up
-        if (_instance._zoneType == ZoneType.Hub || _instance._zoneType == ZoneType.Dungeon)
+        if (_instance._zoneType == ZoneType.Safe || _instance._zoneType == ZoneType.Dungeon)
         {
             // Heal
             _p._statusEntity.Replenish_All();

@@ -370,7 +370,7 @@ public class PlayerRaceModel : MonoBehaviour
             {
                 PlayerVisual _playerVisual = GetComponentInParent<PlayerVisual>();
                 PlayerCombat _playerCombat = GetComponentInParent<PlayerCombat>();
-                if (_playerVisual.isLocalPlayer && Player._mainPlayer._currentPlayerAction != PlayerAction.Idle)
+                if (_playerVisual.isLocalPlayer && Player._mainPlayer._currentPlayerAction != PlayerAction.IDLE)
                     return;
                 if (_playerCombat._isAirAttacked)
                     return;

@@ -1081,7 +1081,7 @@ public class CharacterCreationManager : MonoBehaviour
         ClearCharacterNameInputField();
         
         // == Scene Management
-        MainMenuManager._current.Set_MenuCondition(MainMenuCondition.Gamemodes); 
+        MainMenuManager._current.Set_MenuCondition((int)MainMenuCondition.CharacterSelect); 
     }
 
     /// =======================================================================

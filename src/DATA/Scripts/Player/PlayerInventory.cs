@@ -802,7 +802,7 @@ public class PlayerInventory : NetworkBehaviour
         }
 
         // Zone Check
-        if (_player._playerZoneType != GameManager.ZoneType.TOWN)
+        if (_player._playerZoneType != ZoneType.Safe)
         {
             if (_scriptConsumable._useOnlyInTown)
             {

@@ -23,7 +23,7 @@ public class ScriptableClassTome : ScriptableConsumable
 
     public override void Use_Consumable(StatusEntity _statusEntity)
     {
-        if (_statusEntity._isPlayer._playerZoneType != Player.PlayerZoneType.PVE)
+        if (_statusEntity._isPlayer._playerZoneType != ZoneType.Safe)
         {
             ErrorPromptTextManager.current.Init_ErrorPrompt("Can only use in Safe Zone");
             return;
@@ -58,7 +58,7 @@ public class ScriptableClassTome : ScriptableConsumable
             return;
         }
 
-        if (_pStats.GetComponent<Player>()._playerZoneType != Player.PlayerZoneType.PVE)
+        if (_pStats.GetComponent<Player>()._playerZoneType != ZoneType.Safe)
         {
             return;
         }

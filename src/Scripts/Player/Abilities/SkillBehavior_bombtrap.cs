@@ -90,7 +90,7 @@ public class SkillBehavior_bombtrap : SkillObjectBehavior
         if (_pInstance == _skillObject._parentPlayer) { return; }
 
         CreepBehavior _cBehavior = other.gameObject.GetComponent<CreepBehavior>();
-        if (_cBehavior && _cBehavior._baseCreep && _cBehavior._baseCreep._currentCreepCondition != CreepCondition.NORMAL) { return; }
+        if (_cBehavior && _cBehavior._baseCreep && _cBehavior._baseCreep._currentCreepCondition != CreepCondition.ACTIVE) { return; }
 
         StartCoroutine(Init_BombExplosion());
         _isBombDiscovered = true;

@@ -501,7 +501,7 @@ public class PlayerModelAnimManager : MonoBehaviour
     {
         if (!Validate_PlayerCondition()) { return; }
         if (!_pSound._aSrcFootstep.enabled) { return; }
-        if (_pMove._movementLockType != MovementLockType.Basic) { return; }
+        if (_pMove._movementLockType != MovementLockType.NONE) { return; }
 
         if (!_pMove.RayGroundCheck()) { return; }
 

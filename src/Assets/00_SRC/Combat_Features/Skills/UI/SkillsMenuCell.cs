@@ -98,7 +98,7 @@ public class SkillsMenuCell : TabMenuCell
         if (!_selectedListEntry._isBonusSkillStruct)
             return;
 
-        if (Player._mainPlayer._playerZoneType != PlayerZoneType.PEACE)
+        if (Player._mainPlayer._playerZoneType != ZoneType.Safe)
         {
             ErrorPromptTextManager.current.Init_ErrorPrompt("Cannot Unlearn Skill Here");
             return;
@@ -163,7 +163,7 @@ public class SkillsMenuCell : TabMenuCell
         }
 
         _skillsCell_skillPointCounter.text = string.Format("{0}", _pStats._currentSkillPoints);
-        _skillsCell_clearLoadoutButton.interactable = Player._mainPlayer._playerZoneType == PlayerZoneType.PEACE && TabMenu._current._isOpen;
+        _skillsCell_clearLoadoutButton.interactable = Player._mainPlayer._playerZoneType == ZoneType.Safe && TabMenu._current._isOpen;
         if (_skillsCell_clearLoadoutButton.interactable)
         {
             _skillsCell_clearLoadoutButton.GetComponentInChildren<Text>().color = Color.white;
@@ -284,7 +284,7 @@ public class SkillsMenuCell : TabMenuCell
     }
     public void Clear_SkillLoadout()
     {
-        if (Player._mainPlayer._playerZoneType != PlayerZoneType.PEACE)
+        if (Player._mainPlayer._playerZoneType != ZoneType.Safe)
         {
             ErrorPromptTextManager.current.Init_ErrorPrompt("Cannot Clear Skills Here");
             return;

@@ -23,7 +23,7 @@ public class PlayerInteract : NetworkBehaviour
     {
         get
         {
-            if (_player._currentPlayerAction != PlayerAction.NONE || _player._currentPlayerCondition != PlayerCondition.ACTIVE)
+            if (_player._currentPlayerAction != PlayerAction.IDLE || _player._currentPlayerCondition != PlayerCondition.ACTIVE)
             {
                 return true;
             }

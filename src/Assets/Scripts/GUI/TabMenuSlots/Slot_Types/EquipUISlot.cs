@@ -116,7 +116,7 @@ public class EquipUISlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     public void Init_EquipOnEntryDrop(ItemListDataEntry _ILDE)
     {
         if (!_ILDE._scriptableItem) return;
-        if (_ILDE._scriptableItem._itemType != ItemType.EQUIPABLE) { _ILDE.Relocate_ToOriginSlot(); return; }   // Prevent non-equipable items from being put in a slot.
+        if (_ILDE._scriptableItem._itemType != ItemType.GEAR) { _ILDE.Relocate_ToOriginSlot(); return; }   // Prevent non-equipable items from being put in a slot.
         if (_ILDE._itemData._isEquipped) { _ILDE.Relocate_ToOriginSlot(); return; }                        // Prevent this item from being equipped if it's already equipped.
         bool _isHelmItem = _ILDE._scriptableItem.GetType() == typeof(ScriptableHelm);
         bool _isChestItem = _ILDE._scriptableItem.GetType() == typeof(ScriptableChestpiece);

@@ -84,7 +84,7 @@ public class QuickItemSlot : MonoBehaviour, IPointerDownHandler
     if(_setScriptItem._itemType == ItemType.CONSUMABLE) 
     {
       ScriptableConsumable _foundConsumable = (ScriptableConsumable)_setScriptItem;
-      if(_foundConsumable._useOnlyInTown && Player._mainPlayer._playerZoneType != ZoneType.SANCTUARY)
+      if(_foundConsumable._useOnlyInTown && Player._mainPlayer._playerZoneType != ZoneType.Safe)
       {
         _itemIcon.color = Color.grey;
         return;

@@ -213,7 +213,7 @@ public class CreepBehavior_GeistLord : CreepBehavior
 
     void Init_GeistLordAction()
     {
-        if (_baseCreep._currentCreepCondition != CreepCondition.ENGAGED)
+        if (_baseCreep._currentCreepCondition != CreepCondition.ACTIVE)
             return;
 
         if (_currentAction != GeistLordAction.IDLE)
