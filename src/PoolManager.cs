@@ -86,7 +86,7 @@ public class PoolManager : MonoBehaviour
 		return objPool._objectPool;
 	}
 
-	public GameObject GenerateObject(GameObject _requestedObject, string _tag, float _time) 
+	public GameObject GenerateObject(GameObject _requestedObject, string _tag, float _time = 0f) 
 	{		
 		GameObject spawnedObject;
 

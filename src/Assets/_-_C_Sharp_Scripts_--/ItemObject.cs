@@ -147,7 +147,7 @@ public class ItemObject : MonoBehaviour, IInteractable
 		yield return new WaitForSeconds(0.2f);
 
 		if (_isPickedUp) {
-			GameObject _cnPickupEffect = PoolManager._current.GenerateObject(null, "coinPickup", lifeTime: 1.35f);
+			GameObject _cnPickupEffect = PoolManager._current.GenerateObject(null, "coinPickup", 1.35f);
 			_cnPickupEffect.transform.position = transform.position;
 		}
 

@@ -665,7 +665,7 @@ public class PlayerQuesting : NetworkBehaviour
 
                         if (stackedItems <= 0)
                         {
-                            _pInventory.Remove_Item(_pInventory._heldItems[i]);
+                            _pInventory.Remove_Item(_pInventory._heldItems[i], 0);
                         }
                         else
                         {

@@ -61,6 +61,14 @@ public partial class FriendlyNPCBehavior : NetworkBehaviour
         }
     }
 
+    void OnShopkeepBuybackUpdated(SyncDictionary<string, ShopkeepItemStruct>.Operation _op, string _key, ShopkeepItemStruct _item)
+    {
+        if (!ShopkeepManager._current || ShopkeepManager._current._shopKeepNPC != this) return;
+        if (_op == SyncDictionary<string, ShopkeepItemStruct>.Operation.OP_REMOVE) ShopkeepManager._current.Delete_ShopkeepListing(_key);
+        if (_op == SyncDictionary<string, ShopkeepItemStruct>.Operation.OP_CLEAR) ShopkeepManager._current.Clear_ShopkeepListings();
+        ShopkeepManager._current.Refresh_ShopkeepListings(this);
+    }
+
     void Update()
     {
         Handle_LookAtPeers();

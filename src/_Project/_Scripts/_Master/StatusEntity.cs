@@ -261,6 +261,15 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
             }
     }
 
+    void OnConditionsUpdated(SyncList<string>.Operation _op, int _index, string _oldItem, string _newItem) {
+        switch (_op) {
+            case SyncList<string>.Operation.OP_ADD: On_ConditionAdd(_newItem, isLocalPlayer); break;
+            case SyncList<string>.Operation.OP_SET: On_ConditionSet(_index); break;
+            case SyncList<string>.Operation.OP_REMOVEAT: On_ConditionRemoveAt(_index, isLocalPlayer); break;
+            case SyncList<string>.Operation.OP_CLEAR: On_ConditionListClear(isLocalPlayer); break;
+        }
+    }
+
     void On_ConditionAdd(string _newCondition, bool _checkIfLocalPlayer) {
         ScriptableCondition _condition = GameManager._current.LocateCondition(_newCondition);
         if (!_condition) { return; }
