@@ -934,7 +934,7 @@ public class CombatCollider : MonoBehaviour
 
         DamageStruct _damageStruct = new DamageStruct
         {
-            _netObj = _parentObject.GetComponent<Mirror.NetworkIdentity>(),
+            _netObj = _parentObject,
             _levelDifference = _passedLevel,
             _damageValue = _damageValue,
             _damageElement = _combatElement,
