@@ -111,7 +111,8 @@ public class PlayerStats : NetworkBehaviour
         Network_currentAttributePoints = _atbPoints;
         Network_currentSkillPoints = _skillPoints;
 
-        if (_leveledUp) Apply_StatCalculations();
+        if (!_leveledUp) return;
+        Apply_StatCalculations();
         Target_SaveProfileData();
     }
     #endregion
