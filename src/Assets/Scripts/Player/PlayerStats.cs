@@ -39,6 +39,7 @@ public class PlayerStats : NetworkBehaviour
         _pCombat = GetComponent<PlayerCombat>();
         _pCasting = GetComponent<PlayerCasting>();
         _pVisual = GetComponent<PlayerVisual>();
+        _playerAttributes = new List<AttributeStruct>();
         _syncAttributes.Callback += On_AttributesUpdated;
     }
 
