@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SkillObjectSlot
+{
+    public GameObject _skillObject = null;
+}

@@ -1,0 +1,8 @@
+[System.Serializable]
+public class SkillRankParams
+{
+    [UnityEngine.Tooltip("Can only be cast when none of the skill's self conditions is active on the caster.")]
+    public bool _castOnNoConditionOnly = false;
+    [UnityEngine.Tooltip("Hits and interrupt inputs do not stop the cast.")]
+    public bool _isUninterruptable = false;
+}

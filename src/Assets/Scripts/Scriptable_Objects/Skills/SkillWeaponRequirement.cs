@@ -1,0 +1,5 @@
+[System.Serializable]
+public class SkillWeaponRequirement
+{
+    public ScriptableWeaponType _wepType = null;
+}
