@@ -326,4 +326,12 @@ public class PushBlock : NetworkBehaviour
         Network_pushDestinationPosition = _dest;
         Network_pushBuffer = _timeBetweenPushes;
     }
+
+    #region Weaver
+    protected NetworkBehaviourSyncVar ____parentPlayerNetId;
+    public Player Network_parentPlayer { get => GetSyncVarNetworkBehaviour(____parentPlayerNetId, ref _parentPlayer); set => GeneratedSyncVarSetter_NetworkBehaviour(value, ref _parentPlayer, 1UL, null, ref ____parentPlayerNetId); }
+    public float Network_pushBuffer { get => _pushBuffer; set => GeneratedSyncVarSetter(value, ref _pushBuffer, 2UL, null); }
+    public bool Network_isGrounded { get => _isGrounded; set => GeneratedSyncVarSetter(value, ref _isGrounded, 4UL, null); }
+    public Vector3 Network_pushDestinationPosition { get => _pushDestinationPosition; set => GeneratedSyncVarSetter(value, ref _pushDestinationPosition, 8UL, null); }
+    #endregion
 }

@@ -17,4 +17,10 @@ public class ServerInfoObject : NetworkBehaviour
 
 	[SyncVar]
 	public int _maxConnections = 2;
+
+	#region Weaver
+	public string Network_serverName { get => _serverName; set => GeneratedSyncVarSetter(value, ref _serverName, 1UL, null); }
+	public string Network_serverMOTD { get => _serverMOTD; set => GeneratedSyncVarSetter(value, ref _serverMOTD, 2UL, null); }
+	public int Network_maxConnections { get => _maxConnections; set => GeneratedSyncVarSetter(value, ref _maxConnections, 4UL, null); }
+	#endregion
 }

@@ -705,4 +705,26 @@ public class Player : NetworkBehaviour {
             _cachedInvitedPlayer = null;
         }
     }
+
+    #region Weaver
+    public string Network_nickname { get => _nickname; set => GeneratedSyncVarSetter(value, ref _nickname, 1UL, null); }
+    public int Network_latency { get => _latency; set => GeneratedSyncVarSetter(value, ref _latency, 2UL, null); }
+    public bool Network_isHostPlayer { get => _isHostPlayer; set => GeneratedSyncVarSetter(value, ref _isHostPlayer, 4UL, null); }
+    public bool Network_isAfk { get => _isAfk; set => GeneratedSyncVarSetter(value, ref _isAfk, 8UL, OnPlayerAfkChange); }
+    public string Network_steamID { get => _steamID; set => GeneratedSyncVarSetter(value, ref _steamID, 16UL, null); }
+    public GameCondition Network_currentGameCondition { get => _currentGameCondition; set => GeneratedSyncVarSetter(value, ref _currentGameCondition, 32UL, OnGameConditionChange); }
+    public PlayerCondition Network_currentPlayerCondition { get => _currentPlayerCondition; set => GeneratedSyncVarSetter(value, ref _currentPlayerCondition, 64UL, OnPlayerConditionChange); }
+    protected NetworkBehaviourSyncVar ____partyObjectNetId;
+    public PartyObjectBehavior Network_partyObject { get => GetSyncVarNetworkBehaviour(____partyObjectNetId, ref _partyObject); set => GeneratedSyncVarSetter_NetworkBehaviour(value, ref _partyObject, 128UL, null, ref ____partyObjectNetId); }
+    protected NetworkBehaviourSyncVar ____invitedByPlayerNetId;
+    public Player Network_invitedByPlayer { get => GetSyncVarNetworkBehaviour(____invitedByPlayerNetId, ref _invitedByPlayer); set => GeneratedSyncVarSetter_NetworkBehaviour(value, ref _invitedByPlayer, 256UL, null, ref ____invitedByPlayerNetId); }
+    public PartyInviteStatus Network_partyInviteStatus { get => _partyInviteStatus; set => GeneratedSyncVarSetter(value, ref _partyInviteStatus, 512UL, null); }
+    public string Network_mapName { get => _mapName; set => GeneratedSyncVarSetter(value, ref _mapName, 1024UL, null); }
+    protected NetworkBehaviourSyncVar ____playerMapInstanceNetId;
+    public MapInstance Network_playerMapInstance { get => GetSyncVarNetworkBehaviour(____playerMapInstanceNetId, ref _playerMapInstance); set => GeneratedSyncVarSetter_NetworkBehaviour(value, ref _playerMapInstance, 2048UL, OnPlayerMapInstanceChange, ref ____playerMapInstanceNetId); }
+    public ZoneType Network_playerZoneType { get => _playerZoneType; set => GeneratedSyncVarSetter(value, ref _playerZoneType, 4096UL, null); }
+    public string Network_recalledSpawnPointTag { get => _recalledSpawnPointTag; set => GeneratedSyncVarSetter(value, ref _recalledSpawnPointTag, 8192UL, null); }
+    public bool Network_isHurt { get => _isHurt; set => GeneratedSyncVarSetter(value, ref _isHurt, 16384UL, OnPlayerHurt); }
+    public bool Network_inIFrame { get => _inIFrame; set => GeneratedSyncVarSetter(value, ref _inIFrame, 32768UL, OnPlayerIFrame); }
+    #endregion
 }

@@ -203,4 +203,9 @@ public class PlayerPvp : NetworkBehaviour
     }
 
     #endregion
+
+        #region Weaver
+        public VersusCondition Network_currentVersusCondition { get => _currentVersusCondition; set => GeneratedSyncVarSetter(value, ref _currentVersusCondition, 1UL, OnVersusConditionChange); }
+        public int Network_arena_autoFlagTimer { get => _arena_autoFlagTimer; set => GeneratedSyncVarSetter(value, ref _arena_autoFlagTimer, 2UL, null); }
+        #endregion
 }

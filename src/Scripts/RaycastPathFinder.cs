@@ -439,4 +439,8 @@ public class RaycastPathFinder : NetworkBehaviour
         // Move Forward:
         _rb.AddRelativeForce(_currentMovSpeed * Vector3.forward, ForceMode.Impulse);
     }
+
+    #region Weaver
+    public bool Network_dontLookAtTarget { get => _dontLookAtTarget; set => GeneratedSyncVarSetter(value, ref _dontLookAtTarget, 1UL, null); }
+    #endregion
 }

@@ -102,4 +102,8 @@ public class PlayerSound : NetworkBehaviour
 
     [Header("Dynamic UI")]
     public AudioSource _aSrcPlayerUI = null;
+
+    #region Weaver
+    public float Network_voicePitch { get => _voicePitch; set => GeneratedSyncVarSetter(value, ref _voicePitch, 1UL, null); }
+    #endregion
 }

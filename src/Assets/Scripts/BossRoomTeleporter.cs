@@ -187,4 +187,9 @@ public class BossRoomTeleporter : NetworkBehaviour
         Invoke("Reset_TeleportBuffer", 1.25f);
         _wentThroughTeleporter = true;
     }
+
+    #region Weaver
+    public bool Network_allPlayersInTeleporter { get => _allPlayersInTeleporter; set => GeneratedSyncVarSetter(value, ref _allPlayersInTeleporter, 1UL, null); }
+    public bool Network_isEnabled { get => _isEnabled; set => GeneratedSyncVarSetter(value, ref _isEnabled, 2UL, null); }
+    #endregion
 }

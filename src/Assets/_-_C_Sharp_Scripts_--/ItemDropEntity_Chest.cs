@@ -102,4 +102,9 @@ public class ItemDropEntity_Chest : ItemDropEntity
             }
         }
     }
+
+    #region Weaver
+    public bool Network_isChestHidden { get => _isChestHidden; set => GeneratedSyncVarSetter(value, ref _isChestHidden, 1UL, On_ChestHidden); }
+    public bool Network_isChestOpen { get => _isChestOpen; set => GeneratedSyncVarSetter(value, ref _isChestOpen, 2UL, On_ChestOpen); }
+    #endregion
 }

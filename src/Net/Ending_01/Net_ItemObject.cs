@@ -49,4 +49,12 @@ public class Net_ItemObject : NetworkBehaviour
         _itemObj.UnspawnObject();
     }
     #endregion
+
+    #region Weaver
+    public NetworkIdentity Network_taggedID { get => _taggedID; set => GeneratedSyncVarSetter(value, ref _taggedID, 1UL, null); }
+    public bool Network_isPickedUp { get => _isPickedUp; set => GeneratedSyncVarSetter(value, ref _isPickedUp, 2UL, null); }
+    public bool Network_canPickUp { get => _canPickUp; set => GeneratedSyncVarSetter(value, ref _canPickUp, 4UL, null); }
+    public int Network_currencyDropAmount { get => _currencyDropAmount; set => GeneratedSyncVarSetter(value, ref _currencyDropAmount, 8UL, null); }
+    public ItemData Network_syncItemData { get => _syncItemData; set => GeneratedSyncVarSetter(value, ref _syncItemData, 16UL, null); }
+    #endregion
 }

@@ -399,4 +399,10 @@ public class CreepArena : NetworkBehaviour
         }
     }
     #endregion
+
+    #region Weaver
+    public bool Network_arenaReady { get => _arenaReady; set => GeneratedSyncVarSetter(value, ref _arenaReady, 1UL, null); }
+    public bool Network_arenaEnabled { get => _arenaEnabled; set => GeneratedSyncVarSetter(value, ref _arenaEnabled, 2UL, OnArenaEnabled); }
+    public int Network_currentWave { get => _currentWave; set => GeneratedSyncVarSetter(value, ref _currentWave, 4UL, null); }
+    #endregion
 }

@@ -896,4 +896,10 @@ public class PlayerVisual : NetworkBehaviour {
         yield return new WaitForSeconds(_time);
         _preventRotationLerp = false;
     }
+
+    #region Weaver
+    public PlayerAppearanceStruct Network_playerAppearanceStruct { get => _playerAppearanceStruct; set => GeneratedSyncVarSetter(value, ref _playerAppearanceStruct, 1UL, OnAppearanceStructChange); }
+    public bool Network_forceHidden { get => _forceHidden; set => GeneratedSyncVarSetter(value, ref _forceHidden, 2UL, null); }
+    public float Network_movementAnimSpeedMod { get => _movementAnimSpeedMod; set => GeneratedSyncVarSetter(value, ref _movementAnimSpeedMod, 4UL, null); }
+    #endregion
 }

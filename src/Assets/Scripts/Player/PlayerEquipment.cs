@@ -773,4 +773,9 @@ public class PlayerEquipment : NetworkBehaviour
 
         return _stoneCount;
     }
+
+    #region Weaver
+    public EquipSyncStruct Network_equipSyncStruct { get => _equipSyncStruct; set => GeneratedSyncVarSetter(value, ref _equipSyncStruct, 1UL, OnEquipSyncChanged); }
+    public EquipSyncStruct Network_vanitySyncStruct { get => _vanitySyncStruct; set => GeneratedSyncVarSetter(value, ref _vanitySyncStruct, 2UL, null); }
+    #endregion
 }

@@ -62,4 +62,10 @@ public class PartyObjectBehavior : NetworkBehaviour
     }
 
     #endregion
+
+    #region Weaver
+    protected NetworkBehaviourSyncVar ____partyLeaderPlayerNetId;
+    public Player Network_partyLeaderPlayer { get => GetSyncVarNetworkBehaviour(____partyLeaderPlayerNetId, ref _partyLeaderPlayer); set => GeneratedSyncVarSetter_NetworkBehaviour(value, ref _partyLeaderPlayer, 1UL, null, ref ____partyLeaderPlayerNetId); }
+    public bool Network_inPatternInstance { get => _inPatternInstance; set => GeneratedSyncVarSetter(value, ref _inPatternInstance, 2UL, null); }
+    #endregion
 }

@@ -404,4 +404,9 @@ public class NetTrigger : NetworkBehaviour, IInteractable
         }
 
     #endregion
+
+        #region Weaver
+        public bool Network_triggerEnabled { get => _triggerEnabled; set => GeneratedSyncVarSetter(value, ref _triggerEnabled, 1UL, OnTriggerEnable); }
+        public bool Network_deactivateTrigger { get => _deactivateTrigger; set => GeneratedSyncVarSetter(value, ref _deactivateTrigger, 4UL, null); }
+        #endregion
 }

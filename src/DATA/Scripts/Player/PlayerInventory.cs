@@ -1052,4 +1052,9 @@ public class PlayerInventory : NetworkBehaviour
         TabMenu._current._itemCell.Create_AllItemListDataEntries();
     }
     #endregion
+
+    #region Weaver
+    public MaxInventorySlotStruct Network_maxInventoryStruct { get => _maxInventoryStruct; set => GeneratedSyncVarSetter(value, ref _maxInventoryStruct, 1UL, null); }
+    public int Network_heldCurrency { get => _heldCurrency; set => GeneratedSyncVarSetter(value, ref _heldCurrency, 2UL, null); }
+    #endregion
 }

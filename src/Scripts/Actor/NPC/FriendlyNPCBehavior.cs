@@ -469,4 +469,12 @@ public partial class FriendlyNPCBehavior : NetworkBehaviour
             transform.position = new Vector3(transform.position.x, _vHit.point.y, transform.position.z);
         }
     }
+
+    #region Weaver
+    public int Network_currentWaypoint { get => _currentWaypoint; set => GeneratedSyncVarSetter(value, ref _currentWaypoint, 1UL, null); }
+    public bool Network_isMoving { get => _isMoving; set => GeneratedSyncVarSetter(value, ref _isMoving, 2UL, null); }
+    protected NetworkBehaviourSyncVar ____netSyncPlayerInteractionNetId;
+    public Player Network_netSyncPlayerInteraction { get => GetSyncVarNetworkBehaviour(____netSyncPlayerInteractionNetId, ref _netSyncPlayerInteraction); set => GeneratedSyncVarSetter_NetworkBehaviour(value, ref _netSyncPlayerInteraction, 4UL, null, ref ____netSyncPlayerInteractionNetId); }
+    public int Network_shopkeepResetTimer { get => _shopkeepResetTimer; set => GeneratedSyncVarSetter(value, ref _shopkeepResetTimer, 8UL, null); }
+    #endregion
 }

@@ -58,4 +58,8 @@ public class DungeonKey : NetworkBehaviour
     }
 
     #endregion
+
+    #region Weaver
+    public bool Network_isPickedUp { get => _isPickedUp; set => GeneratedSyncVarSetter(value, ref _isPickedUp, 1UL, OnPickupKey); }
+    #endregion
 }

@@ -1620,4 +1620,12 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
             _appliedConditions[_index]._conditionEffectObject.SetActive(false);
         }
     }
+
+    #region Weaver
+    public int Network_currentHealth { get => _currentHealth; set => GeneratedSyncVarSetter(value, ref _currentHealth, 1UL, OnHealthChange); }
+    public int Network_currentMana { get => _currentMana; set => GeneratedSyncVarSetter(value, ref _currentMana, 2UL, null); }
+    public int Network_currentStamina { get => _currentStamina; set => GeneratedSyncVarSetter(value, ref _currentStamina, 4UL, null); }
+    public float Network_damageAbsorbtion { get => _damageAbsorbtion; set => GeneratedSyncVarSetter(value, ref _damageAbsorbtion, 8UL, null); }
+    public float Network_generalHitBuffer { get => _generalHitBuffer; set => GeneratedSyncVarSetter(value, ref _generalHitBuffer, 16UL, null); }
+    #endregion
 }

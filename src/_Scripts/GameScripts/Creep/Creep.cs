@@ -1967,6 +1967,15 @@ public class Creep : NetworkBehaviour
     #endregion
     #endregion
     #endregion
+
+    #region Weaver
+    public string Network_creepNameID { get => _creepNameID; set => GeneratedSyncVarSetter(value, ref _creepNameID, 2UL, null); }
+    public bool Network_isTargetable { get => _isTargetable; set => GeneratedSyncVarSetter(value, ref _isTargetable, 8UL, null); }
+    public StatStruct Network_statStruct { get => _statStruct; set => GeneratedSyncVarSetter(value, ref _statStruct, 32UL, null); }
+    public CreepCondition Network_currentCreepCondition { get => _currentCreepCondition; set => GeneratedSyncVarSetter(value, ref _currentCreepCondition, 64UL, null); }
+    public NetworkIdentity Network_aggroedNetObj { get => _aggroedNetObj; set => GeneratedSyncVarSetter(value, ref _aggroedNetObj, 128UL, null); }
+    public bool Network_ignoreAggroedTarget { get => _ignoreAggroedTarget; set => GeneratedSyncVarSetter(value, ref _ignoreAggroedTarget, 256UL, null); }
+    #endregion
 }
 
 #region Custom Structs

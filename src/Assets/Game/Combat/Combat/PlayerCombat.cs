@@ -1782,4 +1782,9 @@ public class PlayerCombat : NetworkBehaviour
     }
 
     #endregion
+
+    #region Weaver
+    public WeaponSheatheCondition Network_currentSheathCondition { get => _currentSheathCondition; set => GeneratedSyncVarSetter(value, ref _currentSheathCondition, 1UL, OnWeaponSheatheChange); }
+    public bool Network_isUsingAltWeapon { get => _isUsingAltWeapon; set => GeneratedSyncVarSetter(value, ref _isUsingAltWeapon, 2UL, null); }
+    #endregion
 }

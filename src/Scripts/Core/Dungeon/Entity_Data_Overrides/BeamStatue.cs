@@ -287,4 +287,10 @@ public class BeamStatue : NetworkBehaviour
                 Network_focusedTarget = null;
         }
     }
+
+    #region Weaver
+    protected NetworkBehaviourSyncVar ____focusedTargetNetId;
+    public Player Network_focusedTarget { get => GetSyncVarNetworkBehaviour(____focusedTargetNetId, ref _focusedTarget); set => GeneratedSyncVarSetter_NetworkBehaviour(value, ref _focusedTarget, 1UL, On_FocusedTargetChange, ref ____focusedTargetNetId); }
+    public bool Network_isShootingBeam { get => _isShootingBeam; set => GeneratedSyncVarSetter(value, ref _isShootingBeam, 2UL, null); }
+    #endregion
 }

@@ -1323,4 +1323,8 @@ public class PlayerMove : NetworkBehaviour
 		yield return new WaitForSeconds(dashCoolDown);
 		_dashCooldown = false;
 	}
+
+	#region Weaver
+	public float Network_movSpeed { get => _movSpeed; set => GeneratedSyncVarSetter(value, ref _movSpeed, 1UL, null); }
+	#endregion
 }
