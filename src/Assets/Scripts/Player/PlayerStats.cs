@@ -53,6 +53,21 @@ public class PlayerStats : NetworkBehaviour
         if (!_class && !string.IsNullOrEmpty(_syncClass)) On_ClassChange(string.Empty, _syncClass);
     }
 
+    private void Update()
+    {
+        if (isLocalPlayer) Handle_AttributeListEntries();
+    }
+
+    // the local player's stats menu holds one entry per attribute.
+    void Handle_AttributeListEntries()
+    {
+        if (!TabMenu._current || !TabMenu._current._statsCell) return;
+
+        StatsMenuCell _statsCell = TabMenu._current._statsCell;
+        for (int i = _statsCell._listDataEntries.Count; i < _playerAttributes.Count; i++)
+            _statsCell.Create_StatListData(_playerAttributes[i]);
+    }
+
     #region Hooks
     void On_ClassChange(string _old, string _new)
     {
@@ -65,9 +80,6 @@ public class PlayerStats : NetworkBehaviour
         {
             case SyncList<AttributeStruct>.Operation.OP_ADD:
                 _playerAttributes.Add(_newItem);
-                // the local player's stats menu gets one entry per attribute.
-                if (isLocalPlayer && TabMenu._current && TabMenu._current._statsCell)
-                    TabMenu._current._statsCell.Create_StatListData(_newItem);
                 break;
             case SyncList<AttributeStruct>.Operation.OP_SET:
                 if (_index < _playerAttributes.Count) _playerAttributes[_index] = _newItem;
