@@ -334,7 +334,7 @@ namespace UnityEngine
             get
             {
                 var cams = Engine.Find(typeof(Camera), false).Cast<Camera>().Where(c => c.isActiveAndEnabled).ToList();
-                return cams.FirstOrDefault(c => c.CompareTag("MainCamera"));
+                return cams.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cams.FirstOrDefault();
             }
         }
         public static Camera current => main;

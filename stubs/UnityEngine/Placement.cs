@@ -18,7 +18,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) yield return f;
         }
         static bool IsDelegate(Type t) => typeof(Delegate).IsAssignableFrom(t);
-        internal static bool IsSerialized(FieldInfo f) => !f.IsStatic && !f.IsLiteral && !f.IsInitOnly && !f.IsNotSerialized && !IsDelegate(f.FieldType)
+        internal static bool IsSerialized(FieldInfo f) => !f.IsStatic && !f.IsLiteral && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && !IsDelegate(f.FieldType)
             && (f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.IsDefined(typeof(SerializeReference), true));
         /// <summary>Public and [SerializeField] fields (Unity's rule), base classes included.</summary>
         internal static FieldInfo[] SerializedFields(Type t)

@@ -124,7 +124,7 @@ namespace UnityEngine
             || (t.IsValueType && (t.IsDefined(typeof(SerializableAttribute), false) || Engine.IsStandIn(t))) || Engine.IsSerializableClass(t);
         internal static JsonNode ToNode(object v, Type t, int depth)
         {
-            if (v == null) return t == typeof(string) ? JsonValue.Create("") : Engine.IsSerializableClass(t) && depth < 10 ? ToNode(Activator.CreateInstance(t, true), t, depth) : null;
+            if (v == null) return t == typeof(string) ? JsonValue.Create("") : t.IsArray || Engine.IsList(t) ? new JsonArray() : Engine.IsSerializableClass(t) && depth < 10 ? ToNode(Activator.CreateInstance(t, true), t, depth) : null;
             switch (v)
             {
                 case string s: return JsonValue.Create(s);
