@@ -48,7 +48,14 @@ namespace UnityEngine
                 return Active;
             }
         }
-        internal static SceneData NewScene(string name) => new SceneData { name = name, path = "Assets/Scenes/" + name + ".unity", buildIndex = StandIn.BuildScenes.IndexOf(name) };
+        /// <summary>A blank scene from a name or an "Assets/.../Name.unity" path (kept as the scene's path).</summary>
+        internal static SceneData NewScene(string nameOrPath)
+        {
+            var n = ShortName(nameOrPath);
+            var path = nameOrPath.Contains('/') ? (nameOrPath.EndsWith(".unity") ? nameOrPath : nameOrPath + ".unity") : "Assets/Scenes/" + n + ".unity";
+            return new SceneData { name = n, path = path, buildIndex = StandIn.BuildScenes.FindIndex(b => ShortName(b) == n) };
+        }
+        internal static string ShortName(string n) { n = n ?? ""; int i = n.LastIndexOf('/'); n = i >= 0 ? n.Substring(i + 1) : n; return n.EndsWith(".unity") ? n.Substring(0, n.Length - 6) : n; }
         internal static void DontDestroy(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -77,6 +84,7 @@ namespace UnityEngine
 
         internal static Scene Load(string name, LoadSceneMode mode)
         {
+            if (name == null) return default;
             if (mode == LoadSceneMode.Single)
             {
                 foreach (var s in Scenes.ToArray()) Unload(s);
@@ -169,26 +177,30 @@ namespace UnityEngine.SceneManagement
             return true;
         }
         public static Scene GetSceneAt(int index) => new Scene(Engine.Scenes.Where(s => s.isLoaded).ElementAt(index));
-        public static Scene GetSceneByName(string name) => new Scene(Engine.Scenes.FirstOrDefault(s => s.isLoaded && (s.name == name || s.path == name)));
+        public static Scene GetSceneByName(string name) => new Scene(Engine.Scenes.FirstOrDefault(s => s.isLoaded && (s.name == name || s.path == name)) ?? Engine.Scenes.FirstOrDefault(s => s.isLoaded && s.name == Engine.ShortName(name)));
         public static Scene GetSceneByPath(string path) => GetSceneByName(path);
         public static Scene GetSceneByBuildIndex(int index) => new Scene(Engine.Scenes.FirstOrDefault(s => s.isLoaded && s.buildIndex == index));
         public static Scene CreateScene(string name) { var sd = Engine.NewScene(name); sd.buildIndex = -1; Engine.Scenes.Add(sd); return new Scene(sd); }
         public static Scene CreateScene(string name, CreateSceneParameters parameters) => CreateScene(name);
-        static string NameOf(int index) => index >= 0 && index < StandIn.BuildScenes.Count ? StandIn.BuildScenes[index] : throw new ArgumentException($"Scene with build index {index} is not in the build list (StandIn.BuildScenes).");
-        static string NameOf(string n) { int i = n.LastIndexOf('/'); n = i >= 0 ? n.Substring(i + 1) : n; return n.EndsWith(".unity") ? n.Substring(0, n.Length - 6) : n; }
+        static string NameOf(int index)
+        {
+            if (index >= 0 && index < StandIn.BuildScenes.Count) return StandIn.BuildScenes[index];
+            Debug.LogError($"Scene with build index {index} couldn't be loaded: not in StandIn.BuildScenes."); return null;
+        }
+        static string NameOf(string n) => n;
         public static void LoadScene(string sceneName) => Engine.Load(NameOf(sceneName), LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.Load(NameOf(sceneName), mode);
         public static Scene LoadScene(string sceneName, LoadSceneParameters parameters) => Engine.Load(NameOf(sceneName), parameters.loadSceneMode);
         public static void LoadScene(int sceneBuildIndex) => Engine.Load(NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Engine.Load(NameOf(sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { var n = NameOf(sceneName); return Engine.Later(() => Engine.Load(n, mode)); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { var n = NameOf(sceneName); return n == null ? null : Engine.Later(() => Engine.Load(n, mode)); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters parameters) => LoadSceneAsync(sceneName, parameters.loadSceneMode);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(NameOf(sceneBuildIndex), mode);
         public static AsyncOperation UnloadSceneAsync(Scene scene) => scene.isLoaded ? Engine.Later(() => Engine.Unload(scene._d)) : null;
         public static AsyncOperation UnloadSceneAsync(Scene scene, UnloadSceneOptions options) => UnloadSceneAsync(scene);
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(NameOf(sceneName)));
+        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
         public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
