@@ -21,7 +21,7 @@ namespace UnityEngine
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void LogException(Exception exception) { StandIn.Errors.Add(exception); Write(LogType.Exception, exception); }
+        public static void LogException(Exception exception) { if (StandIn.Errors.Count < 1000) StandIn.Errors.Add(exception); Write(LogType.Exception, exception); }
         public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
