@@ -137,6 +137,7 @@ namespace Mirror
         public static NetworkConnectionToClient AddLocalConnection()
         {
             if (!active) { Debug.LogError("AddLocalConnection: server is not active."); return null; }
+            if (dontListen) { Debug.LogError("AddLocalConnection: the server does not listen (dontListen, single player)."); return null; }
             if (connections.Count >= maxConnections) { Debug.LogWarning("Server full, kicked client " + _nextConnectionId); return null; }
             var conn = new NetworkConnectionToClient(_nextConnectionId++);
             connections[conn.connectionId] = conn;
