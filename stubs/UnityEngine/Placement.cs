@@ -158,7 +158,13 @@ namespace UnityEngine
         static void DefaultsIn(IList l, int depth)
         {
             if (depth >= 8) return;
-            foreach (var e in l) if (e != null && IsSerializableClass(e.GetType())) ApplyDefaults(e, depth + 1);
+            var et = l.GetType().IsArray ? l.GetType().GetElementType() : l.GetType().GetGenericArguments()[0];
+            for (int i = 0; i < l.Count; i++)
+            {
+                // Unity's serializer holds no null element of a [Serializable] class
+                if (l[i] == null && IsSerializableClass(et) && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) l[i] = Activator.CreateInstance(et, true);
+                if (l[i] != null && IsSerializableClass(l[i].GetType())) ApplyDefaults(l[i], depth + 1);
+            }
         }
         internal static bool IsEngineRef(Type t) => typeof(GameObject) == t || typeof(Component).IsAssignableFrom(t) && IsStandIn(t);
         internal static bool IsArt(Type t) => typeof(Object).IsAssignableFrom(t) && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject) && t != typeof(Object)

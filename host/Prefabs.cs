@@ -1,0 +1,31 @@
+// The start's engine part: the prefabs the game instantiates, built from the game's own components.
+using System;
+using Mirror;
+using UnityEngine;
+
+public static partial class GameScene
+{
+    static NetworkObjectLibrary Build_NetworkPrefabs()
+    {
+        GameObject _netItem = Prefab("_netItemObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(ItemObject), typeof(Net_ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
+        GameObject _localItem = Prefab("_localItemObject", typeof(ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
+        GameObject _creep = Prefab("_creepObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(Rigidbody), typeof(StatusEntity), typeof(Creep), typeof(RaycastPathFinder));
+        GameObject _party = Prefab("_partyObject", typeof(NetworkIdentity), typeof(PartyObjectBehavior));
+        GameObject _info = Prefab("_serverInfoObject", typeof(NetworkIdentity), typeof(ServerInfoObject));
+        foreach (GameObject _p in new[] { _netItem, _localItem, _creep, _party, _info }) StandIn.MakePrefab(_p);
+        return new NetworkObjectLibrary { _networkItemObject = _netItem, _localItemObject = _localItem, _creepObject = _creep, _partyObject = _party, _serverInfoObject = _info };
+    }
+
+    static GameObject Build_PlayerPrefab()
+    {
+        GameObject _player = Prefab("_player", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(CharacterController),
+            typeof(Player), typeof(PlayerMove), typeof(PlayerClimbing), typeof(PlayerStats), typeof(PlayerCombat), typeof(PlayerCasting),
+            typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
+            typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract), typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay));
+        Obj("_model", _player, typeof(Animator), typeof(PlayerModelAnimManager), typeof(RenderModify));
+        Obj("_water", _player, typeof(PlayerWater));
+        Obj("_combatCollider", _player, typeof(CombatCollider));
+        StandIn.MakePrefab(_player);
+        return _player;
+    }
+}
