@@ -16,6 +16,7 @@ public static partial class GameScene
         GameObject _menu = Obj("_mainMenuManager", _menuRoot, typeof(MainMenuManager), typeof(CharacterSelectManager), typeof(CharacterCreationManager));
         GameObject _camera = Obj("_mainCamera", null, typeof(Camera), typeof(CameraFunction), typeof(CameraCollision), typeof(WaterCamera), typeof(AudioListener));
         _camera.tag = "MainCamera";
+        Get<CameraFunction>(_camera)._mainCamera = Get<Camera>(_camera);
         GameObject _settings = Obj("_settingsManager", null, typeof(SettingsManager), typeof(VisualManager));
         GameObject _tabMenu = Obj("_tabMenu", null, typeof(TabMenu));
         TabMenuCell[] _cells =
@@ -30,10 +31,11 @@ public static partial class GameScene
 
         GameObject[] _roots =
         {
-            _network, _console, _game, _settings, _camera,
+            _network, _console, _game,
+            Obj("_inputControlManager", null, typeof(InputControlManager)),
+            _settings, _camera,
             Obj("_poolManager", null, typeof(PoolManager)),
             Obj("_profileDataManager", null, typeof(ProfileDataManager)),
-            Obj("_inputControlManager", null, typeof(InputControlManager)),
             Obj("_steamManager", null, typeof(SteamManager), typeof(SteamLobby), typeof(SteamAchievementManager)),
             Obj("_lobbyListManager", null, typeof(LobbyListManager)),
             Obj("_loadSceneManager", null, typeof(Animator), typeof(LoadSceneManager)),
@@ -59,6 +61,33 @@ public static partial class GameScene
             _menuRoot,
         };
 
+        // list entries and widgets the managers instantiate
+        Entry(Get<CharacterSelectManager>(_menu), "_characterSelectPrefab", typeof(CharacterSelectListDataEntry));
+        Entry(_cells[0], "_listDataObject_prefab", typeof(Animator), typeof(AttributeListDataEntry));
+        Entry(_cells[1], "_listDataObject_prefab", typeof(SkillListDataEntry));
+        Entry(_cells[2], "_listDataObject_prefab", typeof(ItemListDataEntry));
+        Entry(_cells[4], "_listDataObject_prefab", typeof(WhoListDataEntry));
+        Entry(Get<HostConsole>(_console), "_peerListDataEntryPrefab", typeof(HC_PeerListEntry));
+        Entry(Get<HostConsole>(_console), "_instanceListDataEntryPrefab", typeof(HC_InstanceListEntry));
+        foreach (GameObject _root in _roots)
+        {
+            if (_root.GetComponent<ItemStorageManager>()) Entry(_root.GetComponent<ItemStorageManager>(), "_storageEntryPrefab", typeof(ItemListDataEntry));
+            if (_root.GetComponent<ShopkeepManager>()) Entry(_root.GetComponent<ShopkeepManager>(), "_listDataPrefab", typeof(ShopListDataEntry));
+            if (_root.GetComponent<QuestSelectionManager>()) Entry(_root.GetComponent<QuestSelectionManager>(), "_questSelectionPrefab", typeof(QuestListDataEntry));
+            if (_root.GetComponent<QuestTrackerManager>()) Entry(_root.GetComponent<QuestTrackerManager>(), "_questTrackPrefab", typeof(QuestTrackElement));
+            if (_root.GetComponent<InGameUI>()) Entry(_root.GetComponent<InGameUI>(), "_conditionIconPrefab", typeof(ConditionListDataEntry));
+            if (_root.GetComponent<TargetInfoDisplayManager>()) Entry(_root.GetComponent<TargetInfoDisplayManager>(), "_conditionIconPrefab", typeof(ConditionListDataEntry));
+            if (_root.GetComponent<LobbyListManager>()) Entry(_root.GetComponent<LobbyListManager>(), "_lobbyListEntryPrefab", typeof(LobbyDataEntry));
+            if (_root.GetComponent<DialogManager>()) Entry(_root.GetComponent<DialogManager>(), "_selectionButtonPrefab", typeof(Button));
+            if (_root.GetComponent<ZoneSelectionManager>()) Entry(_root.GetComponent<ZoneSelectionManager>(), "_zoneSelectPrefab", typeof(ZoneSelectionEntry));
+            if (_root.GetComponent<QuickItemActionBarGUI>())
+            {
+                QuickItemActionBarGUI _bar = _root.GetComponent<QuickItemActionBarGUI>();
+                for (int i = 0; i < _bar._quickItemSlots.Length; i++) _bar._quickItemSlots[i] = Get<QuickItemSlot>(Obj("_quickItemSlot_" + i, _root, typeof(RectTransform), typeof(QuickItemSlot)));
+            }
+        }
+        Set(Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>(), "objectPools", new System.Collections.Generic.List<ObjectPool> { new ObjectPool { _poolTag = "damageNumber", _spawnedPrefab = Build_FloatingText() } });
+
         AtlyssNetworkManager _manager = Get<AtlyssNetworkManager>(_network);
         _manager._networkObjectLibrary = Build_NetworkPrefabs();
         _manager.playerPrefab = Build_PlayerPrefab();
@@ -66,5 +95,9 @@ public static partial class GameScene
         Get<GameManager>(_game)._statLogics = Resources.Load<StatLogics>("_GAME/StatLogics");
         Wire(_roots, typeof(MenuElement));
         StandIn.Place(_roots);
+        // a button's label is its child text
+        foreach (GameObject _root in _roots)
+            foreach (Button _button in _root.GetComponentsInChildren<Button>(true))
+                if (!_button.GetComponentInChildren<Text>(true)) Obj("_label", _button.gameObject, typeof(RectTransform), typeof(Text)).SetActive(true);
     }
 }

@@ -16,6 +16,25 @@ public static partial class GameScene
         return new NetworkObjectLibrary { _networkItemObject = _netItem, _localItemObject = _localItem, _creepObject = _creep, _partyObject = _party, _serverInfoObject = _info };
     }
 
+    /// <summary>A list-entry prefab with its components, set into the field that the manager instantiates.</summary>
+    static void Entry(Component _owner, string _field, params Type[] _components)
+    {
+        Type[] _all = new Type[_components.Length + 1];
+        _all[0] = typeof(RectTransform);
+        _components.CopyTo(_all, 1);
+        GameObject _entry = Prefab(_owner.GetType().Name + _field, _all);
+        StandIn.MakePrefab(_entry);
+        Set(_owner, _field, _entry);
+    }
+
+    static GameObject Build_FloatingText()
+    {
+        GameObject _text = Prefab("_floatingText", typeof(FloatingValue));
+        Obj("_text", _text, typeof(TMPro.TextMeshPro));
+        StandIn.MakePrefab(_text);
+        return _text;
+    }
+
     static GameObject Build_PlayerPrefab()
     {
         GameObject _player = Prefab("_player", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(CharacterController),
