@@ -6,12 +6,18 @@ using UnityEngine.UI;
 
 public static partial class GameScene
 {
+    static void Play_SetText(Component _owner, string _field, string _text)
+    {
+        InputField _input = (InputField)_owner.GetType().GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(_owner);
+        if (_input.text == string.Empty) _input.text = _text;
+    }
+
     static void Build_MainMenu()
     {
         // network manager, with the components the code finds beside it
         GameObject _network = Obj("_networkManager", null, typeof(AtlyssNetworkManager), typeof(MapInstancingManager), typeof(ProfileDataSender), typeof(TelepathyTransport));
         GameObject _console = Obj("_hostConsole", null, typeof(HostConsole), typeof(ConsoleCommandManager));
-        GameObject _game = Obj("_gameManager", null, typeof(GameManager));
+        GameObject _game = Obj("_gameManager", null, typeof(GameManager), typeof(StatLogics));
         GameObject _menuRoot = Obj("_mainMenuRoot", null);
         GameObject _menu = Obj("_mainMenuManager", _menuRoot, typeof(MainMenuManager), typeof(CharacterSelectManager), typeof(CharacterCreationManager));
         GameObject _camera = Obj("_mainCamera", null, typeof(Camera), typeof(CameraFunction), typeof(CameraCollision), typeof(WaterCamera), typeof(AudioListener));
@@ -61,6 +67,44 @@ public static partial class GameScene
             _menuRoot,
         };
 
+        // the race display models of character creation and select
+        CharacterCreationManager _creation = Get<CharacterCreationManager>(_menu);
+        _creation._scriptablePlayerRaces = Resources.LoadAll<ScriptablePlayerRace>("_RACE/");
+        _creation._raceDisplayModels = new PlayerRaceModel[_creation._scriptablePlayerRaces.Length];
+        for (int i = 0; i < _creation._scriptablePlayerRaces.Length; i++)
+        {
+            _creation._raceDisplayModels[i] = UnityEngine.Object.Instantiate(_creation._scriptablePlayerRaces[i]._raceModel, _menu.transform).GetComponent<PlayerRaceModel>();
+            _creation._raceDisplayModels[i]._scriptablePlayerRace = _creation._scriptablePlayerRaces[i];
+            _creation._raceDisplayModels[i]._isCharacterCreationDisplay = true;
+        }
+
+        // the inventory tab's 48 item slots, its equip cells and race model displays; the bank's 48 slots
+        ItemMenuCell _itemCell = (ItemMenuCell)_cells[2];
+        _itemCell._itemSlots = new ItemSlotUI[48];
+        for (int i = 0; i < 48; i++) _itemCell._itemSlots[i] = Get<ItemSlotUI>(Obj("_itemSlot_" + i, _itemCell.gameObject, typeof(RectTransform), typeof(ItemSlotUI)));
+        string[] _equipTags = { "Helm", "Chest", "Leggings", "Cape", "Ring", "Weapon", "Alt Weapon", "Shield" };
+        EquipUISlot[] _equipSlots = new EquipUISlot[_equipTags.Length];
+        for (int i = 0; i < _equipTags.Length; i++)
+        {
+            _equipSlots[i] = Get<EquipUISlot>(Obj("_equipSlot_" + _equipTags[i], _itemCell.gameObject, typeof(RectTransform), typeof(EquipUISlot)));
+            _equipSlots[i]._equipSlot_tag = _equipTags[i];
+            _equipSlots[i]._equipSlot_ID = i;
+        }
+        Set(_itemCell, "_equipSlots", _equipSlots);
+        _itemCell._playerRaceModelDisplays = new PlayerRaceModel[_creation._scriptablePlayerRaces.Length];
+        for (int i = 0; i < _creation._scriptablePlayerRaces.Length; i++)
+        {
+            _itemCell._playerRaceModelDisplays[i] = UnityEngine.Object.Instantiate(_creation._scriptablePlayerRaces[i]._raceModel, _itemCell.transform).GetComponent<PlayerRaceModel>();
+            _itemCell._playerRaceModelDisplays[i]._scriptablePlayerRace = _creation._scriptablePlayerRaces[i];
+        }
+        foreach (GameObject _root in _roots)
+            if (_root.GetComponent<ItemStorageManager>())
+            {
+                GameObject _bank = Obj("_slotContainer", _root);
+                for (int i = 0; i < 48; i++) Get<ItemSlotUI>(Obj("_storageSlot_" + i, _bank, typeof(RectTransform), typeof(ItemSlotUI)))._isStorageSlot = true;
+                Set(_root.GetComponent<ItemStorageManager>(), "_slotContainer", _bank.transform);
+            }
+
         // list entries and widgets the managers instantiate
         Entry(Get<CharacterSelectManager>(_menu), "_characterSelectPrefab", typeof(CharacterSelectListDataEntry));
         Entry(_cells[0], "_listDataObject_prefab", typeof(Animator), typeof(AttributeListDataEntry));
@@ -92,9 +136,13 @@ public static partial class GameScene
         _manager._networkObjectLibrary = Build_NetworkPrefabs();
         _manager.playerPrefab = Build_PlayerPrefab();
         Get<MapInstancingManager>(_network)._hubMap = _hubMap;
-        Get<GameManager>(_game)._statLogics = Resources.Load<StatLogics>("_GAME/StatLogics");
+        StandIn.Fill(Get<StatLogics>(_game), "_GAME/StatLogics");
+        Get<GameManager>(_game)._statLogics = Get<StatLogics>(_game);
         Wire(_roots, typeof(MenuElement));
         StandIn.Place(_roots);
+        // the host window's fields as the scene holds them, until a saved host profile fills them
+        Play_SetText(Get<MainMenuManager>(_menu), "_serverNameInput", "Atlyss Server");
+        Play_SetText(Get<MainMenuManager>(_menu), "_serverMaxConnectionsInput", "16");
         // a button's label is its child text
         foreach (GameObject _root in _roots)
             foreach (Button _button in _root.GetComponentsInChildren<Button>(true))

@@ -35,13 +35,39 @@ public static partial class GameScene
         return _text;
     }
 
+    /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
+    static void Register_DataPrefabs()
+    {
+        foreach (string _race in new[] { "_raceModel_imp", "_raceModel_poon" })
+        {
+            GameObject _model = Prefab(_race, typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay));
+            Obj("_armature", _model, typeof(Animator), typeof(PlayerModelAnimManager), typeof(RenderModify));
+            foreach (string _container in new[] { "_earDisplayContainer", "_tailDisplayContainer", "_miscDisplayContainer" })
+            {
+                GameObject _parts = Obj(_container, _model);
+                Obj(_container + "_0", _parts, typeof(SkinnedMeshRenderer));
+                Set(_model.GetComponent<PlayerRaceModel>(), _container, _parts.transform);
+            }
+            Fill_Slots(_model);
+            StandIn.MakePrefab(_model);
+            StandIn.RegisterResource("_PREFAB/" + _race, _model);
+        }
+        GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator));
+        StandIn.MakePrefab(_creepModel);
+        StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
+
+        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject));
+        Obj("_hitbox", _strike, typeof(CombatCollider));
+        StandIn.MakePrefab(_strike);
+        StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
+    }
+
     static GameObject Build_PlayerPrefab()
     {
         GameObject _player = Prefab("_player", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(CharacterController),
             typeof(Player), typeof(PlayerMove), typeof(PlayerClimbing), typeof(PlayerStats), typeof(PlayerCombat), typeof(PlayerCasting),
             typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
-            typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract), typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay));
-        Obj("_model", _player, typeof(Animator), typeof(PlayerModelAnimManager), typeof(RenderModify));
+            typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
         Obj("_water", _player, typeof(PlayerWater));
         Obj("_combatCollider", _player, typeof(CombatCollider));
         StandIn.MakePrefab(_player);

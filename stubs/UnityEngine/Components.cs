@@ -255,7 +255,7 @@ namespace UnityEngine
             set { if (_mats.Length == 0) _mats = new[] { value }; else { _mats = (Material[])_mats.Clone(); _mats[0] = value; } }
         }
         public Material sharedMaterial { get => material; set => material = value; }
-        public Material[] materials { get => (Material[])_mats.Clone(); set => _mats = value == null ? new Material[0] : (Material[])value.Clone(); }
+        public Material[] materials { get { if (_mats.Length == 0) _ = material; return (Material[])_mats.Clone(); } set => _mats = value == null ? new Material[0] : (Material[])value.Clone(); }
         public Material[] sharedMaterials { get => materials; set => materials = value; }
         public Bounds bounds => new Bounds(transform.position, Vector3.one);
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;

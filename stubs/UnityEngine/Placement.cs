@@ -175,32 +175,36 @@ namespace UnityEngine
             return t.Assembly.GetTypes().FirstOrDefault(x => !x.IsAbstract && t.IsAssignableFrom(x) && x.GetConstructor(Type.EmptyTypes) != null);
         }
         /// <summary>Binds null engine-typed refs to placeholders (children of owner) and game-typed refs to the single candidate.</summary>
-        internal static void BindRefs(Component comp, List<Component> candidates, int depth)
+        internal static void BindRefs(Component comp, List<Component> candidates, int depth, object target = null, int nest = 0)
         {
-            foreach (var f in SerializedFields(comp.GetType()))
+            target ??= comp;
+            foreach (var f in SerializedFields(target.GetType()))
             {
                 var ft = f.FieldType;
-                if (!typeof(Object).IsAssignableFrom(ft) || !Object.Dead(f.GetValue(comp) as Object)) continue;
+                // references held inside [Serializable] classes are serialized too
+                if (nest < 4 && IsSerializableClass(ft) && f.GetValue(target) is object inner) { BindRefs(comp, candidates, depth, inner, nest + 1); continue; }
+                if (nest < 4 && ElementType(ft) is Type et && IsSerializableClass(et) && f.GetValue(target) is IList items) { foreach (var e in items) if (e != null) BindRefs(comp, candidates, depth, e, nest + 1); continue; }
+                if (!typeof(Object).IsAssignableFrom(ft) || !Object.Dead(f.GetValue(target) as Object)) continue;
                 if (IsEngineRef(ft) && depth < 3)
                 {
                     var ph = new GameObject(f.Name, true, null);
                     ph.transform._parent = comp.transform; comp.transform._children.Add(ph.transform);
-                    if (ft == typeof(GameObject)) { f.SetValue(comp, ph); continue; }
+                    if (ft == typeof(GameObject)) { f.SetValue(target, ph); continue; }
                     var ct = Concrete(ft); if (ct == null) continue;
                     var pc = AddComponent(ph, ct);
                     if (pc == null) continue;
                     ApplyDefaults(pc, 0);
                     foreach (var c in ph._comps.ToArray()) if (!(c is Transform)) BindRefs(c, null, depth + 1);
-                    f.SetValue(comp, pc);
+                    f.SetValue(target, pc);
                 }
                 else if (IsArt(ft) && !ft.IsAbstract && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 {
-                    var a = (Object)Activator.CreateInstance(ft, true); a.name = f.Name; f.SetValue(comp, a);
+                    var a = (Object)Activator.CreateInstance(ft, true); a.name = f.Name; f.SetValue(target, a);
                 }
                 else if (candidates != null && typeof(MonoBehaviour).IsAssignableFrom(ft) && !IsStandIn(ft))
                 {
                     var found = candidates.Where(c => ft.IsInstanceOfType(c) && !c._destroyed).Distinct().Take(2).ToList();
-                    if (found.Count == 1) f.SetValue(comp, found[0]);
+                    if (found.Count == 1) f.SetValue(target, found[0]);
                 }
             }
         }

@@ -82,7 +82,8 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogError($"Resources: {file}: {e.Message}"); return _cache[file] = null; }
             var tn = node?["$type"]?.GetValue<string>();
             var t = tn == null ? null : TypeNamed(tn);
-            if (t == null || !typeof(Object).IsAssignableFrom(t) || typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject) || t.IsAbstract)
+            if (t != null && typeof(Component).IsAssignableFrom(t)) return _cache[file] = null; // a scene component's values (StandIn.Fill), not an asset
+            if (t == null || !typeof(Object).IsAssignableFrom(t) || t == typeof(GameObject) || t.IsAbstract)
             { Debug.LogError($"Resources: {file}: unknown or unusable $type '{tn}'"); return _cache[file] = null; }
             o = (Object)Activator.CreateInstance(t, true);
             o.name = Path.GetFileNameWithoutExtension(file);
@@ -91,6 +92,8 @@ namespace UnityEngine
             if (o is ScriptableObject so) Engine.SOAwake(so);
             return o;
         }
+        /// <summary>Fills a placed component with the values a data file holds for it, references resolved as for assets.</summary>
+        internal static void Fill(Object target, string path) => Json.Fill(target, JsonNode.Parse(File.ReadAllText(Path.Combine(Folder, Norm(path) + ".json"))) as JsonObject, Resolve);
         static Dictionary<string, List<string>> Index()
         {
             if (_index != null) return _index;

@@ -35,6 +35,8 @@ namespace UnityEngine
             go._scene?.roots.Remove(go); go._scene = null; go._asset = true; go._activeSelf = true;
         }
         public static void RegisterResource(string path, Object asset) => Resources.Register(path, asset);
+        /// <summary>Sets a scene component's serialized values from a JSON file below ResourcesFolder (as its scene file would).</summary>
+        public static void Fill(Object target, string path) => Resources.Fill(target, path);
 
         static string _resources, _data;
         public static string ResourcesFolder
