@@ -20,9 +20,10 @@ public static partial class GameScene
         GameObject _game = Obj("_gameManager", null, typeof(GameManager), typeof(StatLogics));
         GameObject _menuRoot = Obj("_mainMenuRoot", null);
         GameObject _menu = Obj("_mainMenuManager", _menuRoot, typeof(MainMenuManager), typeof(CharacterSelectManager), typeof(CharacterCreationManager));
-        GameObject _camera = Obj("_mainCamera", null, typeof(Camera), typeof(CameraFunction), typeof(CameraCollision), typeof(WaterCamera), typeof(AudioListener));
+        GameObject _cameraRig = Obj("_cameraRig", null, typeof(CameraFunction));
+        GameObject _camera = Obj("_mainCamera", _cameraRig, typeof(Camera), typeof(CameraCollision), typeof(WaterCamera), typeof(AudioListener));
         _camera.tag = "MainCamera";
-        Get<CameraFunction>(_camera)._mainCamera = Get<Camera>(_camera);
+        Get<CameraFunction>(_cameraRig)._mainCamera = Get<Camera>(_camera);
         GameObject _settings = Obj("_settingsManager", null, typeof(SettingsManager), typeof(VisualManager));
         GameObject _tabMenu = Obj("_tabMenu", null, typeof(TabMenu));
         TabMenuCell[] _cells =
@@ -39,7 +40,7 @@ public static partial class GameScene
         {
             _network, _console, _game,
             Obj("_inputControlManager", null, typeof(InputControlManager)),
-            _settings, _camera,
+            _settings, _cameraRig,
             Obj("_poolManager", null, typeof(PoolManager)),
             Obj("_profileDataManager", null, typeof(ProfileDataManager)),
             Obj("_steamManager", null, typeof(SteamManager), typeof(SteamLobby), typeof(SteamAchievementManager)),
@@ -138,11 +139,18 @@ public static partial class GameScene
         Get<MapInstancingManager>(_network)._hubMap = _hubMap;
         StandIn.Fill(Get<StatLogics>(_game), "_GAME/StatLogics");
         Get<GameManager>(_game)._statLogics = Get<StatLogics>(_game);
-        Wire(_roots, typeof(MenuElement));
+        Wire(_roots, typeof(MenuElement), typeof(TooltipElement), typeof(SkillToolTip), typeof(ItemToolTip), typeof(EquipToolTip));
+        foreach (GameObject _root in _roots) Fill_Slots(_root);
+        foreach (GameObject _root in _roots)
+            if (_root.GetComponent<InGameUI>()) // one title gradient per zone type
+                Set(_root.GetComponent<InGameUI>(), "_zoneTypeGradients", Array.ConvertAll(Enum.GetNames(typeof(ZoneType)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()));
         StandIn.Place(_roots);
         // the host window's fields as the scene holds them, until a saved host profile fills them
         Play_SetText(Get<MainMenuManager>(_menu), "_serverNameInput", "Atlyss Server");
         Play_SetText(Get<MainMenuManager>(_menu), "_serverMaxConnectionsInput", "16");
+        // the equip tooltip's compare tab is a text
+        EquipToolTip _equipTip = ToolTipManager._current._equipToolTip;
+        ((GameObject)typeof(EquipToolTip).GetField("_compareEquipTextTab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(_equipTip)).AddComponent<Text>();
         // a button's label is its child text
         foreach (GameObject _root in _roots)
             foreach (Button _button in _root.GetComponentsInChildren<Button>(true))

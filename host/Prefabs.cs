@@ -49,6 +49,10 @@ public static partial class GameScene
                 Set(_model.GetComponent<PlayerRaceModel>(), _container, _parts.transform);
             }
             Fill_Slots(_model);
+            PlayerRaceModel _raceModel = _model.GetComponent<PlayerRaceModel>();
+            _raceModel._faceMesh = Get<SkinnedMeshRenderer>(Obj("_faceMesh", _model, typeof(SkinnedMeshRenderer)));
+            _raceModel._faceMesh.materials = new[] { new Material(), new Material() }; // eyes, mouth
+            _model.GetComponent<RaceModelEquipDisplay>()._scriptWeaponType = Resources.Load<ScriptableWeaponType>("_ITEM/_WEAPON/weaponType_sword");
             StandIn.MakePrefab(_model);
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
@@ -69,7 +73,10 @@ public static partial class GameScene
             typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
             typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
         Obj("_water", _player, typeof(PlayerWater));
-        Obj("_combatCollider", _player, typeof(CombatCollider));
+        Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject));
+        foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
+        Fill_Slots(_player);
+        _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
         StandIn.MakePrefab(_player);
         return _player;
     }
