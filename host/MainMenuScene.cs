@@ -128,7 +128,7 @@ public static partial class GameScene
             if (_root.GetComponent<QuickItemActionBarGUI>())
             {
                 QuickItemActionBarGUI _bar = _root.GetComponent<QuickItemActionBarGUI>();
-                for (int i = 0; i < _bar._quickItemSlots.Length; i++) _bar._quickItemSlots[i] = Get<QuickItemSlot>(Obj("_quickItemSlot_" + i, _root, typeof(RectTransform), typeof(QuickItemSlot)));
+                for (int i = 0; i < _bar._quickItemSlots.Length; i++) _bar._quickItemSlots[i] = Get<QuickItemSlot>(Obj("_quickItemSlot_" + i, _root, typeof(RectTransform), typeof(MenuElement), typeof(QuickItemSlot)));
             }
         }
         Set(Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>(), "objectPools", new System.Collections.Generic.List<ObjectPool> { new ObjectPool { _poolTag = "damageNumber", _spawnedPrefab = Build_FloatingText() } });

@@ -31,6 +31,7 @@ public static partial class GameScene
     {
         GameObject _text = Prefab("_floatingText", typeof(FloatingValue));
         Obj("_text", _text, typeof(TMPro.TextMeshPro));
+        _text.GetComponent<FloatingValue>()._floatGradients = Array.ConvertAll(Enum.GetNames(typeof(FloatTextColor)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()); // one per text colour
         StandIn.MakePrefab(_text);
         return _text;
     }

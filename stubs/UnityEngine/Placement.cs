@@ -161,6 +161,7 @@ namespace UnityEngine
             var et = l.GetType().IsArray ? l.GetType().GetElementType() : l.GetType().GetGenericArguments()[0];
             for (int i = 0; i < l.Count; i++)
             {
+                if (l[i] == null && et == typeof(string)) l[i] = ""; // nor a null string
                 // Unity's serializer holds no null element of a [Serializable] class
                 if (l[i] == null && IsSerializableClass(et) && et.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) l[i] = Activator.CreateInstance(et, true);
                 if (l[i] != null && IsSerializableClass(l[i].GetType())) ApplyDefaults(l[i], depth + 1);

@@ -21,8 +21,8 @@ public class ItemTests
 
     static void Press(KeyCode _key)
     {
-        StandIn.SetKey(_key, true);
-        Play.Frames(1);
+        StandIn.SetKey(_key, true); // held for a few frames, as a finger does
+        Play.Frames(3);
         StandIn.SetKey(_key, false);
         Play.Frames(1);
     }
@@ -67,6 +67,39 @@ public class ItemTests
         Assert.DoesNotContain(_inventory._heldItems, i => i._itemName == "Health Potion");
         Assert.Null(Entry("Health Potion"));
         Assert.Contains(Object.FindObjectsOfType<Net_ItemObject>(), o => o._syncItemData._itemName == "Health Potion");
+        Dump();
+    }
+
+    [Fact]
+    public void Consumable_UsedFromTabPrompt_AndFromQuickSlotKey()
+    {
+        Player _player = InGame();
+        PlayerInventory _inventory = _player._pInventory;
+        ItemData _potions = _inventory._heldItems.First(i => i._itemName == "Health Potion");
+        _potions._quantity = 3;
+        Press(InputControlManager.current._itemMenuHotkey);
+        ItemMenuCell _cell = TabMenu._current._itemCell;
+
+        Click(Entry("Health Potion"), PointerEventData.InputButton.Right);
+        _player._statusEntity.Network_currentHealth = 10;
+        Play.Field<UnityEngine.UI.Button>(_cell, "_useItemButton").onClick.Invoke();
+        Play.Frames(2);
+        Assert.True(_player._statusEntity._currentHealth >= 50);
+        Assert.Equal(2, _potions._quantity);
+
+        // drag the potions onto the first quick slot, then wait out the cooldown and press the slot's key
+        QuickItemSlot _slot = QuickItemActionBarGUI._current._quickItemSlots[0];
+        Click(Entry("Health Potion"), PointerEventData.InputButton.Left);
+        Play.Frames(1);
+        Entry("Health Potion").OnPointerUp(new PointerEventData(null) { button = PointerEventData.InputButton.Left, pointerCurrentRaycast = new RaycastResult { gameObject = _slot.gameObject } });
+        Assert.Equal("Health Potion", _slot._setItemName);
+        Press(InputControlManager.current._tabMenu); // close the tab
+        Play.Frames(100);
+        Assert.Equal(2, _slot._quantityFound);
+        _player._statusEntity.Network_currentHealth = 10;
+        Press(InputControlManager.current._consumableSlot_0);
+        Assert.Equal(1, _potions._quantity);
+        Assert.True(_player._statusEntity._currentHealth >= 50);
         Dump();
     }
 }
