@@ -40,8 +40,9 @@ public static partial class GameScene
     {
         foreach (string _race in new[] { "_raceModel_imp", "_raceModel_poon" })
         {
-            GameObject _model = Prefab(_race, typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay));
-            Obj("_armature", _model, typeof(Animator), typeof(PlayerModelAnimManager), typeof(RenderModify));
+            GameObject _model = Prefab(_race, typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay), typeof(RenderModify));
+            Obj("_armature", _model, typeof(Animator), typeof(PlayerModelAnimManager));
+            _model.GetComponent<PlayerRaceModel>()._bellyDynamicBone = new DynamicBone[1]; // the belly's one bone, filled below
             foreach (string _container in new[] { "_earDisplayContainer", "_tailDisplayContainer", "_miscDisplayContainer" })
             {
                 GameObject _parts = Obj(_container, _model);
