@@ -21,5 +21,19 @@ public static partial class GameScene
             Set(_point, "_mapInstance", _instance); // the spawn point adds itself to its map in OnEnable
         }
         StandIn.Place(_map);
+        if (_instance._isHubMap) foreach (string _dialog in new[] { "dialog_itemBank", "dialog_vanityMirror" }) Build_DialogObject(_dialog);
+    }
+
+    /// <summary>A hub object the player talks to (the item bank, the vanity mirror): a DialogTrigger on the Interactable layer holding its dialog.</summary>
+    static DialogTrigger Build_DialogObject(string _dialogData)
+    {
+        GameObject _obj = Obj("_" + _dialogData, null, typeof(SphereCollider), typeof(AudioSource), typeof(DialogTrigger));
+        _obj.layer = LayerMask.NameToLayer("Interactable");
+        Get<SphereCollider>(_obj).isTrigger = true;
+        DialogTrigger _trigger = Get<DialogTrigger>(_obj);
+        _trigger._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/" + _dialogData);
+        _trigger._voxAsrc = Get<AudioSource>(_obj);
+        StandIn.Place(_obj);
+        return _trigger;
     }
 }

@@ -102,4 +102,48 @@ public class ItemTests
         Assert.True(_player._statusEntity._currentHealth >= 50);
         Dump();
     }
+
+    static DialogTrigger Talk(string _nameTag)
+    {
+        DialogTrigger _trigger = Object.FindObjectsOfType<DialogTrigger>().First(t => t._scriptDialogData && t._scriptDialogData._nameTag == _nameTag);
+        _trigger.BeginDialog(_trigger._scriptDialogData); // what PlayerInteract does when the player interacts with it
+        return _trigger;
+    }
+
+    static void ShiftClick(ItemListDataEntry _entry)
+    {
+        StandIn.SetKey(KeyCode.LeftShift, true);
+        Click(_entry, PointerEventData.InputButton.Left);
+        StandIn.SetKey(KeyCode.LeftShift, false);
+    }
+
+    [Fact]
+    public void Bank_StoresAndTakesBackItems_KeptInTheSharedItemBank()
+    {
+        Player _player = InGame();
+        Talk("Item Bank");
+        ItemStorageManager _bank = ItemStorageManager._current;
+        Play.Until(() => _bank._isOpen, 600, "the bank window");
+        Assert.True(TabMenu._current._itemTradeMode);
+        Play.Frames(10);
+
+        ShiftClick(Entry("Health Potion"));
+        Assert.DoesNotContain(_player._pInventory._heldItems, i => i._itemName == "Health Potion");
+        Assert.Contains(_bank._itemDatas, i => i._itemName == "Health Potion");
+        ProfileDataManager._current.Load_ItemStorageData();
+        Assert.Contains(ProfileDataManager._current._itemStorageProfile._heldItemStorage, i => i._itemName == "Health Potion");
+
+        Play.Frames(20);
+        ShiftClick(_bank._storageListEntries.First(e => e._itemData._itemName == "Health Potion"));
+        Play.Frames(2);
+        Assert.Contains(_player._pInventory._heldItems, i => i._itemName == "Health Potion");
+        Assert.Empty(_bank._itemDatas);
+
+        // stored again, the bank holds it for any character of this machine: it lists it at the next start, before a character is chosen
+        Play.Frames(20);
+        ShiftClick(Entry("Health Potion"));
+        string _folder = StandIn.DataFolder;
+        GameScene.Boot(false, _folder);
+        Assert.Contains(ItemStorageManager._current._itemDatas, i => i._itemName == "Health Potion");
+    }
 }
