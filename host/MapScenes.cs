@@ -20,6 +20,34 @@ public static partial class GameScene
             _point._spawnPointTag = _tag;
             Set(_point, "_mapInstance", _instance); // the spawn point adds itself to its map in OnEnable
         }
+        if (_scene.path == _fieldMap) Build_FieldCombat();
         StandIn.Place(_map);
+    }
+
+    /// <summary>The field's creep spawner (spawning the data's Slime around one spawn position) and a chest with its loot table.</summary>
+    static void Build_FieldCombat()
+    {
+        GameObject _spawner = Obj("_creepSpawner_slime", null, typeof(NetworkIdentity), typeof(SphereCollider), typeof(CreepSpawner));
+        _spawner.transform.position = new Vector3(0f, 0f, 20f);
+        Get<SphereCollider>(_spawner).isTrigger = true;
+        Get<SphereCollider>(_spawner).radius = 60f;
+        CreepSpawner _creepSpawner = Get<CreepSpawner>(_spawner);
+        _creepSpawner._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");
+        _creepSpawner._creepCount = 2;
+        Obj("_spawnPosition_0", _spawner, typeof(ChildGizmo)).transform.localPosition = new Vector3(0f, 0f, 5f);
+
+        GameObject _chest = Obj("_chest", null, typeof(NetworkIdentity), typeof(ItemDropEntity_Chest));
+        _chest.transform.position = new Vector3(3f, 0f, 0f);
+        ItemDropEntity_Chest _chestEntity = Get<ItemDropEntity_Chest>(_chest);
+        _chestEntity._lootTableOverride = Resources.Load<ScriptableLootTable>("_LOOT/lootTable_chest");
+        _chestEntity._currencyDrop = _chestEntity._lootTableOverride._currencyAmount;
+        _chestEntity._isChestHidden = false;
+        Set(_chestEntity, "_chestResetTimer", 30f);
+        GameObject _interact = Obj("_interactCollider", _chest, typeof(BoxCollider));
+        _interact.layer = LayerMask.NameToLayer("Interactable");
+        Get<BoxCollider>(_interact).isTrigger = true;
+        Set(_chestEntity, "_interactableCollider", Get<BoxCollider>(_interact));
+        Set(_chestEntity, "_visualScaler", Get<LerpScale>(Obj("_chestModel", _chest, typeof(LerpScale))));
+        StandIn.Place(_spawner, _chest);
     }
 }

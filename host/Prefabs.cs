@@ -9,11 +9,33 @@ public static partial class GameScene
     {
         GameObject _netItem = Prefab("_netItemObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(ItemObject), typeof(Net_ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
         GameObject _localItem = Prefab("_localItemObject", typeof(ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
-        GameObject _creep = Prefab("_creepObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(Rigidbody), typeof(StatusEntity), typeof(Creep), typeof(RaycastPathFinder));
+        GameObject _creep = Build_CreepPrefab();
         GameObject _party = Prefab("_partyObject", typeof(NetworkIdentity), typeof(PartyObjectBehavior));
         GameObject _info = Prefab("_serverInfoObject", typeof(NetworkIdentity), typeof(ServerInfoObject));
-        foreach (GameObject _p in new[] { _netItem, _localItem, _creep, _party, _info }) StandIn.MakePrefab(_p);
+        foreach (GameObject _p in new[] { _netItem, _localItem, _party, _info }) StandIn.MakePrefab(_p);
         return new NetworkObjectLibrary { _networkItemObject = _netItem, _localItemObject = _localItem, _creepObject = _creep, _partyObject = _party, _serverInfoObject = _info };
+    }
+
+    /// <summary>The creep base: its data model (ScriptableCreep._creepObject) is instantiated under it; awareness, sight and push parts as children.</summary>
+    static GameObject Build_CreepPrefab()
+    {
+        GameObject _creep = Prefab("_creepObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(Rigidbody), typeof(StatusEntity), typeof(StatusEntityGUI),
+            typeof(Creep), typeof(RaycastPathFinder), typeof(WanderBehavior), typeof(ItemDropEntity), typeof(RenderModify));
+        Creep _base = _creep.GetComponent<Creep>();
+        _base._creepPushCollider = Get<CapsuleCollider>(Obj("_pushCollider", _creep, typeof(CapsuleCollider), typeof(CreepPushCollision)));
+        _base._creepRigidbodyCollider = Get<CapsuleCollider>(Obj("_rigidbodyCollider", _creep, typeof(CapsuleCollider)));
+        Obj("_creepAwareness", _creep, typeof(SphereCollider), typeof(CreepAwareness)).GetComponent<SphereCollider>().isTrigger = true;
+        Obj("_creepLineOfSight", _creep, typeof(CapsuleCollider), typeof(CreepLineOfSight)).GetComponent<CapsuleCollider>().isTrigger = true;
+        foreach (string _effect in new[] { "_bloodEffect", "_gibEffect" }) // each with its sub-emitter
+        {
+            ParticleSystem _particles = Get<ParticleSystem>(Obj(_effect, _creep, typeof(ParticleSystem)));
+            _particles.subEmitters.AddSubEmitter(Get<ParticleSystem>(Obj(_effect + "_sub", _particles.gameObject, typeof(ParticleSystem))), 0, 0);
+            Set(_base, _effect, _particles);
+        }
+        Wire(new[] { _creep }, typeof(NameTagElement));
+        StandIn.MakePrefab(_creep);
+        _base._creepObject = null; // the model comes from the data on spawn
+        return _creep;
     }
 
     /// <summary>A list-entry prefab with its components, set into the field that the manager instantiates.</summary>
@@ -56,7 +78,9 @@ public static partial class GameScene
             StandIn.MakePrefab(_model);
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
-        GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator));
+        GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator), typeof(CreepBehavior_StandardCreep));
+        Obj("_hurtbox", _creepModel, typeof(BoxCollider)); // what a weapon's hitbox touches
+        Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
 
@@ -75,6 +99,11 @@ public static partial class GameScene
         Obj("_water", _player, typeof(PlayerWater));
         Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
+        PlayerCombat _combat = _player.GetComponent<PlayerCombat>(); // each melee hitbox is the box of its damage collider
+        _combat._meleeHitBox = _combat._meleeDamageCollider.GetComponent<BoxCollider>();
+        _combat._meleeJumpHitBox = _combat._meleeJumpDamageCollider.GetComponent<BoxCollider>();
+        _combat._meleeJumpLandHitBox = _combat._meleeJumpLandDamageCollider.GetComponent<BoxCollider>();
+        _combat._meleeChargeHitBox = _combat._meleeChargeCollider.GetComponent<BoxCollider>();
         Fill_Slots(_player);
         _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
         StandIn.MakePrefab(_player);

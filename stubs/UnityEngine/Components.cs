@@ -527,7 +527,7 @@ namespace UnityEngine
         public class ShapeModule { public bool enabled { get; set; } = true; public float radius { get; set; } = 1; public float angle { get; set; } = 25; public Vector3 scale { get; set; } = Vector3.one; public Vector3 position { get; set; } public MeshRenderer meshRenderer { get; set; } public SkinnedMeshRenderer skinnedMeshRenderer { get; set; } public Mesh mesh { get; set; } }
         public class SubEmittersModule
         {
-            internal readonly List<ParticleSystem> _subs = new List<ParticleSystem>();
+            internal List<ParticleSystem> _subs = new List<ParticleSystem>(); // serialized: a clone keeps its own sub-emitters
             public bool enabled { get; set; } = true;
             public int subEmittersCount => _subs.Count;
             public ParticleSystem GetSubEmitterSystem(int index) => _subs[index];
@@ -540,7 +540,7 @@ namespace UnityEngine
         public class NoiseModule : ModuleWithEnable { }
         public class CollisionModule : ModuleWithEnable { }
         readonly MainModule _main = new MainModule(); readonly EmissionModule _emission = new EmissionModule(); readonly ShapeModule _shape = new ShapeModule();
-        readonly SubEmittersModule _subs = new SubEmittersModule(); readonly ColorOverLifetimeModule _col = new ColorOverLifetimeModule();
+        SubEmittersModule _subs = new SubEmittersModule(); readonly ColorOverLifetimeModule _col = new ColorOverLifetimeModule();
         public MainModule main => _main;
         public EmissionModule emission => _emission;
         public ShapeModule shape => _shape;

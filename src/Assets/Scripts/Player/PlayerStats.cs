@@ -99,10 +99,6 @@ public class PlayerStats : NetworkBehaviour
         StatLogics _sl = GameManager._current._statLogics;
         if (_value <= 0 || _currentLevel >= _sl._maxMainLevel) return;
 
-        // experience from a source below the player's level is reduced by 10% a level (10% at least).
-        int _levelGap = _currentLevel - _objectLevel;
-        if (_levelGap > 0) _value = Mathf.Max(1, (int)(_value * Mathf.Max(0.1f, 1f - _levelGap * 0.1f)));
-
         int _level = _currentLevel;
         int _exp = _currentExp + _value;
         int _atbPoints = _currentAttributePoints;
