@@ -79,6 +79,10 @@ public static partial class GameScene
             _creation._raceDisplayModels[i]._isCharacterCreationDisplay = true;
         }
 
+        // the creation screen's add/subtract buttons, one per attribute (filled below)
+        Set(_creation, "_addPointButtons", new Button[4]);
+        Set(_creation, "_subtractPointButtons", new Button[4]);
+
         // the inventory tab's 48 item slots, its equip cells and race model displays; the bank's 48 slots
         ItemMenuCell _itemCell = (ItemMenuCell)_cells[2];
         _itemCell._itemSlots = new ItemSlotUI[48];

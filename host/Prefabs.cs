@@ -55,6 +55,8 @@ public static partial class GameScene
             _raceModel._faceMesh.materials = new[] { new Material(), new Material() }; // eyes, mouth
             _model.GetComponent<RaceModelEquipDisplay>()._scriptWeaponType = Resources.Load<ScriptableWeaponType>("_ITEM/_WEAPON/weaponType_sword");
             StandIn.MakePrefab(_model);
+            foreach (MeshRenderer _render in _model.GetComponentsInChildren<MeshRenderer>(true)) // weapon and shield meshes: a renderer with its filter
+                if (!_render.GetComponent<MeshFilter>()) _render.gameObject.AddComponent<MeshFilter>();
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
         GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator));

@@ -19,7 +19,11 @@ public class MenuTests
     static void Click(object _owner, string _button) => Play.Field<Button>(_owner, _button).onClick.Invoke();
     static void Press(KeyCode _key) { StandIn.SetKey(_key, true); StandIn.Frame(); StandIn.SetKey(_key, false); StandIn.Frame(); }
     static CharacterFile[] Files => Play.Field<CharacterFile[]>(ProfileDataManager._current, "_characterFiles");
-    static void NoGameErrors() => Assert.Empty(StandIn.Errors.FindAll(e => !(e is InvalidOperationException && e.StackTrace.Contains("Console_GetInput"))));
+    static void NoGameErrors()
+    {
+        List<Exception> _errors = StandIn.Errors.FindAll(e => !(e is InvalidOperationException && e.StackTrace.Contains("Console_GetInput")));
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors.ConvertAll(e => e.ToString())));
+    }
     #endregion
 
     [Fact] // J01
@@ -48,6 +52,126 @@ public class MenuTests
 
         Menu.Quit_Game();
         Assert.True(StandIn.QuitRequested);
+        NoGameErrors();
+    }
+
+    /// <summary>Opens creation from character select on the selected slot, as the "Create" button does.</summary>
+    static void OpenCreation()
+    {
+        Menu.Set_MenuCondition(1);
+        StandIn.Frame();
+        Menu.Set_MenuCondition(2);
+        StandIn.Frame();
+    }
+    static void CreateNamed(string _name, int _race = 0)
+    {
+        OpenCreation();
+        Creation.SelectRace(_race);
+        Play.Field<InputField>(Creation, "_characterNameInputField").text = _name;
+        StandIn.Frame();
+        Click(Creation, "_createCharacterButton");
+        StandIn.Frame();
+    }
+
+    [Fact] // J02
+    public void J02_CreateCharacter_SavesRaceNameLooksAttributesAndStartingGear()
+    {
+        string _folder = NewFolder();
+        Boot(_folder);
+        OpenCreation();
+        Creation.SelectRace(0); // Imp
+        Play.Field<InputField>(Creation, "_characterNameInputField").text = "Pip";
+        Creation.Apply_HairValue(1);
+        Creation.Apply_EyeValue(1); // the Imp has one eye texture: wraps to 0
+        Play.Field<Slider>(Creation, "_hairHueSlider").value = 0.5f;
+        StandIn.Frame();
+        Button _create = Play.Field<Button>(Creation, "_createCharacterButton");
+        Assert.False(_create.interactable); // 10 unspent points
+
+        Click(Creation, "_statRollButton"); // roll spends all points at random
+        Play.Until(() => !Play.Field<bool>(Creation, "_isRollingStats"), 500, "the roll to end");
+        Assert.Equal(0, Play.Field<int>(Creation, "_availableAttributePoints"));
+        Click(Creation, "_statResetPointButton");
+        Assert.Equal(10, Play.Field<int>(Creation, "_availableAttributePoints"));
+        for (int i = 0; i < 10; i++) Creation.Add_PointToAttribute(i % 2 == 0 ? 0 : 3); // STR +5, VIT +5
+        Creation.Add_PointToAttribute(1); // none left: no effect
+        Creation.Subtract_PointToAttribute(3);
+        Creation.Add_PointToAttribute(2);
+        StandIn.Frame();
+        Assert.True(_create.interactable);
+        _create.onClick.Invoke();
+        StandIn.Frame();
+
+        Assert.Equal(MainMenuCondition.CharacterSelect, Menu._mainMenuCondition);
+        Assert.True(File.Exists(Application.dataPath + "/profileCollections/characterProfile_0"));
+        Boot(_folder); // read back from disk
+        CharacterFile _file = Files[0];
+        Assert.False(_file._isEmptySlot);
+        Assert.Equal("Pip", _file._nickName);
+        Assert.Equal("Imp", _file._appearanceProfile._setRaceTag);
+        Assert.Equal(1, _file._appearanceProfile._setHairStyle);
+        Assert.Equal(0, _file._appearanceProfile._setEye);
+        Assert.Equal(0.5f, _file._appearanceProfile._hairColorProfile._hue);
+        Assert.Equal(new[] { 6, 1, 2, 5 }, Array.ConvertAll(_file._statsProfile._attributes, a => a._attributeValue));
+        Assert.Equal(new[] { "Health Potion", "Leather Tunic", "Leather Leggings", "Wood Sword" },
+            Array.ConvertAll(_file._inventoryProfile, it => it._itemName));
+        NoGameErrors();
+    }
+
+    [Fact] // J03
+    public void J03_CharacterSelect_ListsSavedSlots_AndSelectingShowsTheCharacter()
+    {
+        string _folder = NewFolder();
+        Boot(_folder);
+        CreateNamed("Pip", 0);
+        Boot(_folder);
+        Menu.Set_MenuCondition(1);
+        Play.Frames(2);
+        Assert.Equal(15, Entries.Count);
+        Assert.Equal("Pip", Play.Field<Text>(Entries[0], "_characterNicknameText").text);
+        Assert.Equal("Lv-1 Imp Novice", Play.Field<Text>(Entries[0], "_characterInfoText").text);
+        Assert.Equal("Empty Slot", Play.Field<Text>(Entries[1], "_characterNicknameText").text);
+
+        Entries[1].Select_CharacterData(); // an empty slot: create, not enter
+        StandIn.Frame();
+        Assert.Equal(1, ProfileDataManager._current.SelectedFileIndex);
+        Assert.True(Play.Field<Button>(Select, "_characterCreateButton").interactable);
+        Assert.False(Play.Field<Button>(Select, "_enterGameButton").interactable);
+
+        Entries[0].Select_CharacterData();
+        StandIn.Frame();
+        Assert.Equal("Pip", ProfileDataManager._current._characterFile._nickName);
+        Assert.True(Creation._raceDisplayModels[0].gameObject.activeSelf); // the Imp preview
+        Assert.False(Creation._raceDisplayModels[1].gameObject.activeSelf);
+        Assert.True(Play.Field<Button>(Select, "_enterGameButton").interactable);
+        Assert.False(Entries[0]._characterFileSelectButton.interactable); // the selected one
+        NoGameErrors();
+    }
+
+    [Fact] // J04
+    public void J04_DeleteCharacter_NeedsTheTypedName()
+    {
+        Play.Boot();
+        CreateNamed("Pip");
+        Menu.Set_MenuCondition(1);
+        Entries[0].Select_CharacterData();
+        StandIn.Frame();
+        Select.Init_DeleteCharacterPrompt(true);
+        InputField _confirm = Play.Field<InputField>(Select, "_characterDeleteConfirmInput");
+        Button _confirmButton = Play.Field<Button>(Select, "_characterDeleteConfirmButton");
+        _confirm.text = "Pi";
+        StandIn.Frame();
+        Assert.False(_confirmButton.interactable);
+        _confirm.text = "Pip";
+        StandIn.Frame();
+        Assert.True(_confirmButton.interactable);
+
+        Select.Init_DeleteCharacter();
+        Play.Frames(2);
+        Assert.False(File.Exists(Application.dataPath + "/profileCollections/characterProfile_0"));
+        Assert.True(Files[0]._isEmptySlot);
+        Assert.Equal(15, Entries.Count);
+        Assert.Equal("Empty Slot", Play.Field<Text>(Entries[0], "_characterNicknameText").text);
         NoGameErrors();
     }
 }
