@@ -79,6 +79,17 @@ public static partial class GameScene
             _creation._raceDisplayModels[i]._isCharacterCreationDisplay = true;
         }
 
+        // the settings window's key-bind buttons, one per input the game binds (buttons and labels are the scene's widgets)
+        string[] _inputs = { "Up", "Down", "Left", "Right", "Jump", "Dash", "LockDirection", "Attack", "ChargeAttack", "Block", "Target", "Interact", "PvpFlag", "ResetCamera",
+            "SkillSlot01", "SkillSlot02", "SkillSlot03", "SkillSlot04", "SkillSlot05", "SkillSlot06", "Recall", "QuickSwapWeapon", "SheatheWeapon", "Sit",
+            "QuickSlot01", "QuickSlot02", "QuickSlot03", "QuickSlot04", "QuickSlot05", "Lexicon", "TabMenu", "StatsTab", "SkillsTab", "ItemTab", "QuestTab", "WhoTab", "HideUI" };
+        Set(Get<SettingsManager>(_settings), "keyBindButtons", Array.ConvertAll(_inputs, _input => new KeyBindButton { _inputReference = _input }));
+
+        // character select's camera: a turning base with its camera
+        GameObject _selectCamera = Obj("_characterSelectCamera", _menu);
+        Set(Get<CharacterSelectManager>(_menu), "_baseCamTransform", _selectCamera.transform);
+        Get<CharacterSelectManager>(_menu)._mainCamTransform = Obj("_camera", _selectCamera, typeof(Camera)).transform;
+
         // the creation screen's add/subtract buttons, one per attribute (filled below)
         Set(_creation, "_addPointButtons", new Button[4]);
         Set(_creation, "_subtractPointButtons", new Button[4]);

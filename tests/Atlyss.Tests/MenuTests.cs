@@ -19,11 +19,14 @@ public class MenuTests
     static void Click(object _owner, string _button) => Play.Field<Button>(_owner, _button).onClick.Invoke();
     static void Press(KeyCode _key) { StandIn.SetKey(_key, true); StandIn.Frame(); StandIn.SetKey(_key, false); StandIn.Frame(); }
     static CharacterFile[] Files => Play.Field<CharacterFile[]>(ProfileDataManager._current, "_characterFiles");
-    static void NoGameErrors()
+    /// <summary>No exception from game code (but the expected Console.KeyAvailable one); in the world, only from the named classes.</summary>
+    static void NoGameErrors(params string[] _from)
     {
-        List<Exception> _errors = StandIn.Errors.FindAll(e => !(e is InvalidOperationException && e.StackTrace.Contains("Console_GetInput")));
+        List<Exception> _errors = StandIn.Errors.FindAll(e => !(e is InvalidOperationException && e.StackTrace.Contains("Console_GetInput"))
+            && (_from.Length == 0 || Array.Exists(_from, c => e.StackTrace.Contains(" " + c + "."))));
         Assert.True(_errors.Count == 0, string.Join("\n", _errors.ConvertAll(e => e.ToString())));
     }
+    static readonly string[] InWorldMenuCode = { "TutorialManager", "TutorialTrigger", "ProfileDataManager", "InGameUI", "LoadSceneManager", "MainMenuManager", "CharacterSelectManager", "AtlyssNetworkManager", "SettingsManager" };
     #endregion
 
     [Fact] // J01
@@ -172,6 +175,118 @@ public class MenuTests
         Assert.True(Files[0]._isEmptySlot);
         Assert.Equal(15, Entries.Count);
         Assert.Equal("Empty Slot", Play.Field<Text>(Entries[0], "_characterNicknameText").text);
+        NoGameErrors();
+    }
+
+    [Fact] // J11
+    public void J11_DisconnectGame_SavesTheCharacter_AndReturnsToTheMenu()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Pip");
+        Player _player = Play.EnterWorld(0);
+        Play.Until(() => !_player._bufferingStatus, 1000, "loading done");
+        _player.GetComponent<PlayerInventory>()._heldCurrency = 77;
+        InGameUI._current.Disconnect_Game(); // escape menu "Disconnect"
+        Play.Until(() => !Player._mainPlayer && Menu && Menu._mainMenuCondition == MainMenuCondition.MainMenu, 1000, "the main menu");
+        Assert.False(Mirror.NetworkServer.active);
+        Assert.False(Mirror.NetworkClient.active);
+        Play.Frames(5);
+        Assert.Equal(GameScene._menuScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(77, Files[0]._currency); // read back from the saved file at menu load
+        Assert.Equal("Pip", Files[0]._nickName);
+        NoGameErrors(InWorldMenuCode);
+    }
+
+    [Fact] // J11: the loading screen gives up after 12.65 s without a player
+    public void J11_LoadingWithoutAPlayer_TimesOutToTheMenu()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Pip");
+        Menu.Set_HostMode(1);
+        Menu.Init_MultiplayerHost(); // connected, but the character file never reaches the server
+        StandIn.Frame();
+        LoadSceneManager._current.Init_LoadScreen();
+        Play.Frames(600); // 12 s
+        Assert.True(Mirror.NetworkClient.active);
+        Play.Until(() => !Mirror.NetworkClient.active, 100, "the timeout");
+        Assert.Equal("Connection Timed Out.", Play.Field<Text>(HostConsole._current, "_networkStatusMessage").text);
+        Play.Frames(5);
+        Assert.Equal(MainMenuCondition.MainMenu, Menu._mainMenuCondition);
+        NoGameErrors();
+    }
+
+    static void EnterTutorialTrigger(string _tag, string _prompt)
+    {
+        TutorialTrigger _trigger = StandIn.NewObject("_tutorialTrigger", typeof(BoxCollider), typeof(TutorialTrigger)).GetComponent<TutorialTrigger>();
+        _trigger._tutorialTag = _tag;
+        _trigger._tutorialPrompt = _prompt;
+        StandIn.Place(_trigger.gameObject);
+        // the player walks into the trigger: physics calls OnTriggerEnter with the player's collider
+        typeof(TutorialTrigger).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .Invoke(_trigger, new object[] { Player._mainPlayer.GetComponent<Collider>() });
+    }
+
+    [Fact] // J41
+    public void J41_TutorialTip_ShowsOnce_RememberedAcrossSessions()
+    {
+        string _folder = NewFolder();
+        Boot(_folder);
+        Play.CreateCharacter("Pip");
+        Play.EnterWorld(0);
+        Play.Until(() => !LoadSceneManager._current._isLoadingScreen && !Player._mainPlayer._bufferingStatus, 1000, "loading done");
+        EnterTutorialTrigger("tut_move", "Use WASD to move.");
+        Assert.Equal("Use WASD to move.", TutorialManager._current._tutorialText.text);
+        Assert.Contains("tut_move", File.ReadAllText(Application.dataPath + "/profileCollections/tutorialProfile.json"));
+        TutorialManager._current._tutorialText.text = string.Empty;
+        EnterTutorialTrigger("tut_move", "Use WASD to move.");
+        Assert.Equal(string.Empty, TutorialManager._current._tutorialText.text); // once a session
+
+        Boot(_folder); // next session
+        Play.EnterWorld(0);
+        Play.Until(() => !LoadSceneManager._current._isLoadingScreen && !Player._mainPlayer._bufferingStatus, 1000, "loading done");
+        Assert.Contains("tut_move", TutorialManager._current._finishedTutorialTags);
+        EnterTutorialTrigger("tut_move", "Use WASD to move.");
+        Assert.Equal(string.Empty, TutorialManager._current._tutorialText.text);
+        EnterTutorialTrigger("tut_jump", "Space jumps.");
+        Assert.Equal("Space jumps.", TutorialManager._current._tutorialText.text);
+        NoGameErrors(InWorldMenuCode);
+    }
+
+    [Fact] // J42
+    public void J42_SettingsAndKeyRebinding_PersistAcrossSessions()
+    {
+        string _folder = NewFolder();
+        Boot(_folder);
+        SettingsManager _settings = SettingsManager._current;
+        Assert.True(File.Exists(Application.dataPath + "/profileCollections/settings.json"));
+        Assert.Equal(KeyCode.Space, InputControlManager.current._jump);
+        Menu.Open_SettingsMenu();
+        Play.Frames(70); // the key-bind buttons get their listeners after 1.25 s
+        Play.Field<Slider>(_settings, "_masterVolumeSlider").value = 0.25f;
+        _settings._invertXAxisToggle.isOn = true;
+        _settings.Set_SettingMenuSelectionIndex(2); // the input tab
+        KeyBindButton[] _buttons = Play.Field<KeyBindButton[]>(_settings, "keyBindButtons");
+        KeyBindButton _jump = Array.Find(_buttons, b => b._inputReference == "Jump");
+        Assert.Equal("Space", _jump._keyBind);
+        _jump._button.onClick.Invoke();
+        StandIn.Frame();
+        Assert.Equal("Press a key", _jump._buttonLabel.text);
+        Play.Frames(15); // past the bind buffer
+        StandIn.SetKey(KeyCode.J, true);
+        StandIn.Frame();
+        StandIn.SetKey(KeyCode.J, false);
+        Assert.Equal("J", _jump._keyBind);
+        Assert.Equal(KeyCode.J, InputControlManager.current._jump);
+        _settings.Save_SettingsData(); // "Apply"
+        Play.Frames(15);
+        Press(KeyCode.Escape);
+        Assert.False(_settings._isOpen);
+
+        Boot(_folder); // next session
+        Assert.Equal(KeyCode.J, InputControlManager.current._jump);
+        Assert.Equal(0.25f, Play.Field<Slider>(SettingsManager._current, "_masterVolumeSlider").value);
+        Assert.True(SettingsManager._current._invertXAxisToggle.isOn);
+        Assert.True(InputControlManager.current._invert_HorizInput);
         NoGameErrors();
     }
 }
