@@ -227,6 +227,7 @@ public class MainMenuManager : MonoBehaviour
 				SteamLobby._current.HostLobby(lobbyType);
 				return;
 			}
+			AtlyssNetworkManager._current._sentPassword = AtlyssNetworkManager._current._serverPassword;
 			AtlyssNetworkManager._current.StartHost();
 		}
 	}
@@ -283,6 +284,7 @@ public class MainMenuManager : MonoBehaviour
 		{
 			HostConsole._current.Init_NetworkStatusMessage("Connection successful! Verifying...");
 			this._inputPassword = this._passwordField.text;
+			AtlyssNetworkManager._current._sentPassword = this._inputPassword;
 			this._characterSelectManager.Send_CharacterFile();
 		}
 		else
