@@ -130,6 +130,18 @@ public static partial class GameScene
                 QuickItemActionBarGUI _bar = _root.GetComponent<QuickItemActionBarGUI>();
                 for (int i = 0; i < _bar._quickItemSlots.Length; i++) _bar._quickItemSlots[i] = Get<QuickItemSlot>(Obj("_quickItemSlot_" + i, _root, typeof(RectTransform), typeof(QuickItemSlot)));
             }
+            if (_root.GetComponent<ActionBarManager>()) // six skill slots, each its own transform with an icon glow
+            {
+                ActionBarManager _bar = _root.GetComponent<ActionBarManager>();
+                ActionSlot[] _slots = new ActionSlot[_bar._actionSlotTransforms.Length];
+                for (int i = 0; i < _slots.Length; i++)
+                {
+                    _slots[i] = Get<ActionSlot>(Obj("_actionSlot_" + i, _root, typeof(RectTransform), typeof(ActionSlot)));
+                    Obj("_iconGlow", _slots[i].gameObject, typeof(RectTransform), typeof(CanvasGroup));
+                    _bar._actionSlotTransforms[i] = _slots[i].GetComponent<RectTransform>();
+                }
+                Set(_bar, "_actionSlots", _slots);
+            }
         }
         Set(Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>(), "objectPools", new System.Collections.Generic.List<ObjectPool> { new ObjectPool { _poolTag = "damageNumber", _spawnedPrefab = Build_FloatingText() } });
 

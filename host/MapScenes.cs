@@ -20,6 +20,13 @@ public static partial class GameScene
             _point._spawnPointTag = _tag;
             Set(_point, "_mapInstance", _instance); // the spawn point adds itself to its map in OnEnable
         }
+        if (_instance._isHubMap) // the recall portal that returns a recalled player to the field
+        {
+            GameObject _portal = Obj("_recallPortal", _map, typeof(BoxCollider), typeof(RecallPortal));
+            Get<BoxCollider>(_portal).isTrigger = true;
+            Set(Get<RecallPortal>(_portal), "_triggerCollider", Get<BoxCollider>(_portal));
+            Fill_Slots(_portal);
+        }
         StandIn.Place(_map);
     }
 }

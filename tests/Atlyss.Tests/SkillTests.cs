@@ -1,0 +1,134 @@
+// Jobs of skills: cast from the action bar (J21), manage skills (J22), recall and return (J32).
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SkillTests
+{
+    /// <summary>A key held for a few frames, as a finger does, then lifted.</summary>
+    static void Press(KeyCode _key) { StandIn.SetKey(_key, true); Play.Frames(4); StandIn.SetKey(_key, false); StandIn.Frame(); }
+
+    static string ErrorPrompt() => Play.Field<Text>(ErrorPromptTextManager.current, "errorPromptText").text;
+
+    /// <summary>A new character in the hub whose skill library is loaded; levelled to 3 by experience (skill points).</summary>
+    static Player EnterWithSkillPoints()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Caster");
+        Player _player = Play.EnterWorld(0);
+        Play.Until(() => _player._pCasting._skillLibrary.Count > 0 && !_player._bufferingStatus, 1000, "the skill library");
+        _player._pStats.GainExp(400, 5); // what slain creeps give
+        StandIn.Frame();
+        return _player;
+    }
+
+    /// <summary>Opens the skills tab (its hotkey) and finds the list entry of a skill.</summary>
+    static SkillListDataEntry OpenSkillEntry(string _skillName)
+    {
+        Press(InputControlManager.current._skillMenuHotkey);
+        Play.Until(() => TabMenu._current._skillsCell._listDataEntries.Count > 0, 60, "the skill list");
+        return TabMenu._current._skillsCell._listDataEntries.Cast<SkillListDataEntry>().First(e => e._scriptSkill._skillName == _skillName);
+    }
+
+    /// <summary>Ranks Strike up through its list entry's rank-up button and closes the tab menu.</summary>
+    static void LearnStrike()
+    {
+        OpenSkillEntry("Strike").Init_UpgradeSkillRank();
+        Play.Frames(2);
+        Press(InputControlManager.current._tabMenu);
+    }
+
+    static SkillStruct Struct(Player _player, string _skillName) => _player._pCasting._playerSkillStructs.First(s => s._skillName == _skillName);
+
+    [Fact]
+    public void J21_ActionBarKey_CastsStrike_SpawnsItsObject_AndRunsItsCooldown()
+    {
+        Player _player = EnterWithSkillPoints();
+        LearnStrike();
+        PlayerCasting _cast = _player._pCasting;
+        Assert.Equal("Strike", _cast._skillLoadoutSlots[0]._scriptSkill._skillName);
+        int _mana = _player._statusEntity._currentMana;
+
+        StandIn.SetKey(InputControlManager.current.actionBar_0, true);
+        StandIn.Frame();
+        Assert.True(_cast._isCasting);
+        Assert.Equal(PlayerAction.CASTING, _player._currentPlayerAction);
+        StandIn.SetKey(InputControlManager.current.actionBar_0, false);
+
+        Play.Until(() => !_cast._isCasting, 60, "the cast time to pass");
+        Assert.Equal(_mana - 5, _player._statusEntity._currentMana);
+        SkillObject _object = Object.FindObjectsOfType<SkillObject>().Single();
+        Assert.Equal("Strike", _object._scriptSkill._skillName);
+        Assert.Same(_player, _object._parentPlayer);
+        Assert.NotNull(_object.GetComponentInChildren<CombatCollider>());
+        float _cooldown = _cast._skillCoolDowns[0];
+        Assert.InRange(_cooldown, 3f, 4f);
+
+        Press(InputControlManager.current.actionBar_0); // again, while it cools down
+        Assert.False(_cast._isCasting);
+        Assert.Equal("On Cooldown", ErrorPrompt());
+        Play.Until(() => _cast._skillCoolDowns[0] <= 0, 250, "the cooldown to run out");
+    }
+
+    [Fact]
+    public void J22_SkillsMenu_RanksUpStrike_DragsItToAnotherSlot_AndUnassignsIt()
+    {
+        Player _player = EnterWithSkillPoints();
+        PlayerStats _stats = _player._pStats;
+        Assert.Equal(3, _stats._currentSkillPoints);
+        SkillListDataEntry _entry = OpenSkillEntry("Strike");
+
+        _entry.Init_UpgradeSkillRank(); // the rank-up button
+        Play.Frames(2);
+        Assert.Equal(1, Struct(_player, "Strike")._rank);
+        Assert.Equal(2, _stats._currentSkillPoints);
+        Assert.Equal(0, Struct(_player, "Strike")._loadoutIndex); // a first rank goes to the first open slot
+        Assert.Contains(ProfileDataManager._current._characterFile._skillsProfile._setSkillsProfile, s => s._skillName == "Strike" && s._rank == 1); // saved
+
+        // drag the icon (left button down on it) onto slot 3 and let go
+        StandIn.SetMouseButton(0, true);
+        _entry.OnClick_SkillIcon();
+        ActionBarManager._current.Init_SkillToolTip(2);
+        StandIn.Frame();
+        StandIn.SetMouseButton(0, false);
+        Play.Frames(2);
+        Assert.Equal(2, Struct(_player, "Strike")._loadoutIndex);
+        Assert.Equal("Strike", _player._pCasting._skillLoadoutSlots[2]._scriptSkill._skillName);
+        Assert.Null(_player._pCasting._skillLoadoutSlots[0]._scriptSkill);
+
+        // right-click the icon: the prompt's Unassign button
+        ActionBarManager._current.Disable_SkillToolTip();
+        StandIn.SetMouseButton(1, true);
+        _entry.OnClick_SkillIcon();
+        StandIn.SetMouseButton(1, false);
+        Assert.True(TabMenu._current._skillsCell._itemPromptWindowElement.isEnabled);
+        Play.Frames(1);
+        Play.Field<Button>(TabMenu._current._skillsCell, "_unassignSkillButton").onClick.Invoke();
+        Play.Frames(2);
+        Assert.False(Struct(_player, "Strike")._isAppliedToLoadout);
+        Assert.All(_player._pCasting._skillLoadoutSlots, s => Assert.Null(s._scriptSkill));
+    }
+
+    [Fact]
+    public void J32_Recall_FromField_GoesToHub_AndRecallPortal_ReturnsToField()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Traveller");
+        Player _player = Play.EnterWorld(0);
+        _player.Cmd_SceneTransport(GameScene._fieldMap, "respawnPoint", ZoneDifficulty.NORMAL); // as a portal to the field does
+        Play.Until(() => _player.gameObject.scene.path == GameScene._fieldMap && !_player._bufferingStatus && _player._playerZoneType == ZoneType.Field, 2000, "the field");
+
+        Press(InputControlManager.current._recall);
+        Assert.Same(_player._pCasting._recallSkill, _player._pCasting._currentCastSkill);
+        Play.Until(() => _player.gameObject.scene.path == GameScene._hubMap && !_player._bufferingStatus, 1000, "the hub");
+        Assert.Equal(GameScene._fieldMap, _player._recalledMapInstance);
+        Assert.Equal("respawnPoint", _player._recalledSpawnPointTag);
+
+        RecallPortal _portal = Object.FindObjectOfType<RecallPortal>();
+        Play.Until(() => _portal._isPortalOpen, 10, "the recall portal to open");
+        _portal.Server_InteractObject(_player.netIdentity); // what the interact key on the portal calls
+        Play.Until(() => _player.gameObject.scene.path == GameScene._fieldMap && !_player._bufferingStatus, 1000, "the field again");
+        Assert.Equal("respawnPoint", _player._cachedSpawnPointTag);
+    }
+}
