@@ -1,0 +1,75 @@
+// Jobs of playing together: chat, party, PvP flag, HUD and in-game menus.
+using System.Linq;
+using Mirror;
+using UnityEngine;
+using Xunit;
+
+public class SocialTests
+{
+    #region Helpers
+    /// <summary>Hosts a game as "Host" and has a second client join as "Guest" (its profile sent as ProfileDataSender sends it).</summary>
+    static (Player _host, Player _guest) HostWithGuest()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Host");
+        Player _host = Play.EnterWorld(1);
+        NetworkConnectionToClient _conn = NetworkServer.AddLocalConnection();
+        CharacterFile _file = ProfileDataManager._current._characterFile;
+        _conn.SendToServer(new PlayerProfileDataMessage
+        {
+            _nickName = "Guest",
+            _version = _file._version,
+            _password = string.Empty,
+            _currency = _file._currency,
+            _vanityStruct = _file._vanityStruct,
+            _statsProfile = _file._statsProfile,
+            _appearanceProfile = _file._appearanceProfile,
+            _skillsProfile = _file._skillsProfile,
+        });
+        // the guest's client reports its ping (Player.Cache_Latency runs on its own machine), or the player drops itself
+        Play.Until(() => _conn.identity, 300, "the guest spawned");
+        typeof(Player).GetMethod("Cmd_SetLatency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(_conn.identity.GetComponent<Player>(), new object[] { 40 });
+        Play.Until(() => _conn.identity && _conn.identity.GetComponent<Player>()._currentGameCondition == GameCondition.IN_GAME, 3000, "the guest in game");
+        return (_host, _conn.identity.GetComponent<Player>());
+    }
+
+    /// <summary>Types a line into the chat as the player does: Return opens the field, Return sends it.</summary>
+    static void Type_Chat(ChatBehaviour _chat, string _line)
+    {
+        Press(KeyCode.Return);
+        Assert.True(_chat._focusedInChat);
+        Play.Field<UnityEngine.UI.InputField>(_chat, "_chatInputField").text = _line;
+        Press(KeyCode.Return);
+    }
+
+    static void Press(KeyCode _key)
+    {
+        StandIn.SetKey(_key, true);
+        Play.Frames(1);
+        StandIn.SetKey(_key, false);
+        Play.Frames(1);
+    }
+    #endregion
+
+    [Fact]
+    public void Chat_TypedLine_ReachesTheOtherPlayer_ServerMessageAndEmote()
+    {
+        (Player _host, Player _guest) = HostWithGuest();
+        ChatBehaviour _chat = _host._cB;
+        Type_Chat(_chat, "hi there");
+        Assert.False(_chat._focusedInChat);
+        Assert.Contains(_guest._cB._chatMessages, m => m.Contains("Host: hi there"));
+        Assert.Contains("Host: hi there", Play.Field<UnityEngine.UI.Text>(_guest._cB, "_chatText").text);
+
+        HostConsole._current.Init_ServerMessage("hello");
+        Assert.Contains(_chat._chatMessages, m => m.Contains("[SERVER]: hello"));
+
+        _host._pInventory.Add_Item(new ItemData { _itemName = "Slime Gel", _quantity = 1 }); // a pickup, as ItemObject hands it over
+        Assert.Contains(_chat._chatMessages, m => m.Contains("Picked up Slime Gel. (+1)"));
+        Assert.DoesNotContain(_guest._cB._chatMessages, m => m.Contains("Picked up"));
+
+        Type_Chat(_chat, "/wave");
+        Assert.Contains(_guest._cB._chatMessages, m => m.Contains("Host waves."));
+        Assert.DoesNotContain(_guest._cB._chatMessages, m => m.Contains("/wave"));
+    }
+}
