@@ -42,6 +42,13 @@ public class SocialTests
         Press(KeyCode.Return);
     }
 
+    /// <summary>Clicks a button as the player can: only when it is interactable.</summary>
+    static void Click(UnityEngine.UI.Button _button)
+    {
+        Assert.True(_button.interactable, _button.name + " is not interactable");
+        _button.onClick.Invoke();
+    }
+
     static void Press(KeyCode _key)
     {
         StandIn.SetKey(_key, true);
@@ -71,5 +78,45 @@ public class SocialTests
         Type_Chat(_chat, "/wave");
         Assert.Contains(_guest._cB._chatMessages, m => m.Contains("Host waves."));
         Assert.DoesNotContain(_guest._cB._chatMessages, m => m.Contains("/wave"));
+    }
+
+    [Fact]
+    public void Party_InviteFromWhoList_DeclineAcceptAndLeave()
+    {
+        (Player _host, Player _guest) = HostWithGuest();
+        WhoMenuCell _who = TabMenu._current._whoCell;
+        Press(InputControlManager.current._whoMenuHotkey);
+        Assert.True(TabMenu._current._isOpen);
+        Play.Until(() => _who._listDataEntries.Count == 1, 200, "the who list");
+        WhoListDataEntry _entry = (WhoListDataEntry)_who._listDataEntries[0];
+        Assert.Same(_guest, _entry._player);
+        _entry._dataEntryButton.onClick.Invoke();
+        Play.Frames(1);
+        Click(Play.Field<UnityEngine.UI.Button>(_who, "_inviteToPartyButton"));
+        Assert.Equal(PartyInviteStatus.INVITED, _guest._partyInviteStatus);
+
+        _guest.Cmd_SetPartyInviteCondition(PartyInviteStatus.DECLINED); // the guest's decline button, on its own client
+        Play.Until(() => _host._partyInviteStatus == PartyInviteStatus.NULL, 100, "the decline");
+        Assert.Contains(_host._cB._chatMessages, m => m.Contains("Guest declined your invite."));
+        Assert.Null(_host.Network_partyObject);
+
+        _guest.Cmd_InviteToParty(_host); // the guest's who-list invite, on its own client
+        Play.Frames(2);
+        Assert.True(PartyUIManager._current._partyInviteElement.isEnabled);
+        Assert.Equal("Guest invited you to a party.", PartyUIManager._current._invitedByPrompt.text);
+        Click(PartyUIManager._current._acceptInviteButton);
+        Play.Until(() => _host.Network_partyObject, 100, "the party");
+        PartyObjectBehavior _party = _host.Network_partyObject;
+        Assert.Same(_party, _guest.Network_partyObject);
+        Assert.Same(_guest, _party.Network_partyLeaderPlayer);
+        Assert.Equal(2, _party._syncPartyPeers.Count);
+        Play.Frames(2);
+        Assert.Contains(PartyUIManager._current._partyDataEntries, e => e._player == _guest);
+
+        Play.Frames(200); // the who menu's command buffer runs out
+        Click(Play.Field<UnityEngine.UI.Button>(_who, "_leavePartyButton"));
+        Assert.Null(_host.Network_partyObject);
+        Play.Until(() => !_party, 200, "the party of one disbanded");
+        Assert.DoesNotContain(PartyUIManager._current._partyDataEntries, e => e._player == _guest);
     }
 }
