@@ -10,8 +10,8 @@ public static partial class GameScene
     {
         GameObject _map = Obj("_mapInstance", null, typeof(NetworkIdentity), typeof(MapInstance));
         MapInstance _instance = Get<MapInstance>(_map);
-        _instance._mapName = _scene.path == _hubMap ? "Sanctum" : _scene.path == _fieldMap ? "Outer Sanctum" : "Crescent Grove";
-        _instance._zoneType = _scene.path == _hubMap ? ZoneType.Safe : _scene.path == _fieldMap ? ZoneType.Field : ZoneType.Dungeon;
+        _instance._mapName = _scene.path == _hubMap ? "Sanctum" : _scene.path == _fieldMap ? "Outer Sanctum" : _scene.path == _arenaMap ? "Sanctum Arena" : "Crescent Grove";
+        _instance._zoneType = _scene.path == _hubMap ? ZoneType.Safe : _scene.path == _fieldMap ? ZoneType.Field : _scene.path == _arenaMap ? ZoneType.Arena : ZoneType.Dungeon;
         _instance._isHubMap = _scene.path == _hubMap;
         _instance._instanceSpawnPoints = new List<SpawnPoint>();
         foreach (string _tag in new[] { "startPoint", "respawnPoint" })

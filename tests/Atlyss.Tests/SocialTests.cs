@@ -7,12 +7,17 @@ using Xunit;
 public class SocialTests
 {
     #region Helpers
-    /// <summary>Hosts a game as "Host" and has a second client join as "Guest" (its profile sent as ProfileDataSender sends it).</summary>
-    static (Player _host, Player _guest) HostWithGuest()
+    static Player Host()
     {
         Play.Boot();
         Play.CreateCharacter("Host");
-        Player _host = Play.EnterWorld(1);
+        return Play.EnterWorld(1);
+    }
+
+    /// <summary>Hosts a game as "Host" and has a second client join as "Guest" (its profile sent as ProfileDataSender sends it).</summary>
+    static (Player _host, Player _guest) HostWithGuest()
+    {
+        Player _host = Host();
         NetworkConnectionToClient _conn = NetworkServer.AddLocalConnection();
         CharacterFile _file = ProfileDataManager._current._characterFile;
         _conn.SendToServer(new PlayerProfileDataMessage
@@ -48,6 +53,8 @@ public class SocialTests
         Assert.True(_button.interactable, _button.name + " is not interactable");
         _button.onClick.Invoke();
     }
+
+    static string Prompt() => Play.Field<UnityEngine.UI.Text>(ErrorPromptTextManager.current, "errorPromptText").text;
 
     static void Press(KeyCode _key)
     {
@@ -118,5 +125,39 @@ public class SocialTests
         Assert.Null(_host.Network_partyObject);
         Play.Until(() => !_party, 200, "the party of one disbanded");
         Assert.DoesNotContain(PartyUIManager._current._partyDataEntries, e => e._player == _guest);
+    }
+
+    [Fact]
+    public void Pvp_ToggleInField_RefusedInHub_AutoFlagInArena()
+    {
+        Player _host = Host();
+        KeyCode _flag = InputControlManager.current._flagPvp;
+        Press(_flag);
+        Assert.Equal("Cannot PvP Here", Prompt());
+        Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
+
+        Travel(_host, GameScene._fieldMap);
+        Press(_flag);
+        Assert.Equal(VersusCondition.PVP, _host._pPvp._currentVersusCondition);
+        Assert.Contains("Flagged for PvP.", _host._cB._chatMessages.Last());
+        Play.Frames(80); // the toggle buffer
+        Press(_flag);
+        Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
+        Assert.Contains("Unflagged for PvP.", _host._cB._chatMessages.Last());
+
+        Travel(_host, GameScene._arenaMap);
+        Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
+        Press(_flag);
+        Assert.Equal("Cannot toggle PvP in Arena", Prompt());
+        Play.Until(() => _host._pPvp._currentVersusCondition == VersusCondition.PVP, 2000, "the arena auto flag");
+        Assert.Equal(0, _host._pPvp._arena_autoFlagTimer);
+    }
+
+    /// <summary>Goes to another map as a portal sends the player.</summary>
+    static void Travel(Player _player, string _map)
+    {
+        _player.Cmd_SceneTransport(_map, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => _player._currentGameCondition == GameCondition.LOADING_GAME, 50, "the loading");
+        Play.Until(() => _player._currentGameCondition == GameCondition.IN_GAME && _player.gameObject.scene.path == _map, 2000, "the player in " + _map);
     }
 }
