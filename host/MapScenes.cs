@@ -21,5 +21,26 @@ public static partial class GameScene
             Set(_point, "_mapInstance", _instance); // the spawn point adds itself to its map in OnEnable
         }
         StandIn.Place(_map);
+        if (_scene.path == _hubMap) Build_Merchant(new Vector3(6f, 0f, 0f));
+    }
+
+    /// <summary>The hub's one merchant NPC: a FriendlyNPCBehavior with its DialogTrigger (on the Interactable layer) holding the merchant dialog.</summary>
+    static FriendlyNPCBehavior Build_Merchant(Vector3 _position)
+    {
+        GameObject _npc = Obj("_npc_merchant", null, typeof(NetworkIdentity), typeof(FriendlyNPCBehavior));
+        _npc.transform.position = _position;
+        FriendlyNPCBehavior _behavior = Get<FriendlyNPCBehavior>(_npc);
+        Set(_behavior, "_npcName", "Merchant");
+        Set(_behavior, "_hasNavigation", false);
+        Set(_behavior, "_nameTagElement", Get<NameTagElement>(Obj("_nameTag", _npc, typeof(NameTagElement))));
+        GameObject _trigger = Obj("_dialogTrigger", _npc, typeof(SphereCollider), typeof(AudioSource), typeof(DialogTrigger));
+        _trigger.layer = LayerMask.NameToLayer("Interactable");
+        Get<SphereCollider>(_trigger).isTrigger = true;
+        DialogTrigger _dialog = Get<DialogTrigger>(_trigger);
+        _dialog._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/dialog_merchant");
+        _dialog._voxAsrc = Get<AudioSource>(_trigger);
+        Set(_dialog, "_questionMarkerMesh", Obj("_questMarker", _trigger, typeof(SpriteRenderer)));
+        StandIn.Place(_npc);
+        return _behavior;
     }
 }

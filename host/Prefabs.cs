@@ -23,6 +23,7 @@ public static partial class GameScene
         _all[0] = typeof(RectTransform);
         _components.CopyTo(_all, 1);
         GameObject _entry = Prefab(_owner.GetType().Name + _field, _all);
+        if (_entry.GetComponent<UnityEngine.UI.Button>()) Obj("_label", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)); // a button's label is its child text
         StandIn.MakePrefab(_entry);
         Set(_owner, _field, _entry);
     }

@@ -146,7 +146,7 @@ namespace UnityEngine.SceneManagement
         public bool IsValid() => _d != null;
         public GameObject[] GetRootGameObjects() => _d?.roots.Where(r => !r._destroyed).ToArray() ?? new GameObject[0];
         public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
-        public PhysicsScene GetPhysicsScene() => default;
+        public PhysicsScene GetPhysicsScene() => new PhysicsScene { _scene = _d };
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public bool Equals(Scene o) => handle == o.handle;
