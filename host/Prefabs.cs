@@ -83,6 +83,8 @@ public static partial class GameScene
                 if (!_render.GetComponent<MeshFilter>()) _render.gameObject.AddComponent<MeshFilter>();
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
+        foreach (ScriptablePlayerRace _race in Resources.LoadAll<ScriptablePlayerRace>("_RACE/")) // each model knows its race
+            _race._raceModel.GetComponent<PlayerRaceModel>()._scriptablePlayerRace = _race;
         GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator), typeof(CreepBehavior_StandardCreep));
         Obj("_hurtbox", _creepModel, typeof(BoxCollider)); // what a weapon's hitbox touches
         Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
@@ -112,6 +114,7 @@ public static partial class GameScene
         Fill_Slots(_player);
         _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
         StandIn.MakePrefab(_player);
+        _player.GetComponent<PlayerVisual>()._raceModelObject = null; // made from the race's data when the player comes alive
         return _player;
     }
 }

@@ -146,4 +146,29 @@ public class ItemTests
         GameScene.Boot(false, _folder);
         Assert.Contains(ItemStorageManager._current._itemDatas, i => i._itemName == "Health Potion");
     }
+
+    [Fact]
+    public void VanityMirror_NewHairStyle_PaysAnIllusionStone()
+    {
+        Player _player = InGame();
+        _player._pInventory.Add_Item(new ItemData { _itemName = "Illusion Stone", _quantity = 3, _maxQuantity = 99, _modifierIndex = -1 });
+        int _hair = _player._pVisual._playerAppearanceStruct._hairStyleID;
+        Talk("Vanity Mirror");
+        VanityMirrorManager _mirror = VanityMirrorManager._current;
+        Play.Until(() => _mirror._isOpen, 600, "the vanity mirror window");
+        Play.Frames(30);
+        Assert.Equal(0, Play.Field<int>(_mirror, "_currentAppearanceCost"));
+
+        _mirror.Apply_HairValue(_hair == 0 ? -1 : 1); // the hair style arrow
+        Play.Frames(3);
+        Assert.Equal(1, Play.Field<int>(_mirror, "_currentAppearanceCost"));
+        _mirror.Send_NewCharacterAppearance(); // the apply button
+        Play.Frames(3);
+
+        Assert.Equal(2, _player._pInventory._heldItems.First(i => i._itemName == "Illusion Stone")._quantity);
+        Assert.NotEqual(_hair, _player._pVisual._playerAppearanceStruct._hairStyleID);
+        Assert.Equal(_player._pVisual._playerAppearanceStruct._hairStyleID, ProfileDataManager._current._characterFile._appearanceProfile._setHairStyle);
+        Assert.False(_mirror._isOpen);
+        Dump();
+    }
 }
