@@ -72,6 +72,7 @@ public static partial class GameScene
                 Set(_model.GetComponent<PlayerRaceModel>(), _container, _parts.transform);
             }
             Fill_Slots(_model);
+            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) _charge.gameObject.AddComponent<ParticleSystemRenderer>();
             PlayerRaceModel _raceModel = _model.GetComponent<PlayerRaceModel>();
             _raceModel._faceMesh = Get<SkinnedMeshRenderer>(Obj("_faceMesh", _model, typeof(SkinnedMeshRenderer)));
             _raceModel._faceMesh.materials = new[] { new Material(), new Material() }; // eyes, mouth
@@ -79,6 +80,8 @@ public static partial class GameScene
             StandIn.MakePrefab(_model);
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
+        foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded once both models are there)
+            Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
         GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator), typeof(CreepBehavior_StandardCreep));
         Obj("_hurtbox", _creepModel, typeof(BoxCollider)); // what a weapon's hitbox touches
         Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
@@ -105,9 +108,11 @@ public static partial class GameScene
         _combat._meleeJumpHitBox = _combat._meleeJumpDamageCollider.GetComponent<BoxCollider>();
         _combat._meleeJumpLandHitBox = _combat._meleeJumpLandDamageCollider.GetComponent<BoxCollider>();
         _combat._meleeChargeHitBox = _combat._meleeChargeCollider.GetComponent<BoxCollider>();
+        _combat._unarmedScriptableWeaponType = Resources.Load<ScriptableWeaponType>("_ITEM/_WEAPON/weaponType_unarmed");
         Fill_Slots(_player);
         _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
         StandIn.MakePrefab(_player);
+        _player.GetComponent<PlayerVisual>()._raceModelObject = null; // made from the race's data when the player comes alive
         return _player;
     }
 }

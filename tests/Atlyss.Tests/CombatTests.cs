@@ -61,16 +61,11 @@ public class CombatTests
         StandIn.SetKey(InputControlManager.current._attack, true);
         Play.Until(() => _player._currentPlayerAction == PlayerAction.ATTACKING, 300, "the swing");
         StandIn.SetKey(InputControlManager.current._attack, false);
-        Dump();
-        PlayerVisual _v = _player.GetComponent<PlayerVisual>();
-        _out.WriteLine("vis " + (_v._playerRaceModel != null) + " " + (_v._raceModelAnimManager != null) + " " + (_v._raceModelObject != null));
         // the swing clip's event opens the hitbox; the hitbox touches the creep
         _player.GetComponent<PlayerVisual>()._raceModelAnimManager.Init_HitboxCollider();
         Play.Frames(3);
-        Touch(_combat._meleeHitBox, _creep.GetComponentsInChildren<BoxCollider>().First(c => !c.isTrigger));
+        Touch(_combat._meleeHitBox, _creep._creepObject.GetComponentsInChildren<BoxCollider>().First(c => !c.isTrigger));
         Play.Frames(2);
-        Dump();
-        _out.WriteLine("hp " + _health + " -> " + _creep._statusEntity._currentHealth);
         Assert.True(_creep._statusEntity._currentHealth < _health);
         Assert.Equal(_player, _creep._playerTagged);
     }
