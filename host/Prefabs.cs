@@ -45,6 +45,7 @@ public static partial class GameScene
         _all[0] = typeof(RectTransform);
         _components.CopyTo(_all, 1);
         GameObject _entry = Prefab(_owner.GetType().Name + _field, _all);
+        if (_entry.GetComponent<UnityEngine.UI.Button>()) Obj("_label", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)); // a button's label is its child text
         StandIn.MakePrefab(_entry);
         Set(_owner, _field, _entry);
     }
@@ -53,6 +54,7 @@ public static partial class GameScene
     {
         GameObject _text = Prefab("_floatingText", typeof(FloatingValue));
         Obj("_text", _text, typeof(TMPro.TextMeshPro));
+        _text.GetComponent<FloatingValue>()._floatGradients = Array.ConvertAll(Enum.GetNames(typeof(FloatTextColor)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()); // one per text colour
         StandIn.MakePrefab(_text);
         return _text;
     }
@@ -78,6 +80,8 @@ public static partial class GameScene
             _raceModel._faceMesh.materials = new[] { new Material(), new Material() }; // eyes, mouth
             _model.GetComponent<RaceModelEquipDisplay>()._scriptWeaponType = Resources.Load<ScriptableWeaponType>("_ITEM/_WEAPON/weaponType_sword");
             StandIn.MakePrefab(_model);
+            foreach (MeshRenderer _render in _model.GetComponentsInChildren<MeshRenderer>(true)) // weapon and shield meshes: a renderer with its filter
+                if (!_render.GetComponent<MeshFilter>()) _render.gameObject.AddComponent<MeshFilter>();
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
         foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded once both models are there)
