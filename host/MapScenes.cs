@@ -30,6 +30,7 @@ public static partial class GameScene
         }
         StandIn.Place(_map);
         if (_scene.path == _hubMap) Build_Merchant(new Vector3(6f, 0f, 0f));
+        if (_instance._isHubMap) { Build_DialogObject("dialog_itemBank", new Vector3(-6f, 0f, 0f)); Build_DialogObject("dialog_vanityMirror", new Vector3(0f, 0f, -6f)); }
     }
 
     /// <summary>The hub's one merchant NPC: a FriendlyNPCBehavior with its DialogTrigger (on the Interactable layer) holding the merchant dialog.</summary>
@@ -77,5 +78,19 @@ public static partial class GameScene
         Set(_chestEntity, "_interactableCollider", Get<BoxCollider>(_interact));
         Set(_chestEntity, "_visualScaler", Get<LerpScale>(Obj("_chestModel", _chest, typeof(LerpScale))));
         StandIn.Place(_spawner, _chest);
+    }
+
+    /// <summary>A hub object the player talks to (the item bank, the vanity mirror): a DialogTrigger on the Interactable layer holding its dialog.</summary>
+    static DialogTrigger Build_DialogObject(string _dialogData, Vector3 _position)
+    {
+        GameObject _obj = Obj("_" + _dialogData, null, typeof(SphereCollider), typeof(AudioSource), typeof(DialogTrigger));
+        _obj.transform.position = _position;
+        _obj.layer = LayerMask.NameToLayer("Interactable");
+        Get<SphereCollider>(_obj).isTrigger = true;
+        DialogTrigger _trigger = Get<DialogTrigger>(_obj);
+        _trigger._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/" + _dialogData);
+        _trigger._voxAsrc = Get<AudioSource>(_obj);
+        StandIn.Place(_obj);
+        return _trigger;
     }
 }
