@@ -148,6 +148,14 @@ public static partial class GameScene
         // the host window's fields as the scene holds them, until a saved host profile fills them
         Play_SetText(Get<MainMenuManager>(_menu), "_serverNameInput", "Atlyss Server");
         Play_SetText(Get<MainMenuManager>(_menu), "_serverMaxConnectionsInput", "16");
+        // the camera settings sliders with their ranges and the profile's defaults, as the scene holds them, until a saved settings file fills them
+        SettingsManager _settingsManager = Get<SettingsManager>(_settings);
+        foreach ((string _field, float _max, float _value) in new[] { ("_cameraSensitivitySlider", 20f, 5f), ("_cameraSmoothingSlider", 30f, 15f), ("_cameraFieldOfViewSlider", 120f, 90f) })
+        {
+            Slider _slider = (Slider)typeof(SettingsManager).GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(_settingsManager);
+            _slider.maxValue = _max;
+            _slider.value = _value;
+        }
         // the equip tooltip's compare tab is a text
         EquipToolTip _equipTip = ToolTipManager._current._equipToolTip;
         ((GameObject)typeof(EquipToolTip).GetField("_compareEquipTextTab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(_equipTip)).AddComponent<Text>();

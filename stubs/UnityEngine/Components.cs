@@ -484,6 +484,7 @@ namespace UnityEngine
     #region particles
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
     public enum ParticleSystemSimulationSpace { Local, World, Custom }
+    [RequireComponent(typeof(ParticleSystemRenderer))] // as in Unity, a particle system always has its renderer
     public class ParticleSystem : Component
     {
         public struct MinMaxCurve

@@ -37,7 +37,8 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => _axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) { var v = GetAxis(axisName); return v > 0 ? 1f : v < 0 ? -1f : 0f; }
+        // raw: the value as set (mouse axes are deltas, not clamped to -1..1)
+        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         public static bool GetButton(string buttonName) => _axesNow.TryGetValue(buttonName, out var v) && v != 0;
         public static bool GetButtonDown(string buttonName) => GetButton(buttonName) && !(_axesPrev.TryGetValue(buttonName, out var p) && p != 0);
         public static bool GetButtonUp(string buttonName) => !GetButton(buttonName) && _axesPrev.TryGetValue(buttonName, out var p) && p != 0;

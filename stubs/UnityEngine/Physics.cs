@@ -191,15 +191,21 @@ namespace UnityEngine
         public bool detectCollisions { get; set; } = true;
         public bool enableOverlapRecovery { get; set; } = true;
         public Vector3 velocity { get; private set; }
-        /// <summary>No ground exists in the stand-in: grounded unless set by the host.</summary>
+        /// <summary>Set by each Move: the controller touched the floor (StandIn.FloorHeight) moving down or along it.</summary>
         public bool isGrounded { get; set; } = true;
         public CollisionFlags collisionFlags { get; set; } = CollisionFlags.Below;
-        /// <summary>Moves the transform by motion (no collision).</summary>
+        /// <summary>Moves the transform by motion; no colliders, but the world's flat floor stops a downward move (the pivot stands on it).</summary>
         public CollisionFlags Move(Vector3 motion)
         {
             if (!enabled) return CollisionFlags.None;
-            transform.position += motion;
-            velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
+            Vector3 from = transform.position, to = from + motion;
+            float floor = StandIn.FloorHeight;
+            bool onFloor = !float.IsNaN(floor) && from.y >= floor - 0.001f && to.y <= floor + 0.001f && motion.y <= 0f;
+            if (onFloor) to.y = floor;
+            transform.position = to;
+            isGrounded = onFloor;
+            collisionFlags = onFloor ? CollisionFlags.Below : CollisionFlags.None;
+            velocity = Time.deltaTime > 0 ? (to - from) / Time.deltaTime : Vector3.zero;
             return collisionFlags;
         }
         public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return isGrounded; }

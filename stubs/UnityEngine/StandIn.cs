@@ -62,6 +62,8 @@ namespace UnityEngine
             set { _data = value; PlayerPrefs.Unload(); }
         }
         public static bool BatchMode { get; set; }
+        /// <summary>Height of the world's flat floor that character controllers stand on (NaN: no floor).</summary>
+        public static float FloorHeight { get; set; }
         /// <summary>Set by Application.Quit (the process does not exit).</summary>
         public static bool QuitRequested { get; internal set; }
         /// <summary>Exceptions thrown by game code inside the loop (also logged, as Unity does).</summary>
@@ -86,7 +88,7 @@ namespace UnityEngine
             Engine.LevelLoadTime = 0;
             Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.Unload();
             SceneManager.ClearEvents(); Application.ResetState();
-            QuitRequested = false; Errors.Clear();
+            QuitRequested = false; Errors.Clear(); FloorHeight = 0f;
         }
     }
 }
