@@ -9,11 +9,33 @@ public static partial class GameScene
     {
         GameObject _netItem = Prefab("_netItemObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(ItemObject), typeof(Net_ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
         GameObject _localItem = Prefab("_localItemObject", typeof(ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
-        GameObject _creep = Prefab("_creepObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(Rigidbody), typeof(StatusEntity), typeof(Creep), typeof(RaycastPathFinder));
+        GameObject _creep = Build_CreepPrefab();
         GameObject _party = Prefab("_partyObject", typeof(NetworkIdentity), typeof(PartyObjectBehavior));
         GameObject _info = Prefab("_serverInfoObject", typeof(NetworkIdentity), typeof(ServerInfoObject));
-        foreach (GameObject _p in new[] { _netItem, _localItem, _creep, _party, _info }) StandIn.MakePrefab(_p);
+        foreach (GameObject _p in new[] { _netItem, _localItem, _party, _info }) StandIn.MakePrefab(_p);
         return new NetworkObjectLibrary { _networkItemObject = _netItem, _localItemObject = _localItem, _creepObject = _creep, _partyObject = _party, _serverInfoObject = _info };
+    }
+
+    /// <summary>The creep base: its data model (ScriptableCreep._creepObject) is instantiated under it; awareness, sight and push parts as children.</summary>
+    static GameObject Build_CreepPrefab()
+    {
+        GameObject _creep = Prefab("_creepObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(Rigidbody), typeof(StatusEntity), typeof(StatusEntityGUI),
+            typeof(Creep), typeof(RaycastPathFinder), typeof(WanderBehavior), typeof(ItemDropEntity), typeof(RenderModify));
+        Creep _base = _creep.GetComponent<Creep>();
+        _base._creepPushCollider = Get<CapsuleCollider>(Obj("_pushCollider", _creep, typeof(CapsuleCollider), typeof(CreepPushCollision)));
+        _base._creepRigidbodyCollider = Get<CapsuleCollider>(Obj("_rigidbodyCollider", _creep, typeof(CapsuleCollider)));
+        Obj("_creepAwareness", _creep, typeof(SphereCollider), typeof(CreepAwareness)).GetComponent<SphereCollider>().isTrigger = true;
+        Obj("_creepLineOfSight", _creep, typeof(CapsuleCollider), typeof(CreepLineOfSight)).GetComponent<CapsuleCollider>().isTrigger = true;
+        foreach (string _effect in new[] { "_bloodEffect", "_gibEffect" }) // each with its sub-emitter
+        {
+            ParticleSystem _particles = Get<ParticleSystem>(Obj(_effect, _creep, typeof(ParticleSystem)));
+            _particles.subEmitters.AddSubEmitter(Get<ParticleSystem>(Obj(_effect + "_sub", _particles.gameObject, typeof(ParticleSystem))), 0, 0);
+            Set(_base, _effect, _particles);
+        }
+        Wire(new[] { _creep }, typeof(NameTagElement));
+        StandIn.MakePrefab(_creep);
+        _base._creepObject = null; // the model comes from the data on spawn
+        return _creep;
     }
 
     /// <summary>A list-entry prefab with its components, set into the field that the manager instantiates.</summary>
@@ -23,6 +45,7 @@ public static partial class GameScene
         _all[0] = typeof(RectTransform);
         _components.CopyTo(_all, 1);
         GameObject _entry = Prefab(_owner.GetType().Name + _field, _all);
+        if (_entry.GetComponent<UnityEngine.UI.Button>()) Obj("_label", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)); // a button's label is its child text
         StandIn.MakePrefab(_entry);
         Set(_owner, _field, _entry);
     }
@@ -31,6 +54,7 @@ public static partial class GameScene
     {
         GameObject _text = Prefab("_floatingText", typeof(FloatingValue));
         Obj("_text", _text, typeof(TMPro.TextMeshPro));
+        _text.GetComponent<FloatingValue>()._floatGradients = Array.ConvertAll(Enum.GetNames(typeof(FloatTextColor)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()); // one per text colour
         StandIn.MakePrefab(_text);
         return _text;
     }
@@ -55,9 +79,13 @@ public static partial class GameScene
             _raceModel._faceMesh.materials = new[] { new Material(), new Material() }; // eyes, mouth
             _model.GetComponent<RaceModelEquipDisplay>()._scriptWeaponType = Resources.Load<ScriptableWeaponType>("_ITEM/_WEAPON/weaponType_sword");
             StandIn.MakePrefab(_model);
+            foreach (MeshRenderer _render in _model.GetComponentsInChildren<MeshRenderer>(true)) // weapon and shield meshes: a renderer with its filter
+                if (!_render.GetComponent<MeshFilter>()) _render.gameObject.AddComponent<MeshFilter>();
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
-        GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator));
+        GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator), typeof(CreepBehavior_StandardCreep));
+        Obj("_hurtbox", _creepModel, typeof(BoxCollider)); // what a weapon's hitbox touches
+        Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
 
@@ -76,6 +104,11 @@ public static partial class GameScene
         Obj("_water", _player, typeof(PlayerWater));
         Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject), typeof(LerpScale));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
+        PlayerCombat _combat = _player.GetComponent<PlayerCombat>(); // each melee hitbox is the box of its damage collider
+        _combat._meleeHitBox = _combat._meleeDamageCollider.GetComponent<BoxCollider>();
+        _combat._meleeJumpHitBox = _combat._meleeJumpDamageCollider.GetComponent<BoxCollider>();
+        _combat._meleeJumpLandHitBox = _combat._meleeJumpLandDamageCollider.GetComponent<BoxCollider>();
+        _combat._meleeChargeHitBox = _combat._meleeChargeCollider.GetComponent<BoxCollider>();
         Fill_Slots(_player);
         _player.GetComponent<PlayerMove>()._playerController = _player.GetComponent<CharacterController>(); // the prefab's own controller
         PlayerSound _sound = _player.GetComponent<PlayerSound>(); // blank clips: footsteps and landings per ground material, the general sounds by index
