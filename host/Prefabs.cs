@@ -105,7 +105,7 @@ public static partial class GameScene
             typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
             typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
         Obj("_water", _player, typeof(PlayerWater));
-        Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject));
+        Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject), typeof(LerpScale));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
         PlayerCombat _combat = _player.GetComponent<PlayerCombat>(); // each melee hitbox is the box of its damage collider
         _combat._meleeHitBox = _combat._meleeDamageCollider.GetComponent<BoxCollider>();
@@ -114,6 +114,11 @@ public static partial class GameScene
         _combat._meleeChargeHitBox = _combat._meleeChargeCollider.GetComponent<BoxCollider>();
         _combat._unarmedScriptableWeaponType = Resources.Load<ScriptableWeaponType>("_ITEM/_WEAPON/weaponType_unarmed");
         Fill_Slots(_player);
+        _player.GetComponent<PlayerMove>()._playerController = _player.GetComponent<CharacterController>(); // the prefab's own controller
+        PlayerSound _sound = _player.GetComponent<PlayerSound>(); // blank clips: footsteps and landings per ground material, the general sounds by index
+        _sound._footstepSounds = Array.ConvertAll(Enum.GetNames(typeof(GroundMaterial)), _n => new AudioClip());
+        _sound._landSounds = Array.ConvertAll(Enum.GetNames(typeof(GroundMaterial)), _n => new AudioClip());
+        _sound._generalSounds = Array.ConvertAll(new string[32], _n => new AudioClip());
         _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
         StandIn.MakePrefab(_player);
         _player.GetComponent<PlayerVisual>()._raceModelObject = null; // made from the race's data when the player comes alive
