@@ -106,6 +106,10 @@ public static partial class GameScene
                 Set(_root.GetComponent<ItemStorageManager>(), "_slotContainer", _bank.transform);
             }
 
+        // the quest tab's log slots (one per quest the log holds) and its reward entries
+        Set(_cells[3], "_questMenuCellSlots", new QuestMenuCellSlot[5]);
+        Set(_cells[3], "_itemRewardDataEntries", new ItemListDataEntry[4]);
+
         // list entries and widgets the managers instantiate
         Entry(Get<CharacterSelectManager>(_menu), "_characterSelectPrefab", typeof(CharacterSelectListDataEntry));
         Entry(_cells[0], "_listDataObject_prefab", typeof(Animator), typeof(AttributeListDataEntry));
@@ -118,7 +122,7 @@ public static partial class GameScene
         {
             if (_root.GetComponent<ItemStorageManager>()) Entry(_root.GetComponent<ItemStorageManager>(), "_storageEntryPrefab", typeof(ItemListDataEntry));
             if (_root.GetComponent<ShopkeepManager>()) Entry(_root.GetComponent<ShopkeepManager>(), "_listDataPrefab", typeof(ShopListDataEntry));
-            if (_root.GetComponent<QuestSelectionManager>()) Entry(_root.GetComponent<QuestSelectionManager>(), "_questSelectionPrefab", typeof(QuestListDataEntry));
+            if (_root.GetComponent<QuestSelectionManager>()) Entry(_root.GetComponent<QuestSelectionManager>(), "_questSelectionPrefab", typeof(MenuElement), typeof(QuestListDataEntry));
             if (_root.GetComponent<QuestTrackerManager>()) Entry(_root.GetComponent<QuestTrackerManager>(), "_questTrackPrefab", typeof(QuestTrackElement));
             if (_root.GetComponent<InGameUI>()) Entry(_root.GetComponent<InGameUI>(), "_conditionIconPrefab", typeof(ConditionListDataEntry));
             if (_root.GetComponent<TargetInfoDisplayManager>()) Entry(_root.GetComponent<TargetInfoDisplayManager>(), "_conditionIconPrefab", typeof(ConditionListDataEntry));

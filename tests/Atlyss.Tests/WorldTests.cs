@@ -58,4 +58,74 @@ public class WorldTests
         Assert.False(_dialog._isDialogEnabled);
         Assert.Null(ShopkeepManager._current._scriptShopkeep);
     }
+
+    /// <summary>Talks to the merchant through the intro and picks "Any work for me?": the quest panel opens with its listing.</summary>
+    static QuestSelectionManager OpenQuestPanel(Player _player)
+    {
+        DialogManager _dialog = TalkToMerchant(_player);
+        Play.Until(() => DialogButtons(_dialog).Count == 3 || DialogText(_dialog).text.StartsWith("Welcome") && DialogText(_dialog).text.EndsWith("blades."), 2000, "the first sentence");
+        if (DialogButtons(_dialog).Count != 3) Press(InputControlManager.current._interact);
+        Play.Until(() => DialogButtons(_dialog).Count == 3, 2000, "the choices");
+        DialogButtons(_dialog)[1].onClick.Invoke(); // "Any work for me?"
+        QuestSelectionManager _quests = QuestSelectionManager._current;
+        Play.Until(() => _quests._questSelectionElement.isEnabled, 2000, "the quest panel");
+        Play.Frames(5);
+        return _quests;
+    }
+
+    static void ClickAccept(QuestSelectionManager _quests)
+    {
+        Play.Frames(30); // the panel's command buffer
+        Play.Field<Button>(_quests, "_questAcceptButton").onClick.Invoke();
+    }
+
+    [Fact]
+    public void Quest_AcceptFromMerchant_ProgressByKillsAndItems_CompleteForRewards()
+    {
+        Player _player = InHub();
+        QuestSelectionManager _quests = OpenQuestPanel(_player);
+        QuestListDataEntry _entry = Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries").Single();
+        Assert.Equal("Slime Cull", _entry._scriptableQuest._questName);
+        _entry.OnPointerDown(null);
+        ClickAccept(_quests);
+        PlayerQuesting _pQuest = _player.GetComponent<PlayerQuesting>();
+        Assert.Equal("Slime Cull", _pQuest._questProgressData.Single()._questTag);
+        Play.Until(() => QuestTrackerManager._current._questTrackElements.Count == 1, 200, "the quest on the tracker");
+        Play.Frames(2);
+        Assert.Contains("Slime Gel: (0 / 2)", QuestTrackerManager._current._questTrackElements[0]._trackElementText.text);
+
+        for (int i = 0; i < 4; i++) _pQuest.Target_Query_CreepKillProgress("Slime"); // what a slain slime sends its tagger
+        _player._pInventory.Add_Item(new ItemData { _itemName = "Slime Gel", _quantity = 2, _maxQuantity = 99, _modifierIndex = -1 });
+        Assert.Equal(new[] { 3 }, _pQuest._questProgressData[0]._creepKillProgressValues);
+        Assert.True(_pQuest._questProgressData[0]._questComplete);
+
+        int _currency = _player._pInventory._heldCurrency, _exp = _player._pStats._currentExp;
+        ClickAccept(_quests); // "Complete Quest"
+        Assert.Empty(_pQuest._questProgressData);
+        Assert.True(_pQuest._finishedQuests.ContainsKey("Slime Cull"));
+        Assert.Equal(_currency + 50, _player._pInventory._heldCurrency);
+        Assert.True(_player._pStats._currentExp > _exp || _player._pStats._currentLevel > 1);
+        Assert.DoesNotContain(_player._pInventory._heldItems, it => it._itemName == "Slime Gel");
+        Assert.Contains(_player._pInventory._heldItems, it => it._itemName == "Health Potion" && it._quantity >= 3);
+    }
+
+    [Fact]
+    public void Quest_AbandonFromQuestLog_RemovesItAndTheTracker()
+    {
+        Player _player = InHub();
+        QuestSelectionManager _quests = OpenQuestPanel(_player);
+        Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries")[0].OnPointerDown(null);
+        ClickAccept(_quests);
+        Press(KeyCode.Escape);
+        Play.Until(() => QuestTrackerManager._current._questTrackElements.Count == 1, 200, "the quest on the tracker");
+        Play.Frames(40);
+        Press(InputControlManager.current._questMenuHotkey); // the quest log
+        QuestMenuCell _log = TabMenu._current._questCell;
+        Play.Field<QuestMenuCellSlot[]>(_log, "_questMenuCellSlots")[0].OnPointerClick();
+        Play.Until(() => Play.Field<Button>(_log, "_abandonQuestButton").interactable, 200, "the abandon button");
+        Play.Field<Button>(_log, "_abandonQuestButton").onClick.Invoke();
+        Assert.Empty(_player.GetComponent<PlayerQuesting>()._questProgressData);
+        Play.Frames(40);
+        Assert.Empty(QuestTrackerManager._current._questTrackElements);
+    }
 }
