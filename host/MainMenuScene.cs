@@ -79,6 +79,21 @@ public static partial class GameScene
             _creation._raceDisplayModels[i]._isCharacterCreationDisplay = true;
         }
 
+        // the settings window's key-bind buttons, one per input the game binds (buttons and labels are the scene's widgets)
+        string[] _inputs = { "Up", "Down", "Left", "Right", "Jump", "Dash", "LockDirection", "Attack", "ChargeAttack", "Block", "Target", "Interact", "PvpFlag", "ResetCamera",
+            "SkillSlot01", "SkillSlot02", "SkillSlot03", "SkillSlot04", "SkillSlot05", "SkillSlot06", "Recall", "QuickSwapWeapon", "SheatheWeapon", "Sit",
+            "QuickSlot01", "QuickSlot02", "QuickSlot03", "QuickSlot04", "QuickSlot05", "Lexicon", "TabMenu", "StatsTab", "SkillsTab", "ItemTab", "QuestTab", "WhoTab", "HideUI" };
+        Set(Get<SettingsManager>(_settings), "keyBindButtons", Array.ConvertAll(_inputs, _input => new KeyBindButton { _inputReference = _input }));
+
+        // character select's camera: a turning base with its camera
+        GameObject _selectCamera = Obj("_characterSelectCamera", _menu);
+        Set(Get<CharacterSelectManager>(_menu), "_baseCamTransform", _selectCamera.transform);
+        Get<CharacterSelectManager>(_menu)._mainCamTransform = Obj("_camera", _selectCamera, typeof(Camera)).transform;
+
+        // the creation screen's add/subtract buttons, one per attribute (filled below)
+        Set(_creation, "_addPointButtons", new Button[4]);
+        Set(_creation, "_subtractPointButtons", new Button[4]);
+
         // the inventory tab's 48 item slots, its equip cells and race model displays; the bank's 48 slots
         ItemMenuCell _itemCell = (ItemMenuCell)_cells[2];
         _itemCell._itemSlots = new ItemSlotUI[48];
@@ -132,7 +147,19 @@ public static partial class GameScene
             if (_root.GetComponent<QuickItemActionBarGUI>())
             {
                 QuickItemActionBarGUI _bar = _root.GetComponent<QuickItemActionBarGUI>();
-                for (int i = 0; i < _bar._quickItemSlots.Length; i++) _bar._quickItemSlots[i] = Get<QuickItemSlot>(Obj("_quickItemSlot_" + i, _root, typeof(RectTransform), typeof(QuickItemSlot)));
+                for (int i = 0; i < _bar._quickItemSlots.Length; i++) _bar._quickItemSlots[i] = Get<QuickItemSlot>(Obj("_quickItemSlot_" + i, _root, typeof(RectTransform), typeof(MenuElement), typeof(QuickItemSlot)));
+            }
+            if (_root.GetComponent<ActionBarManager>()) // six skill slots, each its own transform with an icon glow
+            {
+                ActionBarManager _bar = _root.GetComponent<ActionBarManager>();
+                ActionSlot[] _slots = new ActionSlot[_bar._actionSlotTransforms.Length];
+                for (int i = 0; i < _slots.Length; i++)
+                {
+                    _slots[i] = Get<ActionSlot>(Obj("_actionSlot_" + i, _root, typeof(RectTransform), typeof(ActionSlot)));
+                    Obj("_iconGlow", _slots[i].gameObject, typeof(RectTransform), typeof(CanvasGroup));
+                    _bar._actionSlotTransforms[i] = _slots[i].GetComponent<RectTransform>();
+                }
+                Set(_bar, "_actionSlots", _slots);
             }
         }
         Set(Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>(), "objectPools", new System.Collections.Generic.List<ObjectPool> { new ObjectPool { _poolTag = "damageNumber", _spawnedPrefab = Build_FloatingText() } });

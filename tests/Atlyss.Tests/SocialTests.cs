@@ -1,0 +1,163 @@
+// Jobs of playing together: chat, party, PvP flag, HUD and in-game menus.
+using System.Linq;
+using Mirror;
+using UnityEngine;
+using Xunit;
+
+public class SocialTests
+{
+    #region Helpers
+    static Player Host()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Host");
+        return Play.EnterWorld(1);
+    }
+
+    /// <summary>Hosts a game as "Host" and has a second client join as "Guest" (its profile sent as ProfileDataSender sends it).</summary>
+    static (Player _host, Player _guest) HostWithGuest()
+    {
+        Player _host = Host();
+        NetworkConnectionToClient _conn = NetworkServer.AddLocalConnection();
+        CharacterFile _file = ProfileDataManager._current._characterFile;
+        _conn.SendToServer(new PlayerProfileDataMessage
+        {
+            _nickName = "Guest",
+            _version = _file._version,
+            _password = string.Empty,
+            _currency = _file._currency,
+            _vanityStruct = _file._vanityStruct,
+            _statsProfile = _file._statsProfile,
+            _appearanceProfile = _file._appearanceProfile,
+            _skillsProfile = _file._skillsProfile,
+        });
+        // the guest's client reports its ping (Player.Cache_Latency runs on its own machine), or the player drops itself
+        Play.Until(() => _conn.identity, 300, "the guest spawned");
+        typeof(Player).GetMethod("Cmd_SetLatency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(_conn.identity.GetComponent<Player>(), new object[] { 40 });
+        Play.Until(() => _conn.identity && _conn.identity.GetComponent<Player>()._currentGameCondition == GameCondition.IN_GAME, 3000, "the guest in game");
+        return (_host, _conn.identity.GetComponent<Player>());
+    }
+
+    /// <summary>Types a line into the chat as the player does: Return opens the field, Return sends it.</summary>
+    static void Type_Chat(ChatBehaviour _chat, string _line)
+    {
+        Press(KeyCode.Return);
+        Assert.True(_chat._focusedInChat);
+        Play.Field<UnityEngine.UI.InputField>(_chat, "_chatInputField").text = _line;
+        Press(KeyCode.Return);
+    }
+
+    /// <summary>Clicks a button as the player can: only when it is interactable.</summary>
+    static void Click(UnityEngine.UI.Button _button)
+    {
+        Assert.True(_button.interactable, _button.name + " is not interactable");
+        _button.onClick.Invoke();
+    }
+
+    static string Prompt() => Play.Field<UnityEngine.UI.Text>(ErrorPromptTextManager.current, "errorPromptText").text;
+
+    static void Press(KeyCode _key)
+    {
+        StandIn.SetKey(_key, true);
+        Play.Frames(1);
+        StandIn.SetKey(_key, false);
+        Play.Frames(1);
+    }
+    #endregion
+
+    [Fact]
+    public void Chat_TypedLine_ReachesTheOtherPlayer_ServerMessageAndEmote()
+    {
+        (Player _host, Player _guest) = HostWithGuest();
+        ChatBehaviour _chat = _host._cB;
+        Type_Chat(_chat, "hi there");
+        Assert.False(_chat._focusedInChat);
+        Assert.Contains(_guest._cB._chatMessages, m => m.Contains("Host: hi there"));
+        Assert.Contains("Host: hi there", Play.Field<UnityEngine.UI.Text>(_guest._cB, "_chatText").text);
+
+        HostConsole._current.Init_ServerMessage("hello");
+        Assert.Contains(_chat._chatMessages, m => m.Contains("[SERVER]: hello"));
+
+        _host._pInventory.Add_Item(new ItemData { _itemName = "Slime Gel", _quantity = 1 }); // a pickup, as ItemObject hands it over
+        Assert.Contains(_chat._chatMessages, m => m.Contains("Picked up Slime Gel. (+1)"));
+        Assert.DoesNotContain(_guest._cB._chatMessages, m => m.Contains("Picked up"));
+
+        Type_Chat(_chat, "/wave");
+        Assert.Contains(_guest._cB._chatMessages, m => m.Contains("Host waves."));
+        Assert.DoesNotContain(_guest._cB._chatMessages, m => m.Contains("/wave"));
+    }
+
+    [Fact]
+    public void Party_InviteFromWhoList_DeclineAcceptAndLeave()
+    {
+        (Player _host, Player _guest) = HostWithGuest();
+        WhoMenuCell _who = TabMenu._current._whoCell;
+        Press(InputControlManager.current._whoMenuHotkey);
+        Assert.True(TabMenu._current._isOpen);
+        Play.Until(() => _who._listDataEntries.Count == 1, 200, "the who list");
+        WhoListDataEntry _entry = (WhoListDataEntry)_who._listDataEntries[0];
+        Assert.Same(_guest, _entry._player);
+        _entry._dataEntryButton.onClick.Invoke();
+        Play.Frames(1);
+        Click(Play.Field<UnityEngine.UI.Button>(_who, "_inviteToPartyButton"));
+        Assert.Equal(PartyInviteStatus.INVITED, _guest._partyInviteStatus);
+
+        _guest.Cmd_SetPartyInviteCondition(PartyInviteStatus.DECLINED); // the guest's decline button, on its own client
+        Play.Until(() => _host._partyInviteStatus == PartyInviteStatus.NULL, 100, "the decline");
+        Assert.Contains(_host._cB._chatMessages, m => m.Contains("Guest declined your invite."));
+        Assert.Null(_host.Network_partyObject);
+
+        _guest.Cmd_InviteToParty(_host); // the guest's who-list invite, on its own client
+        Play.Frames(2);
+        Assert.True(PartyUIManager._current._partyInviteElement.isEnabled);
+        Assert.Equal("Guest invited you to a party.", PartyUIManager._current._invitedByPrompt.text);
+        Click(PartyUIManager._current._acceptInviteButton);
+        Play.Until(() => _host.Network_partyObject, 100, "the party");
+        PartyObjectBehavior _party = _host.Network_partyObject;
+        Assert.Same(_party, _guest.Network_partyObject);
+        Assert.Same(_guest, _party.Network_partyLeaderPlayer);
+        Assert.Equal(2, _party._syncPartyPeers.Count);
+        Play.Frames(2);
+        Assert.Contains(PartyUIManager._current._partyDataEntries, e => e._player == _guest);
+
+        Play.Frames(200); // the who menu's command buffer runs out
+        Click(Play.Field<UnityEngine.UI.Button>(_who, "_leavePartyButton"));
+        Assert.Null(_host.Network_partyObject);
+        Play.Until(() => !_party, 200, "the party of one disbanded");
+        Assert.DoesNotContain(PartyUIManager._current._partyDataEntries, e => e._player == _guest);
+    }
+
+    [Fact]
+    public void Pvp_ToggleInField_RefusedInHub_AutoFlagInArena()
+    {
+        Player _host = Host();
+        KeyCode _flag = InputControlManager.current._flagPvp;
+        Press(_flag);
+        Assert.Equal("Cannot PvP Here", Prompt());
+        Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
+
+        Travel(_host, GameScene._fieldMap);
+        Press(_flag);
+        Assert.Equal(VersusCondition.PVP, _host._pPvp._currentVersusCondition);
+        Assert.Contains("Flagged for PvP.", _host._cB._chatMessages.Last());
+        Play.Frames(80); // the toggle buffer
+        Press(_flag);
+        Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
+        Assert.Contains("Unflagged for PvP.", _host._cB._chatMessages.Last());
+
+        Travel(_host, GameScene._arenaMap);
+        Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
+        Press(_flag);
+        Assert.Equal("Cannot toggle PvP in Arena", Prompt());
+        Play.Until(() => _host._pPvp._currentVersusCondition == VersusCondition.PVP, 2000, "the arena auto flag");
+        Assert.Equal(0, _host._pPvp._arena_autoFlagTimer);
+    }
+
+    /// <summary>Goes to another map as a portal sends the player.</summary>
+    static void Travel(Player _player, string _map)
+    {
+        _player.Cmd_SceneTransport(_map, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => _player._currentGameCondition == GameCondition.LOADING_GAME, 50, "the loading");
+        Play.Until(() => _player._currentGameCondition == GameCondition.IN_GAME && _player.gameObject.scene.path == _map, 2000, "the player in " + _map);
+    }
+}
