@@ -28,8 +28,86 @@ public static partial class GameScene
             Set(Get<RecallPortal>(_portal), "_triggerCollider", Get<BoxCollider>(_portal));
             Fill_Slots(_portal);
         }
+        if (_scene.path == _dungeonMap) Build_DungeonPatterns(_map);
         StandIn.Place(_map);
-        if (_scene.path == _hubMap) Build_Merchant(new Vector3(6f, 0f, 0f));
+        if (_scene.path == _hubMap)
+        {
+            Build_Merchant(new Vector3(6f, 0f, 0f));
+            Build_Portal("_portal_field", new Vector3(-6f, 0f, 0f), _fieldMap, "Outer Sanctum", PortalType.NORMAL);
+            Build_Portal("_portal_dungeon", new Vector3(0f, 0f, -6f), _dungeonMap, "Crescent Grove", PortalType.DUNGEON);
+            Build_WorldPortal(new Vector3(0f, 0f, 6f));
+        }
+        else if (_scene.path == _fieldMap)
+        {
+            Build_Portal("_portal_hub", new Vector3(-6f, 0f, 0f), _hubMap, "Sanctum", PortalType.NORMAL);
+            Build_Waypoint(new Vector3(0f, 0f, 6f), "mapData_field");
+        }
+    }
+
+    /// <summary>A collider the player's interaction sphere finds (layer "Interactable").</summary>
+    static void Interactable(GameObject _obj)
+    {
+        _obj.layer = LayerMask.NameToLayer("Interactable");
+        (_obj.GetComponent<Collider>() ?? _obj.AddComponent<SphereCollider>()).isTrigger = true;
+    }
+
+    /// <summary>A portal to another map: a normal one teleports on interact; a dungeon one talks first (its dialog opens the difficulty panel).</summary>
+    static Portal Build_Portal(string _name, Vector3 _position, string _toScene, string _caption, PortalType _type)
+    {
+        GameObject _obj = Obj(_name, null, typeof(NetworkIdentity), typeof(Portal));
+        _obj.transform.position = _position;
+        Portal _portal = Get<Portal>(_obj);
+        _portal._scenePortal = new ScenePortalData { _portalType = _type, _subScene = _toScene, _portalCaptionTitle = _caption, _normalLevelRequirement = 1, _maxNormalLevel = 10, _maxEasyLevel = 5, _hardLevelRequirement = 1, _maxHardLevel = 20 };
+        _portal._openPortalIfQuestComplete = _portal._openPortalIfOnQuest = false; // no quest attunement (as OnValidate leaves it)
+        if (_type == PortalType.NORMAL) Interactable(_obj);
+        else
+        {
+            GameObject _trigger = Obj("_dialogTrigger", _obj, typeof(SphereCollider), typeof(AudioSource), typeof(DialogTrigger));
+            Interactable(_trigger);
+            Get<DialogTrigger>(_trigger)._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/dialog_dungeonPortal");
+            Get<DialogTrigger>(_trigger)._voxAsrc = Get<AudioSource>(_trigger);
+        }
+        StandIn.Place(_obj);
+        return _portal;
+    }
+
+    /// <summary>The hub's world portal: its destinations are the map data the game allocates from Resources.</summary>
+    static WorldPortal Build_WorldPortal(Vector3 _position)
+    {
+        GameObject _obj = Obj("_worldPortal", null, typeof(NetworkIdentity), typeof(SphereCollider), typeof(AudioSource), typeof(WorldPortal));
+        _obj.transform.position = _position;
+        Interactable(_obj);
+        WorldPortal _portal = Get<WorldPortal>(_obj);
+        Set(_portal, "_worldPortalCollider", Get<SphereCollider>(_obj));
+        _portal.Allocate_PortalData();
+        StandIn.Place(_obj);
+        return _portal;
+    }
+
+    /// <summary>A world-portal waypoint the player attunes by walking into it.</summary>
+    static WorldPortalWaypoint Build_Waypoint(Vector3 _position, string _mapData)
+    {
+        GameObject _obj = Obj("_waypoint_" + _mapData, null, typeof(SphereCollider), typeof(WorldPortalWaypoint));
+        _obj.transform.position = _position;
+        Get<SphereCollider>(_obj).isTrigger = true;
+        Get<WorldPortalWaypoint>(_obj)._scriptMapData = Resources.Load<ScriptableMapData>("_PREFAB/_ENTITY/_PORTAL/_WORLDPORTAL/" + _mapData);
+        StandIn.Place(_obj);
+        return Get<WorldPortalWaypoint>(_obj);
+    }
+
+    /// <summary>The dungeon's PatternInstanceManager beside its MapInstance: one pattern (its container, spawn point) and the boss spawner.</summary>
+    static void Build_DungeonPatterns(GameObject _map)
+    {
+        PatternInstanceManager _patterns = _map.AddComponent<PatternInstanceManager>();
+        _map.GetComponent<MapInstance>()._patternInstance = _patterns;
+        GameObject _container = Obj("PATTERN CONTAINER #0", _map);
+        Obj("_patternRoom", _container, typeof(PatternInstanceObject));
+        _patterns._instancePatterns = new[] { new InstancePattern { _patternTag = "INSTANCE PATTERN #0", _patternContainerObject = _container,
+            _setSpawnPoint = System.Array.Find(_map.GetComponentsInChildren<SpawnPoint>(true), _p => _p._spawnPointTag == "startPoint") } };
+        CreepSpawner _boss = Get<CreepSpawner>(Obj("_bossSpawner", _map, typeof(CreepSpawner)));
+        _boss._disableSpawner = true;
+        _boss._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");
+        _patterns._bossSpawner = _patterns._normalBossSpawner = _patterns._hardBossSpawner = _boss;
     }
 
     /// <summary>The hub's one merchant NPC: a FriendlyNPCBehavior with its DialogTrigger (on the Interactable layer) holding the merchant dialog.</summary>

@@ -128,4 +128,61 @@ public class WorldTests
         Play.Frames(40);
         Assert.Empty(QuestTrackerManager._current._questTrackElements);
     }
+
+    static T Named<T>(Player _player, string _name) where T : Component =>
+        Object.FindObjectsOfType<T>().First(c => c.gameObject.scene == _player.gameObject.scene && c.name.StartsWith(_name));
+
+    static bool InMap(Player _player, string _map) => _player.gameObject.scene.path == _map && _player._currentGameCondition == GameCondition.IN_GAME && !_player._bufferingStatus;
+
+    /// <summary>Walks up to the object and holds interact until the player is in the map.</summary>
+    static void TakePortal(Player _player, Component _portal, string _toMap)
+    {
+        _player.transform.position = _portal.transform.position + new Vector3(1f, 0f, 0f);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => InMap(_player, _toMap), 1500, "arrival in " + _toMap);
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Play.Frames(5);
+    }
+
+    /// <summary>What the engine's physics calls when the player's collider walks into a trigger.</summary>
+    static void WalkInto(Player _player, Component _trigger)
+    {
+        _player.transform.position = _trigger.transform.position;
+        _trigger.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<CharacterController>());
+    }
+
+    [Fact]
+    public void Waypoint_WalkingIn_AttunesAndSaves()
+    {
+        Player _player = InHub();
+        TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
+        WorldPortalWaypoint _waypoint = InScene<WorldPortalWaypoint>(_player);
+        Assert.False(_waypoint._isAttuned);
+        WalkInto(_player, _waypoint);
+        Assert.True(_waypoint._isAttuned);
+        Assert.Contains("field", _player._waypointAttunements);
+        Assert.Contains("field", ProfileDataManager._current._characterFile._waypointAttunementProfile);
+    }
+
+    [Fact]
+    public void Travel_PortalToField_BackToHub_ThenWorldPortalPicker()
+    {
+        Player _player = InHub();
+        Assert.Equal(GameScene._hubMap, _player.gameObject.scene.path);
+        TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
+        Assert.Equal(ZoneType.Field, _player._playerZoneType);
+        WalkInto(_player, InScene<WorldPortalWaypoint>(_player));
+        TakePortal(_player, Named<Portal>(_player, "_portal_hub"), GameScene._hubMap);
+
+        // the world portal: walking up opens the zone picker with the attuned zone; pick it, then interact
+        WorldPortal _worldPortal = InScene<WorldPortal>(_player);
+        _player.transform.position = _worldPortal.transform.position + new Vector3(1f, 0f, 0f);
+        Play.Until(() => ZoneSelectionManager._current._isOpen && ZoneSelectionManager._current._zoneSelectPrefabs.Count == 1, 200, "the zone picker");
+        ZoneSelectionEntry _entry = ZoneSelectionManager._current._zoneSelectPrefabs[0].GetComponent<ZoneSelectionEntry>();
+        Assert.Equal("Greenfields", _entry._zoneTitleText.text);
+        _entry.Select_Entry();
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => InMap(_player, GameScene._fieldMap), 1500, "arrival in the field");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+    }
 }
