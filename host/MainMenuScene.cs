@@ -25,7 +25,7 @@ public static partial class GameScene
         _camera.tag = "MainCamera";
         Get<CameraFunction>(_cameraRig)._mainCamera = Get<Camera>(_camera);
         GameObject _settings = Obj("_settingsManager", null, typeof(SettingsManager), typeof(VisualManager));
-        GameObject _tabMenu = Obj("_tabMenu", null, typeof(TabMenu));
+        GameObject _tabMenu = Obj("_tabMenu", null, typeof(Canvas), typeof(TabMenu));
         TabMenuCell[] _cells =
         {
             Get<TabMenuCell>(Obj("_statsCell", _tabMenu, typeof(RectTransform), typeof(MenuElement), typeof(StatsMenuCell))),

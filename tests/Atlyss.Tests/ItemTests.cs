@@ -171,4 +171,60 @@ public class ItemTests
         Assert.False(_mirror._isOpen);
         Dump();
     }
+
+    static int Potions(Player _player) => _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity);
+
+    [Fact]
+    public void Shop_BuySingleAndQuantity_Sell_AndBuyBack()
+    {
+        Player _player = InGame();
+        PlayerInventory _inventory = _player._pInventory;
+        _inventory.Network_heldCurrency = 200;
+        // walk up to the merchant, interact, go through the intro and pick "Let me see your wares."
+        DialogTrigger _merchant = Object.FindObjectsOfType<DialogTrigger>().First(t => t.GetComponentInParent<FriendlyNPCBehavior>());
+        _player.transform.position = _merchant.transform.position + new Vector3(-1.5f, 0f, 0f);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => DialogManager._current._isDialogEnabled, 200, "the dialog to open");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        System.Collections.Generic.List<UnityEngine.UI.Button> _choices = Play.Field<System.Collections.Generic.List<UnityEngine.UI.Button>>(DialogManager._current, "_selectionButtons");
+        for (int f = 0; f < 3000 && _choices.Count == 0; f += 5) Press(InputControlManager.current._interact);
+        _choices[0].onClick.Invoke();
+        ShopkeepManager _shop = ShopkeepManager._current;
+        Play.Until(() => _shop._isOpen && _shop._listDataEntries.Count == 2, 2000, "the shop listings");
+
+        ShopListDataEntry _potionListing = _shop._listDataEntries.First(e => e._scriptableItem._itemName == "Health Potion");
+        Click(_potionListing, PointerEventData.InputButton.Right);
+        Play.Field<UnityEngine.UI.Button>(_shop, "_purchaseButton").onClick.Invoke();
+        Play.Frames(2);
+        Assert.Equal(2, Potions(_player));
+        Assert.Equal(185, _inventory._heldCurrency);
+
+        Click(_potionListing, PointerEventData.InputButton.Right);
+        Play.Field<UnityEngine.UI.Button>(_shop, "_purchaseQuantityButton").onClick.Invoke();
+        ItemMenuCell _cell = TabMenu._current._itemCell;
+        Assert.True(_cell._itemCell_quantityPromptElement.isEnabled);
+        Play.Field<UnityEngine.UI.InputField>(_cell, "_quantityInputField").text = "3";
+        Play.Field<UnityEngine.UI.Button>(_cell, "_confirmQuantityButton").onClick.Invoke();
+        Play.Frames(2);
+        Assert.Equal(5, Potions(_player));
+        Assert.Equal(140, _inventory._heldCurrency);
+
+        // sell one potion from the inventory's sell prompt; it shows in the buyback tab, where it is bought back
+        Play.Frames(20);
+        Click(Entry("Health Potion"), PointerEventData.InputButton.Right);
+        Assert.True(_shop._sellPromptWindowElement.isEnabled);
+        Play.Field<UnityEngine.UI.Button>(_shop, "_sellQuantityOneButton").onClick.Invoke();
+        Play.Frames(3);
+        Assert.Equal(4, Potions(_player));
+        int _afterSale = _inventory._heldCurrency;
+        Assert.True(_afterSale > 140);
+        ShopListDataEntry _buyback = null;
+        Play.Until(() => (_buyback = _shop._listDataEntries.FirstOrDefault(e => e._isbuybackItem)) != null, 200, "the buyback listing");
+        Click(_buyback, PointerEventData.InputButton.Right);
+        Play.Field<UnityEngine.UI.Button>(_shop, "_purchaseButton").onClick.Invoke();
+        Play.Frames(3);
+        Assert.Equal(5, Potions(_player));
+        Assert.True(_inventory._heldCurrency < _afterSale);
+        Dump();
+    }
 }
