@@ -9,6 +9,13 @@ public static partial class GameScene
     {
         GameObject _netItem = Prefab("_netItemObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(ItemObject), typeof(Net_ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
         GameObject _localItem = Prefab("_localItemObject", typeof(ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
+        foreach (GameObject _item in new[] { _netItem, _localItem }) // picked up through its own trigger on the Interactable layer
+        {
+            _item.layer = LayerMask.NameToLayer("Interactable");
+            SphereCollider _trigger = _item.AddComponent<SphereCollider>();
+            _trigger.isTrigger = true;
+            _item.GetComponent<ItemObject>()._interactableCollider = _trigger;
+        }
         GameObject _creep = Build_CreepPrefab();
         GameObject _party = Prefab("_partyObject", typeof(NetworkIdentity), typeof(PartyObjectBehavior));
         GameObject _info = Prefab("_serverInfoObject", typeof(NetworkIdentity), typeof(ServerInfoObject));

@@ -3,12 +3,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
-using Xunit.Abstractions;
 
 public class ItemTests
 {
-    readonly ITestOutputHelper _out;
-    public ItemTests(ITestOutputHelper o) { _out = o; }
 
     static Player InGame()
     {
@@ -33,10 +30,6 @@ public class ItemTests
     static ItemListDataEntry Entry(string _itemName)
         => TabMenu._current._itemCell._listDataEntries.Cast<ItemListDataEntry>().FirstOrDefault(e => e._itemData._itemName == _itemName);
 
-    void Dump()
-    {
-        foreach (var e in StandIn.Errors.Where(e => !(e is System.InvalidOperationException)).GroupBy(e => e.StackTrace).Take(10)) _out.WriteLine(e.First().ToString());
-    }
 
     [Fact]
     public void InventoryTab_ListsHeldItems_EquipsOne_DropsTheOther()
@@ -66,8 +59,16 @@ public class ItemTests
         Play.Frames(3);
         Assert.DoesNotContain(_inventory._heldItems, i => i._itemName == "Health Potion");
         Assert.Null(Entry("Health Potion"));
-        Assert.Contains(Object.FindObjectsOfType<Net_ItemObject>(), o => o._syncItemData._itemName == "Health Potion");
-        Dump();
+        Net_ItemObject _dropped = Object.FindObjectsOfType<Net_ItemObject>().First(o => o._syncItemData._itemName == "Health Potion");
+
+        // close the tab, stand by the dropped potion and press interact: it is picked up again
+        Press(InputControlManager.current._tabMenu);
+        Play.Frames(120);
+        _player.transform.position = _dropped.transform.position + new Vector3(1f, 0f, 0f);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => _inventory._heldItems.Any(i => i._itemName == "Health Potion"), 300, "the potion picked up");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Assert.True(_dropped._isPickedUp);
     }
 
     [Fact]
@@ -100,7 +101,6 @@ public class ItemTests
         Press(InputControlManager.current._consumableSlot_0);
         Assert.Equal(1, _potions._quantity);
         Assert.True(_player._statusEntity._currentHealth >= 50);
-        Dump();
     }
 
     static DialogTrigger Talk(string _nameTag)
@@ -169,7 +169,6 @@ public class ItemTests
         Assert.NotEqual(_hair, _player._pVisual._playerAppearanceStruct._hairStyleID);
         Assert.Equal(_player._pVisual._playerAppearanceStruct._hairStyleID, ProfileDataManager._current._characterFile._appearanceProfile._setHairStyle);
         Assert.False(_mirror._isOpen);
-        Dump();
     }
 
     static int Potions(Player _player) => _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity);
@@ -225,6 +224,5 @@ public class ItemTests
         Play.Frames(3);
         Assert.Equal(5, Potions(_player));
         Assert.True(_inventory._heldCurrency < _afterSale);
-        Dump();
     }
 }
