@@ -12,6 +12,18 @@ public static partial class GameScene
         if (_input.text == string.Empty) _input.text = _text;
     }
 
+    /// <summary>The death prompt: its window (a menu element on a panel that it shows while dead) and the release button calling Init_ReleaseSoul.</summary>
+    static GameObject Build_DeathPrompt()
+    {
+        GameObject _prompt = Obj("_deathPromptManager", null, typeof(DeathPromptManager));
+        GameObject _panel = Obj("_deathPromptPanel", _prompt, typeof(RectTransform));
+        Set(_prompt.GetComponent<DeathPromptManager>(), "_deathPromptElement", Get<MenuElement>(Obj("_deathPromptWindow", _panel, typeof(RectTransform), typeof(CanvasGroup), typeof(MenuElement))));
+        Button _release = Get<Button>(Obj("_releaseSoulButton", _prompt, typeof(RectTransform), typeof(Image), typeof(Button)));
+        _release.onClick.AddListener(_prompt.GetComponent<DeathPromptManager>().Init_ReleaseSoul);
+        Set(_prompt.GetComponent<DeathPromptManager>(), "_releaseSoulButton", _release);
+        return _prompt;
+    }
+
     static void Build_MainMenu()
     {
         // network manager, with the components the code finds beside it
@@ -65,6 +77,7 @@ public static partial class GameScene
             Obj("_toolTipManager", null, typeof(CanvasGroup), typeof(ToolTipManager)),
             Obj("_targetInfoDisplayManager", null, typeof(TargetInfoDisplayManager)),
             Obj("_mouseWorldPosition", null, typeof(MouseWorldPosition)),
+            Build_DeathPrompt(),
             _menuRoot,
         };
 

@@ -62,19 +62,19 @@ public static partial class GameScene
         CreepSpawner _creepSpawner = Get<CreepSpawner>(_spawner);
         _creepSpawner._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");
         _creepSpawner._creepCount = 2;
+        _creepSpawner._chanceToRespawn = 1f;
         Obj("_spawnPosition_0", _spawner, typeof(ChildGizmo)).transform.localPosition = new Vector3(0f, 0f, 5f);
 
-        GameObject _chest = Obj("_chest", null, typeof(NetworkIdentity), typeof(ItemDropEntity_Chest));
+        GameObject _chest = Obj("_chest", null, typeof(NetworkIdentity), typeof(BoxCollider), typeof(ItemDropEntity_Chest)); // the player's interact finds the chest by its collider
         _chest.transform.position = new Vector3(3f, 0f, 0f);
+        _chest.layer = LayerMask.NameToLayer("Interactable");
+        Get<BoxCollider>(_chest).isTrigger = true;
         ItemDropEntity_Chest _chestEntity = Get<ItemDropEntity_Chest>(_chest);
         _chestEntity._lootTableOverride = Resources.Load<ScriptableLootTable>("_LOOT/lootTable_chest");
         _chestEntity._currencyDrop = _chestEntity._lootTableOverride._currencyAmount;
         _chestEntity._isChestHidden = false;
         Set(_chestEntity, "_chestResetTimer", 30f);
-        GameObject _interact = Obj("_interactCollider", _chest, typeof(BoxCollider));
-        _interact.layer = LayerMask.NameToLayer("Interactable");
-        Get<BoxCollider>(_interact).isTrigger = true;
-        Set(_chestEntity, "_interactableCollider", Get<BoxCollider>(_interact));
+        Set(_chestEntity, "_interactableCollider", Get<BoxCollider>(_chest));
         Set(_chestEntity, "_visualScaler", Get<LerpScale>(Obj("_chestModel", _chest, typeof(LerpScale))));
         StandIn.Place(_spawner, _chest);
     }

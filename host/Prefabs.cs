@@ -84,8 +84,6 @@ public static partial class GameScene
                 if (!_render.GetComponent<MeshFilter>()) _render.gameObject.AddComponent<MeshFilter>();
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
-        foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded once both models are there)
-            Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
         GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator), typeof(CreepBehavior_StandardCreep));
         Obj("_hurtbox", _creepModel, typeof(BoxCollider)); // what a weapon's hitbox touches
         Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
@@ -96,6 +94,8 @@ public static partial class GameScene
         Obj("_hitbox", _strike, typeof(CombatCollider));
         StandIn.MakePrefab(_strike);
         StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
+        foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded last: the race's data names the prefabs above)
+            Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
     }
 
     static GameObject Build_PlayerPrefab()
@@ -105,7 +105,7 @@ public static partial class GameScene
             typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
             typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
         Obj("_water", _player, typeof(PlayerWater));
-        Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject));
+        Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject), typeof(LerpScale));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
         PlayerCombat _combat = _player.GetComponent<PlayerCombat>(); // each melee hitbox is the box of its damage collider
         _combat._meleeHitBox = _combat._meleeDamageCollider.GetComponent<BoxCollider>();

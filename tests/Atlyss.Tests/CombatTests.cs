@@ -1,4 +1,4 @@
-// Jobs of combat: weapons, stats and class, loot, creeps, death and respawn.
+// Jobs of combat: weapons (J20), attribute points and class (J23), chests and loot (J25), creeps (J35), death and respawn (J36).
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,29 +9,44 @@ public class CombatTests
     readonly ITestOutputHelper _out;
     public CombatTests(ITestOutputHelper o) { _out = o; }
 
-    static Player EnterField()
+    #region Helpers
+    /// <summary>A new character whose save holds these stats (as a character that played before), entered in singleplayer.</summary>
+    static Player Enter(int _level = 1, int _exp = 0)
     {
         Play.Boot();
         Play.CreateCharacter("Fighter");
-        Player _player = Play.EnterWorld(0);
+        CharacterFile _file = Play.Field<CharacterFile[]>(ProfileDataManager._current, "_characterFiles")[0];
+        _file._statsProfile._currentLevel = _level;
+        _file._statsProfile._currentExp = _exp;
+        return Play.EnterWorld(0);
+    }
+
+    static Player EnterField(int _level = 1, int _exp = 0)
+    {
+        Player _player = Enter(_level, _exp);
         _player.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL);
         Play.Until(() => _player._playerMapInstance && _player._playerMapInstance._zoneType == ZoneType.Field && !_player._bufferingStatus, 3000, "the player in the field");
         return _player;
     }
 
+    static CreepSpawner Spawner() => Object.FindObjectOfType<CreepSpawner>();
+
     static Creep ActiveCreep()
     {
-        Play.Until(() => Object.FindObjectOfType<CreepSpawner>() && Object.FindObjectOfType<CreepSpawner>()._spawnedCreeps.Any(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._spawnInBuffer <= 0), 1500, "an active creep");
-        return Object.FindObjectOfType<CreepSpawner>()._spawnedCreeps.First(c => c._currentCreepCondition == CreepCondition.ACTIVE);
+        Play.Until(() => Spawner() && Spawner()._spawnedCreeps.Any(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._spawnInBuffer <= 0), 1500, "an active creep");
+        return Spawner()._spawnedCreeps.First(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._spawnInBuffer <= 0);
+    }
+
+    static ItemData Give(Player _player, string _name)
+    {
+        _player.GetComponent<PlayerInventory>().Add_Item(new ItemData { _itemName = _name, _quantity = 1, _maxQuantity = 1, _modifierIndex = -1 });
+        Play.Frames(2);
+        return _player.GetComponent<PlayerInventory>()._heldItems.First(i => i._itemName == _name);
     }
 
     static void EquipWeapon(Player _player, string _name)
     {
-        ItemData _item = new ItemData { _itemName = _name, _quantity = 1, _maxQuantity = 1, _modifierIndex = -1 };
-        _player.GetComponent<PlayerInventory>().Add_Item(_item);
-        Play.Frames(2);
-        ItemData _held = _player.GetComponent<PlayerInventory>()._heldItems.First(i => i._itemName == _name);
-        _player.GetComponent<PlayerEquipment>().Init_EquipItem(_held);
+        _player.GetComponent<PlayerEquipment>().Init_EquipItem(Give(_player, _name));
         Play.Until(() => _player.GetComponent<PlayerCombat>()._equippedWeapon, 300, "the weapon in hand");
     }
 
@@ -42,14 +57,41 @@ public class CombatTests
         _trigger.gameObject.SendMessage("OnTriggerEnter", _other);
     }
 
+    static Collider Hurtbox(Creep _creep) => _creep._creepObject.GetComponentsInChildren<BoxCollider>().First(c => !c.isTrigger);
+
+    /// <summary>One swing: the swing clip's event opens the player's hitbox, which touches the creep.</summary>
+    static void Swing(Player _player, Creep _creep)
+    {
+        _player.GetComponent<PlayerVisual>()._raceModelAnimManager.Init_HitboxCollider();
+        Play.Frames(2);
+        Touch(_player.GetComponent<PlayerCombat>()._meleeHitBox, Hurtbox(_creep));
+        Play.Frames(12);
+    }
+
+    static void Kill(Player _player, Creep _creep)
+    {
+        for (int i = 0; i < 60 && _creep._currentCreepCondition != CreepCondition.DEAD; i++) Swing(_player, _creep);
+        Assert.Equal(CreepCondition.DEAD, _creep._currentCreepCondition);
+    }
+
+    /// <summary>The creep's attack clip turns its hitbox on; the hitbox touches the player.</summary>
+    static void CreepHits(Creep _creep, Player _player)
+    {
+        Collider _hitbox = _creep._creepObject.GetComponentInChildren<CombatCollider>(true).GetComponent<Collider>();
+        _hitbox.enabled = true;
+        Touch(_hitbox, _player.GetComponent<CharacterController>());
+        Play.Frames(25);
+    }
+
     void Dump()
     {
         foreach (var e in StandIn.Errors.Where(e => !(e is System.InvalidOperationException)).GroupBy(e => e.StackTrace).Select(g => g.First()).Take(20)) _out.WriteLine("ERR " + e.GetType().Name + " " + string.Join(" | ", e.StackTrace.Split('\n').Where(l => !l.Contains("System.")).Take(3)));
         StandIn.Errors.Clear();
     }
+    #endregion
 
     [Fact]
-    public void Weapon_AttackHitsCreep_AndDamagesIt()
+    public void J20_WeaponSwing_HitsCreep_AndDamagesIt()
     {
         Player _player = EnterField();
         EquipWeapon(_player, "Wood Sword");
@@ -57,16 +99,129 @@ public class CombatTests
         Creep _creep = ActiveCreep();
         int _health = _creep._statusEntity._currentHealth;
 
-        // the attack key: the weapon comes out and a swing starts
+        // the attack key (pressed, released): the weapon comes out and a swing starts
         StandIn.SetKey(InputControlManager.current._attack, true);
-        Play.Until(() => _player._currentPlayerAction == PlayerAction.ATTACKING, 300, "the swing");
-        StandIn.SetKey(InputControlManager.current._attack, false);
-        // the swing clip's event opens the hitbox; the hitbox touches the creep
-        _player.GetComponent<PlayerVisual>()._raceModelAnimManager.Init_HitboxCollider();
-        Play.Frames(3);
-        Touch(_combat._meleeHitBox, _creep._creepObject.GetComponentsInChildren<BoxCollider>().First(c => !c.isTrigger));
         Play.Frames(2);
+        StandIn.SetKey(InputControlManager.current._attack, false);
+        Play.Until(() => _player._currentPlayerAction == PlayerAction.ATTACKING, 300, "the swing");
+
+        Swing(_player, _creep);
         Assert.True(_creep._statusEntity._currentHealth < _health);
         Assert.Equal(_player, _creep._playerTagged);
+        Assert.Equal(_player.netIdentity, _creep._aggroedNetObj); // the hit draws its aggro
+    }
+
+    [Fact]
+    public void J35_SpawnerSpawnsSlimes_KilledOneGivesExp_AndRespawns()
+    {
+        Player _player = EnterField();
+        PlayerStats _stats = _player.GetComponent<PlayerStats>();
+        Creep _creep = ActiveCreep();
+        Assert.Equal(2, Spawner()._spawnedCreeps.Count);
+        Assert.Equal("Slime", _creep._creepDisplayName);
+        Assert.Equal(60, _creep._statStruct._maxHealth); // level 1 health curve + the data's bonus
+        EquipWeapon(_player, "Wood Sword");
+        Spawner().SendMessage("OnTriggerStay", _player.GetComponent<CharacterController>()); // the player walks into the spawner's radius
+
+        Kill(_player, _creep);
+        Assert.Equal(20, _stats._currentExp); // gain curve at level 1 (12) + the slime's 8
+        Assert.Equal(1, Spawner()._currentKillCount);
+
+        Play.Until(() => _creep._currentCreepCondition == CreepCondition.ACTIVE, 1000, "the slime to respawn");
+        Assert.Equal(60, _creep._statusEntity._currentHealth);
+        Dump();
+    }
+
+    [Fact]
+    public void J23_KillLevelsUp_PointsApplied_WeaponRaisesAttack()
+    {
+        Player _player = EnterField(1, 90);
+        PlayerStats _stats = _player.GetComponent<PlayerStats>();
+        EquipWeapon(_player, "Wood Sword");
+        Kill(_player, ActiveCreep());
+        Assert.Equal(2, _stats._currentLevel);
+        Assert.Equal(10, _stats._currentExp);
+        int _points = _stats._currentAttributePoints;
+        Assert.True(_points >= 5);
+
+        // the stats tab: two points into Strength, then Apply
+        StatsMenuCell _cell = TabMenu._current._statsCell;
+        Play.Until(() => _cell._listDataEntries.Count == 4, 100, "the attribute entries");
+        _cell.Apply_StatsCellData();
+        AttributeListDataEntry _strength = _cell._listDataEntries.Cast<AttributeListDataEntry>().First(e => e._dataID == 0);
+        int _attack = _stats._statStruct._attackPower;
+        for (int i = 0; i < 2; i++) { _strength.Init_ApplyAttributePoint(); Play.Frames(10); }
+        _cell.Apply_AttributePoints();
+        Play.Frames(2);
+        Assert.Equal(3, _stats._playerAttributes[0]._attributeValue);
+        Assert.Equal(_points - 2, _stats._currentAttributePoints);
+        Assert.True(_stats._statStruct._attackPower > _attack);
+        Dump();
+    }
+
+    [Fact]
+    public void J23_EquippingWeapon_RaisesAttackPower()
+    {
+        Player _player = Enter();
+        PlayerStats _stats = _player.GetComponent<PlayerStats>();
+        PlayerEquipment _equipment = _player.GetComponent<PlayerEquipment>();
+        ItemData _sword = _player.GetComponent<PlayerInventory>()._heldItems.First(i => i._itemName == "Wood Sword" && i._isEquipped); // the race's starting weapon
+        int _attack = _stats._statStruct._attackPower;
+        _equipment.Init_UnEquipItem(_sword);
+        Play.Frames(5);
+        Assert.Equal(_attack - 1, _stats._statStruct._attackPower); // the sword's stat array is off
+        _equipment.Init_EquipItem(_sword);
+        Play.Frames(5);
+        Assert.Equal(_attack, _stats._statStruct._attackPower);
+    }
+
+    [Fact]
+    public void J23_ClassTome_InTheHub_MakesAFighter()
+    {
+        Player _player = Enter(10);
+        PlayerStats _stats = _player.GetComponent<PlayerStats>();
+        Assert.Null(_stats._class);
+        ItemData _tome = Give(_player, "Fighter Tome");
+        _player.GetComponent<PlayerInventory>().Init_UseConsumable((ScriptableConsumable)GameManager._current.LocateItem("Fighter Tome"), _tome);
+        Play.Frames(2);
+        Assert.Equal("Fighter", _stats._class._className);
+        Assert.DoesNotContain(_player.GetComponent<PlayerInventory>()._heldItems, i => i._itemName == "Fighter Tome");
+        Dump();
+    }
+
+    [Fact]
+    public void J25_OpenChest_DropsLootTaggedToTheOpener()
+    {
+        Player _player = EnterField();
+        ItemDropEntity_Chest _chest = Object.FindObjectOfType<ItemDropEntity_Chest>();
+        Play.Until(() => !_chest._isChestHidden, 100, "the chest to show");
+        _player.transform.position = _chest.transform.position + Vector3.forward;
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Frames(3);
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Play.Until(() => _chest._isChestOpen, 50, "the chest to open");
+        Play.Frames(60);
+        ItemObject[] _drops = Object.FindObjectsOfType<ItemObject>();
+        _out.WriteLine(string.Join(",", _drops.Select(d => d._local_itemData?._itemName + ":" + d._currencyDropAmount + ":" + d._local_taggedID)));
+        Assert.Contains(_drops, d => d._local_itemData != null && d._local_itemData._itemName == "Health Potion" && d._local_taggedID == _player.netIdentity);
+        Assert.Contains(_drops, d => d._currencyDropAmount > 0);
+        Dump();
+    }
+
+    [Fact]
+    public void J36_KilledByCreep_ReleaseSoul_RespawnsInTheHub()
+    {
+        Player _player = EnterField();
+        Creep _creep = ActiveCreep();
+        for (int i = 0; i < 60 && _player._currentPlayerCondition != PlayerCondition.DEAD; i++) CreepHits(_creep, _player);
+        Assert.Equal(PlayerCondition.DEAD, _player._currentPlayerCondition);
+        Dump();
+
+        DeathPromptManager _prompt = Object.FindObjectOfType<DeathPromptManager>();
+        Play.Until(() => Play.Field<UnityEngine.UI.Button>(_prompt, "_releaseSoulButton").interactable, 500, "the release button");
+        Play.Field<UnityEngine.UI.Button>(_prompt, "_releaseSoulButton").onClick.Invoke();
+        Play.Until(() => _player._playerMapInstance && _player._playerMapInstance._zoneType == ZoneType.Safe && _player._currentPlayerCondition == PlayerCondition.ACTIVE, 3000, "the respawn in the hub");
+        Assert.Equal(_player.GetComponent<PlayerStats>()._statStruct._maxHealth, _player._statusEntity._currentHealth);
+        Dump();
     }
 }
