@@ -176,6 +176,12 @@ public static partial class GameScene
             }
         }
         Set(Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>(), "objectPools", new System.Collections.Generic.List<ObjectPool> { new ObjectPool { _poolTag = "damageNumber", _spawnedPrefab = Build_FloatingText() } });
+        foreach (string _effect in new[] { "hurtCloud", "blockHit", "parryHit", "critHit", "missHit", "absorbHit", "wallHit", "deAggro", "coinPickup", "angelaTearEffect" }) // the pooled hit and spawn effects: particles with their sound
+        {
+            GameObject _prefab = Prefab("_effect_" + _effect, typeof(ParticleSystem), typeof(AudioSource));
+            StandIn.MakePrefab(_prefab);
+            Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>().objectPools.Add(new ObjectPool { _poolTag = _effect, _spawnedPrefab = _prefab });
+        }
 
         AtlyssNetworkManager _manager = Get<AtlyssNetworkManager>(_network);
         _manager._networkObjectLibrary = Build_NetworkPrefabs();

@@ -33,6 +33,8 @@ public static partial class GameScene
             Set(_base, _effect, _particles);
         }
         Wire(new[] { _creep }, typeof(NameTagElement));
+        Obj("_shadow", Obj("_shadowProjectionObject", _creep), typeof(MeshRenderer));
+        Set(_base, "_shadowProjectionObject", _creep.transform.Find("_shadowProjectionObject").gameObject);
         StandIn.MakePrefab(_creep);
         _base._creepObject = null; // the model comes from the data on spawn
         return _creep;
@@ -74,7 +76,11 @@ public static partial class GameScene
                 Set(_model.GetComponent<PlayerRaceModel>(), _container, _parts.transform);
             }
             Fill_Slots(_model);
-            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) _charge.gameObject.AddComponent<ParticleSystemRenderer>();
+            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) // each with its renderer and its spark child
+            {
+                _charge.gameObject.AddComponent<ParticleSystemRenderer>();
+                Obj("_sparks", _charge.gameObject, typeof(ParticleSystem));
+            }
             PlayerRaceModel _raceModel = _model.GetComponent<PlayerRaceModel>();
             _raceModel._faceMesh = Get<SkinnedMeshRenderer>(Obj("_faceMesh", _model, typeof(SkinnedMeshRenderer)));
             _raceModel._faceMesh.materials = new[] { new Material(), new Material() }; // eyes, mouth

@@ -126,6 +126,8 @@ public class CombatTests
         Kill(_player, _creep);
         Assert.Equal(20, _stats._currentExp); // gain curve at level 1 (12) + the slime's 8
         Assert.Equal(1, Spawner()._currentKillCount);
+        Play.Frames(30); // its loot: coins for the killer only
+        Assert.Contains(Object.FindObjectsOfType<ItemObject>(), d => d._currencyDropAmount > 0 && d._local_taggedID == _player.netIdentity);
 
         Play.Until(() => _creep._currentCreepCondition == CreepCondition.ACTIVE, 1000, "the slime to respawn");
         Assert.Equal(60, _creep._statusEntity._currentHealth);
@@ -206,6 +208,21 @@ public class CombatTests
         Assert.Contains(_drops, d => d._local_itemData != null && d._local_itemData._itemName == "Health Potion" && d._local_taggedID == _player.netIdentity);
         Assert.Contains(_drops, d => d._currencyDropAmount > 0);
         Dump();
+    }
+
+    [Fact]
+    public void J36_AngelasTear_HeldOnDeath_RevivesInPlace()
+    {
+        Player _player = EnterField();
+        Give(_player, "Angela's Tear");
+        Creep _creep = ActiveCreep();
+        for (int i = 0; i < 60 && _player._currentPlayerCondition != PlayerCondition.DEAD; i++) CreepHits(_creep, _player);
+        Assert.Equal(PlayerCondition.DEAD, _player._currentPlayerCondition);
+
+        Play.Until(() => _player._currentPlayerCondition == PlayerCondition.ACTIVE, 200, "the tear to revive the player");
+        Assert.Equal(ZoneType.Field, _player._playerMapInstance._zoneType);
+        Assert.Equal(_player.GetComponent<PlayerStats>()._statStruct._maxHealth, _player._statusEntity._currentHealth);
+        Assert.DoesNotContain(_player.GetComponent<PlayerInventory>()._heldItems, i => i._itemName == "Angela's Tear");
     }
 
     [Fact]
