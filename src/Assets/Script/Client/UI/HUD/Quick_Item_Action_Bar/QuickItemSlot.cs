@@ -25,7 +25,7 @@ public class QuickItemSlot : MonoBehaviour, IPointerDownHandler
   }
   private void Iterate_ItemHandleInfo() 
   {
-    if(_setItemName == string.Empty) 
+    if(string.IsNullOrEmpty(_setItemName))
     {
       _quantityCounter.text = string.Empty;
       _setScriptItem = null;
@@ -116,7 +116,7 @@ public class QuickItemSlot : MonoBehaviour, IPointerDownHandler
     if(Player._mainPlayer._bufferingStatus || Player._mainPlayer._inUI) 
       return;
     base.transform.localScale = Vector2.one * 0.5f;
-    if(_setItemName == string.Empty) 
+    if(string.IsNullOrEmpty(_setItemName))
     {
       ErrorPromptTextManager.current.Init_ErrorPrompt("No Item Assigned");
       return;
