@@ -289,4 +289,119 @@ public class MenuTests
         Assert.True(InputControlManager.current._invert_HorizInput);
         NoGameErrors();
     }
+
+    #region Rules the jobs rest on
+    [Fact] // J01: the main menu loads the saved host settings, cleaning a bad name and clamping the slots
+    public void MainMenu_LoadsHostSettings_CleansNameAndClampsConnections()
+    {
+        string _folder = NewFolder();
+        Directory.CreateDirectory(Path.Combine(_folder, "profileCollections"));
+        File.WriteAllText(Path.Combine(_folder, "profileCollections", "hostSettings.json"),
+            "{ \"_serverName\": \"<b>Mine</b>\", \"_serverPassword\": \"pw\", \"_serverMotd\": \"hi\", \"_maxAllowedConnections\": 40 }");
+        Boot(_folder);
+        Assert.Equal("Atlyss Server", AtlyssNetworkManager._current._serverName);
+        Assert.Equal("pw", AtlyssNetworkManager._current._serverPassword);
+        Assert.Equal(16, AtlyssNetworkManager._current.maxConnections);
+        Assert.Equal("16", Play.Field<InputField>(Menu, "_serverMaxConnectionsInput").text);
+        Assert.Equal("pw", Play.Field<InputField>(Menu, "_serverPasswordInput").text);
+    }
+
+    [Fact] // J02: creation opens on a random race with an empty name; no name or unspent points keep "Create" off
+    public void Creation_NeedsANameAndAllPointsSpent()
+    {
+        Play.Boot();
+        OpenCreation();
+        InputField _name = Play.Field<InputField>(Creation, "_characterNameInputField");
+        Button _create = Play.Field<Button>(Creation, "_createCharacterButton");
+        Assert.Equal(string.Empty, _name.text);
+        Assert.Single(Array.FindAll(Creation._raceDisplayModels, m => m.gameObject.activeSelf));
+        Creation.RandomizeCharacterName();
+        Assert.Contains(_name.text, Creation._scriptablePlayerRaces[Play.Field<int>(Creation, "_currentRaceSelected")]._raceDefaultNames);
+        for (int i = 0; i < 10; i++) Creation.Add_PointToAttribute(1);
+        _name.text = "   ";
+        StandIn.Frame();
+        Assert.False(_create.interactable);
+        Assert.False(Play.Field<Button[]>(Creation, "_addPointButtons")[0].interactable);
+        Assert.False(Play.Field<Button[]>(Creation, "_subtractPointButtons")[0].interactable); // at 1, cannot go lower
+        Assert.True(Play.Field<Button[]>(Creation, "_subtractPointButtons")[1].interactable);
+        _name.text = "Nib";
+        StandIn.Frame();
+        Assert.True(_create.interactable);
+    }
+
+    [Fact] // J02: a character file is written only while creating (or for the player in game)
+    public void SaveProfile_OutsideCreationWithoutAPlayer_WritesNothing()
+    {
+        Play.Boot();
+        Menu.Set_MenuCondition(1);
+        ProfileDataManager._current.Save_ProfileData();
+        Assert.False(File.Exists(Application.dataPath + "/profileCollections/characterProfile_0"));
+    }
+
+    [Fact] // J03: holding the right mouse button turns the preview
+    public void CharacterSelect_RightMouseTurnsThePreview()
+    {
+        Play.Boot();
+        Menu.Set_MenuCondition(1);
+        StandIn.Frame();
+        Transform _base = Play.Field<Transform>(Select, "_baseCamTransform");
+        float _before = _base.eulerAngles.y;
+        StandIn.SetAxis("Mouse X", 1f);
+        Play.Frames(3);
+        Assert.Equal(_before, _base.eulerAngles.y); // not without the button
+        StandIn.SetMouseButton(1, true);
+        Play.Frames(3);
+        Assert.NotEqual(_before, _base.eulerAngles.y);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        StandIn.SetMouseButton(1, false);
+        StandIn.Frame();
+        Assert.Equal(CursorLockMode.None, Cursor.lockState);
+    }
+
+    [Fact] // J04: cancelling the prompt clears the typed name and keeps the file
+    public void DeletePrompt_Cancel_KeepsTheCharacter()
+    {
+        Play.Boot();
+        CreateNamed("Pip");
+        Select.Init_DeleteCharacterPrompt(true);
+        Play.Field<InputField>(Select, "_characterDeleteConfirmInput").text = "Pip";
+        StandIn.Frame();
+        Assert.False(Play.Field<Button>(Select, "_enterGameButton").interactable);
+        Select.Init_DeleteCharacterPrompt(false);
+        StandIn.Frame();
+        Assert.Equal(string.Empty, Play.Field<InputField>(Select, "_characterDeleteConfirmInput").text);
+        Assert.True(Play.Field<Button>(Select, "_enterGameButton").interactable);
+        Assert.True(File.Exists(Application.dataPath + "/profileCollections/characterProfile_0"));
+    }
+
+    [Fact] // J42: a key taken from another input unbinds it; closing without saving discards edits; reset restores defaults
+    public void KeyBinding_TakenKeyUnbindsTheOther_CloseDiscards_ResetRestores()
+    {
+        Play.Boot();
+        SettingsManager _settings = SettingsManager._current;
+        Menu.Open_SettingsMenu();
+        Play.Frames(70);
+        KeyBindButton[] _buttons = Play.Field<KeyBindButton[]>(_settings, "keyBindButtons");
+        KeyBindButton _jump = Array.Find(_buttons, b => b._inputReference == "Jump"), _dash = Array.Find(_buttons, b => b._inputReference == "Dash");
+        _jump._button.onClick.Invoke();
+        Play.Frames(15);
+        StandIn.SetKey(KeyCode.E, true); // the dash key
+        StandIn.Frame();
+        StandIn.SetKey(KeyCode.E, false);
+        Assert.Equal("E", _jump._keyBind);
+        Assert.Equal("None", _dash._keyBind);
+        Assert.Equal(KeyCode.E, InputControlManager.current._jump);
+        Assert.Equal(KeyCode.None, InputControlManager.current._dash);
+
+        Play.Field<Slider>(_settings, "_masterVolumeSlider").value = 0.1f;
+        Play.Frames(15);
+        _settings.Close_SettingsMenu(); // not saved
+        Assert.NotEqual(0.1f, Play.Field<Slider>(_settings, "_masterVolumeSlider").value);
+
+        _settings.ResetAllInputs();
+        Assert.Equal("Space", _jump._keyBind);
+        Assert.Equal(KeyCode.Space, InputControlManager.current._jump);
+        Assert.Equal(KeyCode.E, InputControlManager.current._dash);
+    }
+    #endregion
 }
