@@ -121,6 +121,10 @@ public static partial class GameScene
                 Set(_root.GetComponent<ItemStorageManager>(), "_slotContainer", _bank.transform);
             }
 
+        // the quest tab's log slots (one per quest the log holds) and its reward entries
+        Set(_cells[3], "_questMenuCellSlots", new QuestMenuCellSlot[5]);
+        Set(_cells[3], "_itemRewardDataEntries", new ItemListDataEntry[4]);
+
         // list entries and widgets the managers instantiate
         Entry(Get<CharacterSelectManager>(_menu), "_characterSelectPrefab", typeof(CharacterSelectListDataEntry));
         Entry(_cells[0], "_listDataObject_prefab", typeof(Animator), typeof(AttributeListDataEntry));
@@ -133,7 +137,7 @@ public static partial class GameScene
         {
             if (_root.GetComponent<ItemStorageManager>()) Entry(_root.GetComponent<ItemStorageManager>(), "_storageEntryPrefab", typeof(ItemListDataEntry));
             if (_root.GetComponent<ShopkeepManager>()) Entry(_root.GetComponent<ShopkeepManager>(), "_listDataPrefab", typeof(ShopListDataEntry));
-            if (_root.GetComponent<QuestSelectionManager>()) Entry(_root.GetComponent<QuestSelectionManager>(), "_questSelectionPrefab", typeof(QuestListDataEntry));
+            if (_root.GetComponent<QuestSelectionManager>()) Entry(_root.GetComponent<QuestSelectionManager>(), "_questSelectionPrefab", typeof(MenuElement), typeof(QuestListDataEntry));
             if (_root.GetComponent<QuestTrackerManager>()) Entry(_root.GetComponent<QuestTrackerManager>(), "_questTrackPrefab", typeof(QuestTrackElement));
             if (_root.GetComponent<InGameUI>()) Entry(_root.GetComponent<InGameUI>(), "_conditionIconPrefab", typeof(ConditionListDataEntry));
             if (_root.GetComponent<TargetInfoDisplayManager>()) Entry(_root.GetComponent<TargetInfoDisplayManager>(), "_conditionIconPrefab", typeof(ConditionListDataEntry));
@@ -175,6 +179,14 @@ public static partial class GameScene
         // the host window's fields as the scene holds them, until a saved host profile fills them
         Play_SetText(Get<MainMenuManager>(_menu), "_serverNameInput", "Atlyss Server");
         Play_SetText(Get<MainMenuManager>(_menu), "_serverMaxConnectionsInput", "16");
+        // the camera settings sliders with their ranges and the profile's defaults, as the scene holds them, until a saved settings file fills them
+        SettingsManager _settingsManager = Get<SettingsManager>(_settings);
+        foreach ((string _field, float _max, float _value) in new[] { ("_cameraSensitivitySlider", 20f, 5f), ("_cameraSmoothingSlider", 30f, 15f), ("_cameraFieldOfViewSlider", 120f, 90f) })
+        {
+            Slider _slider = (Slider)typeof(SettingsManager).GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(_settingsManager);
+            _slider.maxValue = _max;
+            _slider.value = _value;
+        }
         // the equip tooltip's compare tab is a text
         EquipToolTip _equipTip = ToolTipManager._current._equipToolTip;
         ((GameObject)typeof(EquipToolTip).GetField("_compareEquipTextTab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(_equipTip)).AddComponent<Text>();

@@ -58,4 +58,131 @@ public class WorldTests
         Assert.False(_dialog._isDialogEnabled);
         Assert.Null(ShopkeepManager._current._scriptShopkeep);
     }
+
+    /// <summary>Talks to the merchant through the intro and picks "Any work for me?": the quest panel opens with its listing.</summary>
+    static QuestSelectionManager OpenQuestPanel(Player _player)
+    {
+        DialogManager _dialog = TalkToMerchant(_player);
+        Play.Until(() => DialogButtons(_dialog).Count == 3 || DialogText(_dialog).text.StartsWith("Welcome") && DialogText(_dialog).text.EndsWith("blades."), 2000, "the first sentence");
+        if (DialogButtons(_dialog).Count != 3) Press(InputControlManager.current._interact);
+        Play.Until(() => DialogButtons(_dialog).Count == 3, 2000, "the choices");
+        DialogButtons(_dialog)[1].onClick.Invoke(); // "Any work for me?"
+        QuestSelectionManager _quests = QuestSelectionManager._current;
+        Play.Until(() => _quests._questSelectionElement.isEnabled, 2000, "the quest panel");
+        Play.Frames(5);
+        return _quests;
+    }
+
+    static void ClickAccept(QuestSelectionManager _quests)
+    {
+        Play.Frames(30); // the panel's command buffer
+        Play.Field<Button>(_quests, "_questAcceptButton").onClick.Invoke();
+    }
+
+    [Fact]
+    public void Quest_AcceptFromMerchant_ProgressByKillsAndItems_CompleteForRewards()
+    {
+        Player _player = InHub();
+        QuestSelectionManager _quests = OpenQuestPanel(_player);
+        QuestListDataEntry _entry = Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries").Single();
+        Assert.Equal("Slime Cull", _entry._scriptableQuest._questName);
+        _entry.OnPointerDown(null);
+        ClickAccept(_quests);
+        PlayerQuesting _pQuest = _player.GetComponent<PlayerQuesting>();
+        Assert.Equal("Slime Cull", _pQuest._questProgressData.Single()._questTag);
+        Play.Until(() => QuestTrackerManager._current._questTrackElements.Count == 1, 200, "the quest on the tracker");
+        Play.Frames(2);
+        Assert.Contains("Slime Gel: (0 / 2)", QuestTrackerManager._current._questTrackElements[0]._trackElementText.text);
+
+        for (int i = 0; i < 4; i++) _pQuest.Target_Query_CreepKillProgress("Slime"); // what a slain slime sends its tagger
+        _player._pInventory.Add_Item(new ItemData { _itemName = "Slime Gel", _quantity = 2, _maxQuantity = 99, _modifierIndex = -1 });
+        Assert.Equal(new[] { 3 }, _pQuest._questProgressData[0]._creepKillProgressValues);
+        Assert.True(_pQuest._questProgressData[0]._questComplete);
+
+        int _currency = _player._pInventory._heldCurrency, _exp = _player._pStats._currentExp;
+        ClickAccept(_quests); // "Complete Quest"
+        Assert.Empty(_pQuest._questProgressData);
+        Assert.True(_pQuest._finishedQuests.ContainsKey("Slime Cull"));
+        Assert.Equal(_currency + 50, _player._pInventory._heldCurrency);
+        Assert.True(_player._pStats._currentExp > _exp || _player._pStats._currentLevel > 1);
+        Assert.DoesNotContain(_player._pInventory._heldItems, it => it._itemName == "Slime Gel");
+        Assert.Contains(_player._pInventory._heldItems, it => it._itemName == "Health Potion" && it._quantity >= 3);
+    }
+
+    [Fact]
+    public void Quest_AbandonFromQuestLog_RemovesItAndTheTracker()
+    {
+        Player _player = InHub();
+        QuestSelectionManager _quests = OpenQuestPanel(_player);
+        Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries")[0].OnPointerDown(null);
+        ClickAccept(_quests);
+        Press(KeyCode.Escape);
+        Play.Until(() => QuestTrackerManager._current._questTrackElements.Count == 1, 200, "the quest on the tracker");
+        Play.Frames(40);
+        Press(InputControlManager.current._questMenuHotkey); // the quest log
+        QuestMenuCell _log = TabMenu._current._questCell;
+        Play.Field<QuestMenuCellSlot[]>(_log, "_questMenuCellSlots")[0].OnPointerClick();
+        Play.Until(() => Play.Field<Button>(_log, "_abandonQuestButton").interactable, 200, "the abandon button");
+        Play.Field<Button>(_log, "_abandonQuestButton").onClick.Invoke();
+        Assert.Empty(_player.GetComponent<PlayerQuesting>()._questProgressData);
+        Play.Frames(40);
+        Assert.Empty(QuestTrackerManager._current._questTrackElements);
+    }
+
+    static T Named<T>(Player _player, string _name) where T : Component =>
+        Object.FindObjectsOfType<T>().First(c => c.gameObject.scene == _player.gameObject.scene && c.name.StartsWith(_name));
+
+    static bool InMap(Player _player, string _map) => _player.gameObject.scene.path == _map && _player._currentGameCondition == GameCondition.IN_GAME && !_player._bufferingStatus;
+
+    /// <summary>Walks up to the object and holds interact until the player is in the map.</summary>
+    static void TakePortal(Player _player, Component _portal, string _toMap)
+    {
+        _player.transform.position = _portal.transform.position + new Vector3(1f, 0f, 0f);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => InMap(_player, _toMap), 1500, "arrival in " + _toMap);
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Play.Frames(5);
+    }
+
+    /// <summary>What the engine's physics calls when the player's collider walks into a trigger.</summary>
+    static void WalkInto(Player _player, Component _trigger)
+    {
+        _player.transform.position = _trigger.transform.position;
+        _trigger.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<CharacterController>());
+    }
+
+    [Fact]
+    public void Waypoint_WalkingIn_AttunesAndSaves()
+    {
+        Player _player = InHub();
+        TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
+        WorldPortalWaypoint _waypoint = InScene<WorldPortalWaypoint>(_player);
+        Assert.False(_waypoint._isAttuned);
+        WalkInto(_player, _waypoint);
+        Assert.True(_waypoint._isAttuned);
+        Assert.Contains("field", _player._waypointAttunements);
+        Assert.Contains("field", ProfileDataManager._current._characterFile._waypointAttunementProfile);
+    }
+
+    [Fact]
+    public void Travel_PortalToField_BackToHub_ThenWorldPortalPicker()
+    {
+        Player _player = InHub();
+        Assert.Equal(GameScene._hubMap, _player.gameObject.scene.path);
+        TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
+        Assert.Equal(ZoneType.Field, _player._playerZoneType);
+        WalkInto(_player, InScene<WorldPortalWaypoint>(_player));
+        TakePortal(_player, Named<Portal>(_player, "_portal_hub"), GameScene._hubMap);
+
+        // the world portal: walking up opens the zone picker with the attuned zone; pick it, then interact
+        WorldPortal _worldPortal = InScene<WorldPortal>(_player);
+        _player.transform.position = _worldPortal.transform.position + new Vector3(1f, 0f, 0f);
+        Play.Until(() => ZoneSelectionManager._current._isOpen && ZoneSelectionManager._current._zoneSelectPrefabs.Count == 1, 200, "the zone picker");
+        ZoneSelectionEntry _entry = ZoneSelectionManager._current._zoneSelectPrefabs[0].GetComponent<ZoneSelectionEntry>();
+        Assert.Equal("Greenfields", _entry._zoneTitleText.text);
+        _entry.Select_Entry();
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => InMap(_player, GameScene._fieldMap), 1500, "arrival in the field");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+    }
 }
