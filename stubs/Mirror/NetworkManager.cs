@@ -34,7 +34,7 @@ namespace Mirror
 
         public virtual void Update() { }
 
-        public virtual void LateUpdate() => NetworkClient.Update();
+        public virtual void LateUpdate() { NetworkServer.Update(); NetworkClient.Update(); }
 
         public virtual void OnDestroy()
         {

@@ -25,7 +25,8 @@ namespace Mirror
     {
         public NetworkConnectionToClient(int connectionId) : base(connectionId) { }
         internal override void Deliver<T>(T message, bool invokeHandlers) => NetworkClient.Handle(this, message, invokeHandlers);
-        public override void Disconnect() => NetworkServer.OnDisconnected(this);
+        // as with Telepathy, the server sees the disconnect (OnServerDisconnect) on the transport's next update
+        public override void Disconnect() => NetworkServer.QueueDisconnect(this);
         // Extra (not Mirror API): as if this connection's client sent the message to the server.
         public void SendToServer<T>(T message) => NetworkServer.Handle(this, message);
     }
@@ -154,6 +155,22 @@ namespace Mirror
             conn.identity = null;
         }
 
+        static readonly List<NetworkConnectionToClient> _disconnecting = new List<NetworkConnectionToClient>();
+        internal static void QueueDisconnect(NetworkConnectionToClient conn)
+        {
+            conn.isReady = false;
+            if (!_disconnecting.Contains(conn)) _disconnecting.Add(conn);
+        }
+
+        // called each frame by the NetworkManager: the transport's disconnect events
+        internal static void Update()
+        {
+            if (_disconnecting.Count == 0) return;
+            var batch = _disconnecting.ToArray();
+            _disconnecting.Clear();
+            foreach (var conn in batch) OnDisconnected(conn);
+        }
+
         internal static void OnDisconnected(NetworkConnectionToClient conn)
         {
             if (!connections.Remove(conn.connectionId)) return;
@@ -203,6 +220,7 @@ namespace Mirror
             }
             spawned.Clear();
             connections.Clear();
+            _disconnecting.Clear();
             localConnection = null;
             active = false;
             dontListen = false;

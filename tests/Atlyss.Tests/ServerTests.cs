@@ -95,7 +95,7 @@ public class ServerTests
         CharacterFile _file = ProfileDataManager._current._characterFile;
         return new PlayerProfileDataMessage
         {
-            _nickName = _nickname, _version = _file._version, _password = _password, _currency = _file._currency,
+            _nickName = _nickname, _version = Application.version, _password = _password, _currency = _file._currency,
             _vanityStruct = _file._vanityStruct, _statsProfile = _file._statsProfile, _appearanceProfile = _file._appearanceProfile, _skillsProfile = _file._skillsProfile,
         };
     }
@@ -118,7 +118,7 @@ public class ServerTests
         Ping(Find("Guest"), 40);
         Wait(() => HostConsole._current._peerListEntries.Count == 2, 10, "the second peer entry");
         Assert.Same(_conn, Find("Guest").connectionToClient);
-        Assert.Contains("[connID: 1] Guest", HostConsole._current._peerListEntries[1]._dataNameText.text);
+        Assert.Contains($"[connID: {_conn.connectionId}] Guest", HostConsole._current._peerListEntries[1]._dataNameText.text);
         Wait(() => Find("Guest")._currentGameCondition == GameCondition.IN_GAME, 10, "the second player in game");
     }
 
@@ -136,4 +136,126 @@ public class ServerTests
         Assert.False(NetworkServer.connections.ContainsKey(_conn.connectionId));
         Assert.Null(Find("Guest"));
     }
+
+    #region Dedicated server and host console
+    /// <summary>Boots the dedicated server (headless: Mirror starts the server at start-up) and waits for its console.</summary>
+    static void Server()
+    {
+        Play.Boot(true);
+        Play.CreateCharacter("Guest"); // the joining clients' character file
+        Wait(() => F<bool>(AtlyssNetworkManager._current, "_allowConsoleInput"), 3, "the console");
+    }
+
+    /// <summary>A typed console line (what ProcessInput hands over); returns what the console printed.</summary>
+    static string Type(string _line)
+    {
+        TextWriter _out = Console.Out;
+        var _capture = new StringWriter();
+        Console.SetOut(_capture);
+        try { HostConsole._current.Init_ServerMessage(_line); }
+        finally { Console.SetOut(_out); }
+        return _capture.ToString();
+    }
+
+    /// <summary>A second player joins the running server (its client sends its profile and its ping).</summary>
+    static Player Join(string _nickname, string _password = "")
+    {
+        NetworkConnectionToClient _conn = NetworkServer.AddLocalConnection();
+        _conn.SendToServer(Profile(_nickname, _password));
+        Wait(() => Find(_nickname), 5, _nickname);
+        Ping(Find(_nickname), 40);
+        Wait(() => HostConsole._current._peerListEntries.Any(e => e._peerPlayer && e._peerPlayer._nickname == _nickname) && Find(_nickname)._currentGameCondition == GameCondition.IN_GAME, 15, _nickname + " in game");
+        return Find(_nickname);
+    }
+
+    [Fact]
+    public void J12_DedicatedServer_StartsHeadless_AndTakesConsoleCommands()
+    {
+        Server();
+        Assert.True(NetworkServer.active);
+        Assert.False(NetworkClient.active);
+        Assert.Contains("Type '/help' for listing of console commands.", Log);
+        Assert.Contains("'/nope' is invalid command.", Type("/nope"));
+    }
+
+    [Fact]
+    public void J13_PlainLine_IsBroadcast_AndLogged()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Hosty");
+        Player _host = Play.EnterWorld(1);
+        string _printed = Type("Welcome all");
+        Assert.Contains("Welcome all", _printed);
+        Assert.Contains("Welcome all", Log);
+        Assert.Contains(_host._cB._chatMessages, m => m.Contains("Welcome all"));
+    }
+
+    [Fact]
+    public void J16_Help_Clients_Maplist()
+    {
+        Server();
+        Assert.Contains("/clearbanlist - clears the list of bans", Type("/help"));
+        Assert.Contains("There are no connected clients.", Type("/clients"));
+        Assert.Contains("There are no loaded map instances.", Type("/maplist"));
+        int _id = Join("Guest").connectionToClient.connectionId;
+        string _clients = Type("/clients");
+        Assert.Contains("1 connected clients found.", _clients);
+        Assert.Contains($"[connID: {_id}] Guest [40ms]", _clients);
+        string _maps = Type("/maplist");
+        Assert.Contains("1 map instances found.", _maps);
+        Assert.Contains("Sanctum", _maps);
+    }
+
+    [Fact]
+    public void J14_Kick_Ban_ClearBanList()
+    {
+        Server();
+        Player _guest = Join("Guest");
+        int _id = _guest.connectionToClient.connectionId, _rogueId = Join("Rogue").connectionToClient.connectionId;
+        Assert.Contains($"Kicked connectionID {_id}.", Type("/kick " + _id));
+        Play.Frames(2);
+        Assert.False(_guest);
+        Assert.Single(HostConsole._current._peerListEntries);
+
+        Assert.Contains($"Banned connectionID {_rogueId}.", Type("/ban " + _rogueId));
+        Play.Frames(2);
+        string _settings = Application.dataPath + "/profileCollections/hostSettings.json";
+        Assert.Contains("Rogue", File.ReadAllText(_settings));
+        Assert.Contains(AtlyssNetworkManager._current._bannedClientList, b => b._characterNickname == "Rogue");
+
+        Assert.Contains("Cleared banlist.", Type("/clearbanlist"));
+        Assert.DoesNotContain("Rogue", File.ReadAllText(_settings));
+        Assert.Contains("There are no banned clients on the list.", Type("/clearbanlist"));
+    }
+
+    [Fact]
+    public void J15_Shutdown_Countdown_Cancel_AndStop()
+    {
+        Server();
+        Assert.Contains("The server will be shutting down soon (Set Timer: 30).", Type("/shutdown 30"));
+        Wait(() => Log.Contains("Server shut down in 30 seconds..."), 3, "the first warning");
+        Assert.Contains("Server shutdown cancelled.", Type("/cancelsd"));
+        Play.Frames(40);
+        Assert.True(NetworkServer.active);
+
+        Type("/shutdown 2");
+        Wait(() => !NetworkServer.active, 6, "the server to stop");
+        Assert.Contains("Server is not undergoing a shutdown.", Type("/cancelsd"));
+        Type("/starthost");
+        Assert.True(NetworkServer.active);
+    }
+
+    [Fact]
+    public void J17_SaveLog_AndClear()
+    {
+        Server();
+        Type("Audit me");
+        Assert.Contains("Audit log saved.", Type("/savelog"));
+        string[] _files = Directory.GetFiles(Application.dataPath + "/AuditLogs/", "AuditLog_*.rtf");
+        Assert.Single(_files);
+        Assert.Contains("Audit me", File.ReadAllText(_files[0]));
+        Type("/clear");
+        Assert.Equal(string.Empty, Log);
+    }
+    #endregion
 }
