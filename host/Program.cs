@@ -15,10 +15,14 @@ public static class Program
         long _frames = _framesAt >= 0 ? long.Parse(args[_framesAt + 1]) : long.MaxValue;
 
         GameScene.Boot(_server);
+        bool _served = false;
         for (long i = 0; i < _frames && !StandIn.QuitRequested; i++)
         {
             StandIn.Frame(0.02f);
             Thread.Sleep(20);
+            // the dedicated server ends with its server (/shutdown)
+            if (_server && Mirror.NetworkServer.active) _served = true;
+            else if (_server && _served) break;
         }
         return 0;
     }
