@@ -137,7 +137,7 @@ public static partial class GameScene
             if (_root.GetComponent<QuestTrackerManager>()) Entry(_root.GetComponent<QuestTrackerManager>(), "_questTrackPrefab", typeof(QuestTrackElement));
             if (_root.GetComponent<InGameUI>()) Entry(_root.GetComponent<InGameUI>(), "_conditionIconPrefab", typeof(ConditionListDataEntry));
             if (_root.GetComponent<TargetInfoDisplayManager>()) Entry(_root.GetComponent<TargetInfoDisplayManager>(), "_conditionIconPrefab", typeof(ConditionListDataEntry));
-            if (_root.GetComponent<LobbyListManager>()) Entry(_root.GetComponent<LobbyListManager>(), "_lobbyListEntryPrefab", typeof(LobbyDataEntry));
+            if (_root.GetComponent<LobbyListManager>()) Set(_root.GetComponent<LobbyListManager>(), "_lobbyListEntryPrefab", Build_LobbyDataEntry());
             if (_root.GetComponent<DialogManager>()) Entry(_root.GetComponent<DialogManager>(), "_selectionButtonPrefab", typeof(Button));
             if (_root.GetComponent<ZoneSelectionManager>()) Entry(_root.GetComponent<ZoneSelectionManager>(), "_zoneSelectPrefab", typeof(ZoneSelectionEntry));
             if (_root.GetComponent<QuickItemActionBarGUI>())
@@ -175,6 +175,9 @@ public static partial class GameScene
         // the host window's fields as the scene holds them, until a saved host profile fills them
         Play_SetText(Get<MainMenuManager>(_menu), "_serverNameInput", "Atlyss Server");
         Play_SetText(Get<MainMenuManager>(_menu), "_serverMaxConnectionsInput", "16");
+        // the Steam lobby host window's size slider: 2..16 players, whole numbers
+        Slider _lobbySize = LobbyListManager._current._lobbyMaxConnectionSlider;
+        _lobbySize.wholeNumbers = true; _lobbySize.maxValue = 16; _lobbySize.minValue = 2;
         // the equip tooltip's compare tab is a text
         EquipToolTip _equipTip = ToolTipManager._current._equipToolTip;
         ((GameObject)typeof(EquipToolTip).GetField("_compareEquipTextTab", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(_equipTip)).AddComponent<Text>();

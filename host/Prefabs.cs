@@ -50,6 +50,21 @@ public static partial class GameScene
         Set(_owner, _field, _entry);
     }
 
+    /// <summary>The Steam lobby list's entry: name and player-count texts, the tag icon with a sprite per lobby tag, the join button and its label.</summary>
+    static GameObject Build_LobbyDataEntry()
+    {
+        GameObject _entry = Prefab("_lobbyDataEntry", typeof(RectTransform), typeof(LobbyDataEntry));
+        LobbyDataEntry _data = _entry.GetComponent<LobbyDataEntry>();
+        _data._lobbyNameText = Get<UnityEngine.UI.Text>(Obj("_lobbyNameText", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)));
+        _data._lobbyPlayerCountText = Get<UnityEngine.UI.Text>(Obj("_lobbyPlayerCountText", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)));
+        _data._lobbyTagIcon = Get<UnityEngine.UI.Image>(Obj("_lobbyTagIcon", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Image)));
+        _data._lobbyTagSprites = Array.ConvertAll(Enum.GetNames(typeof(AtlyssSteamLobbyTag)), _tag => new Sprite { name = _tag });
+        _data._joinLobbyButton = Get<UnityEngine.UI.Button>(Obj("_joinLobbyButton", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)));
+        Obj("_label", _data._joinLobbyButton.gameObject, typeof(RectTransform), typeof(UnityEngine.UI.Text));
+        StandIn.MakePrefab(_entry);
+        return _entry;
+    }
+
     static GameObject Build_FloatingText()
     {
         GameObject _text = Prefab("_floatingText", typeof(FloatingValue));

@@ -258,4 +258,45 @@ public class ServerTests
         Assert.Equal(string.Empty, Log);
     }
     #endregion
+
+    #region Steam lobbies
+    /// <summary>The build runs with Steam (the network manager's inspector setting), and the host window is filled.</summary>
+    static LobbyListManager SteamHostWindow(string _name, string _password)
+    {
+        AtlyssNetworkManager._current._steamworksMode = true;
+        LobbyListManager _lobbies = LobbyListManager._current;
+        _lobbies._lobbyNameInput.text = _name;
+        _lobbies._lobbyPasswordInput.text = _password;
+        _lobbies._lobbyMotdInput.text = "Be nice";
+        _lobbies._lobbyTypeDropdown.value = (int)ELobbyType.k_ELobbyTypePublic;
+        _lobbies._lobbyMaxConnectionSlider.value = 6;
+        return _lobbies;
+    }
+
+    [Fact]
+    public void J07_HostSteamLobby_ListsTheServerName()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Hosty");
+        LobbyListManager _lobbies = SteamHostWindow("Steam Room", "");
+        _lobbies._hostLobbyButton.onClick.Invoke();
+        Assert.Equal(NetworkInitCondition.Host_Multiplayer, MainMenuManager._current._networkInitCondition);
+        MainMenuManager._current.GetComponent<CharacterSelectManager>().Select_CharacterFile();
+        Play.Until(() => Player._mainPlayer && Player._mainPlayer._currentGameCondition == GameCondition.IN_GAME, 3000, "the host in game");
+
+        CSteamID _lobby = new CSteamID(SteamLobby._current._currentLobbyID);
+        Assert.Equal("Steam Room", SteamMatchmaking.GetLobbyData(_lobby, "name"));
+        Assert.Equal(SteamUser.GetSteamID().ToString(), SteamMatchmaking.GetLobbyData(_lobby, "HostAddress"));
+        Assert.Equal(6, SteamMatchmaking.GetLobbyMemberLimit(_lobby));
+        Assert.Equal("Be nice", ServerInfoObject._current._serverMOTD);
+
+        // the lobby list (as a browsing client's refresh) finds it
+        SteamLobby._current.GetLobbiesList();
+        SteamAPI.RunCallbacks(); // the match list
+        SteamAPI.RunCallbacks(); // the lobby's data
+        LobbyDataEntry _entry = Assert.Single(_lobbies._lobbyListEntries).GetComponent<LobbyDataEntry>();
+        Assert.Equal("Steam Room", _entry._lobbyNameText.text);
+        Assert.Equal("Players: 1 / 6", _entry._lobbyPlayerCountText.text);
+    }
+    #endregion
 }
