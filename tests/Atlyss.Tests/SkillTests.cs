@@ -54,6 +54,7 @@ public class SkillTests
         StandIn.Frame();
         Assert.True(_cast._isCasting);
         Assert.Equal(PlayerAction.CASTING, _player._currentPlayerAction);
+        Assert.Equal("Strike", Play.Field<Text>(ActionBarManager._current, "_castBarTag").text); // the cast bar
         StandIn.SetKey(InputControlManager.current.actionBar_0, false);
 
         Play.Until(() => !_cast._isCasting, 60, "the cast time to pass");
@@ -130,5 +131,43 @@ public class SkillTests
         _portal.Server_InteractObject(_player.netIdentity); // what the interact key on the portal calls
         Play.Until(() => _player.gameObject.scene.path == GameScene._fieldMap && !_player._bufferingStatus, 1000, "the field again");
         Assert.Equal("respawnPoint", _player._cachedSpawnPointTag);
+    }
+
+    [Fact]
+    public void Casting_Refused_EmptySlot_RecallInTheHub_NotEnoughMana()
+    {
+        Player _player = EnterWithSkillPoints();
+        LearnStrike();
+        PlayerCasting _cast = _player._pCasting;
+
+        Press(InputControlManager.current.actionBar_1);
+        Assert.Equal("No Skill", ErrorPrompt());
+        Play.Frames(60); // the global cooldown of the refused try
+        Press(InputControlManager.current._recall);
+        Assert.Equal("Cannot Recall Here", ErrorPrompt());
+        _player._statusEntity.Change_Mana(4); // Strike costs 5
+        Play.Frames(60);
+        Press(InputControlManager.current.actionBar_0);
+        Assert.Equal("Not Enough Mana", ErrorPrompt());
+        Assert.False(_cast._isCasting);
+    }
+
+    [Fact]
+    public void SkillBook_RankUpNeedsPointsAndLevel_ClearLoadoutEmptiesTheBar()
+    {
+        Player _player = EnterWithSkillPoints(); // level 3, 3 points
+        SkillListDataEntry _entry = OpenSkillEntry("Strike");
+        _entry.Init_UpgradeSkillRank();
+        Play.Frames(10);
+        _entry.Init_UpgradeSkillRank(); // rank 2 asks for level 4
+        Play.Frames(10);
+        Assert.Equal(1, Struct(_player, "Strike")._rank);
+        Assert.Equal(2, _player._pStats._currentSkillPoints);
+
+        TabMenu._current._skillsCell.Clear_SkillLoadout(); // the Clear button
+        Play.Frames(2);
+        Assert.False(Struct(_player, "Strike")._isAppliedToLoadout);
+        Assert.All(_player._pCasting._skillLoadoutSlots, s => Assert.Null(s._scriptSkill));
+        Assert.Equal(1, Struct(_player, "Strike")._rank); // clearing the bar keeps the ranks
     }
 }
