@@ -62,6 +62,11 @@ public static partial class GameScene
     /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
     static void Register_DataPrefabs()
     {
+        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject)); // first: the races below load their skills, which name it
+        Get<SkillObject>(_strike)._destroyTime = 0.5f; // the swing's hit lasts a moment
+        Obj("_hitbox", _strike, typeof(CombatCollider));
+        StandIn.MakePrefab(_strike);
+        StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
         foreach (string _race in new[] { "_raceModel_imp", "_raceModel_poon" })
         {
             GameObject _model = Prefab(_race, typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay), typeof(RenderModify));
@@ -92,10 +97,6 @@ public static partial class GameScene
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
 
-        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject));
-        Obj("_hitbox", _strike, typeof(CombatCollider));
-        StandIn.MakePrefab(_strike);
-        StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
     }
 
     static GameObject Build_PlayerPrefab()

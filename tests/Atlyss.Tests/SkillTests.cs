@@ -70,6 +70,7 @@ public class SkillTests
         Assert.False(_cast._isCasting);
         Assert.Equal("On Cooldown", ErrorPrompt());
         Play.Until(() => _cast._skillCoolDowns[0] <= 0, 250, "the cooldown to run out");
+        Assert.False(_object); // the strike's object is gone
     }
 
     [Fact]
@@ -134,6 +135,25 @@ public class SkillTests
     }
 
     [Fact]
+    public void Casting_AttackKey_InterruptsTheCast_WithoutCostOrCooldown()
+    {
+        Player _player = EnterWithSkillPoints();
+        LearnStrike();
+        PlayerCasting _cast = _player._pCasting;
+        int _mana = _player._statusEntity._currentMana;
+        Press(InputControlManager.current.actionBar_0);
+        Assert.True(_cast._isCasting);
+
+        Press(InputControlManager.current._attack);
+        Assert.False(_cast._isCasting);
+        Assert.Equal("Interrupted", ErrorPrompt());
+        Play.Frames(40);
+        Assert.Equal(_mana, _player._statusEntity._currentMana);
+        Assert.Equal(0f, _cast._skillCoolDowns[0]);
+        Assert.Empty(Object.FindObjectsOfType<SkillObject>());
+    }
+
+    [Fact]
     public void Casting_Refused_EmptySlot_RecallInTheHub_NotEnoughMana()
     {
         Player _player = EnterWithSkillPoints();
@@ -169,5 +189,33 @@ public class SkillTests
         Assert.False(Struct(_player, "Strike")._isAppliedToLoadout);
         Assert.All(_player._pCasting._skillLoadoutSlots, s => Assert.Null(s._scriptSkill));
         Assert.Equal(1, Struct(_player, "Strike")._rank); // clearing the bar keeps the ranks
+    }
+
+    [Fact]
+    public void SkillScroll_TeachesABonusSkill_AndUnlearnRemovesIt()
+    {
+        Player _player = EnterWithSkillPoints();
+        PlayerInventory _inventory = _player._pInventory;
+        _inventory.Add_Item(new ItemData { _itemName = "Second Wind Scroll", _quantity = 1, _maxQuantity = 1, _modifierIndex = -1 });
+        ItemData _scroll = _inventory._heldItems.First(i => i._itemName == "Second Wind Scroll");
+
+        _inventory.Init_UseConsumable((ScriptableConsumable)GameManager._current.LocateItem(_scroll._itemName), _scroll); // the item's Use
+        Play.Frames(2);
+        Assert.Contains("Second Wind", _player._pCasting._bonusSkillTags);
+        Assert.Contains(_player._pCasting._skillLibrary, s => s._skillTag == "Second Wind");
+        Assert.DoesNotContain(_inventory._heldItems, i => i._itemName == "Second Wind Scroll");
+        Assert.Contains("Second Wind", ProfileDataManager._current._characterFile._skillsProfile._bonusSkillProfile); // saved
+
+        SkillListDataEntry _entry = OpenSkillEntry("Second Wind");
+        Play.Frames(2);
+        Assert.True(_entry._isBonusSkillStruct);
+        StandIn.SetMouseButton(1, true); // right-click: the prompt's Unlearn button
+        _entry.OnClick_SkillIcon();
+        StandIn.SetMouseButton(1, false);
+        Play.Frames(1);
+        Play.Field<Button>(TabMenu._current._skillsCell, "_unlearnSkillButton").onClick.Invoke();
+        Play.Frames(2);
+        Assert.DoesNotContain("Second Wind", _player._pCasting._bonusSkillTags);
+        Assert.DoesNotContain(_player._pCasting._skillLibrary, s => s._skillTag == "Second Wind");
     }
 }
