@@ -158,7 +158,7 @@ public static partial class GameScene
                 Set(_bar, "_actionSlots", _slots);
             }
         }
-        Set(Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>(), "objectPools", new System.Collections.Generic.List<ObjectPool> { new ObjectPool { _poolTag = "damageNumber", _spawnedPrefab = Build_FloatingText() } });
+        Set(Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>(), "objectPools", new System.Collections.Generic.List<ObjectPool> { new ObjectPool { _poolTag = "damageNumber", _spawnedPrefab = Build_FloatingText() }, new ObjectPool { _poolTag = "hurtCloud", _spawnedPrefab = Build_Effect("_hurtCloud") } });
 
         AtlyssNetworkManager _manager = Get<AtlyssNetworkManager>(_network);
         _manager._networkObjectLibrary = Build_NetworkPrefabs();

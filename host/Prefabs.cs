@@ -53,10 +53,19 @@ public static partial class GameScene
     static GameObject Build_FloatingText()
     {
         GameObject _text = Prefab("_floatingText", typeof(FloatingValue));
-        Obj("_text", _text, typeof(TMPro.TextMeshPro));
+        GameObject _container = Obj("_numberContainer", _text, typeof(LerpScale)); // the number's container, scaled in and out
+        Obj("_text", _container, typeof(TMPro.TextMeshPro));
+        Set(_text.GetComponent<FloatingValue>(), "_setNumberContainer", _container.transform);
         _text.GetComponent<FloatingValue>()._floatGradients = Array.ConvertAll(Enum.GetNames(typeof(FloatTextColor)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()); // one per text colour
         StandIn.MakePrefab(_text);
         return _text;
+    }
+
+    static GameObject Build_Effect(string _name)
+    {
+        GameObject _effect = Prefab(_name, typeof(ParticleSystem));
+        StandIn.MakePrefab(_effect);
+        return _effect;
     }
 
     /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
@@ -89,6 +98,10 @@ public static partial class GameScene
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
 
+        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound
+        StandIn.MakePrefab(_hitEffect);
+        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
+
         GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject));
         Obj("_hitbox", _strike, typeof(CombatCollider));
         StandIn.MakePrefab(_strike);
@@ -100,7 +113,7 @@ public static partial class GameScene
         GameObject _player = Prefab("_player", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(CharacterController),
             typeof(Player), typeof(PlayerMove), typeof(PlayerClimbing), typeof(PlayerStats), typeof(PlayerCombat), typeof(PlayerCasting),
             typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
-            typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
+            typeof(StatusEntity), typeof(StatusEntityGUI), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
         Obj("_water", _player, typeof(PlayerWater));
         Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();

@@ -208,7 +208,7 @@ namespace Mirror
             dontListen = false;
         }
 
-        internal static void ResetStatics() { Shutdown(); _handlers.Clear(); }
+        internal static void ResetStatics() { Shutdown(); _handlers.Clear(); _nextConnectionId = 1; } // a fresh process numbers its connections from 1
     }
 
     public static class NetworkClient

@@ -160,4 +160,69 @@ public class SocialTests
         Play.Until(() => _player._currentGameCondition == GameCondition.LOADING_GAME, 50, "the loading");
         Play.Until(() => _player._currentGameCondition == GameCondition.IN_GAME && _player.gameObject.scene.path == _map, 2000, "the player in " + _map);
     }
+
+    [Fact]
+    public void Hud_ShowsBarsAndCurrency_MenusOpenAndClose_HideUI_DamageNumbers()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Hero");
+        Player _player = Play.EnterWorld(0);
+        InGameUI _ui = InGameUI._current;
+        Play.Frames(100); // the HUD's player-info buffer
+        Assert.True(_ui._displayUI);
+        Assert.Equal($"{_player._statusEntity._currentHealth}", Play.Field<UnityEngine.UI.Text>(_ui, "_text_currentHealthCounter").text);
+        Assert.Equal($"{_player._pStats._statStruct._maxHealth}", Play.Field<UnityEngine.UI.Text>(_ui, "_text_maxHealthCounter").text);
+        Assert.Equal($"{_player._pStats._statStruct._maxMana}", Play.Field<UnityEngine.UI.Text>(_ui, "_text_maxManaCounter").text);
+        Assert.Equal(1f, Play.Field<UnityEngine.UI.Image>(_ui, "_barFill_health").fillAmount, 2);
+        Assert.Equal($"{_player._pStats._currentLevel}", Play.Field<UnityEngine.UI.Text>(_ui, "_text_mainPlayerLevel").text);
+        Assert.StartsWith($"{_player._pStats._currentExp} (", Play.Field<UnityEngine.UI.Text>(_ui, "_text_experienceCounter").text);
+
+        _player._pInventory.Add_Currency(12);
+        Play.Frames(60);
+        Assert.Equal("12", Play.Field<UnityEngine.UI.Text>(_ui, "_text_currencyCounter").text);
+
+        // damage: a floating number over the player, the health bar follows
+        int _health = _player._statusEntity._currentHealth;
+        _player._statusEntity.Cmd_TakeDamage(7, 0f, DamageWeight.LIGHT, _player.transform.position, Vector3.forward);
+        Assert.Equal(_health - 7, _player._statusEntity._currentHealth);
+        FloatingValue _number = Object.FindObjectsOfType<FloatingValue>().Single(f => f.gameObject.activeInHierarchy);
+        Assert.Equal(7, _number._value);
+        Play.Frames(1);
+        Assert.Equal($"{_health - 7}", Play.Field<UnityEngine.UI.Text>(_ui, "_text_currentHealthCounter").text);
+        Assert.True(Play.Field<UnityEngine.UI.Image>(_ui, "_barFill_health").fillAmount < 1f);
+        Play.Frames(30);
+        Assert.Equal("7", _number._textMesh.text);
+
+        // tab menu: its key opens and closes it; Escape closes it too
+        KeyCode _tab = InputControlManager.current._tabMenu;
+        Press(_tab);
+        Assert.True(TabMenu._current._isOpen);
+        Press(_tab);
+        Play.Frames(1);
+        Assert.False(TabMenu._current._isOpen);
+        Press(_tab);
+        Assert.True(TabMenu._current._isOpen);
+        MenuElement _escape = Play.Field<MenuElement>(_ui, "_escapeMenuElement");
+        Assert.False(_escape.isEnabled);
+        Press(KeyCode.Escape); // closes the tab menu, the cursor stays free: the escape menu shows
+        Play.Frames(1);
+        Assert.False(TabMenu._current._isOpen);
+        Assert.True(_escape.isEnabled);
+
+        // escape menu closes and opens with Escape
+        Press(KeyCode.Escape);
+        Assert.False(_escape.isEnabled);
+        Press(KeyCode.Escape);
+        Assert.True(_escape.isEnabled);
+        Press(KeyCode.Escape);
+        Assert.False(_escape.isEnabled);
+
+        // hide-UI toggle
+        Press(InputControlManager.current._hideUI);
+        Assert.False(_ui._displayUI);
+        Assert.Equal(0f, Play.Field<CanvasGroup>(_ui, "_baseCanvasGroup").alpha);
+        Press(InputControlManager.current._hideUI);
+        Assert.True(_ui._displayUI);
+        Assert.Equal(1f, Play.Field<CanvasGroup>(_ui, "_baseCanvasGroup").alpha);
+    }
 }
