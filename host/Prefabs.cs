@@ -70,7 +70,9 @@ public static partial class GameScene
     static GameObject Build_FloatingText()
     {
         GameObject _text = Prefab("_floatingText", typeof(FloatingValue));
-        Obj("_text", _text, typeof(TMPro.TextMeshPro));
+        GameObject _container = Obj("_numberContainer", _text, typeof(LerpScale)); // the number's container, scaled in and out
+        Obj("_text", _container, typeof(TMPro.TextMeshPro));
+        Set(_text.GetComponent<FloatingValue>(), "_setNumberContainer", _container.transform);
         _text.GetComponent<FloatingValue>()._floatGradients = Array.ConvertAll(Enum.GetNames(typeof(FloatTextColor)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()); // one per text colour
         StandIn.MakePrefab(_text);
         return _text;
@@ -118,6 +120,10 @@ public static partial class GameScene
 
         foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded last: the race's data names the prefabs above)
             Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
+        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound
+        StandIn.MakePrefab(_hitEffect);
+        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
+
     }
 
     static GameObject Build_PlayerPrefab()
@@ -125,7 +131,7 @@ public static partial class GameScene
         GameObject _player = Prefab("_player", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(CharacterController),
             typeof(Player), typeof(PlayerMove), typeof(PlayerClimbing), typeof(PlayerStats), typeof(PlayerCombat), typeof(PlayerCasting),
             typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
-            typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
+            typeof(StatusEntity), typeof(StatusEntityGUI), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
         Obj("_water", _player, typeof(PlayerWater));
         Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject), typeof(LerpScale));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
