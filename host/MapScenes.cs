@@ -55,7 +55,6 @@ public static partial class GameScene
     static Portal Build_Portal(string _name, Vector3 _position, string _toScene, string _caption, PortalType _type)
     {
         GameObject _obj = Obj(_name, null, typeof(NetworkIdentity), typeof(Portal));
-        _obj.transform.position = _position;
         Portal _portal = Get<Portal>(_obj);
         _portal._scenePortal = new ScenePortalData { _portalType = _type, _subScene = _toScene, _portalCaptionTitle = _caption, _normalLevelRequirement = 1, _maxNormalLevel = 10, _maxEasyLevel = 5, _hardLevelRequirement = 1, _maxHardLevel = 20 };
         _portal._openPortalIfQuestComplete = _portal._openPortalIfOnQuest = false; // no quest attunement (as OnValidate leaves it)
@@ -67,6 +66,7 @@ public static partial class GameScene
             Get<DialogTrigger>(_trigger)._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/dialog_dungeonPortal");
             Get<DialogTrigger>(_trigger)._voxAsrc = Get<AudioSource>(_trigger);
         }
+        _obj.transform.position = _position; // its parts move with it
         StandIn.Place(_obj);
         return _portal;
     }
@@ -114,7 +114,6 @@ public static partial class GameScene
     static FriendlyNPCBehavior Build_Merchant(Vector3 _position)
     {
         GameObject _npc = Obj("_npc_merchant", null, typeof(NetworkIdentity), typeof(FriendlyNPCBehavior));
-        _npc.transform.position = _position;
         FriendlyNPCBehavior _behavior = Get<FriendlyNPCBehavior>(_npc);
         Set(_behavior, "_npcName", "Merchant");
         Set(_behavior, "_hasNavigation", false);
@@ -126,6 +125,7 @@ public static partial class GameScene
         _dialog._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/dialog_merchant");
         _dialog._voxAsrc = Get<AudioSource>(_trigger);
         Set(_dialog, "_questionMarkerMesh", Obj("_questMarker", _trigger, typeof(SpriteRenderer)));
+        _npc.transform.position = _position; // its parts move with it
         StandIn.Place(_npc);
         return _behavior;
     }

@@ -185,4 +185,27 @@ public class WorldTests
         Play.Until(() => InMap(_player, GameScene._fieldMap), 1500, "arrival in the field");
         StandIn.SetKey(InputControlManager.current._interact, false);
     }
+
+    [Fact]
+    public void Dungeon_PortalDialog_HardDifficulty_SetsOnePattern()
+    {
+        Player _player = InHub();
+        Portal _portal = Named<Portal>(_player, "_portal_dungeon");
+        _player.transform.position = _portal.transform.position + new Vector3(1f, 0f, 0f);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => DialogManager._current._currentDialogUIPrompt == DialogUIPrompt.DUNGEON_PORTAL, 1000, "the dungeon portal panel");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Play.Until(() => DungeonPortalManager._current._isOpen, 100, "the difficulty buttons");
+        Assert.Equal(_portal, DungeonPortalManager._current._setPortal);
+        Play.Field<Button>(DungeonPortalManager._current, "_enterDungeonButton_hard").onClick.Invoke();
+        Assert.False(DialogManager._current._isDialogEnabled);
+        Play.Until(() => InMap(_player, GameScene._dungeonMap), 2000, "arrival in the dungeon");
+
+        PatternInstanceManager _dungeon = InScene<PatternInstanceManager>(_player);
+        Assert.Equal(ZoneDifficulty.HARD, _dungeon._setDungeonDifficulty);
+        Assert.Equal(ZoneType.Dungeon, _player._playerZoneType);
+        Play.Until(() => _dungeon._setInstancePattern != null && !_dungeon._generatingPattern, 500, "the pattern");
+        Assert.Same(_dungeon._instancePatterns[0], _dungeon._setInstancePattern);
+        Assert.True(_dungeon._instancePatterns[0]._localObjects.Single().gameObject.activeInHierarchy);
+    }
 }
