@@ -33,8 +33,10 @@ public static partial class GameScene
         if (_scene.path == _hubMap)
         {
             Build_Merchant(new Vector3(6f, 0f, 0f));
-            Build_Portal("_portal_field", new Vector3(-6f, 0f, 0f), _fieldMap, "Outer Sanctum", PortalType.NORMAL);
-            Build_Portal("_portal_dungeon", new Vector3(0f, 0f, -6f), _dungeonMap, "Crescent Grove", PortalType.DUNGEON);
+            Build_DialogObject("dialog_itemBank", new Vector3(-6f, 0f, 0f));
+            Build_DialogObject("dialog_vanityMirror", new Vector3(0f, 0f, -6f));
+            Build_Portal("_portal_field", new Vector3(-12f, 0f, 0f), _fieldMap, "Outer Sanctum", PortalType.NORMAL);
+            Build_Portal("_portal_dungeon", new Vector3(0f, 0f, -12f), _dungeonMap, "Crescent Grove", PortalType.DUNGEON);
             Build_WorldPortal(new Vector3(0f, 0f, 6f));
         }
         else if (_scene.path == _fieldMap)
@@ -155,5 +157,19 @@ public static partial class GameScene
         Set(_chestEntity, "_interactableCollider", Get<BoxCollider>(_interact));
         Set(_chestEntity, "_visualScaler", Get<LerpScale>(Obj("_chestModel", _chest, typeof(LerpScale))));
         StandIn.Place(_spawner, _chest);
+    }
+
+    /// <summary>A hub object the player talks to (the item bank, the vanity mirror): a DialogTrigger on the Interactable layer holding its dialog.</summary>
+    static DialogTrigger Build_DialogObject(string _dialogData, Vector3 _position)
+    {
+        GameObject _obj = Obj("_" + _dialogData, null, typeof(SphereCollider), typeof(AudioSource), typeof(DialogTrigger));
+        _obj.transform.position = _position;
+        _obj.layer = LayerMask.NameToLayer("Interactable");
+        Get<SphereCollider>(_obj).isTrigger = true;
+        DialogTrigger _trigger = Get<DialogTrigger>(_obj);
+        _trigger._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/" + _dialogData);
+        _trigger._voxAsrc = Get<AudioSource>(_obj);
+        StandIn.Place(_obj);
+        return _trigger;
     }
 }
