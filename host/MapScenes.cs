@@ -38,6 +38,7 @@ public static partial class GameScene
             Build_Portal("_portal_field", new Vector3(-12f, 0f, 0f), _fieldMap, "Outer Sanctum", PortalType.NORMAL);
             Build_Portal("_portal_dungeon", new Vector3(0f, 0f, -12f), _dungeonMap, "Crescent Grove", PortalType.DUNGEON);
             Build_WorldPortal(new Vector3(0f, 0f, 6f));
+            Build_LexiconTrigger(new Vector3(-6f, 0f, 6f), "The Sanctum portal stones answer only to attuned travelers.");
         }
         else if (_scene.path == _fieldMap)
         {
@@ -95,6 +96,16 @@ public static partial class GameScene
         Get<WorldPortalWaypoint>(_obj)._scriptMapData = Resources.Load<ScriptableMapData>("_PREFAB/_ENTITY/_PORTAL/_WORLDPORTAL/" + _mapData);
         StandIn.Place(_obj);
         return Get<WorldPortalWaypoint>(_obj);
+    }
+
+    /// <summary>A lore hint the player's lexicon picks up when walking by.</summary>
+    static LexiconTrigger Build_LexiconTrigger(Vector3 _position, string _info)
+    {
+        GameObject _obj = Obj("_lexiconTrigger", null, typeof(SphereCollider), typeof(LexiconTrigger));
+        _obj.transform.position = _position;
+        Set(Get<LexiconTrigger>(_obj), "_lexiconInfo", _info);
+        StandIn.Place(_obj);
+        return Get<LexiconTrigger>(_obj);
     }
 
     /// <summary>The dungeon's PatternInstanceManager beside its MapInstance: one pattern (its container, spawn point) and the boss spawner.</summary>

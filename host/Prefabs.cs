@@ -103,8 +103,10 @@ public static partial class GameScene
         GameObject _player = Prefab("_player", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(CharacterController),
             typeof(Player), typeof(PlayerMove), typeof(PlayerClimbing), typeof(PlayerStats), typeof(PlayerCombat), typeof(PlayerCasting),
             typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
-            typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
+            typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract), typeof(PlayerLexicon));
         Obj("_water", _player, typeof(PlayerWater));
+        Obj("_triggerCollider", _player, typeof(SphereCollider)).layer = LayerMask.NameToLayer("Player_TriggerCollider"); // what world triggers touch
+        Set(_player.GetComponent<PlayerLexicon>(), "_lexiconIcoObject", Obj("_lexiconIcon", _player, typeof(LerpScale)));
         Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject), typeof(LerpScale));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
         PlayerCombat _combat = _player.GetComponent<PlayerCombat>(); // each melee hitbox is the box of its damage collider

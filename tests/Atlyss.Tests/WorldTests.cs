@@ -208,4 +208,38 @@ public class WorldTests
         Assert.Same(_dungeon._instancePatterns[0], _dungeon._setInstancePattern);
         Assert.True(_dungeon._instancePatterns[0]._localObjects.Single().gameObject.activeInHierarchy);
     }
+
+    [Fact]
+    public void DayNight_ClockTurnsToNight_MapTimeAndVisualsFollow()
+    {
+        Player _player = InHub();
+        GameWorldManager _world = GameWorldManager._current;
+        _world._worldTime = WorldTime.DAY; _world._clockSetting = ClockSetting.PM; _world._timeDisplay = 7; // 7 PM
+        MapInstance _hub = _player._playerMapInstance;
+        for (int i = 0; i < 3; i++) StandIn.Frame(_world._dayNightCycleInterval); // the server clock: one hour per interval
+        Assert.Equal(8, _world._timeDisplay);
+        Assert.Equal(WorldTime.NIGHT, _world._worldTime);
+        Assert.Equal(WorldTime.NIGHT, _hub._instanceWorldTime);
+        Assert.Equal(8, _hub._instanceTime);
+        Assert.NotNull(_world._dayNightASrc.lastOneShot);
+        Assert.Same(_world._wolf, _world._dayNightASrc.lastOneShot); // the hook's night sound
+        Assert.Equal(Color.black, RenderSettings.fogColor); // the hub's night sky colour
+    }
+
+    [Fact]
+    public void Lexicon_HintPickedUp_HotkeyOpensAndCloses()
+    {
+        Player _player = InHub();
+        PlayerLexicon _lexicon = _player.GetComponent<PlayerLexicon>();
+        GameObject _window = Play.Field<GameObject>(_lexicon, "_lexiconWindowObject");
+        LexiconTrigger _hint = InScene<LexiconTrigger>(_player);
+        _player.transform.position = _hint.transform.position;
+        _hint.gameObject.SendMessage("OnTriggerEnter", _player.GetComponentsInChildren<Collider>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Player_TriggerCollider")));
+        Play.Frames(2);
+        Press(InputControlManager.current._lexiconHotkey);
+        Assert.True(_window.activeSelf);
+        Assert.Equal("The Sanctum portal stones answer only to attuned travelers.", Play.Field<Text>(_lexicon, "_lexiconTextField").text);
+        Press(InputControlManager.current._lexiconHotkey);
+        Assert.False(_window.activeSelf);
+    }
 }
