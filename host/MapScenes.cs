@@ -117,6 +117,19 @@ public static partial class GameScene
         Obj("_patternRoom", _container, typeof(PatternInstanceObject));
         _patterns._instancePatterns = new[] { new InstancePattern { _patternTag = "INSTANCE PATTERN #0", _patternContainerObject = _container,
             _setSpawnPoint = System.Array.Find(_map.GetComponentsInChildren<SpawnPoint>(true), _p => _p._spawnPointTag == "startPoint") } };
+        // the pattern's dungeon key and the locked door it opens (interact triggers wired to them, as the scene's events are)
+        GameObject _key = Obj("_dungeonKey", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(NetTrigger), typeof(DungeonKey));
+        _key.transform.position = new Vector3(4f, 0f, 0f);
+        GameObject _door = Obj("_lockedDoor", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(NetTrigger), typeof(DoorTrigger));
+        _door.transform.position = new Vector3(-4f, 0f, 0f);
+        NetTrigger _keyTrigger = Get<NetTrigger>(_key), _doorTrigger = Get<NetTrigger>(_door);
+        _keyTrigger._requireInteractionKey = _doorTrigger._requireInteractionKey = _doorTrigger._requireDungeonKey = true;
+        var _pickup = new UnityEngine.Events.UnityEvent(); _pickup.AddListener(Get<DungeonKey>(_key).Init_PickupKey);
+        var _open = new UnityEngine.Events.UnityEvent(); _open.AddListener(Get<DoorTrigger>(_door).Server_OpenDoor);
+        Set(_keyTrigger, "_OnTriggerEvent", _pickup);
+        Set(_doorTrigger, "_OnTriggerEvent", _open);
+        Set(_keyTrigger, "_oneTimeOnly", true);
+        Set(_doorTrigger, "_oneTimeOnly", true);
         CreepSpawner _boss = Get<CreepSpawner>(Obj("_bossSpawner", _map, typeof(CreepSpawner)));
         _boss._disableSpawner = true;
         _boss._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");

@@ -207,6 +207,27 @@ public class WorldTests
         Play.Until(() => _dungeon._setInstancePattern != null && !_dungeon._generatingPattern, 500, "the pattern");
         Assert.Same(_dungeon._instancePatterns[0], _dungeon._setInstancePattern);
         Assert.True(_dungeon._instancePatterns[0]._localObjects.Single().gameObject.activeInHierarchy);
+
+        // the locked door needs a key; the key is picked up by interacting; then the door opens and the key is spent
+        DoorTrigger _door = InScene<DoorTrigger>(_player);
+        Interact(_player, _door);
+        Assert.False(_door._isOpen);
+        Interact(_player, InScene<DungeonKey>(_player));
+        Assert.Equal(1, _dungeon._dungeonKeysAquired);
+        Assert.True(InScene<DungeonKey>(_player)._isPickedUp);
+        Interact(_player, _door);
+        Play.Frames(3);
+        Assert.True(_door._isOpen);
+        Assert.Equal(0, _dungeon._dungeonKeysAquired);
+    }
+
+    /// <summary>Walks up to the object and presses interact (then steps back and waits out the command buffer).</summary>
+    static void Interact(Player _player, Component _target)
+    {
+        _player.transform.position = _target.transform.position + new Vector3(0f, 0f, 1f);
+        Play.Frames(60);
+        Press(InputControlManager.current._interact);
+        Play.Frames(3);
     }
 
     [Fact]
