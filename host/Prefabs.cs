@@ -33,6 +33,8 @@ public static partial class GameScene
             Set(_base, _effect, _particles);
         }
         Wire(new[] { _creep }, typeof(NameTagElement));
+        Obj("_shadow", Obj("_shadowProjectionObject", _creep), typeof(MeshRenderer));
+        Set(_base, "_shadowProjectionObject", _creep.transform.Find("_shadowProjectionObject").gameObject);
         StandIn.MakePrefab(_creep);
         _base._creepObject = null; // the model comes from the data on spawn
         return _creep;
@@ -50,6 +52,21 @@ public static partial class GameScene
         Set(_owner, _field, _entry);
     }
 
+    /// <summary>The Steam lobby list's entry: name and player-count texts, the tag icon with a sprite per lobby tag, the join button and its label.</summary>
+    static GameObject Build_LobbyDataEntry()
+    {
+        GameObject _entry = Prefab("_lobbyDataEntry", typeof(RectTransform), typeof(LobbyDataEntry));
+        LobbyDataEntry _data = _entry.GetComponent<LobbyDataEntry>();
+        _data._lobbyNameText = Get<UnityEngine.UI.Text>(Obj("_lobbyNameText", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)));
+        _data._lobbyPlayerCountText = Get<UnityEngine.UI.Text>(Obj("_lobbyPlayerCountText", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)));
+        _data._lobbyTagIcon = Get<UnityEngine.UI.Image>(Obj("_lobbyTagIcon", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Image)));
+        _data._lobbyTagSprites = Array.ConvertAll(Enum.GetNames(typeof(AtlyssSteamLobbyTag)), _tag => new Sprite { name = _tag });
+        _data._joinLobbyButton = Get<UnityEngine.UI.Button>(Obj("_joinLobbyButton", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)));
+        Obj("_label", _data._joinLobbyButton.gameObject, typeof(RectTransform), typeof(UnityEngine.UI.Text));
+        StandIn.MakePrefab(_entry);
+        return _entry;
+    }
+
     static GameObject Build_FloatingText()
     {
         GameObject _text = Prefab("_floatingText", typeof(FloatingValue));
@@ -62,6 +79,11 @@ public static partial class GameScene
     /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
     static void Register_DataPrefabs()
     {
+        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject)); // first: the races below load their skills, which name it
+        Get<SkillObject>(_strike)._destroyTime = 0.5f; // the swing's hit lasts a moment
+        Obj("_hitbox", _strike, typeof(CombatCollider));
+        StandIn.MakePrefab(_strike);
+        StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
         foreach (string _race in new[] { "_raceModel_imp", "_raceModel_poon" })
         {
             GameObject _model = Prefab(_race, typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay), typeof(RenderModify));
@@ -74,7 +96,11 @@ public static partial class GameScene
                 Set(_model.GetComponent<PlayerRaceModel>(), _container, _parts.transform);
             }
             Fill_Slots(_model);
-            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) _charge.gameObject.AddComponent<ParticleSystemRenderer>();
+            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) // each with its renderer and its spark child
+            {
+                _charge.gameObject.AddComponent<ParticleSystemRenderer>();
+                Obj("_sparks", _charge.gameObject, typeof(ParticleSystem));
+            }
             PlayerRaceModel _raceModel = _model.GetComponent<PlayerRaceModel>();
             _raceModel._faceMesh = Get<SkinnedMeshRenderer>(Obj("_faceMesh", _model, typeof(SkinnedMeshRenderer)));
             _raceModel._faceMesh.materials = new[] { new Material(), new Material() }; // eyes, mouth
@@ -84,18 +110,14 @@ public static partial class GameScene
                 if (!_render.GetComponent<MeshFilter>()) _render.gameObject.AddComponent<MeshFilter>();
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
-        foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded once both models are there)
-            Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
         GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator), typeof(CreepBehavior_StandardCreep));
         Obj("_hurtbox", _creepModel, typeof(BoxCollider)); // what a weapon's hitbox touches
         Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
 
-        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject));
-        Obj("_hitbox", _strike, typeof(CombatCollider));
-        StandIn.MakePrefab(_strike);
-        StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
+        foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded last: the race's data names the prefabs above)
+            Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
     }
 
     static GameObject Build_PlayerPrefab()
