@@ -185,4 +185,82 @@ public class WorldTests
         Play.Until(() => InMap(_player, GameScene._fieldMap), 1500, "arrival in the field");
         StandIn.SetKey(InputControlManager.current._interact, false);
     }
+
+    [Fact]
+    public void Dungeon_PortalDialog_HardDifficulty_SetsOnePattern()
+    {
+        Player _player = InHub();
+        Portal _portal = Named<Portal>(_player, "_portal_dungeon");
+        _player.transform.position = _portal.transform.position + new Vector3(1f, 0f, 0f);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => DialogManager._current._currentDialogUIPrompt == DialogUIPrompt.DUNGEON_PORTAL, 1000, "the dungeon portal panel");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Play.Until(() => DungeonPortalManager._current._isOpen, 100, "the difficulty buttons");
+        Assert.Equal(_portal, DungeonPortalManager._current._setPortal);
+        Play.Field<Button>(DungeonPortalManager._current, "_enterDungeonButton_hard").onClick.Invoke();
+        Assert.False(DialogManager._current._isDialogEnabled);
+        Play.Until(() => InMap(_player, GameScene._dungeonMap), 2000, "arrival in the dungeon");
+
+        PatternInstanceManager _dungeon = InScene<PatternInstanceManager>(_player);
+        Assert.Equal(ZoneDifficulty.HARD, _dungeon._setDungeonDifficulty);
+        Assert.Equal(ZoneType.Dungeon, _player._playerZoneType);
+        Play.Until(() => _dungeon._setInstancePattern != null && !_dungeon._generatingPattern, 500, "the pattern");
+        Assert.Same(_dungeon._instancePatterns[0], _dungeon._setInstancePattern);
+        Assert.True(_dungeon._instancePatterns[0]._localObjects.Single().gameObject.activeInHierarchy);
+
+        // the locked door needs a key; the key is picked up by interacting; then the door opens and the key is spent
+        DoorTrigger _door = InScene<DoorTrigger>(_player);
+        Interact(_player, _door);
+        Assert.False(_door._isOpen);
+        Interact(_player, InScene<DungeonKey>(_player));
+        Assert.Equal(1, _dungeon._dungeonKeysAquired);
+        Assert.True(InScene<DungeonKey>(_player)._isPickedUp);
+        Interact(_player, _door);
+        Play.Frames(3);
+        Assert.True(_door._isOpen);
+        Assert.Equal(0, _dungeon._dungeonKeysAquired);
+    }
+
+    /// <summary>Walks up to the object and presses interact (then steps back and waits out the command buffer).</summary>
+    static void Interact(Player _player, Component _target)
+    {
+        _player.transform.position = _target.transform.position + new Vector3(0f, 0f, 1f);
+        Play.Frames(60);
+        Press(InputControlManager.current._interact);
+        Play.Frames(3);
+    }
+
+    [Fact]
+    public void DayNight_ClockTurnsToNight_MapTimeAndVisualsFollow()
+    {
+        Player _player = InHub();
+        GameWorldManager _world = GameWorldManager._current;
+        _world._worldTime = WorldTime.DAY; _world._clockSetting = ClockSetting.PM; _world._timeDisplay = 7; // 7 PM
+        MapInstance _hub = _player._playerMapInstance;
+        for (int i = 0; i < 3; i++) StandIn.Frame(_world._dayNightCycleInterval); // the server clock: one hour per interval
+        Assert.Equal(8, _world._timeDisplay);
+        Assert.Equal(WorldTime.NIGHT, _world._worldTime);
+        Assert.Equal(WorldTime.NIGHT, _hub._instanceWorldTime);
+        Assert.Equal(8, _hub._instanceTime);
+        Assert.NotNull(_world._dayNightASrc.lastOneShot);
+        Assert.Same(_world._wolf, _world._dayNightASrc.lastOneShot); // the hook's night sound
+        Assert.Equal(Color.black, RenderSettings.fogColor); // the hub's night sky colour
+    }
+
+    [Fact]
+    public void Lexicon_HintPickedUp_HotkeyOpensAndCloses()
+    {
+        Player _player = InHub();
+        PlayerLexicon _lexicon = _player.GetComponent<PlayerLexicon>();
+        GameObject _window = Play.Field<GameObject>(_lexicon, "_lexiconWindowObject");
+        LexiconTrigger _hint = InScene<LexiconTrigger>(_player);
+        _player.transform.position = _hint.transform.position;
+        _hint.gameObject.SendMessage("OnTriggerEnter", _player.GetComponentsInChildren<Collider>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Player_TriggerCollider")));
+        Play.Frames(2);
+        Press(InputControlManager.current._lexiconHotkey);
+        Assert.True(_window.activeSelf);
+        Assert.Equal("The Sanctum portal stones answer only to attuned travelers.", Play.Field<Text>(_lexicon, "_lexiconTextField").text);
+        Press(InputControlManager.current._lexiconHotkey);
+        Assert.False(_window.activeSelf);
+    }
 }
