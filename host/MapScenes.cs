@@ -38,6 +38,7 @@ public static partial class GameScene
             Build_Portal("_portal_field", new Vector3(-12f, 0f, 0f), _fieldMap, "Outer Sanctum", PortalType.NORMAL);
             Build_Portal("_portal_dungeon", new Vector3(0f, 0f, -12f), _dungeonMap, "Crescent Grove", PortalType.DUNGEON);
             Build_WorldPortal(new Vector3(0f, 0f, 6f));
+            Build_LexiconTrigger(new Vector3(-6f, 0f, 6f), "The Sanctum portal stones answer only to attuned travelers.");
         }
         else if (_scene.path == _fieldMap)
         {
@@ -57,7 +58,6 @@ public static partial class GameScene
     static Portal Build_Portal(string _name, Vector3 _position, string _toScene, string _caption, PortalType _type)
     {
         GameObject _obj = Obj(_name, null, typeof(NetworkIdentity), typeof(Portal));
-        _obj.transform.position = _position;
         Portal _portal = Get<Portal>(_obj);
         _portal._scenePortal = new ScenePortalData { _portalType = _type, _subScene = _toScene, _portalCaptionTitle = _caption, _normalLevelRequirement = 1, _maxNormalLevel = 10, _maxEasyLevel = 5, _hardLevelRequirement = 1, _maxHardLevel = 20 };
         _portal._openPortalIfQuestComplete = _portal._openPortalIfOnQuest = false; // no quest attunement (as OnValidate leaves it)
@@ -69,6 +69,7 @@ public static partial class GameScene
             Get<DialogTrigger>(_trigger)._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/dialog_dungeonPortal");
             Get<DialogTrigger>(_trigger)._voxAsrc = Get<AudioSource>(_trigger);
         }
+        _obj.transform.position = _position; // its parts move with it
         StandIn.Place(_obj);
         return _portal;
     }
@@ -97,6 +98,16 @@ public static partial class GameScene
         return Get<WorldPortalWaypoint>(_obj);
     }
 
+    /// <summary>A lore hint the player's lexicon picks up when walking by.</summary>
+    static LexiconTrigger Build_LexiconTrigger(Vector3 _position, string _info)
+    {
+        GameObject _obj = Obj("_lexiconTrigger", null, typeof(SphereCollider), typeof(LexiconTrigger));
+        _obj.transform.position = _position;
+        Set(Get<LexiconTrigger>(_obj), "_lexiconInfo", _info);
+        StandIn.Place(_obj);
+        return Get<LexiconTrigger>(_obj);
+    }
+
     /// <summary>The dungeon's PatternInstanceManager beside its MapInstance: one pattern (its container, spawn point) and the boss spawner.</summary>
     static void Build_DungeonPatterns(GameObject _map)
     {
@@ -106,6 +117,19 @@ public static partial class GameScene
         Obj("_patternRoom", _container, typeof(PatternInstanceObject));
         _patterns._instancePatterns = new[] { new InstancePattern { _patternTag = "INSTANCE PATTERN #0", _patternContainerObject = _container,
             _setSpawnPoint = System.Array.Find(_map.GetComponentsInChildren<SpawnPoint>(true), _p => _p._spawnPointTag == "startPoint") } };
+        // the pattern's dungeon key and the locked door it opens (interact triggers wired to them, as the scene's events are)
+        GameObject _key = Obj("_dungeonKey", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(NetTrigger), typeof(DungeonKey));
+        _key.transform.position = new Vector3(4f, 0f, 0f);
+        GameObject _door = Obj("_lockedDoor", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(NetTrigger), typeof(DoorTrigger));
+        _door.transform.position = new Vector3(-4f, 0f, 0f);
+        NetTrigger _keyTrigger = Get<NetTrigger>(_key), _doorTrigger = Get<NetTrigger>(_door);
+        _keyTrigger._requireInteractionKey = _doorTrigger._requireInteractionKey = _doorTrigger._requireDungeonKey = true;
+        var _pickup = new UnityEngine.Events.UnityEvent(); _pickup.AddListener(Get<DungeonKey>(_key).Init_PickupKey);
+        var _open = new UnityEngine.Events.UnityEvent(); _open.AddListener(Get<DoorTrigger>(_door).Server_OpenDoor);
+        Set(_keyTrigger, "_OnTriggerEvent", _pickup);
+        Set(_doorTrigger, "_OnTriggerEvent", _open);
+        Set(_keyTrigger, "_oneTimeOnly", true);
+        Set(_doorTrigger, "_oneTimeOnly", true);
         CreepSpawner _boss = Get<CreepSpawner>(Obj("_bossSpawner", _map, typeof(CreepSpawner)));
         _boss._disableSpawner = true;
         _boss._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");
@@ -116,7 +140,6 @@ public static partial class GameScene
     static FriendlyNPCBehavior Build_Merchant(Vector3 _position)
     {
         GameObject _npc = Obj("_npc_merchant", null, typeof(NetworkIdentity), typeof(FriendlyNPCBehavior));
-        _npc.transform.position = _position;
         FriendlyNPCBehavior _behavior = Get<FriendlyNPCBehavior>(_npc);
         Set(_behavior, "_npcName", "Merchant");
         Set(_behavior, "_hasNavigation", false);
@@ -128,6 +151,7 @@ public static partial class GameScene
         _dialog._scriptDialogData = Resources.Load<ScriptableDialogData>("_NPC/dialog_merchant");
         _dialog._voxAsrc = Get<AudioSource>(_trigger);
         Set(_dialog, "_questionMarkerMesh", Obj("_questMarker", _trigger, typeof(SpriteRenderer)));
+        _npc.transform.position = _position; // its parts move with it
         StandIn.Place(_npc);
         return _behavior;
     }
@@ -142,19 +166,19 @@ public static partial class GameScene
         CreepSpawner _creepSpawner = Get<CreepSpawner>(_spawner);
         _creepSpawner._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");
         _creepSpawner._creepCount = 2;
+        _creepSpawner._chanceToRespawn = 1f;
         Obj("_spawnPosition_0", _spawner, typeof(ChildGizmo)).transform.localPosition = new Vector3(0f, 0f, 5f);
 
-        GameObject _chest = Obj("_chest", null, typeof(NetworkIdentity), typeof(ItemDropEntity_Chest));
+        GameObject _chest = Obj("_chest", null, typeof(NetworkIdentity), typeof(BoxCollider), typeof(ItemDropEntity_Chest)); // the player's interact finds the chest by its collider
         _chest.transform.position = new Vector3(3f, 0f, 0f);
+        _chest.layer = LayerMask.NameToLayer("Interactable");
+        Get<BoxCollider>(_chest).isTrigger = true;
         ItemDropEntity_Chest _chestEntity = Get<ItemDropEntity_Chest>(_chest);
         _chestEntity._lootTableOverride = Resources.Load<ScriptableLootTable>("_LOOT/lootTable_chest");
         _chestEntity._currencyDrop = _chestEntity._lootTableOverride._currencyAmount;
         _chestEntity._isChestHidden = false;
         Set(_chestEntity, "_chestResetTimer", 30f);
-        GameObject _interact = Obj("_interactCollider", _chest, typeof(BoxCollider));
-        _interact.layer = LayerMask.NameToLayer("Interactable");
-        Get<BoxCollider>(_interact).isTrigger = true;
-        Set(_chestEntity, "_interactableCollider", Get<BoxCollider>(_interact));
+        Set(_chestEntity, "_interactableCollider", Get<BoxCollider>(_chest));
         Set(_chestEntity, "_visualScaler", Get<LerpScale>(Obj("_chestModel", _chest, typeof(LerpScale))));
         StandIn.Place(_spawner, _chest);
     }
