@@ -197,6 +197,20 @@ public class MenuTests
         NoGameErrors(InWorldMenuCode);
     }
 
+    [Fact] // J11: Ctrl+F5 leaves a hosted game at once (no save)
+    public void CtrlF5_StopsTheHost_AndReturnsToTheMenu()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Pip");
+        Play.EnterWorld(1);
+        StandIn.SetKey(KeyCode.LeftControl, true);
+        Press(KeyCode.F5);
+        StandIn.SetKey(KeyCode.LeftControl, false);
+        Play.Until(() => !Player._mainPlayer && Menu && Menu._mainMenuCondition == MainMenuCondition.MainMenu, 300, "the main menu");
+        Assert.False(Mirror.NetworkServer.active);
+        Assert.Equal("Stopped hosting Atlyss Server.", Play.Field<Text>(HostConsole._current, "_networkStatusMessage").text);
+    }
+
     [Fact] // J11: the loading screen gives up after 12.65 s without a player
     public void J11_LoadingWithoutAPlayer_TimesOutToTheMenu()
     {
