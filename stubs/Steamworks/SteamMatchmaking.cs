@@ -42,6 +42,17 @@ namespace Steamworks
             return NextCall();
         }
 
+        // Extra (not Steam API): a lobby that another Steam user hosts, as matchmaking holds it (its owner is its one member).
+        public static CSteamID AddOtherUsersLobby(CSteamID owner, ELobbyType eLobbyType, int cMaxMembers, params (string key, string value)[] data)
+        {
+            ulong id = s_nextLobby++;
+            var lobby = new Lobby { type = eLobbyType, memberLimit = cMaxMembers };
+            lobby.members.Add(owner.m_SteamID);
+            foreach (var (key, value) in data) lobby.data[key] = value ?? string.Empty;
+            s_lobbies[id] = lobby;
+            return new CSteamID(id);
+        }
+
         public static bool SetLobbyData(CSteamID steamIDLobby, string pchKey, string pchValue)
         {
             if (!s_lobbies.TryGetValue(steamIDLobby.m_SteamID, out var lobby) || !lobby.members.Contains(User)) return false;

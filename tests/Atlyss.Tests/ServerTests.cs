@@ -298,5 +298,101 @@ public class ServerTests
         Assert.Equal("Steam Room", _entry._lobbyNameText.text);
         Assert.Equal("Players: 1 / 6", _entry._lobbyPlayerCountText.text);
     }
+    [Fact]
+    public void J09_BrowseSteamLobbies_JoinOne_AndPasswordCheck()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Joiner");
+        AtlyssNetworkManager._current._steamworksMode = true;
+        CSteamID _owner = new CSteamID(76561190000000777UL);
+        (string, string)[] Data(string _name, string _password, string _version) => new[] { ("HostAddress", _owner.ToString()), ("name", _name), ("password", _password), ("AtlyssGame", "1"), ("ver", _version), ("lobbyType", "0") };
+        CSteamID _open = SteamMatchmaking.AddOtherUsersLobby(_owner, ELobbyType.k_ELobbyTypePublic, 4, Data("Open Room", "", Application.version));
+        CSteamID _locked = SteamMatchmaking.AddOtherUsersLobby(_owner, ELobbyType.k_ELobbyTypePublic, 4, Data("Locked Room", "pw", Application.version));
+        SteamMatchmaking.AddOtherUsersLobby(_owner, ELobbyType.k_ELobbyTypePublic, 4, Data("Old Room", "", "0.0.1"));
+
+        MainMenuManager._current.Set_HostMode((int)NetworkInitCondition.Join_Multiplayer);
+        MainMenuManager._current.Set_MenuCondition(1);
+        Play.Frames(1);
+        MainMenuManager._current.GetComponent<CharacterSelectManager>().Select_CharacterFile(); // opens the lobby list and searches
+        LobbyListManager _lobbies = LobbyListManager._current;
+        Play.Until(() => _lobbies._lobbyListEntries.Count == 3, 10, "the lobby list");
+        LobbyDataEntry Entry(string _name) => _lobbies._lobbyListEntries.Select(e => e.GetComponent<LobbyDataEntry>()).Single(e => e._lobbyName == _name);
+        Assert.Equal("Players: 1 / 4", Entry("Open Room")._lobbyPlayerCountText.text);
+        Assert.Equal("Password Lobby", Entry("Locked Room")._joinLobbyButton.GetComponentInChildren<Text>().text);
+        Assert.False(Entry("Old Room")._joinLobbyButton.interactable);
+        Assert.Equal("Different Version", Entry("Old Room")._joinLobbyButton.GetComponentInChildren<Text>().text);
+
+        // a password lobby asks for its password; a wrong one is refused on the spot
+        Entry("Locked Room")._joinLobbyButton.onClick.Invoke();
+        Assert.True(_lobbies._isPasswordInput);
+        _lobbies._joinLobbyPasswordInput.text = "nope";
+        F<Button>(_lobbies, "_joinPasswordLobbyButton").onClick.Invoke();
+        Assert.Equal("Wrong Password", Toast);
+        Assert.Equal(1, SteamMatchmaking.GetNumLobbyMembers(_locked));
+        F<Button>(_lobbies, "_cancelPasswordLobbyButton").onClick.Invoke();
+
+        // joining the open lobby enters it and connects to its host's address (not reachable here: the client fails and returns to the menu)
+        Entry("Open Room")._joinLobbyButton.onClick.Invoke();
+        Play.Until(() => NetworkClient.isConnecting, 100, "the connection to the lobby's host");
+        Assert.Equal(_open.m_SteamID, SteamLobby._current._currentLobbyID);
+        Assert.Equal(2, SteamMatchmaking.GetNumLobbyMembers(_open));
+        Assert.Equal(_owner.ToString(), AtlyssNetworkManager._current.networkAddress);
+        Play.Until(() => !NetworkClient.active, 100, "the failed connection");
+        Assert.Equal("Disconnected.", Toast);
+        Assert.Equal(1, SteamMatchmaking.GetNumLobbyMembers(_open)); // left the lobby again
+    }
+    #endregion
+
+    #region AFK, latency, Steam stats
+    [Fact]
+    public void J45_IdleHost_GoesAfk_AndBackOnAKey()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Sleepy");
+        Player _host = Play.EnterWorld(1);
+        Wait(() => _host._isAfk, 130, "AFK");
+        Assert.Contains(_host._cB._chatMessages, m => m.Contains("Sleepy is AFK."));
+        StandIn.SetKey(KeyCode.W, true);
+        Play.Frames(2);
+        StandIn.SetKey(KeyCode.W, false);
+        Assert.False(_host._isAfk);
+        Assert.Contains(_host._cB._chatMessages, m => m.Contains("Sleepy is no longer AFK."));
+    }
+
+    [Fact]
+    public void J45_HighLatencyClient_IsDropped()
+    {
+        Server();
+        Player _laggy = Join("Laggy");
+        int _id = _laggy.connectionToClient.connectionId;
+        Ping(_laggy, 400);
+        Wait(() => !NetworkServer.connections.ContainsKey(_id), 30, "the drop");
+        Play.Frames(2);
+        Assert.False(_laggy);
+        Assert.Empty(HostConsole._current._peerListEntries);
+    }
+
+    [Fact]
+    public void J47_SteamAchievement_AndStat_AndF5Reset()
+    {
+        Play.Boot();
+        Play.Frames(60); // the stats download
+        string _ach = "ACH_" + Guid.NewGuid().ToString("N"), _stat = "STAT_" + Guid.NewGuid().ToString("N");
+        SteamAchievementManager.current.Init_EarnAchievement(_ach);
+        SteamAchievementManager.current.AddStatValue(_stat);
+        SteamAchievementManager.current.AddStatValue(_stat);
+        SteamUserStats.GetAchievement(_ach, out bool _earned);
+        SteamUserStats.GetStat(_stat, out int _value);
+        Assert.True(_earned);
+        Assert.Equal(2, _value);
+
+        StandIn.SetKey(KeyCode.F5, true); // F5 wipes all stats and achievements
+        Play.Frames(1);
+        StandIn.SetKey(KeyCode.F5, false);
+        SteamUserStats.GetAchievement(_ach, out _earned);
+        SteamUserStats.GetStat(_stat, out _value);
+        Assert.False(_earned);
+        Assert.Equal(0, _value);
+    }
     #endregion
 }
