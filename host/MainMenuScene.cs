@@ -12,6 +12,18 @@ public static partial class GameScene
         if (_input.text == string.Empty) _input.text = _text;
     }
 
+    /// <summary>The death prompt: its window (a menu element on a panel that it shows while dead) and the release button calling Init_ReleaseSoul.</summary>
+    static GameObject Build_DeathPrompt()
+    {
+        GameObject _prompt = Obj("_deathPromptManager", null, typeof(DeathPromptManager));
+        GameObject _panel = Obj("_deathPromptPanel", _prompt, typeof(RectTransform));
+        Set(_prompt.GetComponent<DeathPromptManager>(), "_deathPromptElement", Get<MenuElement>(Obj("_deathPromptWindow", _panel, typeof(RectTransform), typeof(CanvasGroup), typeof(MenuElement))));
+        Button _release = Get<Button>(Obj("_releaseSoulButton", _prompt, typeof(RectTransform), typeof(Image), typeof(Button)));
+        _release.onClick.AddListener(_prompt.GetComponent<DeathPromptManager>().Init_ReleaseSoul);
+        Set(_prompt.GetComponent<DeathPromptManager>(), "_releaseSoulButton", _release);
+        return _prompt;
+    }
+
     static void Build_MainMenu()
     {
         // network manager, with the components the code finds beside it
@@ -25,7 +37,7 @@ public static partial class GameScene
         _camera.tag = "MainCamera";
         Get<CameraFunction>(_cameraRig)._mainCamera = Get<Camera>(_camera);
         GameObject _settings = Obj("_settingsManager", null, typeof(SettingsManager), typeof(VisualManager));
-        GameObject _tabMenu = Obj("_tabMenu", null, typeof(TabMenu));
+        GameObject _tabMenu = Obj("_tabMenu", null, typeof(Canvas), typeof(TabMenu));
         TabMenuCell[] _cells =
         {
             Get<TabMenuCell>(Obj("_statsCell", _tabMenu, typeof(RectTransform), typeof(MenuElement), typeof(StatsMenuCell))),
@@ -65,6 +77,7 @@ public static partial class GameScene
             Obj("_toolTipManager", null, typeof(CanvasGroup), typeof(ToolTipManager)),
             Obj("_targetInfoDisplayManager", null, typeof(TargetInfoDisplayManager)),
             Obj("_mouseWorldPosition", null, typeof(MouseWorldPosition)),
+            Build_DeathPrompt(),
             _menuRoot,
         };
 
@@ -163,6 +176,12 @@ public static partial class GameScene
             }
         }
         Set(Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>(), "objectPools", new System.Collections.Generic.List<ObjectPool> { new ObjectPool { _poolTag = "damageNumber", _spawnedPrefab = Build_FloatingText() } });
+        foreach (string _effect in new[] { "hurtCloud", "blockHit", "parryHit", "critHit", "missHit", "absorbHit", "wallHit", "deAggro", "coinPickup", "angelaTearEffect" }) // the pooled hit and spawn effects: particles with their sound
+        {
+            GameObject _prefab = Prefab("_effect_" + _effect, typeof(ParticleSystem), typeof(AudioSource));
+            StandIn.MakePrefab(_prefab);
+            Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>().objectPools.Add(new ObjectPool { _poolTag = _effect, _spawnedPrefab = _prefab });
+        }
 
         AtlyssNetworkManager _manager = Get<AtlyssNetworkManager>(_network);
         _manager._networkObjectLibrary = Build_NetworkPrefabs();
