@@ -71,6 +71,10 @@ public static partial class GameScene
     /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
     static void Register_DataPrefabs()
     {
+        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound (before any data that loads the element)
+        StandIn.MakePrefab(_hitEffect);
+        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
+
         foreach (string _race in new[] { "_raceModel_imp", "_raceModel_poon" })
         {
             GameObject _model = Prefab(_race, typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay), typeof(RenderModify));
@@ -100,10 +104,6 @@ public static partial class GameScene
         Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
-
-        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound
-        StandIn.MakePrefab(_hitEffect);
-        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
 
         GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject));
         Obj("_hitbox", _strike, typeof(CombatCollider));
