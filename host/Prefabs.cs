@@ -88,6 +88,10 @@ public static partial class GameScene
     /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
     static void Register_DataPrefabs()
     {
+        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound (before any data that loads the element)
+        StandIn.MakePrefab(_hitEffect);
+        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
+
         GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject)); // first: the races below load their skills, which name it
         Get<SkillObject>(_strike)._destroyTime = 0.5f; // the swing's hit lasts a moment
         Obj("_hitbox", _strike, typeof(CombatCollider));
@@ -127,10 +131,6 @@ public static partial class GameScene
 
         foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded last: the race's data names the prefabs above)
             Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
-        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound
-        StandIn.MakePrefab(_hitEffect);
-        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
-
     }
 
     static GameObject Build_PlayerPrefab()
