@@ -187,7 +187,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Dungeon_PortalDialog_HardDifficulty_SetsOnePattern()
+    public void Dungeon_PortalDialogHard_SetsPattern_KeyOpensLockedDoor()
     {
         Player _player = InHub();
         Portal _portal = Named<Portal>(_player, "_portal_dungeon");
