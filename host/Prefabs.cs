@@ -62,6 +62,10 @@ public static partial class GameScene
     /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
     static void Register_DataPrefabs()
     {
+        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject)); // first: the race data below loads its racial skills, which name this object
+        Obj("_hitbox", _strike, typeof(CombatCollider));
+        StandIn.MakePrefab(_strike);
+        StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
         foreach (string _race in new[] { "_raceModel_imp", "_raceModel_poon" })
         {
             GameObject _model = Prefab(_race, typeof(PlayerRaceModel), typeof(RaceModelEquipDisplay), typeof(RenderModify));
@@ -73,8 +77,29 @@ public static partial class GameScene
                 Obj(_container + "_0", _parts, typeof(SkinnedMeshRenderer));
                 Set(_model.GetComponent<PlayerRaceModel>(), _container, _parts.transform);
             }
+            RaceModelEquipDisplay _equip = _model.GetComponent<RaceModelEquipDisplay>(); // the weapon renders: on the back (one per ScriptableWeaponType._backWeaponIndex) and in each hand, each with its glow
+            _equip._backWeaponRenderContainer = Obj("_backWeaponRenderContainer", _model).transform;
+            _equip._backWeaponRenders = new MeshRenderer[4];
+            _equip._backWeaponGlowRenders = new MeshRenderer[4];
+            for (int i = 0; i < 4; i++)
+            {
+                _equip._backWeaponRenders[i] = Get<MeshRenderer>(Obj("_backWeapon_" + i, _equip._backWeaponRenderContainer.gameObject, typeof(MeshRenderer), typeof(MeshFilter)));
+                _equip._backWeaponGlowRenders[i] = Get<MeshRenderer>(Obj("_backWeaponGlow_" + i, _equip._backWeaponRenders[i].gameObject, typeof(MeshRenderer), typeof(MeshFilter)));
+            }
+            foreach (string _hand in new[] { "_rightHand", "_leftHand" })
+            {
+                GameObject _container = Obj(_hand + "WeaponRenderContainer", _model);
+                GameObject _render = Obj(_hand + "WeaponRender", _container, typeof(MeshRenderer), typeof(MeshFilter), typeof(MeleeWeaponTrail));
+                Set(_equip, _hand + "WeaponRenderContainer", _container.transform);
+                Set(_equip, _hand + "WeaponRender", _render.GetComponent<MeshRenderer>());
+                Set(_equip, _hand + "GlowRender", Get<MeshRenderer>(Obj(_hand + "GlowRender", _render, typeof(MeshRenderer), typeof(MeshFilter))));
+            }
             Fill_Slots(_model);
-            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) _charge.gameObject.AddComponent<ParticleSystemRenderer>();
+            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) // each charge effect with its inner emitter (its first child)
+            {
+                _charge.gameObject.AddComponent<ParticleSystemRenderer>();
+                Obj("_innerCharge", _charge.gameObject, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+            }
             PlayerRaceModel _raceModel = _model.GetComponent<PlayerRaceModel>();
             _raceModel._faceMesh = Get<SkinnedMeshRenderer>(Obj("_faceMesh", _model, typeof(SkinnedMeshRenderer)));
             _raceModel._faceMesh.materials = new[] { new Material(), new Material() }; // eyes, mouth
@@ -91,11 +116,6 @@ public static partial class GameScene
         Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
-
-        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject));
-        Obj("_hitbox", _strike, typeof(CombatCollider));
-        StandIn.MakePrefab(_strike);
-        StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
     }
 
     static GameObject Build_PlayerPrefab()
@@ -113,6 +133,7 @@ public static partial class GameScene
         _combat._meleeJumpLandHitBox = _combat._meleeJumpLandDamageCollider.GetComponent<BoxCollider>();
         _combat._meleeChargeHitBox = _combat._meleeChargeCollider.GetComponent<BoxCollider>();
         _combat._unarmedScriptableWeaponType = Resources.Load<ScriptableWeaponType>("_ITEM/_WEAPON/weaponType_unarmed");
+        _combat._currentScriptableWeaponType = _combat._unarmedScriptableWeaponType; // what the race model reads before the first combat update
         Fill_Slots(_player);
         _player.GetComponent<PlayerMove>()._playerController = _player.GetComponent<CharacterController>(); // the prefab's own controller
         PlayerSound _sound = _player.GetComponent<PlayerSound>(); // blank clips: footsteps and landings per ground material, the general sounds by index
