@@ -26,8 +26,9 @@ public static partial class GameScene
 
     static void Build_MainMenu()
     {
-        // network manager, with the components the code finds beside it
-        GameObject _network = Obj("_networkManager", null, typeof(AtlyssNetworkManager), typeof(MapInstancingManager), typeof(ProfileDataSender), typeof(TelepathyTransport));
+        // network manager, with the components the code finds beside it; it and Steam live on through a return to the menu (their scene is loaded once)
+        bool _firstLoad = !AtlyssNetworkManager._current;
+        GameObject _network = !_firstLoad ? null : Obj("_networkManager", null, typeof(AtlyssNetworkManager), typeof(MapInstancingManager), typeof(ProfileDataSender), typeof(TelepathyTransport));
         GameObject _console = Obj("_hostConsole", null, typeof(HostConsole), typeof(ConsoleCommandManager));
         GameObject _game = Obj("_gameManager", null, typeof(GameManager), typeof(StatLogics));
         GameObject _menuRoot = Obj("_mainMenuRoot", null);
@@ -55,7 +56,7 @@ public static partial class GameScene
             _settings, _cameraRig,
             Obj("_poolManager", null, typeof(PoolManager)),
             Obj("_profileDataManager", null, typeof(ProfileDataManager)),
-            Obj("_steamManager", null, typeof(SteamManager), typeof(SteamLobby), typeof(SteamAchievementManager)),
+            _firstLoad ? Obj("_steamManager", null, typeof(SteamManager), typeof(SteamLobby), typeof(SteamAchievementManager)) : null,
             Obj("_lobbyListManager", null, typeof(LobbyListManager)),
             Obj("_loadSceneManager", null, typeof(Animator), typeof(LoadSceneManager)),
             Obj("_inGameUI", null, typeof(InGameUI)),
@@ -80,6 +81,7 @@ public static partial class GameScene
             Build_DeathPrompt(),
             _menuRoot,
         };
+        _roots = Array.FindAll(_roots, _root => _root);
 
         // the race display models of character creation and select
         CharacterCreationManager _creation = Get<CharacterCreationManager>(_menu);
@@ -183,10 +185,13 @@ public static partial class GameScene
             Array.Find(_roots, r => r.GetComponent<PoolManager>()).GetComponent<PoolManager>().objectPools.Add(new ObjectPool { _poolTag = _effect, _spawnedPrefab = _prefab });
         }
 
-        AtlyssNetworkManager _manager = Get<AtlyssNetworkManager>(_network);
-        _manager._networkObjectLibrary = Build_NetworkPrefabs();
-        _manager.playerPrefab = Build_PlayerPrefab();
-        Get<MapInstancingManager>(_network)._hubMap = _hubMap;
+        if (_firstLoad)
+        {
+            AtlyssNetworkManager _manager = Get<AtlyssNetworkManager>(_network);
+            _manager._networkObjectLibrary = Build_NetworkPrefabs();
+            _manager.playerPrefab = Build_PlayerPrefab();
+            Get<MapInstancingManager>(_network)._hubMap = _hubMap;
+        }
         StandIn.Fill(Get<StatLogics>(_game), "_GAME/StatLogics");
         Get<GameManager>(_game)._statLogics = Get<StatLogics>(_game);
         Wire(_roots, typeof(MenuElement), typeof(TooltipElement), typeof(SkillToolTip), typeof(ItemToolTip), typeof(EquipToolTip));

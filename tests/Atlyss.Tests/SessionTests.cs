@@ -25,3 +25,20 @@ public class SessionTests
         Assert.True(AtlyssNetworkManager._current._soloMode);
     }
 }
+
+public class SessionAgainTests
+{
+    [Fact]
+    public void AfterLeavingTheGame_TheSameSessionCanEnterAgain()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Tester");
+        Play.EnterWorld(0);
+        InGameUI._current.Disconnect_Game();
+        Play.Until(() => !Mirror.NetworkClient.active && !Player._mainPlayer && MainMenuManager._current && MainMenuManager._current._mainMenuCondition == MainMenuCondition.MainMenu, 3000, "the main menu");
+        Play.Frames(5); // the reloaded menu reads the saved characters
+        Player _player = Play.EnterWorld(0);
+        Assert.Equal("Tester", _player._nickname);
+        Assert.True(AtlyssNetworkManager._current);
+    }
+}
