@@ -33,6 +33,8 @@ public static partial class GameScene
             Set(_base, _effect, _particles);
         }
         Wire(new[] { _creep }, typeof(NameTagElement));
+        Obj("_shadow", Obj("_shadowProjectionObject", _creep), typeof(MeshRenderer));
+        Set(_base, "_shadowProjectionObject", _creep.transform.Find("_shadowProjectionObject").gameObject);
         StandIn.MakePrefab(_creep);
         _base._creepObject = null; // the model comes from the data on spawn
         return _creep;
@@ -50,10 +52,27 @@ public static partial class GameScene
         Set(_owner, _field, _entry);
     }
 
+    /// <summary>The Steam lobby list's entry: name and player-count texts, the tag icon with a sprite per lobby tag, the join button and its label.</summary>
+    static GameObject Build_LobbyDataEntry()
+    {
+        GameObject _entry = Prefab("_lobbyDataEntry", typeof(RectTransform), typeof(LobbyDataEntry));
+        LobbyDataEntry _data = _entry.GetComponent<LobbyDataEntry>();
+        _data._lobbyNameText = Get<UnityEngine.UI.Text>(Obj("_lobbyNameText", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)));
+        _data._lobbyPlayerCountText = Get<UnityEngine.UI.Text>(Obj("_lobbyPlayerCountText", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Text)));
+        _data._lobbyTagIcon = Get<UnityEngine.UI.Image>(Obj("_lobbyTagIcon", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Image)));
+        _data._lobbyTagSprites = Array.ConvertAll(Enum.GetNames(typeof(AtlyssSteamLobbyTag)), _tag => new Sprite { name = _tag });
+        _data._joinLobbyButton = Get<UnityEngine.UI.Button>(Obj("_joinLobbyButton", _entry, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Button)));
+        Obj("_label", _data._joinLobbyButton.gameObject, typeof(RectTransform), typeof(UnityEngine.UI.Text));
+        StandIn.MakePrefab(_entry);
+        return _entry;
+    }
+
     static GameObject Build_FloatingText()
     {
         GameObject _text = Prefab("_floatingText", typeof(FloatingValue));
-        Obj("_text", _text, typeof(TMPro.TextMeshPro));
+        GameObject _container = Obj("_numberContainer", _text, typeof(LerpScale)); // the number's container, scaled in and out
+        Obj("_text", _container, typeof(TMPro.TextMeshPro));
+        Set(_text.GetComponent<FloatingValue>(), "_setNumberContainer", _container.transform);
         _text.GetComponent<FloatingValue>()._floatGradients = Array.ConvertAll(Enum.GetNames(typeof(FloatTextColor)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()); // one per text colour
         StandIn.MakePrefab(_text);
         return _text;
@@ -62,7 +81,8 @@ public static partial class GameScene
     /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
     static void Register_DataPrefabs()
     {
-        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject)); // first: the race data below loads its racial skills, which name this object
+        GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject)); // first: the races below load their skills, which name it
+        Get<SkillObject>(_strike)._destroyTime = 0.5f; // the swing's hit lasts a moment
         Obj("_hitbox", _strike, typeof(CombatCollider));
         StandIn.MakePrefab(_strike);
         StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
@@ -95,10 +115,10 @@ public static partial class GameScene
                 Set(_equip, _hand + "GlowRender", Get<MeshRenderer>(Obj(_hand + "GlowRender", _render, typeof(MeshRenderer), typeof(MeshFilter))));
             }
             Fill_Slots(_model);
-            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) // each charge effect with its inner emitter (its first child)
+            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) // each with its renderer and its spark child
             {
                 _charge.gameObject.AddComponent<ParticleSystemRenderer>();
-                Obj("_innerCharge", _charge.gameObject, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
+                Obj("_sparks", _charge.gameObject, typeof(ParticleSystem));
             }
             PlayerRaceModel _raceModel = _model.GetComponent<PlayerRaceModel>();
             _raceModel._faceMesh = Get<SkinnedMeshRenderer>(Obj("_faceMesh", _model, typeof(SkinnedMeshRenderer)));
@@ -109,13 +129,18 @@ public static partial class GameScene
                 if (!_render.GetComponent<MeshFilter>()) _render.gameObject.AddComponent<MeshFilter>();
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
-        foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded once both models are there)
-            Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
         GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator), typeof(CreepBehavior_StandardCreep));
         Obj("_hurtbox", _creepModel, typeof(BoxCollider)); // what a weapon's hitbox touches
         Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
+
+        foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded last: the race's data names the prefabs above)
+            Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
+        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound
+        StandIn.MakePrefab(_hitEffect);
+        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
+
     }
 
     static GameObject Build_PlayerPrefab()
@@ -123,8 +148,10 @@ public static partial class GameScene
         GameObject _player = Prefab("_player", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(CharacterController),
             typeof(Player), typeof(PlayerMove), typeof(PlayerClimbing), typeof(PlayerStats), typeof(PlayerCombat), typeof(PlayerCasting),
             typeof(PlayerInventory), typeof(PlayerEquipment), typeof(PlayerPvp), typeof(PlayerVisual), typeof(PlayerSound), typeof(PlayerTargeting),
-            typeof(StatusEntity), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract));
+            typeof(StatusEntity), typeof(StatusEntityGUI), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract), typeof(PlayerLexicon));
         Obj("_water", _player, typeof(PlayerWater));
+        Obj("_triggerCollider", _player, typeof(SphereCollider)).layer = LayerMask.NameToLayer("Player_TriggerCollider"); // what world triggers touch
+        Set(_player.GetComponent<PlayerLexicon>(), "_lexiconIcoObject", Obj("_lexiconIcon", _player, typeof(LerpScale)));
         Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject), typeof(LerpScale));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
         PlayerCombat _combat = _player.GetComponent<PlayerCombat>(); // each melee hitbox is the box of its damage collider
