@@ -9,6 +9,13 @@ public static partial class GameScene
     {
         GameObject _netItem = Prefab("_netItemObject", typeof(NetworkIdentity), typeof(NetworkTransformUnreliable), typeof(ItemObject), typeof(Net_ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
         GameObject _localItem = Prefab("_localItemObject", typeof(ItemObject), typeof(ItemObjectVisual), typeof(MeshFilter), typeof(MeshRenderer));
+        foreach (GameObject _item in new[] { _netItem, _localItem }) // picked up through its own trigger on the Interactable layer
+        {
+            _item.layer = LayerMask.NameToLayer("Interactable");
+            SphereCollider _trigger = _item.AddComponent<SphereCollider>();
+            _trigger.isTrigger = true;
+            _item.GetComponent<ItemObject>()._interactableCollider = _trigger;
+        }
         GameObject _creep = Build_CreepPrefab();
         GameObject _party = Prefab("_partyObject", typeof(NetworkIdentity), typeof(PartyObjectBehavior));
         GameObject _info = Prefab("_serverInfoObject", typeof(NetworkIdentity), typeof(ServerInfoObject));
@@ -81,6 +88,10 @@ public static partial class GameScene
     /// <summary>The prefabs that the data names (race models, creep models, skill objects), registered as resources.</summary>
     static void Register_DataPrefabs()
     {
+        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound (before any data that loads the element)
+        StandIn.MakePrefab(_hitEffect);
+        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
+
         GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject)); // first: the races below load their skills, which name it
         Get<SkillObject>(_strike)._destroyTime = 0.5f; // the swing's hit lasts a moment
         Obj("_hitbox", _strike, typeof(CombatCollider));
@@ -115,10 +126,10 @@ public static partial class GameScene
                 Set(_equip, _hand + "GlowRender", Get<MeshRenderer>(Obj(_hand + "GlowRender", _render, typeof(MeshRenderer), typeof(MeshFilter))));
             }
             Fill_Slots(_model);
-            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) // each with its renderer and its spark child
+            foreach (ParticleSystem _charge in _model.GetComponentInChildren<PlayerModelAnimManager>(true)._weaponChargeEffects) // each charge effect with its inner emitter (its first child)
             {
                 _charge.gameObject.AddComponent<ParticleSystemRenderer>();
-                Obj("_sparks", _charge.gameObject, typeof(ParticleSystem));
+                Obj("_innerCharge", _charge.gameObject, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
             }
             PlayerRaceModel _raceModel = _model.GetComponent<PlayerRaceModel>();
             _raceModel._faceMesh = Get<SkinnedMeshRenderer>(Obj("_faceMesh", _model, typeof(SkinnedMeshRenderer)));
@@ -137,10 +148,6 @@ public static partial class GameScene
 
         foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded last: the race's data names the prefabs above)
             Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);
-        GameObject _hitEffect = Prefab("_hitEffect_normal", typeof(ParticleSystem), typeof(AudioSource)); // a combat element's hit effect, with its sound
-        StandIn.MakePrefab(_hitEffect);
-        StandIn.RegisterResource("_PREFAB/_hitEffect_normal", _hitEffect);
-
     }
 
     static GameObject Build_PlayerPrefab()

@@ -225,4 +225,20 @@ public class SocialTests
         Assert.True(_ui._displayUI);
         Assert.Equal(1f, Play.Field<CanvasGroup>(_ui, "_baseCanvasGroup").alpha);
     }
+
+    [Fact]
+    public void Chat_StripsTags_CutsLongLines_PartyChannelNeedsAParty()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Hero");
+        ChatBehaviour _chat = Play.EnterWorld(0)._cB;
+        _chat.Send_ChatMessage("<b>bold</b> " + new string('x', 200));
+        string _line = _chat._chatMessages.Last();
+        Assert.StartsWith("Hero: bbold/b xxx", _line);
+        Assert.Equal("Hero: ".Length + 125, _line.Length);
+
+        _chat._setChatChannel = ChatBehaviour.ChatChannel.PARTY;
+        _chat.Send_ChatMessage("anyone?");
+        Assert.Equal("You are not in a party.", _chat._chatMessages.Last());
+    }
 }
