@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 public static partial class GameScene
 {
-    static void Play_SetText(Component _owner, string _field, string _text)
+    static void Set_DefaultText(Component _owner, string _field, string _text)
     {
         InputField _input = (InputField)_owner.GetType().GetField(_field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(_owner);
         if (_input.text == string.Empty) _input.text = _text;
@@ -201,8 +201,8 @@ public static partial class GameScene
                 Set(_root.GetComponent<InGameUI>(), "_zoneTypeGradients", Array.ConvertAll(Enum.GetNames(typeof(ZoneType)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()));
         StandIn.Place(_roots);
         // the host window's fields as the scene holds them, until a saved host profile fills them
-        Play_SetText(Get<MainMenuManager>(_menu), "_serverNameInput", "Atlyss Server");
-        Play_SetText(Get<MainMenuManager>(_menu), "_serverMaxConnectionsInput", "16");
+        Set_DefaultText(Get<MainMenuManager>(_menu), "_serverNameInput", "Atlyss Server");
+        Set_DefaultText(Get<MainMenuManager>(_menu), "_serverMaxConnectionsInput", "16");
         // the Steam lobby host window's size slider: 2..16 players, whole numbers
         Slider _lobbySize = LobbyListManager._current._lobbyMaxConnectionSlider;
         _lobbySize.wholeNumbers = true; _lobbySize.maxValue = 16; _lobbySize.minValue = 2;
