@@ -72,6 +72,41 @@ public class ItemTests
     }
 
     [Fact]
+    public void Equipment_Unequip_Transmog_HideHelm()
+    {
+        Player _player = InGame();
+        PlayerInventory _inventory = _player._pInventory;
+        PlayerEquipment _equipment = _player._pEquipment;
+        _inventory.Add_Item(new ItemData { _itemName = "Leather Cap", _quantity = 1, _maxQuantity = 1, _modifierIndex = -1 });
+        Play.Frames(2);
+        Press(InputControlManager.current._itemMenuHotkey);
+        ItemMenuCell _cell = TabMenu._current._itemCell;
+        ItemData _cap = _inventory._heldItems.First(i => i._itemName == "Leather Cap");
+
+        // equip, then the same prompt button reads "Unequip" and takes it off
+        Click(Entry("Leather Cap"), PointerEventData.InputButton.Right);
+        Play.Field<UnityEngine.UI.Button>(_cell, "_equipItemButton").onClick.Invoke();
+        Play.Frames(3);
+        Assert.Equal("Leather Cap", _equipment._equipSyncStruct._helmTag);
+        Click(Entry("Leather Cap"), PointerEventData.InputButton.Right);
+        Play.Field<UnityEngine.UI.Button>(_cell, "_equipItemButton").onClick.Invoke();
+        Play.Frames(3);
+        Assert.False(_cap._isEquipped);
+        Assert.True(string.IsNullOrEmpty(_equipment._equipSyncStruct._helmTag));
+
+        // vanity tab: the prompt offers Transmog (not Equip) for the unequipped cap
+        Play.Field<UnityEngine.UI.Button>(_cell, "_vanityEquipTabButton").onClick.Invoke();
+        Click(Entry("Leather Cap"), PointerEventData.InputButton.Right);
+        Assert.True(Play.Field<UnityEngine.UI.Button>(_cell, "_transmogItemButton").gameObject.activeSelf);
+        Assert.False(Play.Field<UnityEngine.UI.Button>(_cell, "_equipItemButton").gameObject.activeSelf);
+
+        // hide the helm (the game's command; no UI in the sources calls it)
+        _player._pVisual.Cmd_HideArmorRender(0, true);
+        Play.Frames(2);
+        Assert.True(_player._pVisual._playerAppearanceStruct._hideHelm);
+    }
+
+    [Fact]
     public void Consumable_UsedFromTabPrompt_AndFromQuickSlotKey()
     {
         Player _player = InGame();
