@@ -111,6 +111,7 @@ public static partial class GameScene
 
         // the inventory tab's 48 item slots, its equip cells and race model displays; the bank's 48 slots
         ItemMenuCell _itemCell = (ItemMenuCell)_cells[2];
+        _itemCell._vanityInitEffect = Obj("_vanityInitEffect", _itemCell.gameObject, typeof(ParticleSystem)); // the transmog's burst
         _itemCell._itemSlots = new ItemSlotUI[48];
         for (int i = 0; i < 48; i++) _itemCell._itemSlots[i] = Get<ItemSlotUI>(Obj("_itemSlot_" + i, _itemCell.gameObject, typeof(RectTransform), typeof(ItemSlotUI)));
         string[] _equipTags = { "Helm", "Chest", "Leggings", "Cape", "Ring", "Weapon", "Alt Weapon", "Shield" };

@@ -78,6 +78,7 @@ public class ItemTests
         PlayerInventory _inventory = _player._pInventory;
         PlayerEquipment _equipment = _player._pEquipment;
         _inventory.Add_Item(new ItemData { _itemName = "Leather Cap", _quantity = 1, _maxQuantity = 1, _modifierIndex = -1 });
+        _inventory.Add_Item(new ItemData { _itemName = "Illusion Stone", _quantity = 1, _maxQuantity = 99, _modifierIndex = -1 }); // a transmog's price
         Play.Frames(2);
         Press(InputControlManager.current._itemMenuHotkey);
         ItemMenuCell _cell = TabMenu._current._itemCell;
@@ -99,6 +100,10 @@ public class ItemTests
         Click(Entry("Leather Cap"), PointerEventData.InputButton.Right);
         Assert.True(Play.Field<UnityEngine.UI.Button>(_cell, "_transmogItemButton").gameObject.activeSelf);
         Assert.False(Play.Field<UnityEngine.UI.Button>(_cell, "_equipItemButton").gameObject.activeSelf);
+        Play.Field<UnityEngine.UI.Button>(_cell, "_transmogItemButton").onClick.Invoke();
+        Play.Frames(3);
+        Assert.Equal("Leather Cap", _equipment._vanitySyncStruct._helmTag);
+        Assert.DoesNotContain(_inventory._heldItems, i => i._itemName == "Illusion Stone");
 
         // hide the helm (the game's command; no UI in the sources calls it)
         _player._pVisual.Cmd_HideArmorRender(0, true);
