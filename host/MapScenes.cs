@@ -130,10 +130,36 @@ public static partial class GameScene
         Set(_doorTrigger, "_OnTriggerEvent", _open);
         Set(_keyTrigger, "_oneTimeOnly", true);
         Set(_doorTrigger, "_oneTimeOnly", true);
+        Build_Puzzles(_container);
         CreepSpawner _boss = Get<CreepSpawner>(Obj("_bossSpawner", _map, typeof(CreepSpawner)));
         _boss._disableSpawner = true;
         _boss._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");
         _patterns._bossSpawner = _patterns._normalBossSpawner = _patterns._hardBossSpawner = _boss;
+    }
+
+    /// <summary>The pattern's puzzle pieces: a floor switch whose NetTrigger opens (and on release closes) a door, and a breakable pot.</summary>
+    static void Build_Puzzles(GameObject _container)
+    {
+        GameObject _door = Obj("_switchDoor", _container, typeof(NetworkIdentity), typeof(NetTrigger), typeof(DoorTrigger));
+        _door.transform.position = new Vector3(0f, 0f, -8f);
+        var _open = new UnityEngine.Events.UnityEvent(); _open.AddListener(Get<DoorTrigger>(_door).Server_OpenDoor);
+        var _close = new UnityEngine.Events.UnityEvent(); _close.AddListener(Get<DoorTrigger>(_door).Server_CloseDoor);
+        Set(Get<NetTrigger>(_door), "_OnTriggerEvent", _open);
+        Set(Get<NetTrigger>(_door), "_OffTriggerEvent", _close);
+        GameObject _switch = Obj("_floorSwitch", _container, typeof(NetworkIdentity), typeof(BoxCollider), typeof(Animator), typeof(ParticleSystem), typeof(FloorSwitch));
+        _switch.transform.position = new Vector3(0f, 0f, 8f);
+        Get<BoxCollider>(_switch).isTrigger = true;
+        FloorSwitch _floorSwitch = Get<FloorSwitch>(_switch);
+        Set(_floorSwitch, "_netTrigger", Get<NetTrigger>(_door));
+        Set(_floorSwitch, "_floorSwitchAnim", Get<Animator>(_switch));
+        Set(_floorSwitch, "_switchParticle", Get<ParticleSystem>(_switch));
+        Set(_floorSwitch, "_aSrc_pressed", Get<AudioSource>(Obj("_aSrc_pressed", _switch, typeof(AudioSource))));
+        Set(_floorSwitch, "_aSrc_unpressed", Get<AudioSource>(Obj("_aSrc_unpressed", _switch, typeof(AudioSource))));
+        GameObject _pot = Obj("_breakablePot", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(AudioSource), typeof(BreakableObject));
+        _pot.transform.position = new Vector3(8f, 0f, 8f);
+        Set(Get<BreakableObject>(_pot), "_breakableCollider", Get<SphereCollider>(_pot));
+        Set(Get<BreakableObject>(_pot), "_objectVisualObject", Obj("_potMesh", _pot));
+        Set(Get<BreakableObject>(_pot), "_breakEffect", Get<ParticleSystem>(Obj("_breakEffect", _pot, typeof(ParticleSystem))));
     }
 
     /// <summary>The hub's one merchant NPC: a FriendlyNPCBehavior with its DialogTrigger (on the Interactable layer) holding the merchant dialog.</summary>

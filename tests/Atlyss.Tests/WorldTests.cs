@@ -190,6 +190,24 @@ public class WorldTests
     public void Dungeon_PortalDialogHard_SetsPattern_KeyOpensLockedDoor()
     {
         Player _player = InHub();
+        PatternInstanceManager _dungeon = EnterDungeonHard(_player);
+
+        // the locked door needs a key; the key is picked up by interacting; then the door opens and the key is spent
+        DoorTrigger _door = Named<DoorTrigger>(_player, "_lockedDoor");
+        Interact(_player, _door);
+        Assert.False(_door._isOpen);
+        Interact(_player, InScene<DungeonKey>(_player));
+        Assert.Equal(1, _dungeon._dungeonKeysAquired);
+        Assert.True(InScene<DungeonKey>(_player)._isPickedUp);
+        Interact(_player, _door);
+        Play.Frames(3);
+        Assert.True(_door._isOpen);
+        Assert.Equal(0, _dungeon._dungeonKeysAquired);
+    }
+
+    /// <summary>Takes the hub's dungeon portal on HARD and waits for the pattern.</summary>
+    static PatternInstanceManager EnterDungeonHard(Player _player)
+    {
         Portal _portal = Named<Portal>(_player, "_portal_dungeon");
         _player.transform.position = _portal.transform.position + new Vector3(1f, 0f, 0f);
         StandIn.SetKey(InputControlManager.current._interact, true);
@@ -207,18 +225,38 @@ public class WorldTests
         Play.Until(() => _dungeon._setInstancePattern != null && !_dungeon._generatingPattern, 500, "the pattern");
         Assert.Same(_dungeon._instancePatterns[0], _dungeon._setInstancePattern);
         Assert.True(_dungeon._instancePatterns[0]._localObjects.Single().gameObject.activeInHierarchy);
+        return _dungeon;
+    }
 
-        // the locked door needs a key; the key is picked up by interacting; then the door opens and the key is spent
-        DoorTrigger _door = InScene<DoorTrigger>(_player);
-        Interact(_player, _door);
-        Assert.False(_door._isOpen);
-        Interact(_player, InScene<DungeonKey>(_player));
-        Assert.Equal(1, _dungeon._dungeonKeysAquired);
-        Assert.True(InScene<DungeonKey>(_player)._isPickedUp);
-        Interact(_player, _door);
-        Play.Frames(3);
-        Assert.True(_door._isOpen);
-        Assert.Equal(0, _dungeon._dungeonKeysAquired);
+    [Fact]
+    public void Puzzles_SwitchOpensDoor_BlockPushes_ObjectBreaks()
+    {
+        Player _player = InHub();
+        EnterDungeonHard(_player);
+        // standing on the floor switch (the engine's OnTriggerStay each frame) presses it after its step buffer; its NetTrigger opens the door
+        FloorSwitch _switch = InScene<FloorSwitch>(_player);
+        DoorTrigger _door = Named<DoorTrigger>(_player, "_switchDoor");
+        _player.transform.position = _switch.transform.position;
+        Collider _feet = _player.GetComponent<CharacterController>();
+        Play.Until(() => { _switch.gameObject.SendMessage("OnTriggerStay", _feet); return _door._isOpen; }, 200, "the switch to open the door");
+        Assert.True(_switch._isPressed);
+        // stepping off releases the switch and the door closes again
+        _switch.gameObject.SendMessage("OnTriggerExit", _feet);
+        Play.Until(() => !_door._isOpen, 200, "the door to close");
+        Assert.False(_switch._isPressed);
+
+        // a swing's hitbox (a CombatCollider) entering the pot breaks it; the server removes it after 5 seconds
+        BreakableObject _pot = InScene<BreakableObject>(_player);
+        Collider _hitbox = _player.GetComponentsInChildren<CombatCollider>(true).First().GetComponent<Collider>();
+        _pot.gameObject.SendMessage("OnTriggerEnter", _player.GetComponent<CharacterController>()); // not a hitbox: nothing
+        Assert.False(_pot._isBroken);
+        _pot.gameObject.SendMessage("OnTriggerEnter", _hitbox);
+        Assert.True(_pot._isBroken);
+        Play.Frames(2);
+        Assert.False(_pot.GetComponent<Collider>().enabled);
+        StandIn.Frame(6f);
+        Play.Frames(2);
+        Assert.True(_pot == null);
     }
 
     /// <summary>Walks up to the object and presses interact (then steps back and waits out the command buffer).</summary>
