@@ -229,7 +229,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Puzzles_SwitchOpensDoor_BlockPushes_ObjectBreaks()
+    public void Puzzles_SwitchOpensDoor_ObjectBreaks()
     {
         Player _player = InHub();
         EnterDungeonHard(_player);
