@@ -116,7 +116,8 @@ public static partial class GameScene
         GameObject _container = Obj("PATTERN CONTAINER #0", _map);
         Obj("_patternRoom", _container, typeof(PatternInstanceObject));
         _patterns._instancePatterns = new[] { new InstancePattern { _patternTag = "INSTANCE PATTERN #0", _patternContainerObject = _container,
-            _setSpawnPoint = System.Array.Find(_map.GetComponentsInChildren<SpawnPoint>(true), _p => _p._spawnPointTag == "startPoint") } };
+            _setSpawnPoint = System.Array.Find(_map.GetComponentsInChildren<SpawnPoint>(true), _p => _p._spawnPointTag == "startPoint"),
+            _setRespawnPoint = System.Array.Find(_map.GetComponentsInChildren<SpawnPoint>(true), _p => _p._spawnPointTag == "respawnPoint") } };
         // the pattern's dungeon key and the locked door it opens (interact triggers wired to them, as the scene's events are)
         GameObject _key = Obj("_dungeonKey", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(NetTrigger), typeof(DungeonKey));
         _key.transform.position = new Vector3(4f, 0f, 0f);

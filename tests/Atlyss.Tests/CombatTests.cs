@@ -241,4 +241,28 @@ public class CombatTests
         Assert.Equal(_player.GetComponent<PlayerStats>()._statStruct._maxHealth, _player._statusEntity._currentHealth);
         Dump();
     }
+
+    [Fact]
+    public void J36_DiedInDungeon_ReleaseSoul_RespawnsAtThePatternsRespawnPoint()
+    {
+        Player _player = Enter();
+        _player.Cmd_SceneTransport(GameScene._dungeonMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => _player._playerMapInstance && _player._playerMapInstance._zoneType == ZoneType.Dungeon && !_player._bufferingStatus
+            && _player._playerMapInstance._patternInstance._setInstancePattern != null, 3000, "the player in the dungeon");
+        MapInstance _dungeon = _player._playerMapInstance;
+        Transform _respawn = _dungeon._patternInstance._setInstancePattern._setRespawnPoint.transform;
+        _respawn.position = new Vector3(7f, 0f, 7f);
+        _player._statusEntity.Cmd_TakeDamage(10000, 0f, DamageWeight.LIGHT, _player.transform.position, Vector3.zero);
+        Play.Until(() => _player._currentPlayerCondition == PlayerCondition.DEAD, 50, "the death");
+
+        DeathPromptManager _prompt = Object.FindObjectOfType<DeathPromptManager>();
+        Play.Until(() => Play.Field<UnityEngine.UI.Button>(_prompt, "_releaseSoulButton").interactable, 500, "the release button");
+        Play.Field<UnityEngine.UI.Button>(_prompt, "_releaseSoulButton").onClick.Invoke();
+        Play.Until(() => _player._currentPlayerCondition == PlayerCondition.ACTIVE, 300, "the respawn");
+        Play.Frames(5);
+        Assert.Same(_dungeon, _player._playerMapInstance); // stays in the dungeon
+        Assert.True(Vector3.Distance(_respawn.position, _player.transform.position) < 0.5f, $"at the respawn point, was {_player.transform.position}");
+        Assert.Equal(_player.GetComponent<PlayerStats>()._statStruct._maxHealth, _player._statusEntity._currentHealth);
+        Dump();
+    }
 }
