@@ -158,6 +158,10 @@ public static partial class GameScene
             typeof(StatusEntity), typeof(StatusEntityGUI), typeof(ChatBehaviour), typeof(PlayerQuesting), typeof(PlayerInteract), typeof(PlayerLexicon));
         Obj("_water", _player, typeof(PlayerWater));
         Obj("_triggerCollider", _player, typeof(SphereCollider)).layer = LayerMask.NameToLayer("Player_TriggerCollider"); // what world triggers touch
+        GameObject _reviveCollider = Obj("_interactCollider", _player, typeof(SphereCollider)); // on while dead: another player's interact finds it to revive
+        _reviveCollider.layer = LayerMask.NameToLayer("Interactable");
+        _reviveCollider.GetComponent<SphereCollider>().isTrigger = true;
+        _player.GetComponent<Player>()._interactColliderObject = _reviveCollider;
         Set(_player.GetComponent<PlayerLexicon>(), "_lexiconIcoObject", Obj("_lexiconIcon", _player, typeof(LerpScale)));
         Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject), typeof(LerpScale));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();

@@ -265,4 +265,34 @@ public class CombatTests
         Assert.Equal(_player.GetComponent<PlayerStats>()._statStruct._maxHealth, _player._statusEntity._currentHealth);
         Dump();
     }
+
+    [Fact]
+    public void J36_SoulPearl_RevivesADeadPlayerNearby()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Host");
+        Player _host = Play.EnterWorld(1);
+        Mirror.NetworkConnectionToClient _conn = Mirror.NetworkServer.AddLocalConnection();
+        CharacterFile _file = ProfileDataManager._current._characterFile;
+        _conn.SendToServer(new PlayerProfileDataMessage { _nickName = "Guest", _version = _file._version, _password = string.Empty, _currency = _file._currency,
+            _vanityStruct = _file._vanityStruct, _statsProfile = _file._statsProfile, _appearanceProfile = _file._appearanceProfile, _skillsProfile = _file._skillsProfile });
+        Play.Until(() => _conn.identity, 300, "the guest spawned");
+        typeof(Player).GetMethod("Cmd_SetLatency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(_conn.identity.GetComponent<Player>(), new object[] { 40 });
+        Player _guest = _conn.identity.GetComponent<Player>();
+        Play.Until(() => _guest._currentGameCondition == GameCondition.IN_GAME, 3000, "the guest in game");
+        foreach (Player _p in new[] { _host, _guest }) _p.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => new[] { _host, _guest }.All(p => p._playerZoneType == ZoneType.Field && p._currentGameCondition == GameCondition.IN_GAME && !p._bufferingStatus), 3000, "both in the field");
+        Give(_host, "Soul Pearl");
+
+        _guest._statusEntity.Cmd_TakeDamage(10000, 0f, DamageWeight.LIGHT, _guest.transform.position, Vector3.zero);
+        Play.Until(() => _guest._currentPlayerCondition == PlayerCondition.DEAD && _guest._interactColliderObject.activeSelf, 100, "the guest dead");
+        _guest.transform.position = _host.transform.position + new Vector3(1f, 0f, 0f);
+        Play.Frames(2);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => _guest._currentPlayerCondition == PlayerCondition.ACTIVE, 200, "the revive");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Assert.Equal(_guest._pStats._statStruct._maxHealth, _guest._statusEntity._currentHealth);
+        Assert.DoesNotContain(_host._pInventory._heldItems, i => i._itemName == "Soul Pearl");
+        Dump();
+    }
 }
