@@ -241,4 +241,58 @@ public class CombatTests
         Assert.Equal(_player.GetComponent<PlayerStats>()._statStruct._maxHealth, _player._statusEntity._currentHealth);
         Dump();
     }
+
+    [Fact]
+    public void J36_DiedInDungeon_ReleaseSoul_RespawnsAtThePatternsRespawnPoint()
+    {
+        Player _player = Enter();
+        _player.Cmd_SceneTransport(GameScene._dungeonMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => _player._playerMapInstance && _player._playerMapInstance._zoneType == ZoneType.Dungeon && !_player._bufferingStatus
+            && _player._playerMapInstance._patternInstance._setInstancePattern != null, 3000, "the player in the dungeon");
+        MapInstance _dungeon = _player._playerMapInstance;
+        Transform _respawn = _dungeon._patternInstance._setInstancePattern._setRespawnPoint.transform;
+        _respawn.position = new Vector3(7f, 0f, 7f);
+        _player._statusEntity.Cmd_TakeDamage(10000, 0f, DamageWeight.LIGHT, _player.transform.position, Vector3.zero);
+        Play.Until(() => _player._currentPlayerCondition == PlayerCondition.DEAD, 50, "the death");
+
+        DeathPromptManager _prompt = Object.FindObjectOfType<DeathPromptManager>();
+        Play.Until(() => Play.Field<UnityEngine.UI.Button>(_prompt, "_releaseSoulButton").interactable, 500, "the release button");
+        Play.Field<UnityEngine.UI.Button>(_prompt, "_releaseSoulButton").onClick.Invoke();
+        Play.Until(() => _player._currentPlayerCondition == PlayerCondition.ACTIVE, 300, "the respawn");
+        Play.Frames(5);
+        Assert.Same(_dungeon, _player._playerMapInstance); // stays in the dungeon
+        Assert.True(Vector3.Distance(_respawn.position, _player.transform.position) < 0.5f, $"at the respawn point, was {_player.transform.position}");
+        Assert.Equal(_player.GetComponent<PlayerStats>()._statStruct._maxHealth, _player._statusEntity._currentHealth);
+        Dump();
+    }
+
+    [Fact]
+    public void J36_SoulPearl_RevivesADeadPlayerNearby()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Host");
+        Player _host = Play.EnterWorld(1);
+        Mirror.NetworkConnectionToClient _conn = Mirror.NetworkServer.AddLocalConnection();
+        CharacterFile _file = ProfileDataManager._current._characterFile;
+        _conn.SendToServer(new PlayerProfileDataMessage { _nickName = "Guest", _version = _file._version, _password = string.Empty, _currency = _file._currency,
+            _vanityStruct = _file._vanityStruct, _statsProfile = _file._statsProfile, _appearanceProfile = _file._appearanceProfile, _skillsProfile = _file._skillsProfile });
+        Play.Until(() => _conn.identity, 300, "the guest spawned");
+        typeof(Player).GetMethod("Cmd_SetLatency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(_conn.identity.GetComponent<Player>(), new object[] { 40 });
+        Player _guest = _conn.identity.GetComponent<Player>();
+        Play.Until(() => _guest._currentGameCondition == GameCondition.IN_GAME, 3000, "the guest in game");
+        foreach (Player _p in new[] { _host, _guest }) _p.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => new[] { _host, _guest }.All(p => p._playerZoneType == ZoneType.Field && p._currentGameCondition == GameCondition.IN_GAME && !p._bufferingStatus), 3000, "both in the field");
+        Give(_host, "Soul Pearl");
+
+        _guest._statusEntity.Cmd_TakeDamage(10000, 0f, DamageWeight.LIGHT, _guest.transform.position, Vector3.zero);
+        Play.Until(() => _guest._currentPlayerCondition == PlayerCondition.DEAD && _guest._interactColliderObject.activeSelf, 100, "the guest dead");
+        _guest.transform.position = _host.transform.position + new Vector3(1f, 0f, 0f);
+        Play.Frames(2);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => _guest._currentPlayerCondition == PlayerCondition.ACTIVE, 200, "the revive");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Assert.Equal(_guest._pStats._statStruct._maxHealth, _guest._statusEntity._currentHealth);
+        Assert.DoesNotContain(_host._pInventory._heldItems, i => i._itemName == "Soul Pearl");
+        Dump();
+    }
 }
