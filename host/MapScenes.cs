@@ -136,6 +136,13 @@ public static partial class GameScene
         _boss._disableSpawner = true;
         _boss._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");
         _patterns._bossSpawner = _patterns._normalBossSpawner = _patterns._hardBossSpawner = _boss;
+        ScriptableLootTable _loot = Resources.Load<ScriptableLootTable>("_LOOT/lootTable_chest");
+        _patterns._difficultyChestLootTables = _patterns._difficultyBreakableLootTables = new[] { _loot, _loot, _loot }; // one per difficulty
+        GameObject _bossChest = Obj("_bossLootChest", _map, typeof(NetworkIdentity), typeof(BoxCollider), typeof(ItemDropEntity_Chest));
+        _patterns._bossLootChest = Get<ItemDropEntity_Chest>(_bossChest);
+        Set(_patterns._bossLootChest, "_interactableCollider", Get<BoxCollider>(_bossChest));
+        Set(_patterns._bossLootChest, "_visualScaler", Get<LerpScale>(Obj("_chestModel", _bossChest, typeof(LerpScale))));
+        _patterns._normalBossLootTable = _patterns._hardBossLootTable = _loot;
     }
 
     /// <summary>The pattern's puzzle pieces: a floor switch whose NetTrigger opens (and on release closes) a door, and a breakable pot.</summary>
@@ -156,7 +163,7 @@ public static partial class GameScene
         Set(_floorSwitch, "_switchParticle", Get<ParticleSystem>(_switch));
         Set(_floorSwitch, "_aSrc_pressed", Get<AudioSource>(Obj("_aSrc_pressed", _switch, typeof(AudioSource))));
         Set(_floorSwitch, "_aSrc_unpressed", Get<AudioSource>(Obj("_aSrc_unpressed", _switch, typeof(AudioSource))));
-        GameObject _pot = Obj("_breakablePot", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(AudioSource), typeof(BreakableObject));
+        GameObject _pot = Obj("_breakablePot", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(AudioSource), typeof(ItemDropEntity), typeof(BreakableObject)); // its drop, filled by difficulty
         _pot.transform.position = new Vector3(8f, 0f, 8f);
         Set(Get<BreakableObject>(_pot), "_breakableCollider", Get<SphereCollider>(_pot));
         Set(Get<BreakableObject>(_pot), "_objectVisualObject", Obj("_potMesh", _pot));

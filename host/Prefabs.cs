@@ -163,6 +163,7 @@ public static partial class GameScene
         _reviveCollider.GetComponent<SphereCollider>().isTrigger = true;
         _player.GetComponent<Player>()._interactColliderObject = _reviveCollider;
         Set(_player.GetComponent<PlayerLexicon>(), "_lexiconIcoObject", Obj("_lexiconIcon", _player, typeof(LerpScale)));
+        Set(_player.GetComponent<Player>(), "_minimapIcon", Obj("_minimapIcon", _player, typeof(SpriteRenderer)).transform);
         Wire(new[] { _player }, typeof(CombatCollider), typeof(PlayerCastEffect), typeof(NameTagElement), typeof(RotateObject), typeof(LerpScale));
         foreach (CombatCollider _hitbox in _player.GetComponentsInChildren<CombatCollider>(true)) _hitbox.gameObject.AddComponent<BoxCollider>();
         PlayerCombat _combat = _player.GetComponent<PlayerCombat>(); // each melee hitbox is the box of its damage collider
