@@ -1,13 +1,11 @@
 using UnityEngine;
 
 // Stick axes of a pad, read from the input axes named "Joy<n>_<axis>" (XboxOne) or "Joy<n>_PS4_<axis>" (PS4).
-// With no pad attached (or the keyboard profile) the axes read 0.
+// With no pad attached the axes read 0.
 public static class GamepadInput
 {
     public static float GetAxis(GamepadAxis _axis, GamepadInfo _pad)
     {
-        if (_pad == null || _pad._gamepadType == GamepadType.Keyboard) return 0f;
-
         string _layout = _pad._gamepadType == GamepadType.PS4 ? "PS4_" : string.Empty;
         float _value = Input.GetAxis($"Joy{_pad._padIndex}_{_layout}{_axis}");
 

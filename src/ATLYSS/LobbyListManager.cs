@@ -216,18 +216,18 @@ public class LobbyListManager : MonoBehaviour
     public void Enable_LobbyHostWindow() 
     {
         _lobbyHostWindow_element.isEnabled = true;
-        MainMenuManager._current.Set_MenuCondition((byte)MainMenuCondition.MainMenu);
+        MainMenuManager._current.Set_MenuCondition((int)MainMenuCondition.ServerMenu);
     }
     public void Disable_LobbyHostWindow() 
     {
         _lobbyHostWindow_element.isEnabled = false;
         MainMenuManager._current.Save_HostSettingsToProfile();
-        MainMenuManager._current.Set_MenuCondition((byte)MainMenuCondition.MainMenu);
+        MainMenuManager._current.Set_MenuCondition((int)MainMenuCondition.MainMenu);
     }
     private void Init_HostSteamLobby()
     {
         _lobbyHostWindow_element.isEnabled = false;
-        MainMenuManager._current.Set_MenuCondition((byte)MainMenuCondition.CharacterSelect);
+        MainMenuManager._current.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
         MainMenuManager._current.Set_HostMode((byte)NetworkInitCondition.Host_Multiplayer);
     }
     #endregion

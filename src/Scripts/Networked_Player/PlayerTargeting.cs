@@ -41,7 +41,7 @@ public class PlayerTargeting : NetworkBehaviour
 
         if (_player._inChat || _player._inUI || _player._bufferingStatus) { return; }
 
-        if (!InputControlManager.current || !Input.GetKeyDown(InputControlManager.current._target)) { return; }
+        if (!Input.GetKeyDown(InputControlManager.current._target)) { return; }
 
         if (_targetedEntity) { Clear_Target(); }
         else { Set_Target(Find_NearestEntity()); }
@@ -101,14 +101,14 @@ public class PlayerTargeting : NetworkBehaviour
         _targetedEntity._isTargeted = true;
         _isTargetingEntity = true;
 
-        if (TargetInfoDisplayManager._current) { TargetInfoDisplayManager._current._setStatusEntityTarget = _entity; }
+        TargetInfoDisplayManager._current._setStatusEntityTarget = _entity;
     }
 
     public void Clear_Target()
     {
         if (_targetedEntity) { _targetedEntity._isTargeted = false; }
 
-        if (TargetInfoDisplayManager._current && TargetInfoDisplayManager._current._setStatusEntityTarget == _targetedEntity)
+        if (TargetInfoDisplayManager._current._setStatusEntityTarget == _targetedEntity)
         {
             TargetInfoDisplayManager._current._setStatusEntityTarget = null;
         }

@@ -320,8 +320,8 @@ public class ItemMenuCell : TabMenuCell
 
     public void PromptButton_UseItem()
     {
-        if (_selectedItemListDataEntry && _selectedItemListDataEntry._scriptableItem is ScriptableConsumable _consumable)
-            Player._mainPlayer._pInventory.Init_UseConsumable(_consumable, _selectedItemListDataEntry._itemData);
+        if (_selectedItemListDataEntry && _selectedItemListDataEntry._scriptableItem._itemType == ItemType.CONSUMABLE)
+            Player._mainPlayer._pInventory.Init_UseConsumable((ScriptableConsumable)_selectedItemListDataEntry._scriptableItem, _selectedItemListDataEntry._itemData);
         Cancel_ItemPromptWindow();
     }
 
@@ -349,7 +349,8 @@ public class ItemMenuCell : TabMenuCell
 
     public void PromptCmd_EquipItem(ItemListDataEntry _listEntry)
     {
-        if (!_listEntry || !(_listEntry._scriptableItem is ScriptableEquipment _scriptEquip)) return;
+        if (!_listEntry || _listEntry._scriptableItem._itemType != ItemType.GEAR) return;
+        ScriptableEquipment _scriptEquip = (ScriptableEquipment)_listEntry._scriptableItem;
         PlayerEquipment _equipment = Player._mainPlayer._pEquipment;
 
         if (_listEntry._itemData._isEquipped)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using Mirror;
 
@@ -61,8 +60,6 @@ public class PlayerStats : NetworkBehaviour
     // the local player's stats menu holds one entry per attribute.
     void Handle_AttributeListEntries()
     {
-        if (!TabMenu._current || !TabMenu._current._statsCell) return;
-
         StatsMenuCell _statsCell = TabMenu._current._statsCell;
         for (int i = _statsCell._listDataEntries.Count; i < _playerAttributes.Count; i++)
             _statsCell.Create_StatListData(_playerAttributes[i]);
@@ -71,7 +68,7 @@ public class PlayerStats : NetworkBehaviour
     #region Hooks
     void On_ClassChange(string _old, string _new)
     {
-        _class = string.IsNullOrEmpty(_new) || !GameManager._current ? null : GameManager._current.LocateClass(_new);
+        _class = string.IsNullOrEmpty(_new) ? null : GameManager._current.LocateClass(_new);
     }
 
     void On_AttributesUpdated(SyncList<AttributeStruct>.Operation _op, int _index, AttributeStruct _oldItem, AttributeStruct _newItem)
@@ -109,7 +106,7 @@ public class PlayerStats : NetworkBehaviour
             _exp -= (int)_sl._experienceCurve.Evaluate(_level);
             _level++;
             _atbPoints += _sl._attributePointsEachLevel;
-            // skill points on every other level (as ProfileDataSender.Assign_PlayerStats counts them).
+            // skill points every other level.
             if ((_level - 1) % 2 == 0) _skillPoints += _sl._skillPointsEachLevel;
         }
         if (_level >= _sl._maxMainLevel || _exp < 0) _exp = 0;
@@ -134,16 +131,15 @@ public class PlayerStats : NetworkBehaviour
         StatLogics _sl = GameManager._current._statLogics;
         StatStruct _calc = new StatStruct();
 
-        // level curves and attributes (the same rule StatsMenuCell.Project_PhantomAttributeStats simulates).
+        // level curves and attributes.
         for (int i = 0; i < _sl._statAttributes.Length; i++)
         {
             int _atbValue = i < _syncAttributes.Count ? _syncAttributes[i]._attributeValue : 1;
-            _newStatStruct = _calc;
             _sl._statAttributes[i].Apply_AttributeCalculation(this, _atbValue, _calc);
             _calc = _newStatStruct;
         }
         _calc._experience = (int)_sl._experienceCurve.Evaluate(_currentLevel);
-        Network_baseStatStruct = Copy_StatStruct(_calc);
+        Network_baseStatStruct = _calc;
 
         _calc = Add_StatStruct(_calc, Calculate_EquipmentStats());
         _calc = Add_StatStruct(_calc, _bonusStatStruct);
@@ -163,7 +159,7 @@ public class PlayerStats : NetworkBehaviour
 
     void Set_Projection(StatStruct _projected)
     {
-        if (!isLocalPlayer || !TabMenu._current || !TabMenu._current._statsCell) return;
+        if (!isLocalPlayer) return;
         TabMenu._current._statsCell._projectionStatStruct = _projected;
     }
 
@@ -191,7 +187,7 @@ public class PlayerStats : NetworkBehaviour
             ScriptableStatModifier _mod = _equip._equipModifierSlots[_item._modifierIndex]._equipModifier;
             if (!_mod) continue;
 
-            // same modifier rule as EquipToolTip.Apply_EquipStats.
+            // the modifier scales with the equipment's level.
             StatStruct _m = _mod._modifierStatStruct;
             float _scale = _equip._equipmentLevel * _mod._modifierPercentage;
             _sum._maxHealth += Modifier_Value(_m._maxHealth, _scale);
@@ -216,12 +212,8 @@ public class PlayerStats : NetworkBehaviour
         return _value;
     }
 
-    static StatStruct Copy_StatStruct(StatStruct _a) => Add_StatStruct(_a, new StatStruct());
-
     static StatStruct Add_StatStruct(StatStruct _a, StatStruct _b)
     {
-        if ((object)_a == null) _a = new StatStruct();
-        if ((object)_b == null) _b = new StatStruct();
         return new StatStruct
         {
             _maxHealth = _a._maxHealth + _b._maxHealth,
@@ -298,7 +290,7 @@ public class PlayerStats : NetworkBehaviour
             _syncAttributes[i] = new AttributeStruct { _attributeID = _atb._attributeID, _attributeName = _atb._attributeName, _attributeValue = 1 };
         }
 
-        // all points owned at this level (the amount ProfileDataSender.Assign_PlayerStats allows).
+        // all points owned at this level.
         Network_currentAttributePoints = (_currentLevel - 1) * GameManager._current._statLogics._attributePointsEachLevel + 6;
         Apply_StatCalculations();
         Target_SaveProfileData();
@@ -343,7 +335,7 @@ public class PlayerStats : NetworkBehaviour
         else if (_tier > 0 && (_class != _requested || _classTier != _tier - 1
             || _requested._playerClassTiers == null || _tier > _requested._playerClassTiers.Length)) _error = "Cannot advance Class";
 
-        if (_error != null && _isButtonPrompt && ErrorPromptTextManager.current)
+        if (_error != null && _isButtonPrompt)
             ErrorPromptTextManager.current.Init_ErrorPrompt(_error);
 
         return _error == null;
@@ -395,129 +387,20 @@ public class PlayerStats : NetworkBehaviour
     [TargetRpc]
     void Target_SaveProfileData()
     {
-        if (!isLocalPlayer || !ProfileDataManager._current) return;
+        if (!isLocalPlayer) return;
         ProfileDataManager._current.Save_ProfileData();
     }
     #endregion
 
-    #region Serialization
-    public override bool Weaved() => true;
-
-    public int Network_currentLevel
-    {
-        get
-        {
-            return _currentLevel;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<int>(value, ref _currentLevel, 1UL, null);
-        }
-    }
-
-    public int Network_currentExp
-    {
-        get
-        {
-            return _currentExp;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<int>(value, ref _currentExp, 2UL, null);
-        }
-    }
-
-    public int Network_currentAttributePoints
-    {
-        get
-        {
-            return _currentAttributePoints;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<int>(value, ref _currentAttributePoints, 4UL, null);
-        }
-    }
-
-    public int Network_currentSkillPoints
-    {
-        get
-        {
-            return _currentSkillPoints;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<int>(value, ref _currentSkillPoints, 8UL, null);
-        }
-    }
-
-    public string Network_syncClass
-    {
-        get
-        {
-            return _syncClass;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<string>(value, ref _syncClass, 16UL, On_ClassChange);
-        }
-    }
-
-    public int Network_classTier
-    {
-        get
-        {
-            return _classTier;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<int>(value, ref _classTier, 32UL, null);
-        }
-    }
-
-    public StatStruct Network_statStruct
-    {
-        get
-        {
-            return _statStruct;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<StatStruct>(value, ref _statStruct, 64UL, null);
-        }
-    }
-
-    public StatStruct Network_baseStatStruct
-    {
-        get
-        {
-            return _baseStatStruct;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<StatStruct>(value, ref _baseStatStruct, 128UL, null);
-        }
-    }
-
-    public StatStruct Network_bonusStatStruct
-    {
-        get
-        {
-            return _bonusStatStruct;
-        }
-        [param: In]
-        set
-        {
-            GeneratedSyncVarSetter<StatStruct>(value, ref _bonusStatStruct, 256UL, null);
-        }
-    }
+    #region Weaver
+    public int Network_currentLevel { get => _currentLevel; set => GeneratedSyncVarSetter(value, ref _currentLevel, 1UL, null); }
+    public int Network_currentExp { get => _currentExp; set => GeneratedSyncVarSetter(value, ref _currentExp, 2UL, null); }
+    public int Network_currentAttributePoints { get => _currentAttributePoints; set => GeneratedSyncVarSetter(value, ref _currentAttributePoints, 4UL, null); }
+    public int Network_currentSkillPoints { get => _currentSkillPoints; set => GeneratedSyncVarSetter(value, ref _currentSkillPoints, 8UL, null); }
+    public string Network_syncClass { get => _syncClass; set => GeneratedSyncVarSetter(value, ref _syncClass, 16UL, On_ClassChange); }
+    public int Network_classTier { get => _classTier; set => GeneratedSyncVarSetter(value, ref _classTier, 32UL, null); }
+    public StatStruct Network_statStruct { get => _statStruct; set => GeneratedSyncVarSetter(value, ref _statStruct, 64UL, null); }
+    public StatStruct Network_baseStatStruct { get => _baseStatStruct; set => GeneratedSyncVarSetter(value, ref _baseStatStruct, 128UL, null); }
+    public StatStruct Network_bonusStatStruct { get => _bonusStatStruct; set => GeneratedSyncVarSetter(value, ref _bonusStatStruct, 256UL, null); }
     #endregion
 }

@@ -13,8 +13,6 @@ public class SkillObjectBehavior : MonoBehaviour
 
     private void Start()
     {
-        if (!_skillObject) { _skillObject = GetComponentInParent<SkillObject>(); }
-
         Init_SkillBehavior();
     }
 

@@ -1977,4 +1977,3 @@ public class Creep : NetworkBehaviour
     public bool Network_ignoreAggroedTarget { get => _ignoreAggroedTarget; set => GeneratedSyncVarSetter(value, ref _ignoreAggroedTarget, 256UL, null); }
     #endregion
 }
-

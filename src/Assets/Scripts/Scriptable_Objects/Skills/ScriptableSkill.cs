@@ -49,7 +49,6 @@ public class ScriptableSkill : ScriptableObject
         _player._currentPlayerAction = PlayerAction.CASTING;
 
         _pCast._currentCastSkill = this;
-        _pCast._currentCastRank = _rank;
         _pCast._isCasting = true;
         _pCast._castTimer = 0f;
     }

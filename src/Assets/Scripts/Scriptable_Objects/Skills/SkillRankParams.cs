@@ -1,8 +1,10 @@
+using UnityEngine;
+
 [System.Serializable]
 public class SkillRankParams
 {
-    [UnityEngine.Tooltip("Can only be cast when none of the skill's self conditions is active on the caster.")]
+    [Tooltip("Can only be cast when none of the skill's self conditions is active on the caster.")]
     public bool _castOnNoConditionOnly = false;
-    [UnityEngine.Tooltip("Hits and interrupt inputs do not stop the cast.")]
+    [Tooltip("Hits and interrupt inputs do not stop the cast.")]
     public bool _isUninterruptable = false;
 }

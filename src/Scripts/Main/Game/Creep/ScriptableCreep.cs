@@ -19,7 +19,6 @@ using UnityEngine;
     [Space]
     public float _ledgeJumpForce = 45.50f;
     public float _ledgeJumpForwardForce = 16.85f;
-    public bool _clearLineOfSight, _disableLedgeJump;
 }
 [System.Serializable] public class GeneralCreepVisual {
     public float _creepVisualScale = 1.00f;
@@ -47,8 +46,6 @@ using UnityEngine;
     public Color _creepBloodSubColor = new Color(1.00f, 0.00f, 1.00f, 0.45f);
     public Color _creepGibColor = Color.red;
     public Color _creepGibSubColor = new Color(1.00f, 0.00f, 1.00f, 0.45f);
-    public bool _visualDebugMode; public Vector3 _creepRenderOffset;
-    public float _targeterInterpolationSpeed, _targeterStartPositionReSpeed, _lockonArrowInterpolationSpeed;
 }
 [System.Serializable] public class GeneralCreepAudio {
     [Space] public AudioClip[] _attackSfx = new AudioClip[1];
