@@ -13,11 +13,6 @@ namespace Steamworks
 
     public static class SteamFriends
     {
-        public static string GetPersonaName()
-        {
-            string name = Environment.GetEnvironmentVariable("ATLYSS_STEAM_NAME");
-            return string.IsNullOrEmpty(name) ? "Player" : name;
-        }
     }
 
     public static class SteamUserStats

@@ -30,5 +30,5 @@ namespace Steamworks
     public struct LobbyMatchList_t { public uint m_nLobbiesMatching; }
     public struct LobbyDataUpdate_t { public ulong m_ulSteamIDLobby; public ulong m_ulSteamIDMember; public byte m_bSuccess; }
     public struct LobbyKicked_t { public ulong m_ulSteamIDLobby; }
-    public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; public CSteamID m_steamIDFriend; }
+    public struct GameLobbyJoinRequested_t { public CSteamID m_steamIDLobby; }
 }

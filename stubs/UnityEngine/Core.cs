@@ -9,35 +9,22 @@ namespace UnityEngine
     public enum LogType { Error, Assert, Warning, Log, Exception }
     public static class Debug
     {
-        public static bool isDebugBuild => false;
-        public static ILogger unityLogger { get; } = new Logger();
         static void Write(LogType t, object m) { Application.RaiseLog(m?.ToString() ?? "Null", t); if (t == LogType.Log) Console.Out.WriteLine(m); else Console.Error.WriteLine($"[{t}] {m}"); }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) { if (StandIn.Errors.Count < 1000) StandIn.Errors.Add(exception); Write(LogType.Exception, exception); }
         public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c, float d = 0, bool depth = true) { }
         public static void DrawRay(Vector3 a, Vector3 d) { }
         public static void DrawRay(Vector3 a, Vector3 d, Color c, float t = 0, bool depth = true) { }
         public static void Break() { }
     }
-    public interface ILogger { bool logEnabled { get; set; } void Log(object message); }
-    public class Logger : ILogger { public bool logEnabled { get; set; } = true; public void Log(object message) { if (logEnabled) Debug.Log(message); } }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum SystemLanguage { English = 10, Unknown = 43 }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum ThreadPriority { Low, BelowNormal, Normal, High = 4 }
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -49,27 +36,11 @@ namespace UnityEngine
         internal static void ResetState() { logMessageReceived = null; quitting = null; wantsToQuit = null; focusChanged = null; targetFrameRate = -1; lastOpenedURL = null; }
         public static string dataPath => StandIn.DataFolder.Replace('\\', '/');
         public static string persistentDataPath => StandIn.DataFolder.Replace('\\', '/');
-        public static string streamingAssetsPath => Path.Combine(StandIn.DataFolder, "StreamingAssets").Replace('\\', '/');
-        public static string temporaryCachePath => Path.Combine(StandIn.DataFolder, "Temp").Replace('\\', '/');
-        public static string consoleLogPath => "";
         public static string version { get; set; } = "1.0";
-        public static string unityVersion => "2021.3.0f1";
-        public static string productName { get; set; } = "ATLYSS";
-        public static string companyName { get; set; } = "";
-        public static string identifier => "com.standin.game";
-        public static string buildGUID => "";
         public static bool isBatchMode => StandIn.BatchMode;
-        public static bool isEditor => false;
         public static bool isPlaying => true;
         public static bool isFocused => true;
-        public static bool isMobilePlatform => false;
-        public static bool isConsolePlatform => false;
-        public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static ThreadPriority backgroundLoadingPriority { get; set; }
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         /// <summary>Last URL the game asked to open (nothing is opened).</summary>
         public static string lastOpenedURL { get; private set; }
         public static void OpenURL(string url) => lastOpenedURL = url;
@@ -94,8 +65,6 @@ namespace UnityEngine
     public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
     public sealed class MinAttribute : PropertyAttribute { public readonly float min; public MinAttribute(float min) { this.min = min; } }
     public sealed class TextAreaAttribute : PropertyAttribute { public readonly int minLines, maxLines; public TextAreaAttribute() { minLines = 3; maxLines = 3; } public TextAreaAttribute(int minLines, int maxLines) { this.minLines = minLines; this.maxLines = maxLines; } }
-    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    public sealed class ColorUsageAttribute : PropertyAttribute { public ColorUsageAttribute(bool showAlpha) { } public ColorUsageAttribute(bool showAlpha, bool hdr) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
@@ -104,21 +73,10 @@ namespace UnityEngine
         public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
         public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DefaultExecutionOrder : Attribute { public int order { get; } public DefaultExecutionOrder(int order) { this.order = order; } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class HelpURLAttribute : Attribute { public HelpURLAttribute(string url) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBaseAttribute : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponentAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute { public string menuName { get; set; } public string fileName { get; set; } public int order { get; set; } }
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } public ContextMenu(string itemName, bool isValidateFunction) { } public ContextMenu(string itemName, bool isValidateFunction, int priority) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public sealed class ContextMenuItemAttribute : PropertyAttribute { public ContextMenuItemAttribute(string name, string function) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
     public enum RuntimeInitializeLoadType { AfterSceneLoad = 0, BeforeSceneLoad = 1, AfterAssembliesLoaded = 2, BeforeSplashScreen = 3, SubsystemRegistration = 4 }
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
@@ -146,7 +104,6 @@ namespace UnityEngine
             while (_layers.Count < 8) _layers.Add("");
             _layers.Add(layerName); return _layers.Count - 1;
         }
-        public static string LayerToName(int layer) => layer >= 0 && layer < _layers.Count ? _layers[layer] : "";
         public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
@@ -158,11 +115,7 @@ namespace UnityEngine
         public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
         public static void DrawRay(Ray r) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 
     public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
@@ -171,44 +124,25 @@ namespace UnityEngine
         public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
         public static int antiAliasing { get; set; }
         public static int masterTextureLimit { get; set; }
-        public static int globalTextureMipmapLimit { get; set; }
         public static int vSyncCount { get; set; } = 1;
-        public static float shadowDistance { get; set; } = 150;
-        public static float lodBias { get; set; } = 1;
-        public static int pixelLightCount { get; set; } = 4;
-        public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
         static int _level = 3;
         public static string[] names => new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
-        public static int GetQualityLevel() => _level;
-        public static void SetQualityLevel(int index) => _level = index;
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => _level = index;
     }
-    public enum ShadowQuality { Disable, HardOnly, All }
     public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
     public static class RenderSettings
     {
         public static Rendering.AmbientMode ambientMode { get; set; }
         public static Color ambientSkyColor { get; set; } = Color.gray;
-        public static Color ambientEquatorColor { get; set; } = Color.gray;
-        public static Color ambientGroundColor { get; set; } = Color.gray;
-        public static Color ambientLight { get => ambientSkyColor; set => ambientSkyColor = value; }
-        public static float ambientIntensity { get; set; } = 1;
         public static bool fog { get; set; }
         public static Color fogColor { get; set; } = Color.gray;
         public static float fogDensity { get; set; } = 0.01f;
         public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; } = 300;
-        public static Material skybox { get; set; }
-        public static Light sun { get; set; }
     }
 }
 
 namespace UnityEngine.Rendering
 {
     public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum BlendMode { Zero, One }
 }
 
 namespace UnityEngine.Events
@@ -217,15 +151,11 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
-    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
 
     [Serializable]
     public abstract class UnityEventBase
     {
         internal readonly List<Delegate> _calls = new List<Delegate>();
-        public void RemoveAllListeners() => _calls.Clear();
-        public int GetPersistentEventCount() => 0;
         internal void Add(Delegate d) { if (d != null) _calls.Add(d); }
         internal void Remove(Delegate d) { int i = _calls.LastIndexOf(d); if (i >= 0) _calls.RemoveAt(i); }
         internal Delegate[] Calls => _calls.ToArray();
@@ -234,28 +164,24 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() { foreach (UnityAction a in Calls) a(); }
     }
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Calls) a(arg0); }
     }
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Calls) a(arg0, arg1); }
     }
     [Serializable]
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
         public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> a in Calls) a(arg0, arg1, arg2); }
     }
 }

@@ -35,51 +35,32 @@ namespace UnityEngine
         static bool TryKey(string n, out KeyCode k) => Enum.TryParse(n.Replace(" ", ""), true, out k);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => _axes.TryGetValue(axisName, out var v) ? v : 0f;
         // raw: the value as set (mouse axes are deltas, not clamped to -1..1)
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetButton(string buttonName) => _axesNow.TryGetValue(buttonName, out var v) && v != 0;
-        public static bool GetButtonDown(string buttonName) => GetButton(buttonName) && !(_axesPrev.TryGetValue(buttonName, out var p) && p != 0);
-        public static bool GetButtonUp(string buttonName) => !GetButton(buttonName) && _axesPrev.TryGetValue(buttonName, out var p) && p != 0;
         public static bool anyKey => _held.Count > 0;
-        public static bool anyKeyDown => _down.Count > 0;
-        public static string inputString => _str;
         public static Vector3 mousePosition => _mouse;
-        public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
-        public static bool mousePresent => true;
-        public static bool touchSupported => false;
-        public static int touchCount => 0;
-        public static string compositionString => "";
-        public static IMECompositionMode imeCompositionMode { get; set; }
-        public static void ResetInputAxes() { _axes.Clear(); _held.Clear(); }
     }
-    public enum IMECompositionMode { Auto, On, Off }
 
     public enum CursorLockMode { None, Locked, Confined }
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
         public static bool visible { get; set; } = true;
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
-    public enum CursorMode { Auto, ForceSoftware }
 
     public struct Resolution
     {
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-        public RefreshRate refreshRateRatio => new RefreshRate { numerator = (uint)refreshRate, denominator = 1 };
         public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
-    public struct RefreshRate { public uint numerator, denominator; public double value => denominator == 0 ? 0 : (double)numerator / denominator; }
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
     public static class Screen
     {
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static float dpi => 96;
         public static bool fullScreen { get; set; }
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
@@ -87,7 +68,6 @@ namespace UnityEngine
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
         public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) => SetResolution(w, h, fullscreen);
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
-        public static int sleepTimeout { get; set; }
     }
 
     public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout, Ignore = 11, Used = 12 }
@@ -112,7 +92,6 @@ namespace UnityEngine
         public Vector2 mousePosition { get; set; }
         public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
         public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag;
-        public bool shift => (modifiers & EventModifiers.Shift) != 0;
         public bool control => (modifiers & EventModifiers.Control) != 0;
         public void Use() => type = EventType.Used;
     }

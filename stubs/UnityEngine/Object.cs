@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
     public class Object
     {
@@ -16,7 +15,6 @@ namespace UnityEngine
         internal bool _destroyed;
         string _name = "";
         public virtual string name { get => _name; set => _name = value ?? ""; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => _id;
         public override string ToString() => $"{name} ({GetType().FullName})";
         internal static bool Dead(Object o) => ReferenceEquals(o, null) || o._destroyed;
@@ -52,8 +50,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Engine.Find(typeof(T), includeInactive).OfType<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type) => Engine.Find(type, false).ToArray();
         public static Object[] FindObjectsOfType(Type type, bool includeInactive) => Engine.Find(type, includeInactive).ToArray();
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
     }
 
     public sealed class GameObject : Object
@@ -121,14 +117,8 @@ namespace UnityEngine
                 if (name.Contains('/') ? Engine.PathOf(go).EndsWith(name.TrimStart('/')) : go.name == name) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Engine.AllObjects(false).FirstOrDefault(g => g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllObjects(false).Where(g => g.tag == tag).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshFilter>(); g.AddComponent<MeshRenderer>(); return g; }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -182,7 +172,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, Engine.CallArg(this, methodName, null) as IEnumerator, methodName);
         public Coroutine StartCoroutine(string methodName, object value) => Engine.StartCoroutine(this, Engine.CallArg(this, methodName, value) as IEnumerator, methodName);

@@ -62,9 +62,7 @@ namespace UnityEngine
                 if (Fit(LoadFile(f), systemTypeInstance) is Object o && !list.Contains(o)) list.Add(o);
             return list.ToArray();
         }
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.Find(typeof(T), true).Concat(_cache.Values).Concat(_registered.Values).OfType<T>().Distinct().ToArray();
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
 
         static Object Art(Type t, string name)
         {
@@ -246,15 +244,9 @@ namespace UnityEngine
         internal static void Unload() => _d = null;
         static void Set(string k, string v) { D[k] = v; Save(); }
         static string Get(string k) => D.TryGetValue(k, out var v) ? v : null;
-        public static void SetInt(string key, int value) => Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
         public static void SetFloat(string key, float value) => Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
-        public static void SetString(string key, string value) => Set(key, "s:" + value);
-        public static int GetInt(string key, int defaultValue = 0) => Get(key) is string v && v.StartsWith("i:") ? int.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => Get(key) is string v && v.StartsWith("f:") ? float.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key) is string v && v.StartsWith("s:") ? v.Substring(2) : defaultValue;
-        public static bool HasKey(string key) => D.ContainsKey(key);
-        public static void DeleteKey(string key) { if (D.Remove(key)) Save(); }
-        public static void DeleteAll() { D.Clear(); Save(); }
         public static void Save() { try { File.WriteAllText(FilePath, JsonSerializer.Serialize(D)); } catch (IOException) { } }
     }
 }

@@ -141,8 +141,6 @@ namespace UnityEngine.SceneManagement
         public string path => _d?.path ?? "";
         public int buildIndex => _d?.buildIndex ?? -1;
         public bool isLoaded => _d != null && _d.isLoaded;
-        public bool isDirty => false;
-        public int rootCount => _d?.roots.Count ?? 0;
         public bool IsValid() => _d != null;
         public GameObject[] GetRootGameObjects() => _d?.roots.Where(r => !r._destroyed).ToArray() ?? new GameObject[0];
         public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
@@ -166,19 +164,9 @@ namespace UnityEngine.SceneManagement
         internal static void ClearEvents() { sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null; }
 
         public static int sceneCount => Engine.Scenes.Count(s => s.isLoaded);
-        public static int loadedSceneCount => sceneCount;
-        public static int sceneCountInBuildSettings => StandIn.BuildScenes.Count;
         public static Scene GetActiveScene() => new Scene(Engine.ActiveScene);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded || scene._d == Engine.DDOL) return false;
-            var old = Engine.ActiveScene; Engine.Active = scene._d;
-            if (old != scene._d) RaiseActiveChanged(new Scene(old), scene);
-            return true;
-        }
         public static Scene GetSceneAt(int index) => new Scene(Engine.Scenes.Where(s => s.isLoaded).ElementAt(index));
         public static Scene GetSceneByName(string name) => new Scene(Engine.Scenes.FirstOrDefault(s => s.isLoaded && (s.name == name || s.path == name)) ?? Engine.Scenes.FirstOrDefault(s => s.isLoaded && s.name == Engine.ShortName(name)));
-        public static Scene GetSceneByPath(string path) => GetSceneByName(path);
         public static Scene GetSceneByBuildIndex(int index) => new Scene(Engine.Scenes.FirstOrDefault(s => s.isLoaded && s.buildIndex == index));
         public static Scene CreateScene(string name) { var sd = Engine.NewScene(name); sd.buildIndex = -1; Engine.Scenes.Add(sd); return new Scene(sd); }
         public static Scene CreateScene(string name, CreateSceneParameters parameters) => CreateScene(name);
@@ -206,11 +194,6 @@ namespace UnityEngine.SceneManagement
         {
             if (Object.Dead(go) || !scene.isLoaded || go.transform._parent != null) return;
             go._scene?.roots.Remove(go); go._scene = scene._d; scene._d.roots.Add(go);
-        }
-        public static void MergeScenes(Scene source, Scene destination)
-        {
-            foreach (var r in source.GetRootGameObjects()) MoveGameObjectToScene(r, destination);
-            Engine.Unload(source._d);
         }
     }
 }

@@ -72,7 +72,6 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool held) => Input.SetKey(key, held);
         public static void SetAxis(string axis, float value) => Input.SetAxis(axis, value);
         public static void SetMouseButton(int button, bool held) => Input.SetKey(KeyCode.Mouse0 + button, held);
-        public static void SetMousePosition(Vector3 position) => Input._mouse = position;
 
         public static List<string> BuildScenes { get; } = new List<string>();
         public static event Action<Scene> SceneBuilding;

@@ -40,7 +40,6 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject;
         public float distance;
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public class PointerEventData : BaseEventData
@@ -50,10 +49,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public int clickCount { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerPress { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
     }
 

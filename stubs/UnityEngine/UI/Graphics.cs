@@ -19,7 +19,6 @@ namespace UnityEngine.UI
     public abstract class MaskableGraphic : Graphic
     {
         [SerializeField] private bool m_Maskable = true;
-        public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
     }
 
     public class Image : MaskableGraphic
@@ -51,7 +50,6 @@ namespace UnityEngine.UI
         [SerializeField] private Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         public virtual bool IsInteractable() { return m_Interactable; }

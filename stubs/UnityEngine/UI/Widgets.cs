@@ -20,14 +20,8 @@ namespace UnityEngine.UI
         private bool m_Focused;
 
         public string text { get { return m_Text; } set { SetText(value, true); } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); } }
-        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-        public SubmitEvent onSubmit { get { return m_OnSubmit; } set { m_OnSubmit = value; } }
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public bool isFocused { get { return m_Focused; } }
 
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
 
         private void SetText(string value, bool sendCallback)
         {
@@ -79,8 +73,6 @@ namespace UnityEngine.UI
             get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
             set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; } }
 
         // The handle graphic (an Image under the slider); made when the slider was built without one.
         public RectTransform handleRect
@@ -94,7 +86,6 @@ namespace UnityEngine.UI
             set { m_HandleRect = value; }
         }
 
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         protected virtual void Set(float input, bool sendCallback)
         {
@@ -116,9 +107,7 @@ namespace UnityEngine.UI
 
         public float value { get { return m_Value; } set { Set(value, true); } }
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-        public ScrollEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         private void Set(float input, bool sendCallback)
         {
@@ -143,8 +132,6 @@ namespace UnityEngine.UI
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-        public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-        public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public Scrollbar horizontalScrollbar { get { return m_HorizontalScrollbar ? m_HorizontalScrollbar : (m_HorizontalScrollbar = UIStandIn.Child<Scrollbar>(this, "Scrollbar Horizontal")); } set { m_HorizontalScrollbar = value; } }
         // The scroll position is kept by the scrollbars (made when the scroll view was built without them).
         public Scrollbar verticalScrollbar { get { return m_VerticalScrollbar ? m_VerticalScrollbar : (m_VerticalScrollbar = UIStandIn.Child<Scrollbar>(this, "Scrollbar Vertical")); } set { m_VerticalScrollbar = value; } }
@@ -165,9 +152,7 @@ namespace UnityEngine.UI
         [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
 
         public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
-        public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
-        public void SetIsOnWithoutNotify(bool value) { Set(value, false); }
 
         private void Set(bool value, bool sendCallback)
         {
@@ -214,13 +199,9 @@ namespace UnityEngine.UI
         [SerializeField] private OptionDataList m_Options = new OptionDataList();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
         public List<OptionData> options { get { return m_Options.options; } set { m_Options.options = value; RefreshShownValue(); } }
-        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public int value { get { return m_Value; } set { Set(value, true); } }
 
-        public void SetValueWithoutNotify(int input) { Set(input, false); }
 
         // Clamped to the options when there are any (a dropdown built without its authored options keeps any index).
         private void Set(int input, bool sendCallback)
