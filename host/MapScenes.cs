@@ -21,6 +21,7 @@ public static partial class GameScene
             Set(_point, "_mapInstance", _instance); // the spawn point adds itself to its map in OnEnable
         }
         if (_scene.path == _fieldMap) Build_FieldCombat();
+        Build_BehaviorCreeps(_scene.path);
         if (_instance._isHubMap) // the recall portal that returns a recalled player to the field
         {
             GameObject _portal = Obj("_recallPortal", _map, typeof(BoxCollider), typeof(RecallPortal));
@@ -132,14 +133,13 @@ public static partial class GameScene
         Set(_keyTrigger, "_oneTimeOnly", true);
         Set(_doorTrigger, "_oneTimeOnly", true);
         Build_Puzzles(_container);
-        CreepSpawner _boss = Get<CreepSpawner>(Obj("_bossSpawner", _map, typeof(CreepSpawner)));
-        _boss._disableSpawner = true;
-        _boss._creepToSpawn = Resources.Load<ScriptableCreep>("_PREFAB/_ENTITY/_CREEP/creep_slime");
-        _patterns._bossSpawner = _patterns._normalBossSpawner = _patterns._hardBossSpawner = _boss;
         ScriptableLootTable _loot = Resources.Load<ScriptableLootTable>("_LOOT/lootTable_chest");
         _patterns._difficultyChestLootTables = _patterns._difficultyBreakableLootTables = new[] { _loot, _loot, _loot }; // one per difficulty
         GameObject _bossChest = Obj("_bossLootChest", _map, typeof(NetworkIdentity), typeof(BoxCollider), typeof(ItemDropEntity_Chest));
+        Interactable(_bossChest);
         _patterns._bossLootChest = Get<ItemDropEntity_Chest>(_bossChest);
+        CreepSpawner _boss = Build_BossRoom(_container, _patterns._bossLootChest);
+        _patterns._bossSpawner = _patterns._normalBossSpawner = _patterns._hardBossSpawner = _boss;
         Set(_patterns._bossLootChest, "_interactableCollider", Get<BoxCollider>(_bossChest));
         Set(_patterns._bossLootChest, "_visualScaler", Get<LerpScale>(Obj("_chestModel", _bossChest, typeof(LerpScale))));
         _patterns._normalBossLootTable = _patterns._hardBossLootTable = _loot;

@@ -145,6 +145,7 @@ public static partial class GameScene
         Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
+        Register_BehaviorPrefabs();
 
         foreach (string _race in new[] { "imp", "poon" }) // each model knows its race (loaded last: the race's data names the prefabs above)
             Resources.Load<GameObject>("_PREFAB/_raceModel_" + _race).GetComponent<PlayerRaceModel>()._scriptablePlayerRace = Resources.Load<ScriptablePlayerRace>("_RACE/race_" + _race);

@@ -205,6 +205,66 @@ public class WorldTests
         Assert.Equal(0, _dungeon._dungeonKeysAquired);
     }
 
+    [Fact]
+    public void Dungeon_BossRoomTeleporter_BossFightsAndDies_ChestLootPickedUp_BeamStatueTargets()
+    {
+        Player _player = InHub();
+        PatternInstanceManager _dungeon = EnterDungeonHard(_player);
+        Collider _body = _player.GetComponent<CharacterController>();
+
+        // the beam statue (the engine's OnTriggerStay while the player is in its radius) locks on and fires its beam
+        BeamStatue _statue = InScene<BeamStatue>(_player);
+        _player.transform.position = _statue.transform.position + new Vector3(0f, -1f, 6f);
+        Play.Until(() => { _statue.SendMessage("OnTriggerStay", _body); return _statue._isShootingBeam; }, 200, "the beam");
+        Assert.Same(_player, _statue._focusedTarget);
+        _statue.SendMessage("OnTriggerExit", _body);
+
+        // standing in the boss-room teleporter (OnTriggerStay each frame), alone in the instance: taken into the boss room
+        BossRoomTeleporter _teleporter = _dungeon._bossRoomTeleporter;
+        Assert.Same(InScene<BossRoomTeleporter>(_player), _teleporter);
+        _player.transform.position = _teleporter.transform.position;
+        Play.Until(() => { _teleporter.SendMessage("OnTriggerStay", _body); return _player.transform.position.z > 60f; }, 200, "the teleport");
+
+        // stepping into the boss arena (its and its spawner's OnTriggerStay) starts it: the boss spawns, aggroed on the player
+        CreepSpawner _spawner = _dungeon._bossSpawner;
+        Play.Until(() => { _spawner.SendMessage("OnTriggerStay", _body); return _spawner._spawnedCreeps.Any(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._aggroedNetObj); }, 1500, "the boss");
+        Creep _boss = _spawner._spawnedCreeps.Single();
+        Assert.Equal("Slime Diva", _boss._creepDisplayName);
+        Assert.IsType<CreepBehavior_slimeDiva>(_boss._creepBehavior);
+        Play.Until(() => _dungeon._isBossEngaged, 100, "the fight");
+        ItemDropEntity_Chest _chest = _dungeon._bossLootChest;
+        Assert.True(_chest._isChestHidden);
+
+        // it fights with its own pattern: an attack, then a hop to another of its nodes, ignoring its target meanwhile
+        Play.Until(() => _boss._ignoreAggroedTarget, 600, "the diva's hop");
+        Assert.Contains(_boss._pathFindCtrl._target, _boss._pathFindCtrl._pathFindNodes);
+
+        // swings (the clip's hitbox event, the hitbox touching its hurtbox) kill it; the arena ends and shows the boss chest
+        Collider _hurtbox = _boss._creepObject.GetComponentsInChildren<BoxCollider>().First(c => !c.isTrigger);
+        PlayerCombat _combat = _player.GetComponent<PlayerCombat>();
+        for (int i = 0; i < 80 && _boss._currentCreepCondition != CreepCondition.DEAD; i++)
+        {
+            _player.GetComponent<PlayerVisual>()._raceModelAnimManager.Init_HitboxCollider();
+            Play.Frames(2);
+            _combat._meleeHitBox.gameObject.SendMessage("OnTriggerEnter", _hurtbox);
+            Play.Frames(12);
+        }
+        Assert.Equal(CreepCondition.DEAD, _boss._currentCreepCondition);
+        Play.Until(() => _dungeon._isBossDefeated && !_chest._isChestHidden, 200, "the boss chest");
+
+        // the chest opens on interact and drops the pattern's boss loot, which the player picks up
+        Interact(_player, _chest);
+        Assert.True(_chest._isChestOpen);
+        ItemObject _potion = null;
+        Play.Until(() => (_potion = Object.FindObjectsOfType<ItemObject>().FirstOrDefault(o => o._local_itemData?._itemName == "Health Potion" && o._local_taggedID == _player.netIdentity)) != null, 100, "the loot");
+        int _held = _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity);
+        _player.transform.position = _potion.transform.position + new Vector3(1f, 0f, 0f);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity) > _held, 300, "the potion picked up");
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Assert.DoesNotContain(StandIn.Errors, e => new[] { "Creep", "BossRoomTeleporter", "BeamStatue", "ItemDropEntity", "ItemObject" }.Any(e.StackTrace.Contains)); // none in this job's code
+    }
+
     /// <summary>Takes the hub's dungeon portal on HARD and waits for the pattern.</summary>
     static PatternInstanceManager EnterDungeonHard(Player _player)
     {
