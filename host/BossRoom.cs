@@ -115,6 +115,7 @@ public static partial class GameScene
         Set(_geist, "_triggerCollider", _lord.transform.Find("_hurtbox").GetComponent<Collider>());
         Set(_geist, "_meleeSwipeCollider", _lord.GetComponentInChildren<CombatCollider>(true));
         foreach (string _field in new[] { "_darkOrbProjectile", "_magicScytheProjectile", "_laserBeamProjectile" }) Set(_geist, _field, _orb);
+        _geist._resetBehaviorOnSpawnTime = 2f; // after its 1.5 s intro (a reset stops the intro's coroutine)
         GameObject _boar = Build_CreepModel("_creepModel_mekboar", typeof(CreepBehavior_Mekboar));
         foreach (GameObject _model in new[] { _diva, _lord, _boar })
         {

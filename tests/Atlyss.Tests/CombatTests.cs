@@ -135,6 +135,37 @@ public class CombatTests
     }
 
     [Fact]
+    public void J35_BossBehaviors_MekboarCharges_GeistLordSummonsItsMinions()
+    {
+        // the field's Mekboar: hit once (aggroed), next to its target it revs up and charges with its push collider off
+        Player _player = EnterField();
+        EquipWeapon(_player, "Wood Sword");
+        CreepSpawner _boars = Object.FindObjectsOfType<CreepSpawner>().Single(s => s._creepToSpawn._creepName == "Mekboar");
+        Play.Until(() => _boars._spawnedCreeps.Any(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._spawnInBuffer <= 0), 1500, "the mekboar");
+        Creep _boar = _boars._spawnedCreeps[0];
+        Assert.IsType<CreepBehavior_Mekboar>(_boar._creepBehavior);
+        _player.transform.position = _boar.transform.position + new Vector3(0f, 0f, 3f);
+        Swing(_player, _boar);
+        Play.Until(() => _boar._pathFindCtrl._disablePathing && !_boar._creepPushCollider.gameObject.activeSelf, 300, "the charge");
+
+        // the arena's Geist Lord: after its intro, hit below half health it teleports away and enables its linked minions' spawner
+        _player.Cmd_SceneTransport(GameScene._arenaMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => _player._playerZoneType == ZoneType.Arena && !_player._bufferingStatus, 3000, "the player in the arena");
+        CreepSpawner _spawner = Object.FindObjectsOfType<CreepSpawner>().Single(s => s._creepToSpawn && s._creepToSpawn._creepName == "Geist Lord");
+        CreepSpawner _minions = _spawner._linkedSpawners.Single();
+        Play.Until(() => _spawner._spawnedCreeps.Any(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._isTargetable), 1500, "the geist lord");
+        Creep _lord = _spawner._spawnedCreeps[0];
+        Assert.IsType<CreepBehavior_GeistLord>(_lord._creepBehavior);
+        Assert.True(_minions._disableSpawner);
+        _player.transform.position = _lord.transform.position + new Vector3(0f, 0f, 3f);
+        for (int i = 0; i < 200 && _lord._statusEntity._currentHealth > _lord._statStruct._maxHealth / 2; i++)
+            if (_lord._isTargetable) Swing(_player, _lord); else Play.Frames(10); // (it may teleport away when hurt)
+        Play.Until(() => _minions._spawnedCreeps.Count == 2, 1500, "the minions");
+        Assert.Equal("Slime", _minions._spawnedCreeps[0]._creepDisplayName);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("CreepBehavior")); // none in the behaviours' code
+    }
+
+    [Fact]
     public void J23_KillLevelsUp_PointsApplied_WeaponRaisesAttack()
     {
         Player _player = EnterField(1, 90);

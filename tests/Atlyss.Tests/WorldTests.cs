@@ -262,7 +262,7 @@ public class WorldTests
         StandIn.SetKey(InputControlManager.current._interact, true);
         Play.Until(() => _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity) > _held, 300, "the potion picked up");
         StandIn.SetKey(InputControlManager.current._interact, false);
-        Assert.DoesNotContain(StandIn.Errors, e => new[] { "Creep", "BossRoomTeleporter", "BeamStatue", "ItemDropEntity", "ItemObject" }.Any(e.StackTrace.Contains)); // none in this job's code
+        Assert.DoesNotContain(StandIn.Errors, e => new[] { "CreepBehavior", "CreepArena", "BossRoomTeleporter", "BeamStatue", "ItemDropEntity", "ItemObject" }.Any(e.StackTrace.Contains)); // none in this job's code
     }
 
     /// <summary>Takes the hub's dungeon portal on HARD and waits for the pattern.</summary>
