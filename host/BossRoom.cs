@@ -141,6 +141,7 @@ public static partial class GameScene
         Get<SphereCollider>(_projectile).isTrigger = true;
         Get<ProjectileObject>(_projectile)._offsetPosition = new Vector3(0f, 1.5f, 0f); // leaves at hand height
         StandIn.MakePrefab(_projectile);
+        Get<ProjectileObject>(_projectile)._targetTransform = null; // homes only on a target its shooter gives it
         StandIn.RegisterResource("_PREFAB/" + _name, _projectile);
         return _projectile;
     }

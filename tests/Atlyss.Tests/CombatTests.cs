@@ -112,6 +112,29 @@ public class CombatTests
     }
 
     [Fact]
+    public void J20_RangedWeapon_FiresAProjectile_ThatDamagesTheCreep()
+    {
+        Player _player = EnterField();
+        EquipWeapon(_player, "Slime Wand");
+        Play.Until(() => _player.GetComponent<PlayerCombat>()._equippedWeapon?._itemName == "Slime Wand", 100, "the wand in hand");
+        Creep _creep = ActiveCreep();
+        int _health = _creep._statusEntity._currentHealth;
+
+        // the wand's attack clip fires its ranged event: the weapon's projectile set shoots a ProjectileObject that flies forward
+        _player.GetComponent<PlayerVisual>()._raceModelAnimManager.Init_RangedWeaponAttack(0);
+        ProjectileObject _bolt = Object.FindObjectsOfType<ProjectileObject>().Single();
+        Play.Frames(3);
+        Assert.True(Vector3.Dot(_bolt.GetComponent<Rigidbody>().velocity, _player.transform.forward) > 10f, "it flies forward");
+
+        // it reaches the creep (the engine's trigger touch): the hit damages the creep and stops the projectile
+        Touch(_bolt.GetComponent<Collider>(), Hurtbox(_creep));
+        Assert.True(_creep._statusEntity._currentHealth < _health);
+        Assert.Equal(_player, _creep._playerTagged);
+        Assert.Equal(Vector3.zero, _bolt.GetComponent<Rigidbody>().velocity);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("Projectile") || e.StackTrace.Contains("CombatCollider"));
+    }
+
+    [Fact]
     public void J35_SpawnerSpawnsSlimes_KilledOneGivesExp_AndRespawns()
     {
         Player _player = EnterField();
