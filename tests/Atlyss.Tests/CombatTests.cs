@@ -112,6 +112,29 @@ public class CombatTests
     }
 
     [Fact]
+    public void J20_RangedWeapon_FiresAProjectile_ThatDamagesTheCreep()
+    {
+        Player _player = EnterField();
+        EquipWeapon(_player, "Slime Wand");
+        Play.Until(() => _player.GetComponent<PlayerCombat>()._equippedWeapon?._itemName == "Slime Wand", 100, "the wand in hand");
+        Creep _creep = ActiveCreep();
+        int _health = _creep._statusEntity._currentHealth;
+
+        // the wand's attack clip fires its ranged event: the weapon's projectile set shoots a ProjectileObject that flies forward
+        _player.GetComponent<PlayerVisual>()._raceModelAnimManager.Init_RangedWeaponAttack(0);
+        ProjectileObject _bolt = Object.FindObjectsOfType<ProjectileObject>().Single();
+        Play.Frames(3);
+        Assert.True(Vector3.Dot(_bolt.GetComponent<Rigidbody>().velocity, _player.transform.forward) > 10f, "it flies forward");
+
+        // it reaches the creep (the engine's trigger touch): the hit damages the creep and stops the projectile
+        Touch(_bolt.GetComponent<Collider>(), Hurtbox(_creep));
+        Assert.True(_creep._statusEntity._currentHealth < _health);
+        Assert.Equal(_player, _creep._playerTagged);
+        Assert.Equal(Vector3.zero, _bolt.GetComponent<Rigidbody>().velocity);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("Projectile") || e.StackTrace.Contains("CombatCollider"));
+    }
+
+    [Fact]
     public void J35_SpawnerSpawnsSlimes_KilledOneGivesExp_AndRespawns()
     {
         Player _player = EnterField();
@@ -132,6 +155,37 @@ public class CombatTests
         Play.Until(() => _creep._currentCreepCondition == CreepCondition.ACTIVE, 1000, "the slime to respawn");
         Assert.Equal(60, _creep._statusEntity._currentHealth);
         Dump();
+    }
+
+    [Fact]
+    public void J35_BossBehaviors_MekboarCharges_GeistLordSummonsItsMinions()
+    {
+        // the field's Mekboar: hit once (aggroed), next to its target it revs up and charges with its push collider off
+        Player _player = EnterField();
+        EquipWeapon(_player, "Wood Sword");
+        CreepSpawner _boars = Object.FindObjectsOfType<CreepSpawner>().Single(s => s._creepToSpawn._creepName == "Mekboar");
+        Play.Until(() => _boars._spawnedCreeps.Any(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._spawnInBuffer <= 0), 1500, "the mekboar");
+        Creep _boar = _boars._spawnedCreeps[0];
+        Assert.IsType<CreepBehavior_Mekboar>(_boar._creepBehavior);
+        _player.transform.position = _boar.transform.position + new Vector3(0f, 0f, 3f);
+        Swing(_player, _boar);
+        Play.Until(() => _boar._pathFindCtrl._disablePathing && !_boar._creepPushCollider.gameObject.activeSelf, 300, "the charge");
+
+        // the arena's Geist Lord: after its intro, hit below half health it teleports away and enables its linked minions' spawner
+        _player.Cmd_SceneTransport(GameScene._arenaMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => _player._playerZoneType == ZoneType.Arena && !_player._bufferingStatus, 3000, "the player in the arena");
+        CreepSpawner _spawner = Object.FindObjectsOfType<CreepSpawner>().Single(s => s._creepToSpawn && s._creepToSpawn._creepName == "Geist Lord");
+        CreepSpawner _minions = _spawner._linkedSpawners.Single();
+        Play.Until(() => _spawner._spawnedCreeps.Any(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._isTargetable), 1500, "the geist lord");
+        Creep _lord = _spawner._spawnedCreeps[0];
+        Assert.IsType<CreepBehavior_GeistLord>(_lord._creepBehavior);
+        Assert.True(_minions._disableSpawner);
+        _player.transform.position = _lord.transform.position + new Vector3(0f, 0f, 3f);
+        for (int i = 0; i < 200 && _lord._statusEntity._currentHealth > _lord._statStruct._maxHealth / 2; i++)
+            if (_lord._isTargetable) Swing(_player, _lord); else Play.Frames(10); // (it may teleport away when hurt)
+        Play.Until(() => _minions._spawnedCreeps.Count == 2, 1500, "the minions");
+        Assert.Equal("Slime", _minions._spawnedCreeps[0]._creepDisplayName);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("CreepBehavior")); // none in the behaviours' code
     }
 
     [Fact]
