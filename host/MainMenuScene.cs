@@ -37,6 +37,9 @@ public static partial class GameScene
         GameObject _camera = Obj("_mainCamera", _cameraRig, typeof(Camera), typeof(CameraCollision), typeof(WaterCamera), typeof(AudioListener));
         _camera.tag = "MainCamera";
         Get<CameraFunction>(_cameraRig)._mainCamera = Get<Camera>(_camera);
+        Get<CameraFunction>(_cameraRig).MyShaker = _camera.AddComponent<MilkShake.Shaker>(); // the camera's shaker with its two shakes
+        Get<CameraFunction>(_cameraRig).ShakePreset = ScriptableObject.CreateInstance<MilkShake.ShakePreset>();
+        Get<CameraFunction>(_cameraRig)._verticalShakePreset = ScriptableObject.CreateInstance<MilkShake.ShakePreset>();
         GameObject _settings = Obj("_settingsManager", null, typeof(SettingsManager), typeof(VisualManager));
         GameObject _tabMenu = Obj("_tabMenu", null, typeof(Canvas), typeof(TabMenu));
         TabMenuCell[] _cells =
@@ -113,7 +116,7 @@ public static partial class GameScene
         ItemMenuCell _itemCell = (ItemMenuCell)_cells[2];
         _itemCell._vanityInitEffect = Obj("_vanityInitEffect", _itemCell.gameObject, typeof(ParticleSystem)); // the transmog's burst
         _itemCell._itemSlots = new ItemSlotUI[48];
-        for (int i = 0; i < 48; i++) _itemCell._itemSlots[i] = Get<ItemSlotUI>(Obj("_itemSlot_" + i, _itemCell.gameObject, typeof(RectTransform), typeof(ItemSlotUI)));
+        for (int i = 0; i < 48; i++) _itemCell._itemSlots[i] = Get<ItemSlotUI>(Obj("_itemSlot_" + i, _itemCell.gameObject, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ItemSlotUI)));
         string[] _equipTags = { "Helm", "Chest", "Leggings", "Cape", "Ring", "Weapon", "Alt Weapon", "Shield" };
         EquipUISlot[] _equipSlots = new EquipUISlot[_equipTags.Length];
         for (int i = 0; i < _equipTags.Length; i++)
@@ -133,7 +136,7 @@ public static partial class GameScene
             if (_root.GetComponent<ItemStorageManager>())
             {
                 GameObject _bank = Obj("_slotContainer", _root);
-                for (int i = 0; i < 48; i++) Get<ItemSlotUI>(Obj("_storageSlot_" + i, _bank, typeof(RectTransform), typeof(ItemSlotUI)))._isStorageSlot = true;
+                for (int i = 0; i < 48; i++) Get<ItemSlotUI>(Obj("_storageSlot_" + i, _bank, typeof(RectTransform), typeof(Image), typeof(Button), typeof(ItemSlotUI)))._isStorageSlot = true;
                 Set(_root.GetComponent<ItemStorageManager>(), "_slotContainer", _bank.transform);
             }
 
@@ -201,6 +204,7 @@ public static partial class GameScene
             if (_root.GetComponent<InGameUI>()) // one title gradient per zone type
                 Set(_root.GetComponent<InGameUI>(), "_zoneTypeGradients", Array.ConvertAll(Enum.GetNames(typeof(ZoneType)), _n => ScriptableObject.CreateInstance<TMPro.TMP_ColorGradient>()));
         StandIn.Place(_roots);
+        Link_HostConsole(Get<HostConsole>(_console));
         // the host window's fields as the scene holds them, until a saved host profile fills them
         Set_DefaultText(Get<MainMenuManager>(_menu), "_serverNameInput", "Atlyss Server");
         Set_DefaultText(Get<MainMenuManager>(_menu), "_serverMaxConnectionsInput", "16");

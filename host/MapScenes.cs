@@ -24,6 +24,7 @@ public static partial class GameScene
         if (_instance._isHubMap) // the recall portal that returns a recalled player to the field
         {
             GameObject _portal = Obj("_recallPortal", _map, typeof(BoxCollider), typeof(RecallPortal));
+            _portal.layer = LayerMask.NameToLayer("Interactable"); // what the player's interact searches
             Get<BoxCollider>(_portal).isTrigger = true;
             Set(Get<RecallPortal>(_portal), "_triggerCollider", Get<BoxCollider>(_portal));
             Fill_Slots(_portal);
@@ -166,6 +167,7 @@ public static partial class GameScene
         GameObject _pot = Obj("_breakablePot", _container, typeof(NetworkIdentity), typeof(SphereCollider), typeof(AudioSource), typeof(ItemDropEntity), typeof(BreakableObject)); // its drop, filled by difficulty
         _pot.transform.position = new Vector3(8f, 0f, 8f);
         Set(Get<BreakableObject>(_pot), "_breakableCollider", Get<SphereCollider>(_pot));
+        Set(Get<BreakableObject>(_pot), "_scriptLootTable", Resources.Load<ScriptableLootTable>("_LOOT/lootTable_chest")); // what it drops when broken
         Set(Get<BreakableObject>(_pot), "_objectVisualObject", Obj("_potMesh", _pot));
         Set(Get<BreakableObject>(_pot), "_breakEffect", Get<ParticleSystem>(Obj("_breakEffect", _pot, typeof(ParticleSystem))));
     }

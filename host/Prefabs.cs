@@ -15,6 +15,15 @@ public static partial class GameScene
             SphereCollider _trigger = _item.AddComponent<SphereCollider>();
             _trigger.isTrigger = true;
             _item.GetComponent<ItemObject>()._interactableCollider = _trigger;
+            GameObject _coins = Obj("_currencyMeshVisualContainer", _item); // the coin pile: one mesh per amount step
+            Set(_item.GetComponent<ItemObjectVisual>(), "_currencyMeshVisualContainer", _coins);
+            Set(_item.GetComponent<ItemObjectVisual>(), "_currencyMeshes", Array.ConvertAll(new int[4], i => Obj("_currencyMesh", _coins, typeof(MeshFilter), typeof(MeshRenderer))));
+            GameObject _gear = Obj("_equipMeshVisualContainer", _item); // the gear's display: helm, weapon and shield meshes with their filters
+            Set(_item.GetComponent<ItemObjectVisual>(), "_equipMeshVisualContainer", _gear);
+            Set(_item.GetComponent<ItemObjectVisual>(), "_helmEquipMeshContainer", Obj("_helmEquipMeshContainer", _gear, typeof(MeshFilter), typeof(MeshRenderer)));
+            foreach (string _mesh in new[] { "_shieldMeshObject", "_weaponMeshObject", "_doubleWeaponMeshObject" })
+                Set(_item.GetComponent<ItemObjectVisual>(), _mesh, Get<MeshRenderer>(Obj(_mesh, _gear, typeof(MeshFilter), typeof(MeshRenderer))));
+            Wire(new[] { _item }, typeof(NameTagElement));
         }
         GameObject _creep = Build_CreepPrefab();
         GameObject _party = Prefab("_partyObject", typeof(NetworkIdentity), typeof(PartyObjectBehavior));
@@ -175,11 +184,13 @@ public static partial class GameScene
         _combat._currentScriptableWeaponType = _combat._unarmedScriptableWeaponType; // what the race model reads before the first combat update
         Fill_Slots(_player);
         _player.GetComponent<PlayerMove>()._playerController = _player.GetComponent<CharacterController>(); // the prefab's own controller
+        Set(_player.GetComponent<PlayerMove>(), "dashSpeed", 3f); // a dash frame moves three walking steps (the step already holds speed x deltaTime)
         PlayerSound _sound = _player.GetComponent<PlayerSound>(); // blank clips: footsteps and landings per ground material, the general sounds by index
         _sound._footstepSounds = Array.ConvertAll(Enum.GetNames(typeof(GroundMaterial)), _n => new AudioClip());
         _sound._landSounds = Array.ConvertAll(Enum.GetNames(typeof(GroundMaterial)), _n => new AudioClip());
         _sound._generalSounds = Array.ConvertAll(new string[32], _n => new AudioClip());
         _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
+        Build_ChatChannelSelector(_player);
         StandIn.MakePrefab(_player);
         _player.GetComponent<PlayerVisual>()._raceModelObject = null; // made from the race's data when the player comes alive
         return _player;

@@ -205,9 +205,30 @@ public class CombatTests
         Play.Frames(60);
         ItemObject[] _drops = Object.FindObjectsOfType<ItemObject>();
         _out.WriteLine(string.Join(",", _drops.Select(d => d._local_itemData?._itemName + ":" + d._currencyDropAmount + ":" + d._local_taggedID)));
-        Assert.Contains(_drops, d => d._local_itemData != null && d._local_itemData._itemName == "Health Potion" && d._local_taggedID == _player.netIdentity);
+        Assert.Contains(_drops, d => d._local_itemData != null && (d._local_itemData._itemName == "Health Potion" || d._local_itemData._itemName == "Leather Cap") && d._local_taggedID == _player.netIdentity); // the table's consumable or its gear, not both
         Assert.Contains(_drops, d => d._currencyDropAmount > 0);
-        Dump();
+        Play.NoErrorsFrom("ItemObject", "ItemObjectVisual", "NameTagElement"); // the items lie on the ground
+
+        // the crowns pick themselves up; the HUD tallies them; back in the hub they buy a potion from the merchant
+        PlayerInventory _inventory = _player._pInventory;
+        Play.Until(() => _inventory._heldCurrency >= 30, 300, "the crowns picked up");
+        int _crowns = _inventory._heldCurrency;
+        Play.Until(() => Play.Field<UnityEngine.UI.Text>(InGameUI._current, "_text_currencyCounter").text == $"{_crowns}", 600, "the HUD's currency");
+        _player.Cmd_SceneTransport(GameScene._hubMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => _player.gameObject.scene.path == GameScene._hubMap && !_player._bufferingStatus, 3000, "the hub");
+        DialogTrigger _merchant = Object.FindObjectsOfType<DialogTrigger>().First(t => t.GetComponentInParent<FriendlyNPCBehavior>());
+        _player.transform.position = _merchant.transform.position + new Vector3(-1.5f, 0f, 0f);
+        var _choices = Play.Field<System.Collections.Generic.List<UnityEngine.UI.Button>>(DialogManager._current, "_selectionButtons");
+        Play.Until(() => { StandIn.SetKey(InputControlManager.current._interact, Time.frameCount % 4 == 0); return _choices.Count > 0; }, 3000, "the merchant's choices"); // interact pressed again and again: it opens the dialog and steps through it
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        _choices[0].onClick.Invoke();
+        Play.Until(() => ShopkeepManager._current._isOpen && ShopkeepManager._current._listDataEntries.Count > 0, 2000, "the shop");
+        ShopListDataEntry _potion = ShopkeepManager._current._listDataEntries.First(e => e._scriptableItem._itemName == "Health Potion");
+        _potion.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Right });
+        Play.Field<UnityEngine.UI.Button>(ShopkeepManager._current, "_purchaseButton").onClick.Invoke();
+        Play.Frames(2);
+        Assert.Equal(_crowns - 15, _inventory._heldCurrency);
+        Play.NoErrorsFrom("ItemObject", "ItemObjectVisual", "PlayerInventory", "InGameUI", "ShopkeepManager", "ShopListDataEntry");
     }
 
     [Fact]

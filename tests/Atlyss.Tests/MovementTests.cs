@@ -59,9 +59,10 @@ public class MovementTests
         Assert.Equal(MovementAction.DASH, _move._currentMovementAction);
         Play.Frames(3);
         StandIn.SetKey(KeyCode.D, false);
-        Assert.True(_player.transform.position.x - _x > 10f);
+        Assert.True(_player.transform.position.x - _x > 5f);
         Assert.True(_status._currentStamina < _stamina);
         Play.Until(() => _move._currentMovementAction != MovementAction.DASH, 200, "the dash to end");
+        Assert.InRange(_player.transform.position.x - _x, 20f, 100f); // a short burst (about three walking steps a frame for half a second), not a flight across the map
     }
 
     [Fact]

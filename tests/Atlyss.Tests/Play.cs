@@ -27,6 +27,13 @@ public static class Play
 
     public static void Frames(int _count) => StandIn.Frames(_count);
 
+    /// <summary>No game exception thrown from the named classes (the job's own code).</summary>
+    public static void NoErrorsFrom(params string[] _classes)
+    {
+        var _errors = StandIn.Errors.FindAll(e => Array.Exists(_classes, c => e.StackTrace != null && e.StackTrace.Contains(" " + c + ".")));
+        Assert.True(_errors.Count == 0, string.Join("\n", _errors.ConvertAll(e => e.ToString())));
+    }
+
     public static T Field<T>(object _target, string _name)
     {
         for (Type t = _target.GetType(); t != null; t = t.BaseType)

@@ -30,6 +30,7 @@ public class ChatBehaviour : NetworkBehaviour
     [SerializeField] private CanvasGroup _chatCanvasGroup = null;
     [SerializeField] private InputField _chatInputField = null;
     [SerializeField] private Text _chatText = null;
+    [SerializeField] private Dropdown _chatChannelDropdown = null;
 
     #region Startup
     private void Awake()
@@ -42,6 +43,8 @@ public class ChatBehaviour : NetworkBehaviour
             ScriptableEmoteList[] _lists = Resources.LoadAll<ScriptableEmoteList>("");
             if (_lists.Length > 0) _scriptableEmoteList = _lists[0];
         }
+
+        if (_chatChannelDropdown) _chatChannelDropdown.onValueChanged.AddListener(Set_ChatChannel);
     }
 
     // The client receives the host console's broadcasts (HostConsole.Init_ServerMessage) here.
@@ -83,6 +86,9 @@ public class ChatBehaviour : NetworkBehaviour
         Send_ChatMessage(_chatInputField.text);
         Close_ChatInput();
     }
+
+    // The channel selector's choice: the channel the typed lines go out on.
+    public void Set_ChatChannel(int _channel) => _setChatChannel = (ChatChannel)_channel;
 
     private void Close_ChatInput()
     {
