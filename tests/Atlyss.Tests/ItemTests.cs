@@ -46,6 +46,9 @@ public class ItemTests
         Assert.NotNull(Entry("Leather Cap"));
         Assert.NotNull(Entry("Health Potion"));
         Assert.Equal(_inventory._heldItems.Count, _cell._listDataEntries.Count);
+        Entry("Leather Cap").OnPointerEnter(new PointerEventData(null)); // hovering an item shows its tooltip and selects its slot
+        Play.Frames(3);
+        Play.NoErrorsFrom("ItemListDataEntry", "ItemSlotUI", "ToolTipManager");
 
         Click(Entry("Leather Cap"), PointerEventData.InputButton.Right);
         Assert.True(_cell._itemPromptWindowElement.isEnabled);
@@ -69,6 +72,7 @@ public class ItemTests
         Play.Until(() => _inventory._heldItems.Any(i => i._itemName == "Health Potion"), 300, "the potion picked up");
         StandIn.SetKey(InputControlManager.current._interact, false);
         Assert.True(_dropped._isPickedUp);
+        Play.NoErrorsFrom("ItemObject", "ItemObjectVisual", "NameTagElement"); // the potion lay on the ground
     }
 
     [Fact]

@@ -188,6 +188,19 @@ public class ServerTests
         Assert.Contains("Welcome all", _printed);
         Assert.Contains("Welcome all", Log);
         Assert.Contains(_host._cB._chatMessages, m => m.Contains("Welcome all"));
+
+        // the host opens the console (`), focuses its field (Return), types /clients and Return: the answer shows in its log
+        foreach (KeyCode _key in new[] { KeyCode.BackQuote, KeyCode.Return }) { StandIn.SetKey(_key, true); Play.Frames(1); StandIn.SetKey(_key, false); Play.Frames(1); }
+        InputField _field = F<InputField>(HostConsole._current, "_consoleInputField");
+        Assert.True(_field.isFocused);
+        _field.text = "/clients";
+        StandIn.SetKey(KeyCode.Return, true);
+        Play.Frames(1);
+        _field.DeactivateInputField(); // the engine's part: Return in a focused input field ends its edit
+        StandIn.SetKey(KeyCode.Return, false);
+        Play.Frames(1);
+        Assert.Contains("connected clients found.", Log);
+        Assert.Equal(string.Empty, _field.text);
     }
 
     [Fact]

@@ -129,7 +129,9 @@ public class SkillTests
 
         RecallPortal _portal = Object.FindObjectOfType<RecallPortal>();
         Play.Until(() => _portal._isPortalOpen, 10, "the recall portal to open");
-        _portal.Server_InteractObject(_player.netIdentity); // what the interact key on the portal calls
+        _player.transform.position = _portal.transform.position + Vector3.forward; // walk up to the portal and press interact
+        Play.Frames(60); // the arrival's buffers run out
+        Press(InputControlManager.current._interact);
         Play.Until(() => _player.gameObject.scene.path == GameScene._fieldMap && !_player._bufferingStatus, 1000, "the field again");
         Assert.Equal("respawnPoint", _player._cachedSpawnPointTag);
     }

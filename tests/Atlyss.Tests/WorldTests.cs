@@ -252,6 +252,7 @@ public class WorldTests
         Assert.False(_pot._isBroken);
         _pot.gameObject.SendMessage("OnTriggerEnter", _hitbox);
         Assert.True(_pot._isBroken);
+        Assert.Contains(Object.FindObjectsOfType<ItemObject>(), d => d._local_itemData != null && d._local_itemData._itemName != "" && d._local_taggedID == _player.netIdentity); // its loot, for the breaker
         Play.Frames(2);
         Assert.False(_pot.GetComponent<Collider>().enabled);
         StandIn.Frame(6f);
