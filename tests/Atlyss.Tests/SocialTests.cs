@@ -88,6 +88,31 @@ public class SocialTests
     }
 
     [Fact]
+    public void Chat_ChannelSelector_ZoneReachesTheMap_PartyReachesTheParty()
+    {
+        (Player _host, Player _guest) = HostWithGuest();
+        UnityEngine.UI.Dropdown _channel = Play.Field<UnityEngine.UI.Dropdown>(_host._cB, "_chatChannelDropdown");
+        _channel.value = 1; // Zone: the guest in the same map hears it
+        Type_Chat(_host._cB, "zone one");
+        Assert.Contains(_guest._cB._chatMessages, m => m.Contains("(Zone)</color> Host: zone one"));
+        _guest.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL); // the guest goes to the field
+        Play.Until(() => _guest.gameObject.scene.path == GameScene._fieldMap, 2000, "the guest in the field");
+        Type_Chat(_host._cB, "zone two");
+        Assert.DoesNotContain(_guest._cB._chatMessages, m => m.Contains("zone two"));
+
+        _channel.value = 2; // Party: none yet, then with the guest in the host's party, in another map
+        Type_Chat(_host._cB, "party one");
+        Assert.Equal("You are not in a party.", _host._cB._chatMessages.Last());
+        Assert.DoesNotContain(_guest._cB._chatMessages, m => m.Contains("party one"));
+        _guest.Cmd_InviteToParty(_host); // the guest's who-list invite, on its own client
+        Play.Frames(2);
+        Click(PartyUIManager._current._acceptInviteButton);
+        Play.Until(() => _host.Network_partyObject, 100, "the party");
+        Type_Chat(_host._cB, "party two");
+        Assert.Contains(_guest._cB._chatMessages, m => m.Contains("(Party)</color> Host: party two"));
+    }
+
+    [Fact]
     public void Party_InviteFromWhoList_DeclineAcceptAndLeave()
     {
         (Player _host, Player _guest) = HostWithGuest();
@@ -237,7 +262,7 @@ public class SocialTests
         Assert.StartsWith("Hero: bbold/b xxx", _line);
         Assert.Equal("Hero: ".Length + 125, _line.Length);
 
-        _chat._setChatChannel = ChatBehaviour.ChatChannel.PARTY;
+        Play.Field<UnityEngine.UI.Dropdown>(_chat, "_chatChannelDropdown").value = 2; // the chat's channel selector: Party
         _chat.Send_ChatMessage("anyone?");
         Assert.Equal("You are not in a party.", _chat._chatMessages.Last());
     }

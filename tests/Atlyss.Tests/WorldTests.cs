@@ -260,6 +260,19 @@ public class WorldTests
         Assert.True(_pot == null);
     }
 
+    [Fact] // J48: the designer's "Generate Dialog File" action, run a second time, keeps the file's text
+    public void DialogFile_GeneratedTwice_KeepsItsText()
+    {
+        InHub();
+        ScriptableDialogData _dialog = Resources.Load<ScriptableDialogData>("_NPC/dialog_merchant");
+        string _file = Application.dataPath + "/profileCollections/dialogCache/dialogData_" + _dialog._nameTag + ".txt";
+        _dialog.Generate_DialogFile();
+        string _text = System.IO.File.ReadAllText(_file);
+        Assert.Contains("<KEY:", _text);
+        _dialog.Generate_DialogFile();
+        Assert.Equal(_text, System.IO.File.ReadAllText(_file));
+    }
+
     /// <summary>Walks up to the object and presses interact (then steps back and waits out the command buffer).</summary>
     static void Interact(Player _player, Component _target)
     {

@@ -388,7 +388,6 @@ public class ProfileDataManager : MonoBehaviour
 		tutorial_Profile._tutorialTags = TutorialManager._current._finishedTutorialTags.ToArray();
 		string contents = JsonUtility.ToJson(tutorial_Profile, prettyPrint: true);
 		File.WriteAllText(_dataPath + "/tutorialProfile.json", contents);
-		Load_HostSettingsData();
 	}
 
 	[ContextMenu("Load Tutorial Profile")]

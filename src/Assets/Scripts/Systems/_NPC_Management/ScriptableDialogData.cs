@@ -69,7 +69,7 @@ public class ScriptableDialogData : ScriptableObject
             }
         }
 
-        File.WriteAllText(_dfpath + "dialogData_" + _nameTag + ".txt", _generatedString);
+        if (!File.Exists(_dfpath + "dialogData_" + _nameTag + ".txt")) File.WriteAllText(_dfpath + "dialogData_" + _nameTag + ".txt", _generatedString);
     }
 
     [ContextMenu("Load Dialog File")]
