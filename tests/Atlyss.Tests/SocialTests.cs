@@ -113,6 +113,19 @@ public class SocialTests
     }
 
     [Fact]
+    public void BanSavedByTheHost_StaysOneEntry_ThroughTheTipsSaves()
+    {
+        (Player _host, Player _guest) = HostWithGuest();
+        HostConsole._current.Init_ServerMessage("/ban " + _guest.connectionToClient.connectionId); // typed in the host's console
+        Play.Frames(2);
+        int _bans = AtlyssNetworkManager._current._bannedClientList.Count; // (the ban's own save reloads the settings too, adding it again)
+        TutorialManager._current.Init_TutorialMessage("Use WASD to move.", "tut_move"); // two tips, as their triggers show them (each saves the tutorial profile)
+        TutorialManager._current.Init_TutorialMessage("Space jumps.", "tut_jump");
+        Assert.Equal("Space jumps.", TutorialManager._current._tutorialText.text);
+        Assert.Equal(_bans, AtlyssNetworkManager._current._bannedClientList.Count);
+    }
+
+    [Fact]
     public void Party_InviteFromWhoList_DeclineAcceptAndLeave()
     {
         (Player _host, Player _guest) = HostWithGuest();
