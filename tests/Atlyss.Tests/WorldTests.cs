@@ -312,11 +312,25 @@ public class WorldTests
         Assert.False(_pot._isBroken);
         _pot.gameObject.SendMessage("OnTriggerEnter", _hitbox);
         Assert.True(_pot._isBroken);
+        Assert.Contains(Object.FindObjectsOfType<ItemObject>(), d => d._local_itemData != null && d._local_itemData._itemName != "" && d._local_taggedID == _player.netIdentity); // its loot, for the breaker
         Play.Frames(2);
         Assert.False(_pot.GetComponent<Collider>().enabled);
         StandIn.Frame(6f);
         Play.Frames(2);
         Assert.True(_pot == null);
+    }
+
+    [Fact] // J48: the designer's "Generate Dialog File" action, run a second time, keeps the file's text
+    public void DialogFile_GeneratedTwice_KeepsItsText()
+    {
+        InHub();
+        ScriptableDialogData _dialog = Resources.Load<ScriptableDialogData>("_NPC/dialog_merchant");
+        string _file = Application.dataPath + "/profileCollections/dialogCache/dialogData_" + _dialog._nameTag + ".txt";
+        _dialog.Generate_DialogFile();
+        string _text = System.IO.File.ReadAllText(_file);
+        Assert.Contains("<KEY:", _text);
+        _dialog.Generate_DialogFile();
+        Assert.Equal(_text, System.IO.File.ReadAllText(_file));
     }
 
     /// <summary>Walks up to the object and presses interact (then steps back and waits out the command buffer).</summary>
