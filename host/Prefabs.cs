@@ -191,6 +191,7 @@ public static partial class GameScene
         _sound._landSounds = Array.ConvertAll(Enum.GetNames(typeof(GroundMaterial)), _n => new AudioClip());
         _sound._generalSounds = Array.ConvertAll(new string[32], _n => new AudioClip());
         _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
+        Set(_player.GetComponent<ChatBehaviour>(), "_scriptableEmoteList", Resources.Load<ScriptableEmoteList>("_GAME/emoteList"));
         Build_ChatChannelSelector(_player);
         StandIn.MakePrefab(_player);
         _player.GetComponent<PlayerVisual>()._raceModelObject = null; // made from the race's data when the player comes alive

@@ -119,7 +119,6 @@ namespace UnityEngine
         }
     }
 
-
     public class Component : Object
     {
         internal GameObject _go;

@@ -20,8 +20,8 @@ namespace UnityEngine.UI
         private bool m_Focused;
 
         public string text { get { return m_Text; } set { SetText(value, true); } }
+        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public bool isFocused { get { return m_Focused; } }
-
 
         private void SetText(string value, bool sendCallback)
         {
@@ -86,7 +86,6 @@ namespace UnityEngine.UI
             set { m_HandleRect = value; }
         }
 
-
         protected virtual void Set(float input, bool sendCallback)
         {
             float v = input < m_MinValue ? m_MinValue : input > m_MaxValue ? m_MaxValue : input;
@@ -107,7 +106,6 @@ namespace UnityEngine.UI
 
         public float value { get { return m_Value; } set { Set(value, true); } }
         public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
-
 
         private void Set(float input, bool sendCallback)
         {
@@ -153,7 +151,6 @@ namespace UnityEngine.UI
 
         public bool isOn { get { return m_IsOn; } set { Set(value, true); } }
 
-
         private void Set(bool value, bool sendCallback)
         {
             if (m_IsOn == value) return;
@@ -198,10 +195,10 @@ namespace UnityEngine.UI
         [SerializeField] private int m_Value;
         [SerializeField] private OptionDataList m_Options = new OptionDataList();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public List<OptionData> options { get { return m_Options.options; } set { m_Options.options = value; RefreshShownValue(); } }
         public int value { get { return m_Value; } set { Set(value, true); } }
-
 
         // Clamped to the options when there are any (a dropdown built without its authored options keeps any index).
         private void Set(int input, bool sendCallback)

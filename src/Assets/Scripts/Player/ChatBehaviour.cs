@@ -38,12 +38,6 @@ public class ChatBehaviour : NetworkBehaviour
         _player = GetComponent<Player>();
         _pVisual = GetComponent<PlayerVisual>();
 
-        if (!_scriptableEmoteList)
-        {
-            ScriptableEmoteList[] _lists = Resources.LoadAll<ScriptableEmoteList>("");
-            if (_lists.Length > 0) _scriptableEmoteList = _lists[0];
-        }
-
         if (_chatChannelDropdown) _chatChannelDropdown.onValueChanged.AddListener(Set_ChatChannel);
     }
 
@@ -66,7 +60,7 @@ public class ChatBehaviour : NetworkBehaviour
 
     private void Handle_ChatInput()
     {
-        if (HostConsole._current && HostConsole._current._focusedInInput) return;
+        if (HostConsole._current._focusedInInput) return;
 
         if (_focusedInChat && Input.GetKeyDown(KeyCode.Escape))
         {
@@ -94,7 +88,7 @@ public class ChatBehaviour : NetworkBehaviour
     {
         _chatInputField.text = string.Empty;
         _focusedInChat = false;
-        if (EventSystem.current) EventSystem.current.SetSelectedGameObject(null);
+        EventSystem.current.SetSelectedGameObject(null);
     }
 
     private void Handle_ChatFade()
