@@ -29,6 +29,7 @@ public static partial class GameScene
             Fill_Slots(_portal);
         }
         if (_scene.path == _dungeonMap) Build_DungeonPatterns(_map);
+        Build_WorldPieces(_scene, _instance);
         StandIn.Place(_map);
         if (_scene.path == _hubMap)
         {

@@ -229,15 +229,13 @@ public class MenuTests
         NoGameErrors();
     }
 
-    static void EnterTutorialTrigger(string _tag, string _prompt)
+    /// <summary>The player walks into the hub's tutorial trigger by the start point: physics calls its OnTriggerEnter with the player's collider.</summary>
+    static TutorialTrigger EnterTutorialTrigger()
     {
-        TutorialTrigger _trigger = StandIn.NewObject("_tutorialTrigger", typeof(BoxCollider), typeof(TutorialTrigger)).GetComponent<TutorialTrigger>();
-        _trigger._tutorialTag = _tag;
-        _trigger._tutorialPrompt = _prompt;
-        StandIn.Place(_trigger.gameObject);
-        // the player walks into the trigger: physics calls OnTriggerEnter with the player's collider
-        typeof(TutorialTrigger).GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .Invoke(_trigger, new object[] { Player._mainPlayer.GetComponent<Collider>() });
+        TutorialTrigger _trigger = UnityEngine.Object.FindObjectOfType<TutorialTrigger>();
+        Player._mainPlayer.transform.position = _trigger.transform.position;
+        _trigger.gameObject.SendMessage("OnTriggerEnter", Player._mainPlayer.GetComponent<Collider>());
+        return _trigger;
     }
 
     [Fact] // J41
@@ -248,21 +246,20 @@ public class MenuTests
         Play.CreateCharacter("Pip");
         Play.EnterWorld(0);
         Play.Until(() => !LoadSceneManager._current._isLoadingScreen && !Player._mainPlayer._bufferingStatus, 1000, "loading done");
-        EnterTutorialTrigger("tut_move", "Use WASD to move.");
-        Assert.Equal("Use WASD to move.", TutorialManager._current._tutorialText.text);
-        Assert.Contains("tut_move", File.ReadAllText(Application.dataPath + "/profileCollections/tutorialProfile.json"));
-        TutorialManager._current._tutorialText.text = string.Empty;
-        EnterTutorialTrigger("tut_move", "Use WASD to move.");
-        Assert.Equal(string.Empty, TutorialManager._current._tutorialText.text); // once a session
+        TutorialTrigger _tip = EnterTutorialTrigger();
+        Assert.Equal(_tip._tutorialPrompt, TutorialManager._current._tutorialText.text);
+        Assert.Contains(_tip._tutorialTag, File.ReadAllText(Application.dataPath + "/profileCollections/tutorialProfile.json"));
+        Play.Frames(600); // the tip shows 9.5 s, then fades
+        Assert.True(TutorialManager._current._displayBuffer <= 0f);
+        EnterTutorialTrigger();
+        Assert.True(TutorialManager._current._displayBuffer <= 0f); // once a session
 
         Boot(_folder); // next session
         Play.EnterWorld(0);
         Play.Until(() => !LoadSceneManager._current._isLoadingScreen && !Player._mainPlayer._bufferingStatus, 1000, "loading done");
-        Assert.Contains("tut_move", TutorialManager._current._finishedTutorialTags);
-        EnterTutorialTrigger("tut_move", "Use WASD to move.");
-        Assert.Equal(string.Empty, TutorialManager._current._tutorialText.text);
-        EnterTutorialTrigger("tut_jump", "Space jumps.");
-        Assert.Equal("Space jumps.", TutorialManager._current._tutorialText.text);
+        Assert.Contains(_tip._tutorialTag, TutorialManager._current._finishedTutorialTags);
+        EnterTutorialTrigger();
+        Assert.Equal(string.Empty, TutorialManager._current._tutorialText.text); // not shown again
         NoGameErrors(InWorldMenuCode);
     }
 
