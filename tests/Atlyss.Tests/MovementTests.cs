@@ -62,6 +62,27 @@ public class MovementTests
         Assert.True(_player.transform.position.x - _x > 10f);
         Assert.True(_status._currentStamina < _stamina);
         Play.Until(() => _move._currentMovementAction != MovementAction.DASH, 200, "the dash to end");
+
+        // climb the hub's rope: physics calls the player's OnTriggerEnter with the rope's collider, W climbs,
+        // and at the top the end cap's OnTriggerStay (physics again) jumps the climber off
+        PlayerClimbing _climb = _player.GetComponent<PlayerClimbing>();
+        Collider _rope = System.Array.Find(Object.FindObjectsOfType<Collider>(), c => c.gameObject.layer == LayerMask.NameToLayer("Rope") && !c.GetComponent<LadderEndCap>());
+        Play.Until(() => _move._currentMovementAction == MovementAction.IDLE, 200, "standing still");
+        _player.transform.position = _rope.transform.position + new Vector3(0f, 0f, -0.5f);
+        _player.gameObject.SendMessage("OnTriggerEnter", _rope);
+        Assert.True(_climb._isClimbing && _climb._onRope);
+        float _bottom = _player.transform.position.y;
+        StandIn.SetKey(KeyCode.W, true);
+        Play.Frames(30);
+        Assert.Equal(MovementAction.CLIMB, _move._currentMovementAction);
+        Assert.True(_player.transform.position.y > _bottom + 3f);
+        LadderEndCap _top = _rope.GetComponentInChildren<LadderEndCap>(true);
+        Assert.True(_top.gameObject.activeSelf); // the top cap is on while climbing up
+        _top.gameObject.SendMessage("OnTriggerStay", _player.GetComponent<Collider>());
+        StandIn.SetKey(KeyCode.W, false);
+        Assert.False(_climb._isClimbing);
+        Play.Until(() => _move._currentMovementAction == MovementAction.IDLE, 500, "landing off the rope");
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("PlayerClimbing") || e.StackTrace.Contains("LadderEndCap"));
     }
 
     [Fact]
