@@ -171,6 +171,11 @@ public class WorldTests
         Assert.Equal(GameScene._hubMap, _player.gameObject.scene.path);
         TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
         Assert.Equal(ZoneType.Field, _player._playerZoneType);
+        Teleporter _teleporter = InScene<Teleporter>(_player); // the field's teleporter sends the walker to its point
+        Play.Frames(70); // its start-up buffer
+        WalkInto(_player, _teleporter);
+        Assert.Equal(Play.Field<Transform>(_teleporter, "_teleportPoint").position, _player.transform.position);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("Teleporter."));
         WalkInto(_player, InScene<WorldPortalWaypoint>(_player));
         TakePortal(_player, Named<Portal>(_player, "_portal_hub"), GameScene._hubMap);
 
