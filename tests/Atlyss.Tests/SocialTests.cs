@@ -145,7 +145,12 @@ public class SocialTests
         Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
         Assert.Contains("Unflagged for PvP.", _host._cB._chatMessages.Last());
 
-        Travel(_host, GameScene._arenaMap);
+        Travel(_host, GameScene._hubMap);
+        Portal _arenaPortal = Object.FindObjectsOfType<Portal>().Single(p => p.gameObject.scene == _host.gameObject.scene && p._scenePortal._subScene == GameScene._arenaMap);
+        _host.transform.position = _arenaPortal.transform.position + new Vector3(1f, 0f, 0f); // the hub's arena portal: walk up, interact
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => _host._currentGameCondition == GameCondition.IN_GAME && _host.gameObject.scene.path == GameScene._arenaMap, 2000, "the player in the arena");
+        StandIn.SetKey(InputControlManager.current._interact, false);
         Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
         Press(_flag);
         Assert.Equal("Cannot toggle PvP in Arena", Prompt());
