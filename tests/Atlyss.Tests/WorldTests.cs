@@ -84,8 +84,7 @@ public class WorldTests
     {
         Player _player = InHub();
         QuestSelectionManager _quests = OpenQuestPanel(_player);
-        QuestListDataEntry _entry = Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries").Single();
-        Assert.Equal("Slime Cull", _entry._scriptableQuest._questName);
+        QuestListDataEntry _entry = Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries").Single(e => e._scriptableQuest._questName == "Slime Cull");
         _entry.OnPointerDown(null);
         ClickAccept(_quests);
         PlayerQuesting _pQuest = _player.GetComponent<PlayerQuesting>();
@@ -107,6 +106,32 @@ public class WorldTests
         Assert.True(_player._pStats._currentExp > _exp || _player._pStats._currentLevel > 1);
         Assert.DoesNotContain(_player._pInventory._heldItems, it => it._itemName == "Slime Gel");
         Assert.Contains(_player._pInventory._heldItems, it => it._itemName == "Health Potion" && it._quantity >= 3);
+    }
+
+    [Fact]
+    public void Quest_TriggerQuest_TheFieldShrineOpensDuringTheQuest_WalkingInCompletesIt()
+    {
+        Player _player = InHub();
+        QuestSelectionManager _quests = OpenQuestPanel(_player);
+        Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries").Single(e => e._scriptableQuest._questName == "Shrine Visit").OnPointerDown(null);
+        ClickAccept(_quests);
+        for (int f = 0; f < 50 && DialogManager._current._isDialogEnabled; f++) Press(InputControlManager.current._interact); // through the reply
+        Press(KeyCode.Escape); // the escape menu the freed cursor shows: closed, the camera locks again
+        PlayerQuesting _pQuest = _player.GetComponent<PlayerQuesting>();
+        Assert.False(_pQuest._questProgressData.Single()._questComplete);
+
+        TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
+        QuestTrigger _shrine = InScene<QuestTrigger>(_player);
+        NetTrigger _group = _shrine.GetComponent<NetTrigger>(); // in the map's QuestPrefabGroup: on while a player here is on the quest
+        Assert.False(_group._deactivateTrigger);
+        Assert.True(_shrine.GetComponent<Collider>().enabled);
+        Assert.False(_group._deactiveVisualContainer.activeSelf);
+        _player.transform.position = _shrine.transform.position; // physics: the player's trigger collider walks in
+        _shrine.gameObject.SendMessage("OnTriggerEnter", _player.GetComponentsInChildren<Collider>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Player_TriggerCollider")));
+        Assert.Equal(new[] { 1 }, _pQuest._questProgressData[0]._triggerProgressValues);
+        Assert.True(_pQuest._questProgressData[0]._questComplete);
+        Assert.Contains("The old shrine hums as you draw near.", _player.GetComponent<ChatBehaviour>()._chatMessages.Last());
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("QuestTrigger.") || e.StackTrace.Contains("QuestPrefabGroup."));
     }
 
     [Fact]
