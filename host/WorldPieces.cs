@@ -119,7 +119,7 @@ public static partial class GameScene
         Get<BoxCollider>(_obj).size = new Vector3(12f, 8f, 12f);
         Color _fog = new Color(0.25f, 0.4f, 0.3f);
         Set(Get<MapVisualOverrideTrigger>(_obj), "_setMapInstance", _instance);
-        Set(Get<MapVisualOverrideTrigger>(_obj), "_overrideVisuals", new MapInstanceVisuals { _fogColor = _fog, _skySolidColor = _fog, _ambientColor = _fog, _skySolidNightColor = _fog * 0.5f, _ambientNightColor = _fog * 0.5f, _mainCam_fogDensity = 0.06f });
+        Set(Get<MapVisualOverrideTrigger>(_obj), "_overrideVisuals", new MapInstanceVisuals { _fogColor = _fog, _skySolidColor = _fog, _ambientColor = _fog, _skySolidNightColor = _fog * 0.5f, _ambientNightColor = _fog * 0.5f, _skybox_fogDensity = 0.06f, _mainCam_fogDensity = 0.06f });
         StandIn.Place(_obj);
     }
 }

@@ -299,7 +299,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void DayNight_ClockTurnsToNight_MapTimeAndVisualsFollow()
+    public void DayNight_ClockTurnsToNight_FieldWeatherTurns_GroveOverridesTheFog()
     {
         Player _player = InHub();
         GameWorldManager _world = GameWorldManager._current;
@@ -313,6 +313,28 @@ public class WorldTests
         Assert.NotNull(_world._dayNightASrc.lastOneShot);
         Assert.Same(_world._wolf, _world._dayNightASrc.lastOneShot); // the hook's night sound
         Assert.Equal(Color.black, RenderSettings.fogColor); // the hub's night sky colour
+
+        // the field's weather turns during play: each interval, a chance to start or stop the rain
+        TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
+        MapInstance _field = _player._playerMapInstance;
+        ParticleSystem _rain = Play.Field<MapInstanceVisuals>(_field, "_mapVisuals")._weatherParticleSystem;
+        bool _weather = _field._isWeatherEnabled;
+        for (int i = 0; i < 40 && _field._isWeatherEnabled == _weather; i++) StandIn.Frame(45f);
+        Assert.NotEqual(_weather, _field._isWeatherEnabled);
+        StandIn.Frame();
+        Assert.Equal(_field._isWeatherEnabled, _rain.isEmitting);
+
+        // the grove's visual override zone: its own fog while the player is inside (physics: the trigger's enter and exit)
+        MapVisualOverrideTrigger _grove = InScene<MapVisualOverrideTrigger>(_player);
+        WalkInto(_player, _grove);
+        Play.Frames(2);
+        Assert.True(_field._useOverrideVisuals);
+        Assert.Equal(0.06f, RenderSettings.fogDensity, 3);
+        _grove.gameObject.SendMessage("OnTriggerExit", _player.GetComponent<CharacterController>());
+        Play.Frames(2);
+        Assert.False(_field._useOverrideVisuals);
+        Assert.Equal(0.03f, RenderSettings.fogDensity, 3);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("MapInstance.") || e.StackTrace.Contains("MapVisualOverrideTrigger."));
     }
 
     [Fact]
