@@ -188,10 +188,23 @@ public class ItemTests
     }
 
     [Fact]
-    public void VanityMirror_NewHairStyle_PaysAnIllusionStone()
+    public void VanityMirror_IllusionStonesBoughtAtTheMerchant_PayForANewHairStyle()
     {
         Player _player = InGame();
-        _player._pInventory.Add_Item(new ItemData { _itemName = "Illusion Stone", _quantity = 3, _maxQuantity = 99, _modifierIndex = -1 });
+        _player._pInventory.Add_Currency(150); // coins, as a chest drops them
+        ShopkeepManager _shop = OpenShop(_player); // the merchant stocks the stones the mirror takes
+        Assert.Contains(_shop._listDataEntries, e => e._scriptableItem._itemName == "Angela's Tear");
+        Assert.Contains(_shop._listDataEntries, e => e._scriptableItem._itemName == "Soul Pearl");
+        Assert.Contains(_shop._listDataEntries, e => e._scriptableItem._itemName == "Fighter Tome");
+        for (int i = 0; i < 3; i++)
+        {
+            Click(_shop._listDataEntries.First(e => e._scriptableItem._itemName == "Illusion Stone"), PointerEventData.InputButton.Right);
+            Play.Field<UnityEngine.UI.Button>(_shop, "_purchaseButton").onClick.Invoke();
+            Play.Frames(2);
+        }
+        Assert.Equal(0, _player._pInventory._heldCurrency);
+        Press(KeyCode.Escape);
+        Assert.False(DialogManager._current._isDialogEnabled);
         int _hair = _player._pVisual._playerAppearanceStruct._hairStyleID;
         Talk("Vanity Mirror");
         VanityMirrorManager _mirror = VanityMirrorManager._current;
@@ -211,15 +224,9 @@ public class ItemTests
         Assert.False(_mirror._isOpen);
     }
 
-    static int Potions(Player _player) => _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity);
-
-    [Fact]
-    public void Shop_BuySingleAndQuantity_Sell_AndBuyBack()
+    /// <summary>Walks up to the merchant, interacts, goes through the intro and picks "Let me see your wares.": the shop lists its stock.</summary>
+    static ShopkeepManager OpenShop(Player _player)
     {
-        Player _player = InGame();
-        PlayerInventory _inventory = _player._pInventory;
-        _inventory.Network_heldCurrency = 200;
-        // walk up to the merchant, interact, go through the intro and pick "Let me see your wares."
         DialogTrigger _merchant = Object.FindObjectsOfType<DialogTrigger>().First(t => t.GetComponentInParent<FriendlyNPCBehavior>());
         _player.transform.position = _merchant.transform.position + new Vector3(-1.5f, 0f, 0f);
         StandIn.SetKey(InputControlManager.current._interact, true);
@@ -229,7 +236,19 @@ public class ItemTests
         for (int f = 0; f < 3000 && _choices.Count == 0; f += 5) Press(InputControlManager.current._interact);
         _choices[0].onClick.Invoke();
         ShopkeepManager _shop = ShopkeepManager._current;
-        Play.Until(() => _shop._isOpen && _shop._listDataEntries.Count == 2, 2000, "the shop listings");
+        Play.Until(() => _shop._isOpen && _shop._listDataEntries.Count == 6, 2000, "the shop listings");
+        return _shop;
+    }
+
+    static int Potions(Player _player) => _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity);
+
+    [Fact]
+    public void Shop_BuySingleAndQuantity_Sell_AndBuyBack()
+    {
+        Player _player = InGame();
+        PlayerInventory _inventory = _player._pInventory;
+        _inventory.Network_heldCurrency = 200;
+        ShopkeepManager _shop = OpenShop(_player);
 
         ShopListDataEntry _potionListing = _shop._listDataEntries.First(e => e._scriptableItem._itemName == "Health Potion");
         Click(_potionListing, PointerEventData.InputButton.Right);
