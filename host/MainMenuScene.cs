@@ -189,6 +189,7 @@ public static partial class GameScene
         if (_firstLoad)
         {
             AtlyssNetworkManager _manager = Get<AtlyssNetworkManager>(_network);
+            _manager._steamworksMode = _steamworksMode; // before MainMenuManager.Awake reads it
             _manager._networkObjectLibrary = Build_NetworkPrefabs();
             _manager.playerPrefab = Build_PlayerPrefab();
             Get<MapInstancingManager>(_network)._hubMap = _hubMap;

@@ -1,6 +1,7 @@
 // The start: boots the game's first scene and runs the frame loop, as the Unity player would.
 //   dotnet run --project host                 main menu
 //   dotnet run --project host -- --server     dedicated server, headless; its console reads standard input
+//   --steam                                   a Steam build: hosting makes a Steam lobby, joining browses lobbies
 //   --frames N                                stop after N frames
 using System;
 using System.Threading;
@@ -14,7 +15,7 @@ public static class Program
         int _framesAt = Array.IndexOf(args, "--frames");
         long _frames = _framesAt >= 0 ? long.Parse(args[_framesAt + 1]) : long.MaxValue;
 
-        GameScene.Boot(_server);
+        GameScene.Boot(_server, null, Array.IndexOf(args, "--steam") >= 0);
         bool _served = false;
         for (long i = 0; i < _frames && !StandIn.QuitRequested; i++)
         {

@@ -8,10 +8,10 @@ using Xunit;
 
 public static class Play
 {
-    /// <summary>Boots to the main menu with a fresh save folder.</summary>
-    public static void Boot(bool _server = false)
+    /// <summary>Boots to the main menu with a fresh save folder (as a Steam build with the start's --steam).</summary>
+    public static void Boot(bool _server = false, bool _steam = false)
     {
-        GameScene.Boot(_server, Path.Combine(Path.GetTempPath(), "atlyss-test-" + Guid.NewGuid().ToString("N")));
+        GameScene.Boot(_server, Path.Combine(Path.GetTempPath(), "atlyss-test-" + Guid.NewGuid().ToString("N")), _steam);
     }
 
     /// <summary>Runs frames until the condition holds (fails the test after the limit).</summary>

@@ -260,11 +260,12 @@ public class ServerTests
     #endregion
 
     #region Steam lobbies
-    /// <summary>The build runs with Steam (the network manager's inspector setting), and the host window is filled.</summary>
+    /// <summary>In a Steam build (the start's --steam), the main menu's host button opens the lobby host window, which is filled.</summary>
     static LobbyListManager SteamHostWindow(string _name, string _password)
     {
-        AtlyssNetworkManager._current._steamworksMode = true;
         LobbyListManager _lobbies = LobbyListManager._current;
+        F<Button>(MainMenuManager._current, "_hostOptionButton").onClick.Invoke();
+        Assert.True(_lobbies._lobbyHostWindow_element.isEnabled);
         _lobbies._lobbyNameInput.text = _name;
         _lobbies._lobbyPasswordInput.text = _password;
         _lobbies._lobbyMotdInput.text = "Be nice";
@@ -276,7 +277,7 @@ public class ServerTests
     [Fact]
     public void J07_HostSteamLobby_ListsTheServerName()
     {
-        Play.Boot();
+        Play.Boot(_steam: true);
         Play.CreateCharacter("Hosty");
         LobbyListManager _lobbies = SteamHostWindow("Steam Room", "");
         _lobbies._hostLobbyButton.onClick.Invoke();
@@ -301,9 +302,8 @@ public class ServerTests
     [Fact]
     public void J09_BrowseSteamLobbies_JoinOne_AndPasswordCheck()
     {
-        Play.Boot();
+        Play.Boot(_steam: true);
         Play.CreateCharacter("Joiner");
-        AtlyssNetworkManager._current._steamworksMode = true;
         CSteamID _owner = new CSteamID(76561190000000777UL);
         (string, string)[] Data(string _name, string _password, string _version) => new[] { ("HostAddress", _owner.ToString()), ("name", _name), ("password", _password), ("AtlyssGame", "1"), ("ver", _version), ("lobbyType", "0") };
         CSteamID _open = SteamMatchmaking.AddOtherUsersLobby(_owner, ELobbyType.k_ELobbyTypePublic, 4, Data("Open Room", "", Application.version));
