@@ -59,7 +59,7 @@ public static partial class GameScene
             _firstLoad ? Obj("_steamManager", null, typeof(SteamManager), typeof(SteamLobby), typeof(SteamAchievementManager)) : null,
             Obj("_lobbyListManager", null, typeof(LobbyListManager)),
             Obj("_loadSceneManager", null, typeof(Animator), typeof(LoadSceneManager)),
-            Obj("_inGameUI", null, typeof(InGameUI)),
+            Obj("_inGameUI", null, typeof(InGameUI), typeof(QuickSwapWeaponGUI)),
             _tabMenu,
             Obj("_gameWorldManager", null, typeof(GameWorldManager)),
             Obj("_dialogManager", null, typeof(DialogManager)),

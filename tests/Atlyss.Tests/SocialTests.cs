@@ -186,6 +186,17 @@ public class SocialTests
         Play.Frames(60);
         Assert.Equal("12", Play.Field<UnityEngine.UI.Text>(_ui, "_text_currencyCounter").text);
 
+        // the weapon quick-swap slots: the main one shows with its key's name; the key switches to the alt slot
+        QuickSwapWeaponGUI _swap = Object.FindObjectOfType<QuickSwapWeaponGUI>();
+        Assert.True(Play.Field<MenuElement>(_swap, "_weaponQuickSwapSlot").isEnabled);
+        Assert.Equal(InputControlManager.current.Convert_KeyCodeName(InputControlManager.current._quickSwapWeapon.ToString()), Play.Field<UnityEngine.UI.Text>(_swap, "_quickSwapHotkeyText").text);
+        Press(InputControlManager.current._quickSwapWeapon);
+        Play.Frames(2);
+        Assert.True(_player._pCombat._isUsingAltWeapon);
+        Assert.True(Play.Field<MenuElement>(_swap, "_altWeaponQuickSwapSlot").isEnabled);
+        Assert.False(Play.Field<MenuElement>(_swap, "_weaponQuickSwapSlot").isEnabled);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("QuickSwapWeaponGUI."));
+
         // damage: a floating number over the player, the health bar follows
         int _health = _player._statusEntity._currentHealth;
         _player._statusEntity.Cmd_TakeDamage(7, 0f, DamageWeight.LIGHT, _player.transform.position, Vector3.forward);
