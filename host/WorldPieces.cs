@@ -1,4 +1,4 @@
-// The start's engine part: the world pieces of the jobs that play in a map (the hub's tutorial tip, rope and arena portal;
+// The start's engine part: the world pieces of the jobs that play in a map (the hub's tutorial tip, rope, pool and arena portal;
 // the field's teleporter, trigger quest, weather and visual override zone), wired as the scene files would hold them.
 using Mirror;
 using UnityEngine;
@@ -17,6 +17,7 @@ public static partial class GameScene
         {
             Build_TutorialTrigger(new Vector3(0f, 0f, 3f), "tut_move", "Use WASD to move, Space to jump. Walk into a portal stone and press the interact key to travel.");
             Build_Rope(new Vector3(10f, 0f, 10f), 10f);
+            Build_Pool(new Vector3(-14f, 0f, 14f));
             Build_Portal("_portal_arena", new Vector3(12f, 0f, 0f), _arenaMap, "Sanctum Arena", PortalType.NORMAL);
         }
         else if (_scene.path == _fieldMap)
@@ -55,6 +56,19 @@ public static partial class GameScene
         Get<BoxCollider>(_top).isTrigger = true;
         _rope.transform.position = _position;
         StandIn.Place(_rope);
+    }
+
+    /// <summary>A deep pool: a trigger volume on the "Water" layer, whose surface the player's PlayerWater measures to swim up.</summary>
+    static void Build_Pool(Vector3 _position)
+    {
+        GameObject _pool = Obj("_pool", null, typeof(BoxCollider));
+        _pool.layer = LayerMask.NameToLayer("Water");
+        BoxCollider _collider = Get<BoxCollider>(_pool);
+        _collider.isTrigger = true;
+        _collider.size = new Vector3(8f, 8f, 8f);
+        _collider.center = new Vector3(0f, 3f, 0f);
+        _pool.transform.position = _position;
+        StandIn.Place(_pool);
     }
 
     /// <summary>An in-map teleporter, on, sending the player (and no creeps) to its point.</summary>

@@ -82,7 +82,22 @@ public class MovementTests
         StandIn.SetKey(KeyCode.W, false);
         Assert.False(_climb._isClimbing);
         Play.Until(() => _move._currentMovementAction == MovementAction.IDLE, 500, "landing off the rope");
-        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("PlayerClimbing") || e.StackTrace.Contains("LadderEndCap"));
+
+        // swim in the hub's pool: physics calls the player's water trigger (OnTriggerStay) while inside; in water the jumps are not limited
+        Collider _pool = System.Array.Find(Object.FindObjectsOfType<Collider>(), c => c.gameObject.layer == LayerMask.NameToLayer("Water"));
+        PlayerWater _water = _player.GetComponentInChildren<PlayerWater>();
+        _player.transform.position = _pool.transform.position;
+        for (int i = 0; i < 3; i++)
+        {
+            _water.gameObject.SendMessage("OnTriggerStay", _pool);
+            Tap(KeyCode.Space);
+            Play.Frames(5);
+        }
+        Assert.True(_water._isInWater);
+        Assert.Equal(3, _move._currentJumps); // two on land
+        _water.gameObject.SendMessage("OnTriggerExit", _pool);
+        Assert.False(_water._isInWater);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("PlayerClimbing") || e.StackTrace.Contains("LadderEndCap") || e.StackTrace.Contains("PlayerWater"));
     }
 
     [Fact]
