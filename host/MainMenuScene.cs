@@ -53,7 +53,7 @@ public static partial class GameScene
         {
             _network, _console, _game,
             Obj("_inputControlManager", null, typeof(InputControlManager)),
-            _settings, _cameraRig,
+            _settings, _cameraRig, Build_CameraWaterDetector(_camera),
             Obj("_poolManager", null, typeof(PoolManager)),
             Obj("_profileDataManager", null, typeof(ProfileDataManager)),
             _firstLoad ? Obj("_steamManager", null, typeof(SteamManager), typeof(SteamLobby), typeof(SteamAchievementManager)) : null,

@@ -71,6 +71,18 @@ public static partial class GameScene
         StandIn.Place(_pool);
     }
 
+    /// <summary>The main camera's underwater detector (a trigger the game keeps above the camera), and what it switches on the
+    /// camera: the water effect, a low-pass filter and the underwater ambience.</summary>
+    static GameObject Build_CameraWaterDetector(GameObject _camera)
+    {
+        _camera.AddComponent<AudioLowPassFilter>().enabled = false;
+        Obj("_underwaterAmbience", _camera, typeof(AudioSource));
+        GameObject _detector = Obj("_cameraWaterDetector", null, typeof(SphereCollider), typeof(Rigidbody), typeof(CameraWaterDetector));
+        Get<SphereCollider>(_detector).isTrigger = true;
+        Get<Rigidbody>(_detector).isKinematic = true;
+        return _detector;
+    }
+
     /// <summary>An in-map teleporter, on, sending the player (and no creeps) to its point.</summary>
     static Teleporter Build_Teleporter(Vector3 _position, Vector3 _to)
     {

@@ -95,9 +95,17 @@ public class MovementTests
         }
         Assert.True(_water._isInWater);
         Assert.Equal(3, _move._currentJumps); // two on land
+        // the camera's water detector, in the pool too (physics again): the underwater effect and muffled sound, off again outside
+        GameObject _camera = CameraFunction._current._mainCamera.gameObject;
+        CameraWaterDetector _detector = Object.FindObjectOfType<CameraWaterDetector>();
+        _detector.gameObject.SendMessage("OnTriggerStay", _pool);
+        Assert.True(_camera.GetComponent<WaterCamera>().effectActive);
+        Assert.True(_camera.GetComponent<AudioLowPassFilter>().enabled);
         _water.gameObject.SendMessage("OnTriggerExit", _pool);
+        _detector.gameObject.SendMessage("OnTriggerExit", _pool);
         Assert.False(_water._isInWater);
-        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("PlayerClimbing") || e.StackTrace.Contains("LadderEndCap") || e.StackTrace.Contains("PlayerWater"));
+        Assert.False(_camera.GetComponent<WaterCamera>().effectActive);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("PlayerClimbing") || e.StackTrace.Contains("LadderEndCap") || e.StackTrace.Contains("PlayerWater") || e.StackTrace.Contains("CameraWaterDetector"));
     }
 
     [Fact]
