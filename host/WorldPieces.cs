@@ -1,5 +1,5 @@
 // The start's engine part: the world pieces of the jobs that play in a map (the hub's tutorial tip, rope, pool and arena portal;
-// the field's teleporter, trigger quest, weather and visual override zone), wired as the scene files would hold them.
+// the field's teleporter, trigger quest, weather and visual override zone; the dungeon's timed trap), wired as the scene files would hold them.
 using Mirror;
 using UnityEngine;
 using UnityEngine.Events;
@@ -27,6 +27,8 @@ public static partial class GameScene
             Build_Weather(_instance);
             Build_VisualOverride(_instance, new Vector3(-20f, 0f, -20f));
         }
+        else if (_scene.path == _dungeonMap)
+            Build_TimedTrap(new Vector3(-8f, 0f, 8f));
     }
 
     /// <summary>A one-time tutorial tip the local player gets by walking into its trigger.</summary>
@@ -81,6 +83,17 @@ public static partial class GameScene
         Get<SphereCollider>(_detector).isTrigger = true;
         Get<Rigidbody>(_detector).isKinematic = true;
         return _detector;
+    }
+
+    /// <summary>The dungeon's timed flame trap: the server's TimerNetObject turns its networked animator on and off every 2 seconds.</summary>
+    static void Build_TimedTrap(Vector3 _position)
+    {
+        GameObject _trap = Obj("_timedFlameTrap", null, typeof(NetworkIdentity), typeof(Animator), typeof(NetworkAnimator), typeof(TimerNetObject));
+        _trap.transform.position = _position;
+        Obj("_aSrc_flame", _trap, typeof(AudioSource));
+        Set(Get<TimerNetObject>(_trap), "_netAnimator", Get<NetworkAnimator>(_trap));
+        Set(Get<TimerNetObject>(_trap), "_repeatRate", 2f);
+        StandIn.Place(_trap);
     }
 
     /// <summary>An in-map teleporter, on, sending the player (and no creeps) to its point.</summary>

@@ -259,10 +259,16 @@ public class WorldTests
     }
 
     [Fact]
-    public void Puzzles_SwitchOpensDoor_ObjectBreaks()
+    public void Puzzles_TimedTrapTurns_SwitchOpensDoor_ObjectBreaks()
     {
         Player _player = InHub();
         EnterDungeonHard(_player);
+        // the timed trap: every 2 seconds the server's timer turns it, setting its animator's "_on" or "_off" trigger
+        TimerNetObject _trap = Named<TimerNetObject>(_player, "_timedFlameTrap");
+        bool _on = Play.Field<bool>(_trap, "_isInit");
+        Play.Until(() => Play.Field<bool>(_trap, "_isInit") != _on, 150, "the trap to turn");
+        Assert.True(_trap.GetComponent<Animator>().GetBool(_on ? "_off" : "_on"));
+        Play.Until(() => Play.Field<bool>(_trap, "_isInit") == _on, 150, "the trap to turn back");
         // standing on the floor switch (the engine's OnTriggerStay each frame) presses it after its step buffer; its NetTrigger opens the door
         FloorSwitch _switch = InScene<FloorSwitch>(_player);
         DoorTrigger _door = Named<DoorTrigger>(_player, "_switchDoor");
