@@ -56,13 +56,13 @@ public static partial class GameScene
         {
             _network, _console, _game,
             Obj("_inputControlManager", null, typeof(InputControlManager)),
-            _settings, _cameraRig,
+            _settings, _cameraRig, Build_CameraWaterDetector(_camera),
             Obj("_poolManager", null, typeof(PoolManager)),
             Obj("_profileDataManager", null, typeof(ProfileDataManager)),
             _firstLoad ? Obj("_steamManager", null, typeof(SteamManager), typeof(SteamLobby), typeof(SteamAchievementManager)) : null,
             Obj("_lobbyListManager", null, typeof(LobbyListManager)),
             Obj("_loadSceneManager", null, typeof(Animator), typeof(LoadSceneManager)),
-            Obj("_inGameUI", null, typeof(InGameUI)),
+            Obj("_inGameUI", null, typeof(InGameUI), typeof(QuickSwapWeaponGUI)),
             _tabMenu,
             Obj("_gameWorldManager", null, typeof(GameWorldManager)),
             Obj("_dialogManager", null, typeof(DialogManager)),
@@ -192,6 +192,7 @@ public static partial class GameScene
         if (_firstLoad)
         {
             AtlyssNetworkManager _manager = Get<AtlyssNetworkManager>(_network);
+            _manager._steamworksMode = _steamworksMode; // before MainMenuManager.Awake reads it
             _manager._networkObjectLibrary = Build_NetworkPrefabs();
             _manager.playerPrefab = Build_PlayerPrefab();
             Get<MapInstancingManager>(_network)._hubMap = _hubMap;

@@ -63,6 +63,50 @@ public class MovementTests
         Assert.True(_status._currentStamina < _stamina);
         Play.Until(() => _move._currentMovementAction != MovementAction.DASH, 200, "the dash to end");
         Assert.InRange(_player.transform.position.x - _x, 20f, 100f); // a short burst (about three walking steps a frame for half a second), not a flight across the map
+
+        // climb the hub's rope: physics calls the player's OnTriggerEnter with the rope's collider, W climbs,
+        // and at the top the end cap's OnTriggerStay (physics again) jumps the climber off
+        PlayerClimbing _climb = _player.GetComponent<PlayerClimbing>();
+        Collider _rope = System.Array.Find(Object.FindObjectsOfType<Collider>(), c => c.gameObject.layer == LayerMask.NameToLayer("Rope") && !c.GetComponent<LadderEndCap>());
+        Play.Until(() => _move._currentMovementAction == MovementAction.IDLE, 200, "standing still");
+        _player.transform.position = _rope.transform.position + new Vector3(0f, 0f, -0.5f);
+        _player.gameObject.SendMessage("OnTriggerEnter", _rope);
+        Assert.True(_climb._isClimbing && _climb._onRope);
+        float _bottom = _player.transform.position.y;
+        StandIn.SetKey(KeyCode.W, true);
+        Play.Frames(30);
+        Assert.Equal(MovementAction.CLIMB, _move._currentMovementAction);
+        Assert.True(_player.transform.position.y > _bottom + 3f);
+        LadderEndCap _top = _rope.GetComponentInChildren<LadderEndCap>(true);
+        Assert.True(_top.gameObject.activeSelf); // the top cap is on while climbing up
+        _top.gameObject.SendMessage("OnTriggerStay", _player.GetComponent<Collider>());
+        StandIn.SetKey(KeyCode.W, false);
+        Assert.False(_climb._isClimbing);
+        Play.Until(() => _move._currentMovementAction == MovementAction.IDLE, 500, "landing off the rope");
+
+        // swim in the hub's pool: physics calls the player's water trigger (OnTriggerStay) while inside; in water the jumps are not limited
+        Collider _pool = System.Array.Find(Object.FindObjectsOfType<Collider>(), c => c.gameObject.layer == LayerMask.NameToLayer("Water"));
+        PlayerWater _water = _player.GetComponentInChildren<PlayerWater>();
+        _player.transform.position = _pool.transform.position;
+        for (int i = 0; i < 3; i++)
+        {
+            _water.gameObject.SendMessage("OnTriggerStay", _pool);
+            Tap(KeyCode.Space);
+            Play.Frames(5);
+        }
+        Assert.True(_water._isInWater);
+        Assert.Equal(3, _move._currentJumps); // two on land
+        // the camera's water detector, in the pool too (physics again): the underwater effect and muffled sound, off again outside
+        GameObject _camera = CameraFunction._current._mainCamera.gameObject;
+        CameraWaterDetector _detector = Object.FindObjectOfType<CameraWaterDetector>();
+        _detector.gameObject.SendMessage("OnTriggerStay", _pool);
+        Assert.True(_camera.GetComponent<WaterCamera>().effectActive);
+        Assert.True(_camera.GetComponent<AudioLowPassFilter>().enabled);
+        _water.gameObject.SendMessage("OnTriggerExit", _pool);
+        _detector.gameObject.SendMessage("OnTriggerExit", _pool);
+        Assert.False(_water._isInWater);
+        Assert.False(_camera.GetComponent<WaterCamera>().effectActive);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("PlayerClimbing") || e.StackTrace.Contains("LadderEndCap") || e.StackTrace.Contains("PlayerWater") || e.StackTrace.Contains("CameraWaterDetector"));
     }
 
     [Fact]

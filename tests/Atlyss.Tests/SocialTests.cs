@@ -183,7 +183,12 @@ public class SocialTests
         Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
         Assert.Contains("Unflagged for PvP.", _host._cB._chatMessages.Last());
 
-        Travel(_host, GameScene._arenaMap);
+        Travel(_host, GameScene._hubMap);
+        Portal _arenaPortal = Object.FindObjectsOfType<Portal>().Single(p => p.gameObject.scene == _host.gameObject.scene && p._scenePortal._subScene == GameScene._arenaMap);
+        _host.transform.position = _arenaPortal.transform.position + new Vector3(1f, 0f, 0f); // the hub's arena portal: walk up, interact
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => _host._currentGameCondition == GameCondition.IN_GAME && _host.gameObject.scene.path == GameScene._arenaMap, 2000, "the player in the arena");
+        StandIn.SetKey(InputControlManager.current._interact, false);
         Assert.Equal(VersusCondition.PVE, _host._pPvp._currentVersusCondition);
         Press(_flag);
         Assert.Equal("Cannot toggle PvP in Arena", Prompt());
@@ -218,6 +223,17 @@ public class SocialTests
         _player._pInventory.Add_Currency(12);
         Play.Frames(60);
         Assert.Equal("12", Play.Field<UnityEngine.UI.Text>(_ui, "_text_currencyCounter").text);
+
+        // the weapon quick-swap slots: the main one shows with its key's name; the key switches to the alt slot
+        QuickSwapWeaponGUI _swap = Object.FindObjectOfType<QuickSwapWeaponGUI>();
+        Assert.True(Play.Field<MenuElement>(_swap, "_weaponQuickSwapSlot").isEnabled);
+        Assert.Equal(InputControlManager.current.Convert_KeyCodeName(InputControlManager.current._quickSwapWeapon.ToString()), Play.Field<UnityEngine.UI.Text>(_swap, "_quickSwapHotkeyText").text);
+        Press(InputControlManager.current._quickSwapWeapon);
+        Play.Frames(2);
+        Assert.True(_player._pCombat._isUsingAltWeapon);
+        Assert.True(Play.Field<MenuElement>(_swap, "_altWeaponQuickSwapSlot").isEnabled);
+        Assert.False(Play.Field<MenuElement>(_swap, "_weaponQuickSwapSlot").isEnabled);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("QuickSwapWeaponGUI."));
 
         // damage: a floating number over the player, the health bar follows
         int _health = _player._statusEntity._currentHealth;

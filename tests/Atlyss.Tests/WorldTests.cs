@@ -84,8 +84,7 @@ public class WorldTests
     {
         Player _player = InHub();
         QuestSelectionManager _quests = OpenQuestPanel(_player);
-        QuestListDataEntry _entry = Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries").Single();
-        Assert.Equal("Slime Cull", _entry._scriptableQuest._questName);
+        QuestListDataEntry _entry = Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries").Single(e => e._scriptableQuest._questName == "Slime Cull");
         _entry.OnPointerDown(null);
         ClickAccept(_quests);
         PlayerQuesting _pQuest = _player.GetComponent<PlayerQuesting>();
@@ -107,6 +106,32 @@ public class WorldTests
         Assert.True(_player._pStats._currentExp > _exp || _player._pStats._currentLevel > 1);
         Assert.DoesNotContain(_player._pInventory._heldItems, it => it._itemName == "Slime Gel");
         Assert.Contains(_player._pInventory._heldItems, it => it._itemName == "Health Potion" && it._quantity >= 3);
+    }
+
+    [Fact]
+    public void Quest_TriggerQuest_TheFieldShrineOpensDuringTheQuest_WalkingInCompletesIt()
+    {
+        Player _player = InHub();
+        QuestSelectionManager _quests = OpenQuestPanel(_player);
+        Play.Field<List<QuestListDataEntry>>(_quests, "_questEntries").Single(e => e._scriptableQuest._questName == "Shrine Visit").OnPointerDown(null);
+        ClickAccept(_quests);
+        for (int f = 0; f < 50 && DialogManager._current._isDialogEnabled; f++) Press(InputControlManager.current._interact); // through the reply
+        Press(KeyCode.Escape); // the escape menu the freed cursor shows: closed, the camera locks again
+        PlayerQuesting _pQuest = _player.GetComponent<PlayerQuesting>();
+        Assert.False(_pQuest._questProgressData.Single()._questComplete);
+
+        TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
+        QuestTrigger _shrine = InScene<QuestTrigger>(_player);
+        NetTrigger _group = _shrine.GetComponent<NetTrigger>(); // in the map's QuestPrefabGroup: on while a player here is on the quest
+        Assert.False(_group._deactivateTrigger);
+        Assert.True(_shrine.GetComponent<Collider>().enabled);
+        Assert.False(_group._deactiveVisualContainer.activeSelf);
+        _player.transform.position = _shrine.transform.position; // physics: the player's trigger collider walks in
+        _shrine.gameObject.SendMessage("OnTriggerEnter", _player.GetComponentsInChildren<Collider>().First(c => c.gameObject.layer == LayerMask.NameToLayer("Player_TriggerCollider")));
+        Assert.Equal(new[] { 1 }, _pQuest._questProgressData[0]._triggerProgressValues);
+        Assert.True(_pQuest._questProgressData[0]._questComplete);
+        Assert.Contains("The old shrine hums as you draw near.", _player.GetComponent<ChatBehaviour>()._chatMessages.Last());
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("QuestTrigger.") || e.StackTrace.Contains("QuestPrefabGroup."));
     }
 
     [Fact]
@@ -171,6 +196,11 @@ public class WorldTests
         Assert.Equal(GameScene._hubMap, _player.gameObject.scene.path);
         TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
         Assert.Equal(ZoneType.Field, _player._playerZoneType);
+        Teleporter _teleporter = InScene<Teleporter>(_player); // the field's teleporter sends the walker to its point
+        Play.Frames(70); // its start-up buffer
+        WalkInto(_player, _teleporter);
+        Assert.Equal(Play.Field<Transform>(_teleporter, "_teleportPoint").position, _player.transform.position);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("Teleporter."));
         WalkInto(_player, InScene<WorldPortalWaypoint>(_player));
         TakePortal(_player, Named<Portal>(_player, "_portal_hub"), GameScene._hubMap);
 
@@ -289,10 +319,16 @@ public class WorldTests
     }
 
     [Fact]
-    public void Puzzles_SwitchOpensDoor_ObjectBreaks()
+    public void Puzzles_TimedTrapTurns_SwitchOpensDoor_ObjectBreaks()
     {
         Player _player = InHub();
         EnterDungeonHard(_player);
+        // the timed trap: every 2 seconds the server's timer turns it, setting its animator's "_on" or "_off" trigger
+        TimerNetObject _trap = Named<TimerNetObject>(_player, "_timedFlameTrap");
+        bool _on = Play.Field<bool>(_trap, "_isInit");
+        Play.Until(() => Play.Field<bool>(_trap, "_isInit") != _on, 150, "the trap to turn");
+        Assert.True(_trap.GetComponent<Animator>().GetBool(_on ? "_off" : "_on"));
+        Play.Until(() => Play.Field<bool>(_trap, "_isInit") == _on, 150, "the trap to turn back");
         // standing on the floor switch (the engine's OnTriggerStay each frame) presses it after its step buffer; its NetTrigger opens the door
         FloorSwitch _switch = InScene<FloorSwitch>(_player);
         DoorTrigger _door = Named<DoorTrigger>(_player, "_switchDoor");
@@ -343,7 +379,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void DayNight_ClockTurnsToNight_MapTimeAndVisualsFollow()
+    public void DayNight_ClockTurnsToNight_FieldWeatherTurns_GroveOverridesTheFog()
     {
         Player _player = InHub();
         GameWorldManager _world = GameWorldManager._current;
@@ -357,6 +393,28 @@ public class WorldTests
         Assert.NotNull(_world._dayNightASrc.lastOneShot);
         Assert.Same(_world._wolf, _world._dayNightASrc.lastOneShot); // the hook's night sound
         Assert.Equal(Color.black, RenderSettings.fogColor); // the hub's night sky colour
+
+        // the field's weather turns during play: each interval, a chance to start or stop the rain
+        TakePortal(_player, Named<Portal>(_player, "_portal_field"), GameScene._fieldMap);
+        MapInstance _field = _player._playerMapInstance;
+        ParticleSystem _rain = Play.Field<MapInstanceVisuals>(_field, "_mapVisuals")._weatherParticleSystem;
+        bool _weather = _field._isWeatherEnabled;
+        for (int i = 0; i < 40 && _field._isWeatherEnabled == _weather; i++) StandIn.Frame(45f);
+        Assert.NotEqual(_weather, _field._isWeatherEnabled);
+        StandIn.Frame();
+        Assert.Equal(_field._isWeatherEnabled, _rain.isEmitting);
+
+        // the grove's visual override zone: its own fog while the player is inside (physics: the trigger's enter and exit)
+        MapVisualOverrideTrigger _grove = InScene<MapVisualOverrideTrigger>(_player);
+        WalkInto(_player, _grove);
+        Play.Frames(2);
+        Assert.True(_field._useOverrideVisuals);
+        Assert.Equal(0.06f, RenderSettings.fogDensity, 3);
+        _grove.gameObject.SendMessage("OnTriggerExit", _player.GetComponent<CharacterController>());
+        Play.Frames(2);
+        Assert.False(_field._useOverrideVisuals);
+        Assert.Equal(0.03f, RenderSettings.fogDensity, 3);
+        Assert.DoesNotContain(StandIn.Errors, e => e.StackTrace.Contains("MapInstance.") || e.StackTrace.Contains("MapVisualOverrideTrigger."));
     }
 
     [Fact]
