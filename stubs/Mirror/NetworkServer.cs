@@ -97,7 +97,7 @@ namespace Mirror
             if (ownerConnection != null) identity.connectionToClient = ownerConnection;
             if (ownerConnection != null && ownerConnection == localConnection && NetworkClient.active) identity.isOwned = true;
             identity.StartServer();
-            if (NetworkClient.active && NetworkClient.isConnected && localConnection != null) identity.StartClient();
+            if (NetworkClient.active && NetworkClient.isConnected && localConnection != null) NetworkClient._spawning.Add(identity); // the host client takes it in its next early update
         }
 
         public static void UnSpawn(GameObject obj)
@@ -241,6 +241,16 @@ namespace Mirror
         static readonly Dictionary<Type, Delegate> _handlers = new Dictionary<Type, Delegate>();
         static readonly List<(AsyncOperation op, NetworkConnectionToClient conn)> _loading = new List<(AsyncOperation, NetworkConnectionToClient)>();
         static int _failConnectFrames;
+        internal static readonly List<NetworkIdentity> _spawning = new List<NetworkIdentity>();
+        static NetworkClient() { StandIn.EarlyUpdate += EarlyUpdate; }
+
+        // Mirror's NetworkEarlyUpdate, before any Update: the host client handles the spawns the server queued for it
+        static void EarlyUpdate()
+        {
+            var batch = _spawning.ToArray();
+            _spawning.Clear();
+            foreach (var identity in batch) if (active && identity != null && identity.netId != 0) identity.StartClient();
+        }
 
         public static void RegisterPrefab(GameObject prefab)
         {
@@ -362,6 +372,7 @@ namespace Mirror
             localPlayer = null;
             _handlers.Clear();
             _loading.Clear();
+            _spawning.Clear();
         }
     }
 }

@@ -269,6 +269,7 @@ namespace UnityEngine
         internal static void RunFrame(float dt)
         {
             Time.Advance(dt); Input.NewFrame();
+            StandIn.RaiseEarlyUpdate();
             var snap = Live.ToArray();
             foreach (var mb in snap)
                 if (!mb._destroyed && !mb._started && mb.isActiveAndEnabled)

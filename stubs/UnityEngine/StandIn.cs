@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     public static class StandIn
     {
-        /// <summary>One frame: Time advances; Start; FixedUpdate; Update; coroutines; Invoke timers; LateUpdate; end-of-frame destroys; async operations.</summary>
+        /// <summary>One frame: Time advances; early update; Start; FixedUpdate; Update; coroutines; Invoke timers; LateUpdate; end-of-frame destroys; async operations.</summary>
         public static void Frame(float deltaTime = 0.02f) => Engine.RunFrame(deltaTime);
         public static void Frames(int n, float dt = 0.02f) { for (int i = 0; i < n; i++) Engine.RunFrame(dt); }
 
@@ -61,6 +61,9 @@ namespace UnityEngine
             }
             set { _data = value; PlayerPrefs.Unload(); }
         }
+        /// <summary>Called at the start of each frame, before any Update (the player loop's early update, where Mirror hands over received messages).</summary>
+        public static event Action EarlyUpdate;
+        internal static void RaiseEarlyUpdate() => EarlyUpdate?.Invoke();
         public static bool BatchMode { get; set; }
         /// <summary>Height of the world's flat floor that character controllers stand on (NaN: no floor).</summary>
         public static float FloorHeight { get; set; }

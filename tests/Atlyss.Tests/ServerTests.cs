@@ -47,6 +47,19 @@ public class ServerTests
     }
 
     [Fact]
+    public void J10_EnterWorld_SoloAndHost_ActionBarThrowsNothing()
+    {
+        foreach (int _mode in new[] { 0, 1 })
+        {
+            Play.Boot();
+            Play.CreateCharacter("Enter");
+            Play.EnterWorld(_mode);
+            Play.Frames(10);
+            Assert.Empty(StandIn.Errors.FindAll(e => e.StackTrace.Contains("ActionBarManager")));
+        }
+    }
+
+    [Fact]
     public void J06_HostMultiplayer_SavesHostSettings_SpawnsServerInfo()
     {
         Play.Boot();
