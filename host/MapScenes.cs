@@ -30,6 +30,7 @@ public static partial class GameScene
         }
         if (_scene.path == _dungeonMap) Build_DungeonPatterns(_map);
         StandIn.Place(_map);
+        Build_Ground();
         if (_scene.path == _hubMap)
         {
             Build_Merchant(new Vector3(6f, 0f, 0f));

@@ -42,6 +42,7 @@ public static partial class GameScene
         Wire(new[] { _creep }, typeof(NameTagElement));
         Obj("_shadow", Obj("_shadowProjectionObject", _creep), typeof(MeshRenderer));
         Set(_base, "_shadowProjectionObject", _creep.transform.Find("_shadowProjectionObject").gameObject);
+        Fill_CreepPhysics(_creep);
         StandIn.MakePrefab(_creep);
         _base._creepObject = null; // the model comes from the data on spawn
         return _creep;
@@ -180,6 +181,7 @@ public static partial class GameScene
         _sound._landSounds = Array.ConvertAll(Enum.GetNames(typeof(GroundMaterial)), _n => new AudioClip());
         _sound._generalSounds = Array.ConvertAll(new string[32], _n => new AudioClip());
         _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
+        Fill_PlayerPhysics(_player);
         StandIn.MakePrefab(_player);
         _player.GetComponent<PlayerVisual>()._raceModelObject = null; // made from the race's data when the player comes alive
         return _player;

@@ -278,6 +278,7 @@ namespace UnityEngine
                     if (Call(mb, "Start") is IEnumerator e) StartCoroutine(mb, e, "Start");
                 }
             Phase(snap, "FixedUpdate");
+            if (Physics.autoSimulation) Physics.Step(Time.fixedDeltaTime);
             Phase(snap, "Update");
             StepCoroutines();
             foreach (var i in Invokes.ToArray())

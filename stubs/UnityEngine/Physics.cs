@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: physics (casts hit nothing; sphere overlaps find colliders by their bounds; bodies and colliders keep their values), NavMesh.
+// Stand-in for Unity's engine: physics (rays and sphere overlaps find colliders by their bounds; a non-kinematic body moves by its velocity each fixed step and rests on a static collider below; no contact or trigger events), NavMesh.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,16 +62,16 @@ namespace UnityEngine
         public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
         public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { }
         public static bool GetIgnoreLayerCollision(int a, int b) => false;
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, origin, direction, maxDistance, layerMask, q, out _);
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, origin, direction, maxDistance, layerMask, q, out hitInfo);
+        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, ray.origin, ray.direction, maxDistance, layerMask, q, out _);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, ray.origin, ray.direction, maxDistance, layerMask, q, out hitInfo);
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
         public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
-        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
+        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, start, end - start, (end - start).magnitude, layerMask, q, out _);
+        public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, start, end - start, (end - start).magnitude, layerMask, q, out hitInfo);
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
         public static bool SphereCast(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
@@ -90,10 +90,46 @@ namespace UnityEngine
             {
                 if ((layerMask & (1 << go.layer)) == 0 || (scene != null && go.scene._d != scene)) continue;
                 foreach (var c in go.GetComponents<Collider>())
-                    if (c.enabled && !(c.isTrigger && (q == QueryTriggerInteraction.Ignore || (q == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers)))
-                        && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) found.Add(c);
+                    if (Queried(c, q) && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius) found.Add(c);
             }
             return found;
+        }
+        static bool Queried(Collider c, QueryTriggerInteraction q) => c.enabled && !(c.isTrigger && (q == QueryTriggerInteraction.Ignore || (q == QueryTriggerInteraction.UseGlobal && !queriesHitTriggers)));
+        /// <summary>The nearest active, enabled collider on the mask (in that scene, or in any) whose bounds the ray enters within maxDistance; a collider the ray starts inside is not hit.</summary>
+        internal static bool Cast(SceneData scene, Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q, out RaycastHit hitInfo, Func<Collider, bool> only = null)
+        {
+            hitInfo = default;
+            Vector3 dir = direction.normalized;
+            if (dir == Vector3.zero) return false;
+            float best = maxDistance;
+            foreach (var go in Engine.AllObjects(false))
+            {
+                if ((layerMask & (1 << go.layer)) == 0 || (scene != null && go.scene._d != scene)) continue;
+                foreach (var c in go.GetComponents<Collider>())
+                {
+                    if (!Queried(c, q) || (only != null && !only(c))) continue;
+                    Bounds b = c.bounds; float enter = float.NegativeInfinity, exit = float.PositiveInfinity; int axis = -1;
+                    for (int i = 0; i < 3 && enter <= exit; i++)
+                    {
+                        if (Math.Abs(dir[i]) < 1e-8f) { if (origin[i] < b.min[i] || origin[i] > b.max[i]) exit = float.NegativeInfinity; continue; }
+                        float t1 = (b.min[i] - origin[i]) / dir[i], t2 = (b.max[i] - origin[i]) / dir[i];
+                        if (t1 > t2) (t1, t2) = (t2, t1);
+                        if (t1 > enter) { enter = t1; axis = i; }
+                        exit = Math.Min(exit, t2);
+                    }
+                    if (axis < 0 || enter < 0 || enter > exit || enter > best || (hitInfo.collider != null && enter == best)) continue;
+                    Vector3 n = Vector3.zero; n[axis] = dir[axis] > 0 ? -1 : 1;
+                    best = enter;
+                    hitInfo = new RaycastHit { point = origin + dir * enter, normal = n, distance = enter, collider = c };
+                }
+            }
+            return hitInfo.collider != null;
+        }
+        /// <summary>The fixed step's simulation: each active non-kinematic body moves by its velocity.</summary>
+        internal static void Step(float dt)
+        {
+            foreach (var go in Engine.AllObjects(false).ToList())
+                foreach (var rb in go.GetComponents<Rigidbody>()) if (!rb.isKinematic) rb.Step(dt);
         }
         internal static int Fill(List<Collider> found, Collider[] results) { int n = Math.Min(found.Count, results.Length); found.CopyTo(0, results, 0, n); return n; }
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new Collider[0];
@@ -110,8 +146,8 @@ namespace UnityEngine
         public bool IsValid() => true;
         public bool IsEmpty() => true;
         public void Simulate(float step) { }
-        public bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
-        public bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
+        public bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Physics.Cast(_scene, origin, direction, maxDistance, layerMask, q, out _);
+        public bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Physics.Cast(_scene, origin, direction, maxDistance, layerMask, q, out hitInfo);
         public int Raycast(Vector3 origin, Vector3 direction, RaycastHit[] raycastHits, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
         public bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
         public int SphereCast(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
@@ -149,7 +185,19 @@ namespace UnityEngine
         public void MovePosition(Vector3 p) => transform.position = p;
         public void MoveRotation(Quaternion r) => transform.rotation = r;
         static Vector3 Dv(Vector3 f, ForceMode m, float mass) => m switch { ForceMode.Force => f * Time.fixedDeltaTime / Math.Max(mass, 1e-4f), ForceMode.Acceleration => f * Time.fixedDeltaTime, ForceMode.Impulse => f / Math.Max(mass, 1e-4f), _ => f };
-        /// <summary>Changes velocity as the force would; no simulation moves the body.</summary>
+        /// <summary>One fixed step: gravity and drag change the velocity, the body moves by it; moving down, it stops with its pivot on the top of a static collider below (as a character controller stands on its floor).</summary>
+        internal void Step(float dt)
+        {
+            Vector3 v = velocity + (useGravity ? Physics.gravity * dt : Vector3.zero);
+            v *= Math.Max(0f, 1f - drag * dt);
+            for (int i = 0; i < 3; i++) if (((int)constraints & (2 << i)) != 0) v[i] = 0;
+            Vector3 from = transform.position, to = from + v * dt;
+            if (v.y <= 0 && Physics.Cast(gameObject.scene._d, from, Vector3.down, from.y - to.y, Physics.AllLayers, QueryTriggerInteraction.Ignore, out RaycastHit ground,
+                c => c.attachedRigidbody == null && !c.GetComponentInParent<CharacterController>()))
+            { to.y = ground.point.y; v.y = 0; }
+            transform.position = to; velocity = v;
+        }
+        /// <summary>Changes velocity as the force would; the fixed step moves the body.</summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { if (!isKinematic) velocity += Dv(force, mode, mass); }
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);

@@ -111,6 +111,47 @@ public class CombatTests
         Assert.Equal(_player.netIdentity, _creep._aggroedNetObj); // the hit draws its aggro
     }
 
+    /// <summary>The physics engine's part: the player's trigger collider stays inside the creep's line-of-sight capsule.</summary>
+    static void InSight(Creep _creep, Player _player) =>
+        _creep.GetComponentInChildren<CreepLineOfSight>().gameObject.SendMessage("OnTriggerStay", _player.transform.Find("_triggerCollider").GetComponent<Collider>());
+
+    [Fact]
+    public void J35_CreepLineOfSight_FindsPlayerInFront_AndAggroes()
+    {
+        Player _player = EnterField();
+        Creep _creep = ActiveCreep();
+        _player.transform.position = _creep.transform.position + _creep.transform.forward * 15f;
+        Play.Frames(2);
+        Assert.Null(_creep.Network_aggroedNetObj);
+        InSight(_creep, _player);
+        Assert.Equal(_player.netIdentity, _creep.Network_aggroedNetObj);
+        Assert.Empty(StandIn.Errors.FindAll(e => e.StackTrace.Contains("Creep")));
+    }
+
+    [Fact]
+    public void J35_Slime_LandsOnGround_ChasesPlayerWhoWalksAway_AndItsAttackReaches()
+    {
+        Player _player = EnterField();
+        Creep _creep = ActiveCreep();
+        Play.Until(() => _creep._pathFindCtrl._isGrounded, 300, "the slime on the ground");
+        Assert.Equal(0f, _creep.transform.position.y, 2); // spawned 5 up, it rests on the ground
+        _player.transform.position = _creep.transform.position + _creep.transform.forward * 12f;
+        Play.Frames(2);
+        InSight(_creep, _player);
+        Assert.Equal(_player.netIdentity, _creep.Network_aggroedNetObj);
+        StandIn.SetKey(InputControlManager.current._up, true); // the player walks off
+        Play.Frames(40);
+        StandIn.SetKey(InputControlManager.current._up, false);
+        float _gap = Vector3.Distance(_creep.transform.position, _player.transform.position);
+        Assert.True(_gap > _creep._pathFindCtrl._targetStoppingDistance, "walked out of reach: " + _gap);
+        Play.Until(() => Vector3.Distance(_creep.transform.position, _player.transform.position) <= _creep._pathFindCtrl._targetStoppingDistance && _creep._attackActionBuffer > 0f, 600, "the slime to close in and attack");
+        Collider _hitbox = _creep._creepObject.GetComponentInChildren<CombatCollider>(true).GetComponent<Collider>();
+        Assert.True(_hitbox.bounds.Contains(_player.transform.position), "its attack reaches the player");
+        int _health = _player.GetComponent<StatusEntity>()._currentHealth;
+        CreepHits(_creep, _player);
+        Assert.True(_player.GetComponent<StatusEntity>()._currentHealth < _health);
+    }
+
     [Fact]
     public void J35_SpawnerSpawnsSlimes_KilledOneGivesExp_AndRespawns()
     {

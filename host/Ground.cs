@@ -1,0 +1,49 @@
+// The start's engine part: each map's ground (a static collider on the "Ground" layer, as a scene's terrain), and the
+// physics parts of the creep and player prefabs (bodies, senses, the spawn sound) as the prefabs hold them.
+using UnityEngine;
+
+public static partial class GameScene
+{
+    /// <summary>The map's ground: a wide box on the "Ground" layer whose top is the character controller's flat floor.</summary>
+    static void Build_Ground()
+    {
+        GameObject _ground = Obj("_ground", null, typeof(BoxCollider));
+        _ground.layer = LayerMask.NameToLayer("Ground");
+        Get<BoxCollider>(_ground).size = new Vector3(2000f, 100f, 2000f);
+        _ground.transform.position = new Vector3(0f, StandIn.FloorHeight - 50f, 0f);
+        StandIn.Place(_ground);
+    }
+
+    /// <summary>The creep's body (its drag holds the pathfinder's impulses to a walk), its spawn effect's sound, and its senses wired to their own colliders.</summary>
+    static void Fill_CreepPhysics(GameObject _creep)
+    {
+        Rigidbody _body = _creep.GetComponent<Rigidbody>();
+        _body.mass = 2f;
+        _body.drag = 15f;
+        _body.constraints = RigidbodyConstraints.FreezeRotation;
+        Creep _base = _creep.GetComponent<Creep>();
+        _base._creepPushCollider.gameObject.layer = LayerMask.NameToLayer("Creep_PushCollider");
+        _creep.GetComponent<RaycastPathFinder>()._pushCollider = _base._creepPushCollider;
+        Set(_base, "_spawnInEffect", Get<ParticleSystem>(Obj("_spawnInEffect", _creep, typeof(ParticleSystem), typeof(AudioSource))));
+        CreepAwareness _awareness = _creep.GetComponentInChildren<CreepAwareness>(true);
+        _awareness._awarenessSphere = _awareness.GetComponent<SphereCollider>();
+        CreepLineOfSight _sight = _creep.GetComponentInChildren<CreepLineOfSight>(true);
+        _sight._creepAwareness = _awareness;
+        _sight._aggroCapsule = _sight.GetComponent<CapsuleCollider>();
+        _sight._layerMask = LayerMask.GetMask("Ground", "Player_TriggerCollider"); // players, and the ground that hides them
+        Transform _model = Resources.Load<GameObject>("_PREFAB/_creepModel_slime").transform; // the slime's hurtbox is its body; its attack reaches a stopping distance ahead
+        BoxCollider _hurtbox = _model.Find("_hurtbox").GetComponent<BoxCollider>(), _attack = _model.Find("_attackHitbox").GetComponent<BoxCollider>();
+        _hurtbox.center = new Vector3(0f, 2f, 0f);
+        _hurtbox.size = new Vector3(5f, 4f, 5f);
+        _attack.center = new Vector3(0f, 1.5f, 6.5f);
+        _attack.size = new Vector3(6f, 4f, 13f);
+    }
+
+    /// <summary>The player's trigger collider: the size of its body (what world triggers and a creep's eyes find).</summary>
+    static void Fill_PlayerPhysics(GameObject _player)
+    {
+        SphereCollider _trigger = _player.transform.Find("_triggerCollider").GetComponent<SphereCollider>();
+        _trigger.center = new Vector3(0f, 2.5f, 0f);
+        _trigger.radius = 2.5f;
+    }
+}
