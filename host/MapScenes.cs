@@ -169,6 +169,7 @@ public static partial class GameScene
         Set(Get<BreakableObject>(_pot), "_breakableCollider", Get<SphereCollider>(_pot));
         Set(Get<BreakableObject>(_pot), "_objectVisualObject", Obj("_potMesh", _pot));
         Set(Get<BreakableObject>(_pot), "_breakEffect", Get<ParticleSystem>(Obj("_breakEffect", _pot, typeof(ParticleSystem))));
+        Build_PushBlock(_container);
     }
 
     /// <summary>The hub's one merchant NPC: a FriendlyNPCBehavior with its DialogTrigger (on the Interactable layer) holding the merchant dialog.</summary>

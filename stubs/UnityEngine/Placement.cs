@@ -202,7 +202,8 @@ namespace UnityEngine
                 {
                     var a = (Object)Activator.CreateInstance(ft, true); a.name = f.Name; f.SetValue(target, a);
                 }
-                else if (candidates != null && typeof(MonoBehaviour).IsAssignableFrom(ft) && !IsStandIn(ft))
+                else if (candidates != null && typeof(MonoBehaviour).IsAssignableFrom(ft) && !IsStandIn(ft)
+                    && !f.GetCustomAttributes(true).Any(a => a.GetType().Name == "SyncVarAttribute")) // a [SyncVar] is network state, not a scene link
                 {
                     var found = candidates.Where(c => ft.IsInstanceOfType(c) && !c._destroyed).Distinct().Take(2).ToList();
                     if (found.Count == 1) f.SetValue(target, found[0]);

@@ -229,7 +229,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Puzzles_SwitchOpensDoor_ObjectBreaks()
+    public void Puzzles_SwitchOpensDoor_BlockPushes_ObjectBreaks()
     {
         Player _player = InHub();
         EnterDungeonHard(_player);
@@ -244,6 +244,19 @@ public class WorldTests
         _switch.gameObject.SendMessage("OnTriggerExit", _feet);
         Play.Until(() => !_door._isOpen, 200, "the door to close");
         Assert.False(_switch._isPressed);
+
+        // holding interact at the push block grabs it; pushing (up) moves it one step onto the next nav tile
+        PushBlock _block = InScene<PushBlock>(_player);
+        Vector3 _from = _block.transform.position;
+        _player.transform.position = _from + new Vector3(0f, -_from.y, 8.5f);
+        StandIn.SetKey(InputControlManager.current._interact, true);
+        Play.Until(() => _block.Network_parentPlayer == _player, 200, "the block grabbed");
+        StandIn.SetKey(InputControlManager.current._up, true);
+        Play.Until(() => !_block._isMoving && Vector3.Distance(_block.transform.position, _from) > 1f, 300, "the block pushed");
+        StandIn.SetKey(InputControlManager.current._up, false);
+        StandIn.SetKey(InputControlManager.current._interact, false);
+        Assert.Equal(15f, Vector3.Distance(_block.transform.position, _from), 2);
+        Assert.Equal(_from.y, _block.transform.position.y, 2);
 
         // a swing's hitbox (a CombatCollider) entering the pot breaks it; the server removes it after 5 seconds
         BreakableObject _pot = InScene<BreakableObject>(_player);
