@@ -33,6 +33,7 @@ public static partial class GameScene
         if (_scene.path == _dungeonMap) Build_DungeonPatterns(_map);
         Build_WorldPieces(_scene, _instance);
         StandIn.Place(_map);
+        Build_Ground();
         if (_scene.path == _hubMap)
         {
             Build_Merchant(new Vector3(6f, 0f, 0f));
@@ -171,6 +172,7 @@ public static partial class GameScene
         Set(Get<BreakableObject>(_pot), "_scriptLootTable", Resources.Load<ScriptableLootTable>("_LOOT/lootTable_chest")); // what it drops when broken
         Set(Get<BreakableObject>(_pot), "_objectVisualObject", Obj("_potMesh", _pot));
         Set(Get<BreakableObject>(_pot), "_breakEffect", Get<ParticleSystem>(Obj("_breakEffect", _pot, typeof(ParticleSystem))));
+        Build_PushBlock(_container);
     }
 
     /// <summary>The hub's one merchant NPC: a FriendlyNPCBehavior with its DialogTrigger (on the Interactable layer) holding the merchant dialog.</summary>

@@ -51,6 +51,7 @@ public static partial class GameScene
         Wire(new[] { _creep }, typeof(NameTagElement));
         Obj("_shadow", Obj("_shadowProjectionObject", _creep), typeof(MeshRenderer));
         Set(_base, "_shadowProjectionObject", _creep.transform.Find("_shadowProjectionObject").gameObject);
+        Fill_CreepPhysics(_creep);
         StandIn.MakePrefab(_creep);
         _base._creepObject = null; // the model comes from the data on spawn
         return _creep;
@@ -193,6 +194,7 @@ public static partial class GameScene
         _player.GetComponent<PlayerCasting>()._recallSkill = Resources.Load<ScriptableSkill>("_SKILL/skill_recall");
         Set(_player.GetComponent<ChatBehaviour>(), "_scriptableEmoteList", Resources.Load<ScriptableEmoteList>("_GAME/emoteList"));
         Build_ChatChannelSelector(_player);
+        Fill_PlayerPhysics(_player);
         StandIn.MakePrefab(_player);
         _player.GetComponent<PlayerVisual>()._raceModelObject = null; // made from the race's data when the player comes alive
         return _player;

@@ -269,6 +269,7 @@ namespace UnityEngine
         internal static void RunFrame(float dt)
         {
             Time.Advance(dt); Input.NewFrame();
+            StandIn.RaiseEarlyUpdate();
             var snap = Live.ToArray();
             foreach (var mb in snap)
                 if (!mb._destroyed && !mb._started && mb.isActiveAndEnabled)
@@ -277,6 +278,7 @@ namespace UnityEngine
                     if (Call(mb, "Start") is IEnumerator e) StartCoroutine(mb, e, "Start");
                 }
             Phase(snap, "FixedUpdate");
+            if (Physics.autoSimulation) Physics.Step(Time.fixedDeltaTime);
             Phase(snap, "Update");
             StepCoroutines();
             foreach (var i in Invokes.ToArray())
