@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Mirror
 {
     [AttributeUsage(AttributeTargets.Field)] public class SyncVarAttribute : Attribute { public string hook; }
-    [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { public int channel; public bool requiresAuthority = true; }
+    [AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { public int channel; }
     [AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { public int channel; public bool includeOwner = true; }
     [AttributeUsage(AttributeTargets.Method)] public class TargetRpcAttribute : Attribute { public int channel; }
     [AttributeUsage(AttributeTargets.Method)] public class ServerAttribute : Attribute { }

@@ -158,7 +158,6 @@ namespace Mirror
         public virtual bool Weaved() => false;
         public virtual void SerializeSyncVars(NetworkWriter writer, bool forceAll) { }
         public virtual void DeserializeSyncVars(NetworkReader reader, bool initialState) { }
-        public void SetSyncVarDirtyBit(ulong dirtyBit) => syncVarDirtyBits |= dirtyBit;
         internal void ClearSyncVarDirtyBits() => syncVarDirtyBits = 0;
 
         // A dedicated server (server without a client) runs no hooks, as Mirror.

@@ -18,7 +18,6 @@ namespace Mirror
         public int Position => (int)_stream.Position;
         public void Reset() { _stream.SetLength(0); }
         public byte[] ToArray() => _stream.ToArray();
-        public ArraySegment<byte> ToArraySegment() => new ArraySegment<byte>(_stream.GetBuffer(), 0, (int)_stream.Length);
         public void WriteBytes(byte[] bytes, int offset, int count) => _stream.Write(bytes, offset, count);
         public void Write<T>(T value)
         {

@@ -12,17 +12,10 @@ namespace UnityEngine
         internal static float _time, _dt, _udt, _unscaled, _real, _fixedTime;
         internal static int _frame;
         public static float time => _time;
-        public static double timeAsDouble => _time;
         public static float deltaTime => _dt;
         public static float unscaledDeltaTime => _udt;
-        public static float unscaledTime => _unscaled;
         public static float realtimeSinceStartup => _real;
-        public static float timeSinceLevelLoad => _time - Engine.LevelLoadTime;
-        public static float smoothDeltaTime => _dt;
-        public static float fixedTime => _fixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount => _frame;
         internal static void Advance(float dt) { _udt = dt; _dt = dt * timeScale; _time += _dt; _fixedTime = _time; _unscaled += dt; _real += dt; _frame++; }
@@ -37,8 +30,6 @@ namespace UnityEngine
         internal object _wait; internal float _until; internal bool _done; internal int _frame;
     }
     public sealed class WaitForSeconds : YieldInstruction { internal float _s; public WaitForSeconds(float seconds) { _s = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }

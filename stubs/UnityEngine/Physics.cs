@@ -10,7 +10,6 @@ namespace UnityEngine
     [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
     [Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126 }
     public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
 
     public struct RaycastHit
     {
@@ -20,20 +19,13 @@ namespace UnityEngine
         public Collider collider { get; set; }
         public Transform transform => collider ? collider.transform : null;
         public Rigidbody rigidbody => collider ? collider.GetComponentInParent<Rigidbody>() : null;
-        public Vector2 textureCoord => default;
-        public int triangleIndex => -1;
     }
-    public struct ContactPoint { public Vector3 point { get; set; } public Vector3 normal { get; set; } public Collider thisCollider { get; set; } public Collider otherCollider { get; set; } }
     public class Collision
     {
         public Collider collider { get; set; }
         public GameObject gameObject => collider ? collider.gameObject : null;
         public Transform transform => collider ? collider.transform : null;
         public Rigidbody rigidbody => collider ? collider.GetComponentInParent<Rigidbody>() : null;
-        public Vector3 relativeVelocity { get; set; }
-        public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-        public int contactCount => contacts.Length;
-        public ContactPoint GetContact(int index) => contacts[index];
     }
     public class ControllerColliderHit
     {
@@ -43,45 +35,26 @@ namespace UnityEngine
         public Transform transform => collider ? collider.transform : null;
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Vector3 moveDirection { get; set; }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
-        public const int IgnoreRaycastLayer = 4;
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static float bounceThreshold { get; set; } = 2;
-        public static float defaultContactOffset { get; set; } = 0.01f;
         public static bool autoSimulation { get; set; } = true;
-        public static bool autoSyncTransforms { get; set; }
         public static bool queriesHitTriggers { get; set; } = true;
-        public static void SyncTransforms() { }
-        public static void Simulate(float step) { }
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
-        public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { }
-        public static bool GetIgnoreLayerCollision(int a, int b) => false;
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, origin, direction, maxDistance, layerMask, q, out _);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, origin, direction, maxDistance, layerMask, q, out hitInfo);
         public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, ray.origin, ray.direction, maxDistance, layerMask, q, out _);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, ray.origin, ray.direction, maxDistance, layerMask, q, out hitInfo);
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
-        public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
-        public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
         public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, start, end - start, (end - start).magnitude, layerMask, q, out _);
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Cast(null, start, end - start, (end - start).magnitude, layerMask, q, out hitInfo);
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
         public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
         public static bool SphereCast(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
-        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
-        public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new RaycastHit[0];
-        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation = default, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
-        public static bool CapsuleCast(Vector3 p1, Vector3 p2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Overlap(null, position, radius, layerMask, q).ToArray();
-        public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Fill(Overlap(null, position, radius, layerMask, q), results);
         /// <summary>Active, enabled colliders on the mask (in that scene, or in any) whose bounds the sphere touches.</summary>
         internal static List<Collider> Overlap(SceneData scene, Vector3 position, float radius, int layerMask, QueryTriggerInteraction q)
         {
@@ -132,30 +105,18 @@ namespace UnityEngine
                 foreach (var rb in go.GetComponents<Rigidbody>()) if (!rb.isKinematic) rb.Step(dt);
         }
         internal static int Fill(List<Collider> found, Collider[] results) { int n = Math.Min(found.Count, results.Length); found.CopyTo(0, results, 0, n); return n; }
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new Collider[0];
-        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation = default, int mask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
-        public static Collider[] OverlapCapsule(Vector3 p0, Vector3 p1, float radius, int layerMask = AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => new Collider[0];
-        public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
-        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
-        public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => false;
     }
 
     public struct PhysicsScene : IEquatable<PhysicsScene>
     {
         internal SceneData _scene;
         public bool IsValid() => true;
-        public bool IsEmpty() => true;
-        public void Simulate(float step) { }
         public bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Physics.Cast(_scene, origin, direction, maxDistance, layerMask, q, out _);
         public bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => Physics.Cast(_scene, origin, direction, maxDistance, layerMask, q, out hitInfo);
         public int Raycast(Vector3 origin, Vector3 direction, RaycastHit[] raycastHits, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
         public bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
         public int SphereCast(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
-        public bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
-        public bool CapsuleCast(Vector3 p1, Vector3 p2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = Physics.DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) { hitInfo = default; return false; }
         public int OverlapSphere(Vector3 position, float radius, Collider[] results, int layerMask, QueryTriggerInteraction q) => Physics.Fill(Physics.Overlap(_scene, position, radius, layerMask, q), results);
-        public int OverlapBox(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation, int layerMask = Physics.AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
-        public int OverlapCapsule(Vector3 p0, Vector3 p1, float radius, Collider[] results, int layerMask = Physics.AllLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) => 0;
         public bool Equals(PhysicsScene o) => true;
         public override bool Equals(object o) => o is PhysicsScene;
         public override int GetHashCode() => 0;
@@ -164,26 +125,15 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1;
         public float drag { get; set; }
-        public float angularDrag { get; set; } = 0.05f;
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
-        public bool detectCollisions { get; set; } = true;
-        public bool freezeRotation { get; set; }
         public RigidbodyConstraints constraints { get; set; }
         public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public Vector3 centerOfMass { get; set; }
-        public float maxAngularVelocity { get; set; } = 7;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public bool IsSleeping() => false;
         public void Sleep() { }
-        public void WakeUp() { }
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
         static Vector3 Dv(Vector3 f, ForceMode m, float mass) => m switch { ForceMode.Force => f * Time.fixedDeltaTime / Math.Max(mass, 1e-4f), ForceMode.Acceleration => f * Time.fixedDeltaTime, ForceMode.Impulse => f / Math.Max(mass, 1e-4f), _ => f };
         /// <summary>One fixed step: gravity and drag change the velocity, the body moves by it; moving down, it stops with its pivot on the top of a static collider below (as a character controller stands on its floor).</summary>
         internal void Step(float dt)
@@ -202,9 +152,6 @@ namespace UnityEngine
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
         public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddRelativeForce(new Vector3(x, y, z), mode);
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-        public void AddExplosionForce(float force, Vector3 position, float radius, float upwards = 0, ForceMode mode = ForceMode.Force) { }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
     }
 
     public class Collider : Component
@@ -213,9 +160,7 @@ namespace UnityEngine
         public bool enabled { get => _en; set => _en = value; }
         public bool isTrigger { get; set; }
         public PhysicMaterial material { get; set; }
-        public PhysicMaterial sharedMaterial { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public float contactOffset { get; set; } = 0.01f;
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.one);
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
         public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
@@ -240,9 +185,8 @@ namespace UnityEngine
         public float height { get; set; } = 2;
         public int direction { get; set; } = 1;
     }
-    public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
+    public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } }
     public class TerrainCollider : Collider { public TerrainData terrainData { get; set; } }
-    public class WheelCollider : Collider { public float radius { get; set; } = 0.5f; }
     public class CharacterController : Collider
     {
         public float height { get; set; } = 2;
@@ -250,10 +194,6 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float slopeLimit { get; set; } = 45;
         public float stepOffset { get; set; } = 0.3f;
-        public float skinWidth { get; set; } = 0.08f;
-        public float minMoveDistance { get; set; } = 0.001f;
-        public bool detectCollisions { get; set; } = true;
-        public bool enableOverlapRecovery { get; set; } = true;
         public Vector3 velocity { get; private set; }
         /// <summary>Set by each Move: the controller touched the floor (StandIn.FloorHeight) moving down or along it.</summary>
         public bool isGrounded { get; set; } = true;
@@ -272,25 +212,17 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0 ? (to - from) / Time.deltaTime : Vector3.zero;
             return collisionFlags;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return isGrounded; }
     }
-    public class Joint : Component { public Rigidbody connectedBody { get; set; } }
-    public class FixedJoint : Joint { }
-    public class HingeJoint : Joint { }
-    public class ConstantForce : Behaviour { public Vector3 force { get; set; } }
 }
 
 namespace UnityEngine.AI
 {
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance, LowQualityObstacleAvoidance, MedQualityObstacleAvoidance, GoodQualityObstacleAvoidance, HighQualityObstacleAvoidance }
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
-    public class NavMeshPath { public Vector3[] corners { get; internal set; } = new Vector3[0]; public NavMeshPathStatus status { get; internal set; } public void ClearCorners() => corners = new Vector3[0]; }
+    public class NavMeshPath { public Vector3[] corners { get; internal set; } = new Vector3[0]; public NavMeshPathStatus status { get; internal set; } }
     public struct NavMeshHit { public Vector3 position { get; set; } public Vector3 normal { get; set; } public float distance { get; set; } public bool hit { get; set; } public int mask { get; set; } }
     public static class NavMesh
     {
-        public const int AllAreas = -1;
         /// <summary>No navmesh: every point samples to itself.</summary>
-        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask) { hit = new NavMeshHit { position = sourcePosition, hit = true }; return true; }
         public static bool CalculatePath(Vector3 source, Vector3 target, int areaMask, NavMeshPath path) { path.corners = new[] { source, target }; path.status = NavMeshPathStatus.PathComplete; return true; }
         public static bool Raycast(Vector3 source, Vector3 target, out NavMeshHit hit, int areaMask) { hit = default; return false; }
     }
@@ -298,32 +230,12 @@ namespace UnityEngine.AI
     {
         public Vector3 destination { get; set; }
         public float speed { get; set; } = 3.5f;
-        public float angularSpeed { get; set; } = 120;
-        public float acceleration { get; set; } = 8;
-        public float stoppingDistance { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2;
-        public float baseOffset { get; set; }
-        public bool autoBraking { get; set; } = true;
-        public bool updatePosition { get; set; } = true;
-        public bool updateRotation { get; set; } = true;
-        public bool isStopped { get; set; }
-        public bool isOnNavMesh => true;
-        public bool hasPath { get; private set; }
-        public bool pathPending => false;
         public Vector3 velocity { get; set; }
-        public Vector3 nextPosition { get => transform.position; set { } }
-        public float remainingDistance => hasPath ? Vector3.Distance(transform.position, destination) : 0;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; }
-        public int avoidancePriority { get; set; } = 50;
         public int areaMask { get; set; } = -1;
         public NavMeshPath path { get; set; } = new NavMeshPath();
-        public bool SetDestination(Vector3 target) { destination = target; hasPath = true; return true; }
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; return true; }
-        public void ResetPath() => hasPath = false;
         public void Move(Vector3 offset) => transform.position += offset;
         public bool CalculatePath(Vector3 target, NavMeshPath p) => NavMesh.CalculatePath(transform.position, target, areaMask, p);
-        public bool SetPath(NavMeshPath p) { path = p; hasPath = true; return true; }
     }
-    public class NavMeshObstacle : Behaviour { public bool carving { get; set; } public Vector3 size { get; set; } = Vector3.one; public float radius { get; set; } = 0.5f; }
 }
