@@ -113,7 +113,7 @@ public class SocialTests
     }
 
     [Fact]
-    public void BanSavedByTheHost_StaysOneEntry_ThroughTheTipsSaves()
+    public void BanSavedByTheHost_ListUnchanged_ThroughTheTipsSaves()
     {
         (Player _host, Player _guest) = HostWithGuest();
         HostConsole._current.Init_ServerMessage("/ban " + _guest.connectionToClient.connectionId); // typed in the host's console
