@@ -285,12 +285,13 @@ public class WorldTests
         // the chest opens on interact and drops the pattern's boss loot, which the player picks up
         Interact(_player, _chest);
         Assert.True(_chest._isChestOpen);
-        ItemObject _potion = null;
-        Play.Until(() => (_potion = Object.FindObjectsOfType<ItemObject>().FirstOrDefault(o => o._local_itemData?._itemName == "Health Potion" && o._local_taggedID == _player.netIdentity)) != null, 100, "the loot");
-        int _held = _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity);
-        _player.transform.position = _potion.transform.position + new Vector3(1f, 0f, 0f);
+        ItemObject _loot = null; // the table's potion or cap, whichever it rolls
+        Play.Until(() => (_loot = Object.FindObjectsOfType<ItemObject>().FirstOrDefault(o => !string.IsNullOrEmpty(o._local_itemData?._itemName) && o._local_taggedID == _player.netIdentity)) != null, 100, "the loot");
+        string _name = _loot._local_itemData._itemName;
+        int _held = _player._pInventory._heldItems.Where(i => i._itemName == _name).Sum(i => i._quantity);
+        _player.transform.position = _loot.transform.position + new Vector3(1f, 0f, 0f);
         StandIn.SetKey(InputControlManager.current._interact, true);
-        Play.Until(() => _player._pInventory._heldItems.Where(i => i._itemName == "Health Potion").Sum(i => i._quantity) > _held, 300, "the potion picked up");
+        Play.Until(() => _player._pInventory._heldItems.Where(i => i._itemName == _name).Sum(i => i._quantity) > _held, 300, "the loot picked up");
         StandIn.SetKey(InputControlManager.current._interact, false);
         Assert.DoesNotContain(StandIn.Errors, e => new[] { "CreepBehavior", "CreepArena", "BossRoomTeleporter", "BeamStatue", "ItemDropEntity", "ItemObject" }.Any(e.StackTrace.Contains)); // none in this job's code
     }
