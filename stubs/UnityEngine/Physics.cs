@@ -75,34 +75,32 @@ namespace UnityEngine
             Vector3 dir = direction.normalized;
             if (dir == Vector3.zero) return false;
             float best = maxDistance;
-            foreach (var go in Engine.AllObjects(false))
+            foreach (var c in Collider.All)
             {
-                if ((layerMask & (1 << go.layer)) == 0 || (scene != null && go.scene._d != scene)) continue;
-                foreach (var c in go.GetComponents<Collider>())
+                GameObject go = c.gameObject;
+                if (c._destroyed || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0 || (scene != null && go.scene._d != scene)) continue;
+                if (!Queried(c, q) || (only != null && !only(c))) continue;
+                Bounds b = c.bounds; float enter = float.NegativeInfinity, exit = float.PositiveInfinity; int axis = -1;
+                for (int i = 0; i < 3 && enter <= exit; i++)
                 {
-                    if (!Queried(c, q) || (only != null && !only(c))) continue;
-                    Bounds b = c.bounds; float enter = float.NegativeInfinity, exit = float.PositiveInfinity; int axis = -1;
-                    for (int i = 0; i < 3 && enter <= exit; i++)
-                    {
-                        if (Math.Abs(dir[i]) < 1e-8f) { if (origin[i] < b.min[i] || origin[i] > b.max[i]) exit = float.NegativeInfinity; continue; }
-                        float t1 = (b.min[i] - origin[i]) / dir[i], t2 = (b.max[i] - origin[i]) / dir[i];
-                        if (t1 > t2) (t1, t2) = (t2, t1);
-                        if (t1 > enter) { enter = t1; axis = i; }
-                        exit = Math.Min(exit, t2);
-                    }
-                    if (axis < 0 || enter < 0 || enter > exit || enter > best || (hitInfo.collider != null && enter == best)) continue;
-                    Vector3 n = Vector3.zero; n[axis] = dir[axis] > 0 ? -1 : 1;
-                    best = enter;
-                    hitInfo = new RaycastHit { point = origin + dir * enter, normal = n, distance = enter, collider = c };
+                    if (Math.Abs(dir[i]) < 1e-8f) { if (origin[i] < b.min[i] || origin[i] > b.max[i]) exit = float.NegativeInfinity; continue; }
+                    float t1 = (b.min[i] - origin[i]) / dir[i], t2 = (b.max[i] - origin[i]) / dir[i];
+                    if (t1 > t2) (t1, t2) = (t2, t1);
+                    if (t1 > enter) { enter = t1; axis = i; }
+                    exit = Math.Min(exit, t2);
                 }
+                if (axis < 0 || enter < 0 || enter > exit || enter > best || (hitInfo.collider != null && enter == best)) continue;
+                Vector3 n = Vector3.zero; n[axis] = dir[axis] > 0 ? -1 : 1;
+                best = enter;
+                hitInfo = new RaycastHit { point = origin + dir * enter, normal = n, distance = enter, collider = c };
             }
             return hitInfo.collider != null;
         }
         /// <summary>The fixed step's simulation: each active non-kinematic body moves by its velocity.</summary>
         internal static void Step(float dt)
         {
-            foreach (var go in Engine.AllObjects(false).ToList())
-                foreach (var rb in go.GetComponents<Rigidbody>()) if (!rb.isKinematic) rb.Step(dt);
+            Collider.All.RemoveAll(c => c._destroyed); Rigidbody.All.RemoveAll(rb => rb._destroyed);
+            foreach (var rb in Rigidbody.All.ToArray()) if (!rb._destroyed && !rb.isKinematic && rb.gameObject.activeInHierarchy) rb.Step(dt);
         }
         internal static int Fill(List<Collider> found, Collider[] results) { int n = Math.Min(found.Count, results.Length); found.CopyTo(0, results, 0, n); return n; }
     }
@@ -124,6 +122,8 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        internal static readonly List<Rigidbody> All = new List<Rigidbody>(); // the bodies the fixed step moves
+        public Rigidbody() { All.Add(this); }
         public Vector3 velocity { get; set; }
         public float mass { get; set; } = 1;
         public float drag { get; set; }
@@ -156,6 +156,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
+        internal static readonly List<Collider> All = new List<Collider>(); // the colliders rays test
+        public Collider() { All.Add(this); }
         bool _en = true;
         public bool enabled { get => _en; set => _en = value; }
         public bool isTrigger { get; set; }
