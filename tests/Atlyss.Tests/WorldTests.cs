@@ -274,6 +274,7 @@ public class WorldTests
         PlayerCombat _combat = _player.GetComponent<PlayerCombat>();
         for (int i = 0; i < 80 && _boss._currentCreepCondition != CreepCondition.DEAD; i++)
         {
+            _player.transform.position = _boss.transform.position + new Vector3(0f, -_boss.transform.position.y, -2f); // beside it, wherever it hopped
             _player.GetComponent<PlayerVisual>()._raceModelAnimManager.Init_HitboxCollider();
             Play.Frames(2);
             _combat._meleeHitBox.gameObject.SendMessage("OnTriggerEnter", _hurtbox);
