@@ -105,7 +105,7 @@ public class CombatTests
         StandIn.SetKey(InputControlManager.current._attack, false);
         Play.Until(() => _player._currentPlayerAction == PlayerAction.ATTACKING, 300, "the swing");
 
-        Swing(_player, _creep);
+        for (int i = 0; i < 3 && _creep._statusEntity._currentHealth >= _health; i++) Swing(_player, _creep); // a swing can miss (the slime's evasion roll)
         Assert.True(_creep._statusEntity._currentHealth < _health);
         Assert.Equal(_player, _creep._playerTagged);
         Assert.Equal(_player.netIdentity, _creep._aggroedNetObj); // the hit draws its aggro
@@ -160,6 +160,7 @@ public class CombatTests
         Play.Until(() => _player.GetComponent<PlayerCombat>()._equippedWeapon?._itemName == "Slime Wand", 100, "the wand in hand");
         Creep _creep = ActiveCreep();
         int _health = _creep._statusEntity._currentHealth;
+        _player.transform.position = _creep.transform.position + new Vector3(0f, -_creep.transform.position.y, -10f); // within range of it, wherever it wandered
 
         // the wand's attack clip fires its ranged event: the weapon's projectile set shoots a ProjectileObject that flies forward
         _player.GetComponent<PlayerVisual>()._raceModelAnimManager.Init_RangedWeaponAttack(0);
