@@ -32,12 +32,6 @@ public static partial class GameScene
         _sight._creepAwareness = _awareness;
         _sight._aggroCapsule = _sight.GetComponent<CapsuleCollider>();
         _sight._layerMask = LayerMask.GetMask("Ground", "Player_TriggerCollider"); // players, and the ground that hides them
-        Transform _model = Resources.Load<GameObject>("_PREFAB/_creepModel_slime").transform; // the slime's hurtbox is its body; its attack reaches a stopping distance ahead
-        BoxCollider _hurtbox = _model.Find("_hurtbox").GetComponent<BoxCollider>(), _attack = _model.Find("_attackHitbox").GetComponent<BoxCollider>();
-        _hurtbox.center = new Vector3(0f, 2f, 0f);
-        _hurtbox.size = new Vector3(5f, 4f, 5f);
-        _attack.center = new Vector3(0f, 1.5f, 6.5f);
-        _attack.size = new Vector3(6f, 4f, 13f);
     }
 
     /// <summary>The player's trigger collider: the size of its body (what world triggers and a creep's eyes find).</summary>

@@ -151,8 +151,13 @@ public static partial class GameScene
             StandIn.RegisterResource("_PREFAB/" + _race, _model);
         }
         GameObject _creepModel = Prefab("_creepModel_slime", typeof(Animator), typeof(CreepBehavior_StandardCreep));
-        Obj("_hurtbox", _creepModel, typeof(BoxCollider)); // what a weapon's hitbox touches
-        Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider)).GetComponent<BoxCollider>().isTrigger = true;
+        BoxCollider _hurtbox = Get<BoxCollider>(Obj("_hurtbox", _creepModel, typeof(BoxCollider))); // what a weapon's hitbox touches: the slime's body
+        _hurtbox.center = new Vector3(0f, 2f, 0f);
+        _hurtbox.size = new Vector3(5f, 4f, 5f);
+        BoxCollider _attack = Get<BoxCollider>(Obj("_attackHitbox", _creepModel, typeof(BoxCollider), typeof(CombatCollider))); // reaching a stopping distance ahead
+        _attack.isTrigger = true;
+        _attack.center = new Vector3(0f, 1.5f, 6.5f);
+        _attack.size = new Vector3(6f, 4f, 13f);
         StandIn.MakePrefab(_creepModel);
         StandIn.RegisterResource("_PREFAB/_creepModel_slime", _creepModel);
         Register_BehaviorPrefabs();
