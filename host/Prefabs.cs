@@ -48,6 +48,7 @@ public static partial class GameScene
             _particles.subEmitters.AddSubEmitter(Get<ParticleSystem>(Obj(_effect + "_sub", _particles.gameObject, typeof(ParticleSystem))), 0, 0);
             Set(_base, _effect, _particles);
         }
+        Obj("_gibSound", _creep.transform.Find("_gibEffect").gameObject, typeof(AudioSource)); // what Client_CreepGiblets plays
         Wire(new[] { _creep }, typeof(NameTagElement));
         Obj("_shadow", Obj("_shadowProjectionObject", _creep), typeof(MeshRenderer));
         Set(_base, "_shadowProjectionObject", _creep.transform.Find("_shadowProjectionObject").gameObject);
@@ -104,7 +105,10 @@ public static partial class GameScene
 
         GameObject _strike = Prefab("_skillObject_strike", typeof(SkillObject)); // first: the races below load their skills, which name it
         Get<SkillObject>(_strike)._destroyTime = 0.5f; // the swing's hit lasts a moment
-        Obj("_hitbox", _strike, typeof(CombatCollider));
+        BoxCollider _swing = Get<BoxCollider>(Obj("_hitbox", _strike, typeof(BoxCollider), typeof(CombatCollider))); // the swing: in front of the caster, reaching a creep beside them
+        _swing.isTrigger = true;
+        _swing.center = new Vector3(0f, 2f, 3f);
+        _swing.size = new Vector3(6f, 4f, 6f);
         StandIn.MakePrefab(_strike);
         StandIn.RegisterResource("_SKILL/_skillObject_strike", _strike);
         foreach (string _race in new[] { "_raceModel_imp", "_raceModel_poon" })

@@ -31,7 +31,7 @@ public class CombatTests
 
     static CreepSpawner Spawner() => Object.FindObjectOfType<CreepSpawner>();
 
-    static Creep ActiveCreep()
+    internal static Creep ActiveCreep()
     {
         Play.Until(() => Spawner() && Spawner()._spawnedCreeps.Any(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._spawnInBuffer <= 0), 1500, "an active creep");
         return Spawner()._spawnedCreeps.First(c => c._currentCreepCondition == CreepCondition.ACTIVE && c._spawnInBuffer <= 0);
@@ -51,13 +51,13 @@ public class CombatTests
     }
 
     /// <summary>The physics engine's part: a trigger touching a collider calls OnTriggerEnter on the trigger's object (only while both are enabled).</summary>
-    static void Touch(Collider _trigger, Collider _other)
+    internal static void Touch(Collider _trigger, Collider _other)
     {
         Assert.True(_trigger.enabled && _trigger.gameObject.activeInHierarchy, "the hitbox is on");
         _trigger.gameObject.SendMessage("OnTriggerEnter", _other);
     }
 
-    static Collider Hurtbox(Creep _creep) => _creep._creepObject.GetComponentsInChildren<BoxCollider>().First(c => !c.isTrigger);
+    internal static Collider Hurtbox(Creep _creep) => _creep._creepObject.GetComponentsInChildren<BoxCollider>().First(c => !c.isTrigger);
 
     /// <summary>One swing: the swing clip's event opens the player's hitbox, which touches the creep.</summary>
     static void Swing(Player _player, Creep _creep)

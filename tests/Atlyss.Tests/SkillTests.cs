@@ -41,15 +41,34 @@ public class SkillTests
 
     static SkillStruct Struct(Player _player, string _skillName) => _player._pCasting._playerSkillStructs.First(s => s._skillName == _skillName);
 
+    /// <summary>Steps beside the slime, facing it.</summary>
+    static void StandBeside(Player _player, Creep _slime)
+    {
+        _player.transform.position = _slime.transform.position - _slime.transform.forward * 4f;
+        _player.transform.rotation = Quaternion.LookRotation(_slime.transform.forward);
+    }
+
+    /// <summary>The physics engine's part: the Strike's hitbox, once up, touches the slime.</summary>
+    static void StrikeTouches(Creep _slime)
+    {
+        Play.Frames(2);
+        CombatTests.Touch(Object.FindObjectsOfType<SkillObject>().Single().GetComponentInChildren<CombatCollider>().GetComponent<Collider>(), CombatTests.Hurtbox(_slime));
+    }
+
     [Fact]
-    public void J21_ActionBarKey_CastsStrike_SpawnsItsObject_AndRunsItsCooldown()
+    public void J21_ActionBarKey_CastsStrike_ItsHitDamagesASlime_AndRunsItsCooldown()
     {
         Player _player = EnterWithSkillPoints();
         LearnStrike();
+        _player.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL); // out to the field's slimes
+        Play.Until(() => _player._playerMapInstance._zoneType == ZoneType.Field && !_player._bufferingStatus, 3000, "the player in the field");
+        Creep _slime = CombatTests.ActiveCreep();
+        int _health = _slime._statusEntity._currentHealth;
         PlayerCasting _cast = _player._pCasting;
         Assert.Equal("Strike", _cast._skillLoadoutSlots[0]._scriptSkill._skillName);
         int _mana = _player._statusEntity._currentMana;
 
+        StandBeside(_player, _slime);
         StandIn.SetKey(InputControlManager.current.actionBar_0, true);
         StandIn.Frame();
         Assert.True(_cast._isCasting);
@@ -62,15 +81,24 @@ public class SkillTests
         SkillObject _object = Object.FindObjectsOfType<SkillObject>().Single();
         Assert.Equal("Strike", _object._scriptSkill._skillName);
         Assert.Same(_player, _object._parentPlayer);
-        Assert.NotNull(_object.GetComponentInChildren<CombatCollider>());
-        float _cooldown = _cast._skillCoolDowns[0];
-        Assert.InRange(_cooldown, 3f, 4f);
+        Assert.InRange(_cast._skillCoolDowns[0], 3f, 4f);
+        StrikeTouches(_slime);
 
         Press(InputControlManager.current.actionBar_0); // again, while it cools down
         Assert.False(_cast._isCasting);
         Assert.Equal("On Cooldown", ErrorPrompt());
         Play.Until(() => _cast._skillCoolDowns[0] <= 0, 250, "the cooldown to run out");
         Assert.False(_object); // the strike's object is gone
+        for (int i = 0; i < 2 && _slime._statusEntity._currentHealth >= _health; i++) // a strike can miss (the slime's evasion roll): strike again
+        {
+            StandBeside(_player, _slime);
+            Press(InputControlManager.current.actionBar_0);
+            Play.Until(() => !_cast._isCasting, 60, "the cast time to pass");
+            StrikeTouches(_slime);
+            Play.Until(() => _cast._skillCoolDowns[0] <= 0, 250, "the cooldown to run out");
+        }
+        Assert.True(_slime._statusEntity._currentHealth < _health);
+        Play.NoErrorsFrom("CombatCollider");
     }
 
     [Fact]
