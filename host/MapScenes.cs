@@ -55,7 +55,8 @@ public static partial class GameScene
     static void Interactable(GameObject _obj)
     {
         _obj.layer = LayerMask.NameToLayer("Interactable");
-        (_obj.GetComponent<Collider>() ?? _obj.AddComponent<SphereCollider>()).isTrigger = true;
+        Collider _collider = _obj.GetComponent<Collider>();
+        (_collider != null ? _collider : _obj.AddComponent<SphereCollider>()).isTrigger = true;
     }
 
     /// <summary>A portal to another map: a normal one teleports on interact; a dungeon one talks first (its dialog opens the difficulty panel).</summary>
