@@ -651,7 +651,7 @@ public class Player : NetworkBehaviour {
         if (!base.isLocalPlayer) return;
 
         PartyUIManager._current._partyInviteElement.isEnabled = _partyInviteStatus == PartyInviteStatus.INVITED;
-        if (_partyInviteStatus == PartyInviteStatus.INVITED) {
+        if (_partyInviteStatus == PartyInviteStatus.INVITED && Network_invitedByPlayer) {
             PartyUIManager._current._invitedByPrompt.text = Network_invitedByPlayer._nickname + " invited you to a party.";
         }
     }
@@ -691,11 +691,15 @@ public class Player : NetworkBehaviour {
                 _cachedParty.Network_partyLeaderPlayer = this;
 
                 Network_partyObject = _cachedParty;
-            } else if (Network_partyObject.Network_partyLeaderPlayer != this) // if the party exists but were not the leader then do nothing
+            } else if (Network_partyObject.Network_partyLeaderPlayer != this) { // if the party exists but were not the leader then cancel the invite
+                Cancel_PendingPartyInvite("Only the party leader can invite players.");
                 return;
+            }
 
-            if (Network_partyObject._syncPartyPeers.Count >= Network_partyObject._maxPartyLimit) // dont allow party over the limit
+            if (Network_partyObject._syncPartyPeers.Count >= Network_partyObject._maxPartyLimit) { // dont allow party over the limit
+                Cancel_PendingPartyInvite("Your party is full.");
                 return;
+            }
 
             _cachedInvitedPlayer.Network_partyObject = Network_partyObject;
             Network_partyObject._syncPartyPeers.Add(_cachedInvitedPlayer);
@@ -704,6 +708,14 @@ public class Player : NetworkBehaviour {
             _cachedInvitedPlayer.Network_partyInviteStatus = PartyInviteStatus.NULL;
             _cachedInvitedPlayer = null;
         }
+    }
+
+    void Cancel_PendingPartyInvite(string _message) {
+        _cB.Target_RecieveMessage(_message);
+        _cachedInvitedPlayer.Network_partyInviteStatus = PartyInviteStatus.NULL;
+        _cachedInvitedPlayer.Network_invitedByPlayer = null;
+        Network_partyInviteStatus = PartyInviteStatus.NULL;
+        _cachedInvitedPlayer = null;
     }
 
     #region Weaver
