@@ -15,7 +15,7 @@ public class SteamAchievementManager : MonoBehaviour
 
     void Update()
     {
-           if (Input.GetKeyDown(KeyCode.F5)) ResetAllStats();
+           if (Debug.isDebugBuild && Input.GetKeyDown(KeyCode.F5)) ResetAllStats();
     }
 
     public void Init_DownloadStats()

@@ -23,6 +23,7 @@ namespace UnityEngine
         public static void DrawRay(Vector3 a, Vector3 d) { }
         public static void DrawRay(Vector3 a, Vector3 d, Color c, float t = 0, bool depth = true) { }
         public static void Break() { }
+        public static bool isDebugBuild => false; // a release player
     }
 
     public static class Application

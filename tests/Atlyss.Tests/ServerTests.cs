@@ -399,7 +399,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J47_SteamAchievement_AndStat_AndF5Reset()
+    public void J47_SteamAchievement_AndStat_NotWipedByF5InARelease()
     {
         Play.Boot();
         Play.Frames(60); // the stats download
@@ -412,13 +412,13 @@ public class ServerTests
         Assert.True(_earned);
         Assert.Equal(2, _value);
 
-        StandIn.SetKey(KeyCode.F5, true); // F5 wipes all stats and achievements
+        StandIn.SetKey(KeyCode.F5, true); // F5 wipes all stats and achievements only in a debug build
         Play.Frames(1);
         StandIn.SetKey(KeyCode.F5, false);
         SteamUserStats.GetAchievement(_ach, out _earned);
         SteamUserStats.GetStat(_stat, out _value);
-        Assert.False(_earned);
-        Assert.Equal(0, _value);
+        Assert.True(_earned);
+        Assert.Equal(2, _value);
     }
     #endregion
 }
