@@ -156,7 +156,7 @@ public class MainMenuManager : MonoBehaviour
 			{
 				_serverName = this._serverNameInput.text, 
 				_serverPassword = this._serverPasswordInput.text, 
-				_maxAllowedConnections = int.Parse(this._serverMaxConnectionsInput.text)
+				_maxAllowedConnections = int.TryParse(this._serverMaxConnectionsInput.text, out int maxConnections) ? maxConnections : hostSettingsProfile._maxAllowedConnections
 			};
 		}
 		ProfileDataManager._current.Save_HostSettingsData(hostProfile);
