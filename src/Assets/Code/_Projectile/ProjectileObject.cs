@@ -1029,6 +1029,8 @@ public class ProjectileObject : MonoBehaviour
 
         _isStopped = true;
 
+        CancelInvoke("Init_Movement");
+
         if (GetComponent<SkillObjectBehavior>())
         {
             GetComponent<SkillObjectBehavior>().End_SkillBehavior();
