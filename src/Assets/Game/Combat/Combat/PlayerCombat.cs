@@ -407,11 +407,15 @@ public class PlayerCombat : NetworkBehaviour
 
         _meleeDamageCollider._combatElement = GameManager._current._statLogics._defaultCombatElement;
         _meleeJumpDamageCollider._combatElement = GameManager._current._statLogics._defaultCombatElement;
+        _meleeJumpLandDamageCollider._combatElement = GameManager._current._statLogics._defaultCombatElement;
+        _meleeChargeCollider._combatElement = GameManager._current._statLogics._defaultCombatElement;
 
         _meleeDamageCollider._dmgType = _currentScriptableWeaponType._combatType;
         _meleeDamageCollider._dmgWeight = _currentScriptableWeaponType._damageWeight;
         _meleeDamageCollider._scriptWeapon = null;
         _meleeJumpDamageCollider._scriptWeapon = null;
+        _meleeJumpLandDamageCollider._scriptWeapon = null;
+        _meleeChargeCollider._scriptWeapon = null;
         _setWepTypeCombatParams = _currentScriptableWeaponType._weaponTypeCombatParams[0];
 
 
