@@ -223,9 +223,9 @@ public class PlayerInteract : NetworkBehaviour
             return;
         }
         _interactReticleObject.localScale = Vector3.Lerp(_interactReticleObject.localScale, Vector3.one * 2.5f, 25.5f * Time.deltaTime);
-        Collider[] _findColliders = new Collider[1];
-        gameObject.scene.GetPhysicsScene().OverlapSphere(transform.position, 2.35f, _findColliders, LayerMask.GetMask("Interactable"),  QueryTriggerInteraction.Collide);
-        for (int i = 0; i < _findColliders.Length; i++)
+        Collider[] _findColliders = new Collider[8];
+        int _foundCount = gameObject.scene.GetPhysicsScene().OverlapSphere(transform.position, 2.35f, _findColliders, LayerMask.GetMask("Interactable"),  QueryTriggerInteraction.Collide);
+        for (int i = 0; i < Mathf.Max(_foundCount, 1); i++)
         {
             if (_findColliders[i] == null)
             {
