@@ -122,6 +122,7 @@ public class PartyUIManager : MonoBehaviour
           _partyDataEntries[d]._player = _foundPartyPeer;
           _partyDataEntries[d]._netID = _foundPartyPeer.netIdentity;
           _partyDataEntries[d].transform.SetParent(_partyDataEntryContainer);
+          _partyDataEntries[d].transform.localScale = Vector3.one;
         }
       }
     }
