@@ -713,7 +713,7 @@ public class SettingsManager : MonoBehaviour
             }
 
             foreach (KeyCode vKey in System.Enum.GetValues(typeof(KeyCode)))
-                if (Input.GetKey(vKey))
+                if (Input.GetKey(vKey) && vKey != KeyCode.Escape)
                 {
                     _pressedKey = vKey;                                    
                     _foundKey = true;
