@@ -307,7 +307,8 @@ public class HostConsole : MonoBehaviour
         {
             if (_instanceListEntries[i] == null || _instanceListEntries[i]._netId == null)
             {
-                Destroy(_instanceListEntries[i].gameObject);
+                if (_instanceListEntries[i] != null)
+                    Destroy(_instanceListEntries[i].gameObject);
                 _instanceListEntries.RemoveAt(i);
             }
         }
