@@ -257,7 +257,7 @@ public class PlayerStats : NetworkBehaviour
         int _total = 0;
         for (int i = 0; i < _pointsPutIn.Length; i++)
         {
-            if (_pointsPutIn[i] < 0) return;
+            if (_pointsPutIn[i] < 0 || _pointsPutIn[i] > _currentAttributePoints - _total) return;
             _total += _pointsPutIn[i];
         }
         if (_total <= 0 || _total > _currentAttributePoints || _pointsPutIn.Length > _syncAttributes.Count) return;
