@@ -162,17 +162,17 @@ public class ScriptableStatusCondition : ScriptableCondition
 
             if (_attackPowerMod > 0f)
             {
-                _myValue += (int)(_parentStatStruct._attackPower * _attackPowerMod);
+                _myValue += (int)(_parentStatStruct._attackPower * _attackPowerMod) * _classMod;
             }
             
             if (_magicPowerMod > 0f)
             {
-                _myValue += (int)(_parentStatStruct._magicPower * _magicPowerMod);
+                _myValue += (int)(_parentStatStruct._magicPower * _magicPowerMod) * _classMod;
             }
             
             if (_rangePowerMod > 0f)
             {
-                _myValue += (int)(_parentStatStruct._rangePower * _rangePowerMod);
+                _myValue += (int)(_parentStatStruct._rangePower * _rangePowerMod) * _classMod;
             }
 
             // Negative because we are adding to the application value after its already been applied.
@@ -286,7 +286,7 @@ public class ScriptableStatusCondition : ScriptableCondition
                 _targetEntity.Add_Health(_endApplyHealth);
             } else
             {
-                _targetEntity.Subtract_health(_endApplyHealth);
+                _targetEntity.Subtract_health(-_endApplyHealth);
             }
             _targetEntity.Network_currentMana = _targetEntity._currentMana + _endApplyMana;
         }
