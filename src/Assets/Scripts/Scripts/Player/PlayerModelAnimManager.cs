@@ -175,8 +175,8 @@ public class PlayerModelAnimManager : MonoBehaviour
         _pCombat._meleeDamageCollider.Get_ParentObjectInfo();
         _pCombat._meleeHitBox.enabled = true;
 
-        StopCoroutine("Reset_Hitboxes");
-        StartCoroutine(Reset_Hitboxes());
+        if (_resetHitboxesRoutine != null) { StopCoroutine(_resetHitboxesRoutine); }
+        _resetHitboxesRoutine = StartCoroutine(Reset_Hitboxes());
     }
 
     public void Init_HitboxColliderPercent(float _percentage)
@@ -190,8 +190,8 @@ public class PlayerModelAnimManager : MonoBehaviour
         _pCombat._meleeDamageCollider.Get_ParentObjectInfo();
         _pCombat._meleeHitBox.enabled = true;
 
-        StopCoroutine("Reset_Hitboxes");
-        StartCoroutine(Reset_Hitboxes());
+        if (_resetHitboxesRoutine != null) { StopCoroutine(_resetHitboxesRoutine); }
+        _resetHitboxesRoutine = StartCoroutine(Reset_Hitboxes());
     }
 
     public void Init_JumpHitboxCollider()
@@ -214,8 +214,8 @@ public class PlayerModelAnimManager : MonoBehaviour
         _pCombat._meleeJumpLandHitBox.enabled = true;
         _pCombat._meleeJumpHitBox.enabled = false;
 
-        StopCoroutine("Reset_Hitboxes");
-        StartCoroutine(Reset_Hitboxes());
+        if (_resetHitboxesRoutine != null) { StopCoroutine(_resetHitboxesRoutine); }
+        _resetHitboxesRoutine = StartCoroutine(Reset_Hitboxes());
     }
 
     public void Init_ChargeHitboxCollider()
@@ -227,9 +227,11 @@ public class PlayerModelAnimManager : MonoBehaviour
             _pCombat._meleeChargeHitBox.enabled = true;
         }
         _pVisual._playerRaceModel.Set_EyeCondition(EyeCondition.Pissed, 2.75f);
-        StopCoroutine("Reset_Hitboxes");
-        StartCoroutine(Reset_Hitboxes());
+        if (_resetHitboxesRoutine != null) { StopCoroutine(_resetHitboxesRoutine); }
+        _resetHitboxesRoutine = StartCoroutine(Reset_Hitboxes());
     }
+
+    private Coroutine _resetHitboxesRoutine;
 
     private IEnumerator Reset_Hitboxes()
     {
