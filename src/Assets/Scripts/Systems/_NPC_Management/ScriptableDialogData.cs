@@ -92,7 +92,10 @@ public class ScriptableDialogData : ScriptableObject
                 if(_entry == "KEY")
                 {
                     Dialog _sD = Locate_DialogKey(_readData[2]);
-                    _sD._dialogInput = _dFileList[a + 1];
+                    int _end = a + 1;
+                    while (_end < _dFileList.Count && !_dFileList[_end].StartsWith("<KEY:")) _end++;
+                    if (_end - 1 > a + 1 && _dFileList[_end - 1] == string.Empty) _end--;
+                    _sD._dialogInput = string.Join("\n", _dFileList.GetRange(a + 1, _end - a - 1));
                 }
             }
         }
