@@ -135,6 +135,10 @@ public class LoadSceneManager : MonoBehaviour
         _loadCursorEffect.Stop();
         _loadIcoEffect.Stop();
 
+        CancelInvoke("LoadScreen_Effect");
+        CancelInvoke("AllowCursorMove");
+        _fadeIn = false;
+
         _renderLoadSceneCamera.enabled = false;
         _isLoadingScreen = false;
         _loadInteractionBuffer = false;
