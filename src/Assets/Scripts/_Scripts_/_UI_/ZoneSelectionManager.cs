@@ -61,7 +61,7 @@ public class ZoneSelectionManager : MonoBehaviour
         {
             var _selectionEntry = _zoneSelectPrefabs[i].GetComponent<ZoneSelectionEntry>();
 
-            if (i == _worldPortal._selectedPortalEntry)
+            if (_selectionEntry._dataID == _worldPortal._selectedPortalEntry)
             {
                 _selectionEntry._isSelected = true;
             }
@@ -102,7 +102,7 @@ public class ZoneSelectionManager : MonoBehaviour
             }
             else
             {
-                if (i % 8 == 0 && _zoneSelectContentContainers[0].transform.childCount >= 8)
+                if (_zoneSelectPrefabs.Count > 0 && _zoneSelectPrefabs.Count % 8 == 0)
                 {
                     GameObject _createdContentContainer = Instantiate(_contentContainerPrefab, _mainContainer);
                     _parentToSet = _createdContentContainer.transform;
@@ -140,7 +140,7 @@ public class ZoneSelectionManager : MonoBehaviour
             {
                 _zoneSelectContentContainers[i].SetActive(true);
 
-                _worldPortal.SelectedPortalEntry = 8 * i;
+                _worldPortal.SelectedPortalEntry = _zoneSelectPrefabs[8 * i].GetComponent<ZoneSelectionEntry>()._dataID;
             }
             else
             {
