@@ -174,9 +174,8 @@ public class Portal : NetworkBehaviour
 			if (component._finishedQuests.Count <= 0)
 			{
 				_isPortalOpen = false;
-				return;
 			}
-			if (component._finishedQuests.ContainsKey(_scriptQuestOverride._questName))
+			else if (component._finishedQuests.ContainsKey(_scriptQuestOverride._questName))
 			{
 				_isPortalOpen = true;
 				return;
