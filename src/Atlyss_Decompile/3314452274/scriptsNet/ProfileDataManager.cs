@@ -216,12 +216,15 @@ public class ProfileDataManager : MonoBehaviour
 		}
 		IFormatter formatter = new BinaryFormatter();
 		Stream serializationStream = new FileStream(_dataPath + $"/characterProfile_{_index}", FileMode.Open, FileAccess.Read);
-		_characterFiles[_index] = (CharacterFile)formatter.Deserialize(serializationStream);
+		CharacterFile characterFile = (CharacterFile)formatter.Deserialize(serializationStream);
 		serializationStream.Close();
-		if (_wipeOnStartup && _characterFiles[_index]._version != Application.version)
+		if (_wipeOnStartup && characterFile._version != Application.version)
 		{
-			Delete_ProfileData();
+			File.Delete(_dataPath + $"/characterProfile_{_index}");
+			_characterFiles[_index]._isEmptySlot = true;
+			return;
 		}
+		_characterFiles[_index] = characterFile;
 	}
 
 	[ContextMenu("Delete Character Profile")]
