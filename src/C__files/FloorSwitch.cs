@@ -116,7 +116,7 @@ public class FloorSwitch : NetworkBehaviour
     [ServerCallback]
     private void OnTriggerExit(Collider other)
     {
-        if (!_isPressed) return;
+        if (!_isPressed && _floorSwitchType != FloorSwitchType.PLAYER_STEP) return;
         if (!_unpressOnTriggerExit) return;
         if (!other.gameObject.GetComponentInParent<Player>() && _floorSwitchType == FloorSwitchType.PLAYER_STEP) return;
         if (!other.gameObject.GetComponent<PushBlock>() && _floorSwitchType == FloorSwitchType.PUSHBLOCK_STEP) return;
