@@ -273,6 +273,7 @@ public class NetTrigger : NetworkBehaviour, IInteractable
                 {
                     Player _hasDungeonKey = other.gameObject.GetComponentInParent<Player>();
                     ChatBehaviour _noKeyMsg = other.gameObject.GetComponentInParent<ChatBehaviour>();
+                    if (_hasDungeonKey == null) { return; }
 
 
                     if (_hasDungeonKey._playerMapInstance._patternInstance._dungeonKeysAquired <= 0)
@@ -295,7 +296,7 @@ public class NetTrigger : NetworkBehaviour, IInteractable
                 }
                 
 
-                if (_resetTimer > 0) { StartCoroutine(TriggerTimer(_resetTimer)); }
+                if (_resetTimer > 0) { CancelInvoke("Reset_TimerBuffer"); _timerBuffer = false; StartCoroutine(TriggerTimer(_resetTimer)); }
     }
 
     [ServerCallback]
