@@ -367,6 +367,7 @@ public class PlayerInventory : NetworkBehaviour
         }
         if (_setStruct._isbuybackItem == false)
         {
+            _npcSource._vendorItems[_key] = _setStruct;
             Add_Item(_itemData);
 
             // Init PU SFX
@@ -433,7 +434,7 @@ public class PlayerInventory : NetworkBehaviour
         // Now Check for Existing Names
         foreach (KeyValuePair<string, ShopkeepItemStruct> _struct in _npcSource._syncBuybackItems)
         {
-            if (_npcSource._syncBuybackItems[_struct.Key]._itemName == _originalName)
+            if (_struct.Key == _originalName)
             {
                 _usesInfiniteStock = _npcSource._syncBuybackItems[_struct.Key]._isInfiniteStock;
                 _storeStock = _npcSource._syncBuybackItems[_struct.Key]._stockQuantity;
