@@ -112,7 +112,8 @@ public class CreepSpawner : NetworkBehaviour {
 		}
 		_spawnPositions = new Transform[0]; // Clear the array.
 
-		StartCoroutine(Init_SpawnLocations());
+		IEnumerator _routine = Init_SpawnLocations();
+		while (_routine.MoveNext()) { }
 	}
 
 	IEnumerator Init_SpawnLocations() {
@@ -257,6 +258,10 @@ public class CreepSpawner : NetworkBehaviour {
 			return;
         }
 
+        if (_preventChanceGrowth) {
+			return;
+        }
+
         float _overallChangeToRespawn = _originChanceToRespawn;
 		// The origin rate of respawn gains 5% extra for each started set of 10 kills.
 		for(int i = 0; i < _currentKillCount; i++) {
@@ -381,7 +386,9 @@ public class CreepSpawner : NetworkBehaviour {
 
         UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(_creepObject, gameObject.scene);
 
+        int _spawnIndex = _currentSpawnIndex;
         Set_CreepSpawnPosition(_creepObject.transform);
+        _currentSpawnIndex = _spawnIndex; // The spawn routine sets the position again and moves the index forward.
         NetworkServer.Spawn(_creepObject);
 
         Init_CreepSpawn(_baseCreepObj);
@@ -398,7 +405,7 @@ public class CreepSpawner : NetworkBehaviour {
         var _creepSceneObj = gameObject.scene.GetPhysicsScene();
 
         // We need to make sure we check if the creep arena is setup to only adjust the spawnpos transform if we are in the active arena.
-		if(_spawnPositions.Length != 0 || _creepArena) {
+		if(_spawnPositions.Length != 0 || _creepArena && _spawnOrderType != CreepSpawnOrder.RANDOM) {
 
             switch (_spawnOrderType) {
 				case CreepSpawnOrder.RANDOM:
