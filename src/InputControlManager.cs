@@ -92,6 +92,10 @@ public class InputControlManager : MonoBehaviour
             LoadInputData();
             return;
         }
+        else if (!File.Exists(dataPath + "/inputProfile.json"))
+        {
+            InputProfile_NewProfile();
+        }
         else
         {
             LoadInputData();
