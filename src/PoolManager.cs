@@ -92,9 +92,9 @@ public class PoolManager : MonoBehaviour
 
 		// Search for matching object.
 
-		for (int i = 0; i < objectPools.Count; i++)
+		for (int i = 0; i <= objectPools.Count; i++)
 		{
-			if (objectPools[i]._spawnedPrefab == _requestedObject || objectPools[i]._poolTag == _tag)
+			if (i < objectPools.Count && (objectPools[i]._spawnedPrefab == _requestedObject || objectPools[i]._poolTag == _tag))
 			{
 				requestedObjectPool = objectPools[i];
 				break;
@@ -110,6 +110,7 @@ public class PoolManager : MonoBehaviour
 				ObjectPool newObjectPool = new ObjectPool { _poolTag = _requestedObject.name, _objectContainer = randomContainer, _objectPool = new List<GameObject>(), _spawnedPrefab = _requestedObject, _objectCount = 3, _timer = 0.0f, _inactivityTimer = 85.0f };
 				objectPools.Add(newObjectPool);
 				requestedObjectPool = newObjectPool;
+				break;
 			}
 		}
 
