@@ -48,7 +48,7 @@ public class PositionSet : MonoBehaviour
         }
         else
         {
-            if (lookAtPlayer)
+            if (lookAtPlayer && Player._mainPlayer)
             {
                 Vector3 dir = Player._mainPlayer.transform.position - transform.position;
                 transform.rotation = Quaternion.LookRotation(dir.normalized);
