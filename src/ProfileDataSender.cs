@@ -100,7 +100,7 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(.65f);
 
-        if (_conn == null) yield break;
+        if (_conn == null || !NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
         GameObject _inst = Instantiate(_nM.playerPrefab);
         Player _player = _inst.GetComponent<Player>();
         PlayerInventory _pInventory = _player.GetComponent<PlayerInventory>();
@@ -119,28 +119,28 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(.65f);
 
-        if (_conn == null) yield break;
+        if (_conn == null || !NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
         Assign_PlayerStats(_player, _pStats, _message);
         HostConsole._current.New_LogMessage($"[ID {_conn.connectionId}] Stats profile applied for {_player._nickname}.");
 
 
         yield return new WaitForSeconds(.65f);
 
-        if (_conn == null) yield break;
+        if (_conn == null || !NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
         Assign_QuestProgressData(_pQuest);
         HostConsole._current.New_LogMessage($"[ID {_conn.connectionId}] Quest Progression profile applied for {_player._nickname}.");
 
 
         yield return new WaitForSeconds(.65f);
 
-        if (_conn == null) yield break;
+        if (_conn == null || !NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
         Assign_PlayerVisual(_pVisual, _message);
         HostConsole._current.New_LogMessage($"[ID {_conn.connectionId}] Visual profile applied for {_player._nickname}.");
 
 
         yield return new WaitForSeconds(.65f);
 
-        if (_conn == null) yield break;
+        if (_conn == null || !NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
         Assign_PlayerInventory(_pInventory, _message);
         _pCombat.Network_isUsingAltWeapon = _message._isAltWeaponEquipped;
         HostConsole._current.New_LogMessage($"[ID {_conn.connectionId}] Inventory profile applied for {_player._nickname}.");
@@ -148,7 +148,7 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(.65f);
 
-        if (_conn == null) yield break;
+        if (_conn == null || !NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
         if (_pStats)
         {
             _pStats.Apply_StatCalculations();
@@ -159,14 +159,14 @@ public class ProfileDataSender : MonoBehaviour
 
         yield return new WaitForSeconds(.65f);
 
-        if (_conn == null) yield break;
+        if (_conn == null || !NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
         Assign_PlayerSkill(_pCasting, _message);
         HostConsole._current.New_LogMessage($"[ID {_conn.connectionId}] Skills applied for {_player._nickname}.");
 
 
         yield return new WaitForSeconds(.65f);
 
-        if (_conn == null) yield break;
+        if (_conn == null || !NetworkServer.connections.ContainsKey(_conn.connectionId)) yield break;
         if (_inst == null) yield break;
         HostConsole._current.New_LogMessage($"[ID {_conn.connectionId}] {_player._nickname} connected to the server.");
         HostConsole._current.Create_PeerListEntry(_conn.connectionId, _player);
@@ -266,7 +266,7 @@ public class ProfileDataSender : MonoBehaviour
         bool _hasBeenReset = false;
         for (int i = 0; i < _message._statsProfile._attributes.Length; i++)
         {
-            _attributeValues += _message._statsProfile._attributes[i]._attributeValue;
+            _attributeValues += Mathf.Max(1, _message._statsProfile._attributes[i]._attributeValue);
         }
         for (int n = 0; n < _message._statsProfile._attributes.Length; n++)
         {
@@ -306,7 +306,7 @@ public class ProfileDataSender : MonoBehaviour
         if (_class) _sentClassName = _class._className;
 
 
-        _pCast.Target_InitSkillLibrary(_race._raceName, _sentClassName, _message._statsProfile._classTier);
+        _pCast.Target_InitSkillLibrary(_race ? _race._raceName : string.Empty, _sentClassName, _message._statsProfile._classTier);
 
 
         List<SkillStruct> _skillsLearned = new();
