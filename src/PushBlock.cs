@@ -259,7 +259,7 @@ public class PushBlock : NetworkBehaviour
             {
                 bool _hitIsValid = true;
                 if (_currentPhysicsScene.Raycast(
-                    Player._mainPlayer.transform.position,
+                    connectionToClient.identity.transform.position,
                     _dir,
                     out RaycastHit _hit,
                     _pushBlockRange,
