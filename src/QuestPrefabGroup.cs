@@ -34,6 +34,8 @@ public class QuestPrefabGroup : NetworkBehaviour
     {
         if (!_mapInstance.isServer) return;
 
+        bool _anyHasQuest = false;
+
         for (int i = 0; i < _mapInstance._peersInInstance.Count; ++i)
         {
             if (_mapInstance._peersInInstance[i] == null) continue;
@@ -69,13 +71,15 @@ public class QuestPrefabGroup : NetworkBehaviour
                     break;
             }
 
-            if (i >= _mapInstance._peersInInstance.Count && _questGroupType != QuestTriggerCondition.ENABLE_BEFORE_QUEST)
+            if (_q._scriptableQuests.Contains(_scriptableQuest))
             {
-                if (!_q._scriptableQuests.Contains(_scriptableQuest))
-                {
-                    Disable_QuestGroup();
-                }
+                _anyHasQuest = true;
             }
+        }
+
+        if (!_anyHasQuest && _questGroupType != QuestTriggerCondition.ENABLE_BEFORE_QUEST)
+        {
+            Disable_QuestGroup();
         }
     }
 
