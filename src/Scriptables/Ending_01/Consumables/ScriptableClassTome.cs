@@ -63,6 +63,6 @@ public class ScriptableClassTome : ScriptableConsumable
             return;
         }
 
-        _pStats.Apply_RequestClass(_scriptableClass._className, 0);
+        _pStats.Apply_RequestClass(_scriptableClass._className, _classTierApply);
     }
 }
