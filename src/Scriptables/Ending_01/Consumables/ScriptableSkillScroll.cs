@@ -35,7 +35,6 @@ public class ScriptableSkillScroll : ScriptableConsumable
 
             else
             {
-                _pCast._bonusSkillTags[i] = _scriptableSkill._skillName;
                 break;
             }
         }
