@@ -163,7 +163,7 @@ public partial class FriendlyNPCBehavior : NetworkBehaviour
                 if (_distance > 15f) { Network_netSyncPlayerInteraction = null; }
             }
         }
-        else if (_hasNavigation)
+        else if (_hasNavigation && _navigationWaypoints != null && _navigationWaypoints.Length > 0)
         {
             float _dist = Vector3.Distance(_navigationWaypoints[_currentWaypoint]._waypoint.position, this.transform.position);
             if (_dist > _navigationWaypoints[_currentWaypoint]._distanceToStop && _isMoving)
@@ -329,7 +329,7 @@ public partial class FriendlyNPCBehavior : NetworkBehaviour
 
             _shopkeepStruct._removeAtEmptyStock = _newItemTable._shopkeepItems[i]._removeAtEmptyStock;
 
-            _vendorItems.Add(_listName, _shopkeepStruct);
+            _vendorItems[_listName] = _shopkeepStruct;
         }
 
         _initShopkeepListing = true;
