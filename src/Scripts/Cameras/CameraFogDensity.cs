@@ -7,7 +7,8 @@ public class CameraFogDensity : MonoBehaviour
 
     void OnPreRender()
     {
-        previousFogDensity = fogDensity;
+        previousFogDensity = RenderSettings.fogDensity;
+        RenderSettings.fogDensity = fogDensity;
     }
 
     void OnPostRender()
