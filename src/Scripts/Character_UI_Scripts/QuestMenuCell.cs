@@ -287,9 +287,11 @@ public class QuestMenuCell : TabMenuCell
             ScriptableItem _scriptItemBuffer = GameManager._current.LocateItem(Player._mainPlayer._pInventory._heldItems[i]._itemName);
             for (int h = 0; h < _pQuest._scriptableQuests.Count; h++)
             {
-                if (_scriptItemBuffer._scriptableQuest && _scriptItemBuffer._scriptableQuest == _pQuest._scriptableQuests[h])
+                if (h == _selectedQuestSlotIndex && _scriptItemBuffer._scriptableQuest && _scriptItemBuffer._scriptableQuest == _pQuest._scriptableQuests[h])
                 {
                     Player._mainPlayer._pInventory.Remove_Item(Player._mainPlayer._pInventory._heldItems[i], 0);
+                    i--;
+                    break;
                 }
             }
         }
