@@ -666,6 +666,7 @@ public class PlayerQuesting : NetworkBehaviour
                         if (stackedItems <= 0)
                         {
                             _pInventory.Remove_Item(_pInventory._heldItems[i], 0);
+                            i--;
                         }
                         else
                         {
