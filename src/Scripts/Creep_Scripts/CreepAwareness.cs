@@ -126,7 +126,7 @@ public class CreepAwareness : MonoBehaviour
             return;
         }
 
-        _isInterested = _generalInterestBuffer > 0f;
+        _isInterested = _isInterested && _generalInterestBuffer > 0f;
 
         // stop pathfinding from continuing
         if (!_isInterested)
