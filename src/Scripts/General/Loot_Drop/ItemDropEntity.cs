@@ -251,7 +251,7 @@ public class ItemDropEntity : NetworkBehaviour
                         continue;
 
                     _itemDataToDrop._maxQuantity = _queriedItemDrops[i]._item._maxStackAmount;
-                    _itemDataToDrop._quantity = Random.Range(1, _queriedItemDrops[i]._dropQuantity);
+                    _itemDataToDrop._quantity = Random.Range(1, _queriedItemDrops[i]._dropQuantity + 1);
 
                     _consumableItemsDropped += 1;
                     break;
@@ -265,7 +265,7 @@ public class ItemDropEntity : NetworkBehaviour
                         continue;
 
                     _itemDataToDrop._maxQuantity = _queriedItemDrops[i]._item._maxStackAmount;
-                    _itemDataToDrop._quantity = Random.Range(1, _queriedItemDrops[i]._dropQuantity);
+                    _itemDataToDrop._quantity = Random.Range(1, _queriedItemDrops[i]._dropQuantity + 1);
 
                     _tradeItemsDropped += 1;
                     break;
