@@ -88,7 +88,7 @@ public class CreepBehavior_StandardCreep : CreepBehavior {
                 _baseCreep.Server_CrossFadeAnim(string.Format("Attack0{0}", _currentSwingState + 1), 0.10f, 1);
 
                 // add to the swingstate
-                _currentSwingState++;
+                _currentSwingState = (_currentSwingState + 1) % 3;
             }
 
             // increase attack action buffer
