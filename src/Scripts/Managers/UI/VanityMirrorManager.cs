@@ -733,9 +733,9 @@ public class VanityMirrorManager : MonoBehaviour
             {
                 break;
             }
-            if (_pInv._heldItems[i]._quantity >= _currentAppearanceCost)
+            if (_pInv._heldItems[i]._quantity >= _currentAppearanceCost - _remStones)
             {
-                _pInv.Remove_Item(_pInv._heldItems[i], _currentAppearanceCost);
+                _pInv.Remove_Item(_pInv._heldItems[i], _currentAppearanceCost - _remStones);
                 break;
             }
             if (_remStones < _currentAppearanceCost)
@@ -745,7 +745,8 @@ public class VanityMirrorManager : MonoBehaviour
                 {
                     _remStones = _currentAppearanceCost;
                 }
-                _pInv.Remove_Item(_pInv._heldItems[i], _remStones);
+                _pInv.Remove_Item(_pInv._heldItems[i], _pInv._heldItems[i]._quantity);
+                i--;
             }
         }
 
@@ -793,7 +794,7 @@ public class VanityMirrorManager : MonoBehaviour
             _headWidth = _headHeadWidth,
             _heightWeight = _bodyHeightW,
             _helmDyeIndex = _pVisual._playerAppearanceStruct._helmDyeIndex,
-            _hideCape = _eD._hideCapeVisual,
+            _hideCape = _pVisual._playerAppearanceStruct._hideCape,
             _hideChest = _pVisual._playerAppearanceStruct._hideChest,
             _hideHelm = _pVisual._playerAppearanceStruct._hideHelm,
             _hideLeggings = _pVisual._playerAppearanceStruct._hideLeggings,
