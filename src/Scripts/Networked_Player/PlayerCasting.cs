@@ -823,11 +823,14 @@ public class PlayerCasting : NetworkBehaviour
     [Command]
     public void Cmd_InitSkill(string _skillName, int _rank, int _cooldownIndex)
     {
-        _currentCastRank = _rank;
-        _currentCoolDownIndex = _cooldownIndex;
-
         ScriptableSkill _skill = GameManager._current.LocateSkill(_skillName);
         if (!_skill) { return; }
+        if (_rank < 0 || _rank >= _skill._skillRanks.Length) { return; }
+        if (_cooldownIndex < 0 || _cooldownIndex >= _skillCoolDowns.Length) { return; }
+        if (_skill != _recallSkill && _skillCoolDowns[_cooldownIndex] > 0) { return; }
+
+        _currentCastRank = _rank;
+        _currentCoolDownIndex = _cooldownIndex;
 
         if (_skill._applySheatheCondition)
         {
