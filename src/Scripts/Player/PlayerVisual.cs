@@ -392,7 +392,7 @@ public class PlayerVisual : NetworkBehaviour {
             return;
         }
         Iterate_AnimationCallback(_animName, _animLayer);
-        Local_CrossFadeAnim(_animName, _animFadeTime, _animLayer);
+        _visualAnimator.CrossFade(_animName, _animFadeTime, _animLayer);
     }
 
     [ClientRpc]
@@ -404,7 +404,7 @@ public class PlayerVisual : NetworkBehaviour {
             return;
         }
         Iterate_AnimationCallback(_animName, _animLayer);
-        Local_CrossFadeAnim(_animName, _animFadeTime, _animLayer);
+        _visualAnimator.CrossFade(_animName, _animFadeTime, _animLayer);
     }
 
     // this can be overrided by synced events that call other animations
@@ -478,7 +478,8 @@ public class PlayerVisual : NetworkBehaviour {
                     
                     // stop idle frame anim
                     _visualAnimator.CrossFade("Empty", 0, 11);
-                } else {
+                }
+                {
                     if (_animName == "Block_NoShield_hit") {
                         Local_ResetSpinPlayerModel();
                         _player._currentPlayerAction = PlayerAction.IDLE;
