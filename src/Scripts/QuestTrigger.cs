@@ -92,8 +92,9 @@ public class QuestTrigger : NetworkBehaviour, IInteractable
                         && !_playerQuesting._finishedQuests.ContainsKey(_scriptQuest._questName))
                     {
                         _netTriggerToInvoke.Network_deactivateTrigger = false;
+                        return;
                     }
-                    return;
+                    break;
                 case QuestTriggerCondition.ENABLE_DURING_QUEST:
                     if (_playerQuesting._scriptableQuests.Contains(_scriptQuest))
                     {
@@ -115,7 +116,7 @@ public class QuestTrigger : NetworkBehaviour, IInteractable
                         _netTriggerToInvoke.Network_deactivateTrigger = false;
                         return;
                     }
-                    return;
+                    break;
             }
         }
 
