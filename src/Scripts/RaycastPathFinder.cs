@@ -257,7 +257,7 @@ public class RaycastPathFinder : NetworkBehaviour
 
         if (_pushDirector != Vector3.zero)
         {
-            _rb.AddRelativeForce(45.5f * _pushDirector, ForceMode.VelocityChange);
+            _rb.AddForce(45.5f * _pushDirector, ForceMode.VelocityChange);
         }
     }
 
@@ -407,7 +407,7 @@ public class RaycastPathFinder : NetworkBehaviour
 
     void SelfCheckIfShouldLookAtTarget()
     {
-        if (_target.position != Vector3.zero) { return; }
+        if (_target.position == Vector3.zero) { return; }
 
         if (!_isStoppedAndNearTarget) { return; }
         if (_dontLookAtTarget) { return; }
