@@ -425,6 +425,7 @@ public class CombatCollider : MonoBehaviour
 
             _hitEntity = _isParentStats.gameObject;
             _hitPlayer = _isParentStats;
+            _hitCreep = null;
 
             if (_flattenEntityEffect)
             {
@@ -488,6 +489,7 @@ public class CombatCollider : MonoBehaviour
 
             _hitEntity = _isCreepEntity.gameObject;
             _hitCreep = _isCreepEntity;
+            _hitPlayer = null;
 
             _validApply = true;
         }
