@@ -57,7 +57,7 @@ public class RenderModify : MonoBehaviour
 
 	// ========================================================================================
 	public void Enable_RefreshScale () => _RefreshScale = true;
-	public void Enable_RefreshShader() => _RefreshShader = true;
+	public void Enable_RefreshShader() { _RefreshShader = true; CancelInvoke(nameof(Disable_RefreshShader)); }
 
 	// ----------------------------------------------------------------------------------------
 	void Disable_RefreshScale () => _RefreshScale = false;
@@ -145,7 +145,6 @@ public class RenderModify : MonoBehaviour
 		}
 
 		// auto-disables the refresh shader bool, 1.25 after calling this method.
-		if(IsInvoking(nameof(Disable_RefreshShader))) CancelInvoke(nameof(Disable_RefreshShader));
 		if(!IsInvoking(nameof(Disable_RefreshShader))) Invoke(nameof(Disable_RefreshShader), 1.25f);
 	}
 
