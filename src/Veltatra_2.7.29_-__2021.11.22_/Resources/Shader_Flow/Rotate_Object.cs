@@ -76,9 +76,9 @@ public class RotateObject : MonoBehaviour
 			}
 
 			// ignore axes if we dont want
-			if(_ignoreX == true) _rotX = transform.rotation.x;
-			if(_ignoreY == true) _rotY = transform.rotation.y;
-			if(_ignoreZ == true) _rotZ = transform.rotation.z;
+			if(_ignoreX == true) _rotX = 0f;
+			if(_ignoreY == true) _rotY = 0f;
+			if(_ignoreZ == true) _rotZ = 0f;
 
 			transform.Rotate(_rotX * 25.5f * Time.unscaledDeltaTime, _rotY * 25.5f * Time.unscaledDeltaTime, _rotZ * 25.5f * Time.unscaledDeltaTime, Space.Self);
 		}
