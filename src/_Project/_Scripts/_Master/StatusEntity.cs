@@ -328,7 +328,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
     }
 
     void On_ConditionListClear(bool _checkIfLocalPlayer) {
-        for (int i = 0; i < _appliedConditions.Count; i++) {
+        for (int i = _appliedConditions.Count - 1; i >= 0; i--) {
             if (_checkIfLocalPlayer && _appliedConditions[i]._scriptableCondition._displayConditionOnUI) {
                 Destroy(InGameUI._current._conditionDataEntries[i].gameObject);
                 InGameUI._current._conditionDataEntries.RemoveAt(i);
@@ -1549,8 +1549,6 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
                 if (_conDat._currentRepeatRate >= _conDat._scriptableCondition._repeatRate) {
                     _conDat._scriptableCondition.Init_ConditionEffect(this, _conDat._statStruct);
                     _conDat._currentRepeatRate = 0f;
-                } else {
-                    _conDat._currentRepeatRate += Time.deltaTime;
                 }
             }
         }
