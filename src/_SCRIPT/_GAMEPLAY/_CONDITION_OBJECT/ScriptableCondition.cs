@@ -83,6 +83,7 @@ public abstract class ScriptableCondition : ScriptableObject
                 if(_result < _conditionRank && _targetEntity.isServer == true)
                 {
                     _targetEntity._syncConditions.RemoveAt(i);
+                    i--;
                     continue;
                 }
                 else if(_result > _conditionRank)
