@@ -29,6 +29,7 @@ public class TargetInfoDisplayManager : MonoBehaviour
     public List<ConditionData> _cachedConditionData = new List<ConditionData>();
 
     private Creep _cachedCreepTarget;
+    private StatusEntity _cachedStatusEntityTarget;
     private float _healthFillAmount;
 
     private void Awake()
@@ -58,6 +59,14 @@ public class TargetInfoDisplayManager : MonoBehaviour
         }
         if(_setStatusEntityTarget || Player._mainPlayer._currentPlayerCondition == PlayerCondition.ACTIVE)
             _displayGroup.alpha = 1;
+
+        // If target is different than cached target, clear names in grid.
+        if(_setStatusEntityTarget != _cachedStatusEntityTarget)
+        {
+            Clear_ConditionGrid();
+            _cachedConditionData.Clear();
+        }
+        _cachedStatusEntityTarget = _setStatusEntityTarget;
 
         // If target is a Player. Player is null if target is a creep, no problem there.
         if(_setStatusEntityTarget._isPlayer)
