@@ -9,6 +9,7 @@ public class TutorialManager : MonoBehaviour
     public Text _tutorialText = null;
     public float _displayBuffer = 0;
     private string _cachedMessage;
+    private Queue<string> _cachedMessages = new Queue<string>();
 
     public bool _disableWhenOpenTabMenu = false;
 
@@ -79,7 +80,7 @@ public class TutorialManager : MonoBehaviour
         _disableWhenOpenTabMenu = true;
 
         // Display tutorial info on player chat.
-        _cachedMessage = _message;
+        _cachedMessages.Enqueue(_message);
         Invoke("Init_ChatMessageRelay", 10.5f);
 
         // Save to data.
@@ -88,6 +89,7 @@ public class TutorialManager : MonoBehaviour
 
     void Init_ChatMessageRelay()
     {
+        _cachedMessage = _cachedMessages.Dequeue();
         if(string.IsNullOrEmpty(_cachedMessage))return;
         ChatBehaviour _pChat = Player._mainPlayer.GetComponent<ChatBehaviour>();
         _pChat.New_ChatMessage(_cachedMessage);
