@@ -1474,7 +1474,7 @@ public class Creep : NetworkBehaviour
         }
 
         PlayerStats _playerStats = _p.GetComponent<PlayerStats>();
-        int _experience = (int)GameManager._current._statLogics._experienceGainCurve.Evaluate(_creepLevel) + _scriptCreep._creepStatStruct._experience;
+        int _experience = (int)GameManager._current._statLogics._experienceGainCurve.Evaluate(_creepLevel) + _statStruct._experience;
         _experience = (int)(_experience * _percentage);
 
         _playerStats.GainExp(_experience, _creepLevel);
@@ -1631,7 +1631,7 @@ public class Creep : NetworkBehaviour
         if (_shadowProjectionObject)
         {
             GameObject _shadowProjectionChild = _shadowProjectionObject.transform.GetChild(0).gameObject;
-            if (gameObject.scene == Player._mainPlayer.gameObject.scene)
+            if (Player._mainPlayer && gameObject.scene == Player._mainPlayer.gameObject.scene)
             {
                 if (_isTrue)
                 {
@@ -1906,7 +1906,7 @@ public class Creep : NetworkBehaviour
             return;
         }
 
-        Toggle_ModelRend(gameObject.scene == Player._mainPlayer.gameObject.scene);
+        Toggle_ModelRend(Player._mainPlayer && gameObject.scene == Player._mainPlayer.gameObject.scene);
 
         if (_isParryStaggered)
         {
