@@ -469,13 +469,13 @@ public class CharacterCreationManager : MonoBehaviour
 
         _currentRaceModel.Reset_Expression();
         Reset_AttributePoints();
-        ApplyRaceTemplate();
 
         // == Default Armor Selection
         _setArmorDyeIndex = 0;
         _setChestpieceIndex = 0;
         _setLeggingsIndex = 0;
         _setWeaponIndex = 0;
+        ApplyRaceTemplate();
         
         // == Character Refresh VFX & SFX
         _characterRefreshEffect.Play();
@@ -519,6 +519,8 @@ public class CharacterCreationManager : MonoBehaviour
 
         Apply_ArmorDyeValue(_playerAppearance._helmDyeIndex);
         
+        UI_BodyDisplayRestrictions(ref _pap);
+
         // -- Body Color --
         _hueSlider.value = _playerAppearance._bodyColorHue;
         _brightnessSlider.value = _playerAppearance._bodyColorBrightness;
@@ -552,6 +554,8 @@ public class CharacterCreationManager : MonoBehaviour
         
         // -- Boob / Torso Switching --
         _pap._displayBoobs = _playerAppearance._displayBoobs;
+        _currentRaceModel._displayBoobs = _pap._displayBoobs;
+        UI_BodyDisplayRestrictions(ref _pap);
         if (_playerAppearance._displayBoobs)
         {
             _bodySlider_chestSize.value = _playerAppearance._boobWeight;
