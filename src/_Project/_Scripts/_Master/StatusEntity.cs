@@ -250,6 +250,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
         for (int i = 0; i < _appliedConditions.Count; i++)
             if (_cancelCastType == _appliedConditions[i]._scriptableCondition._cancelOnSkillCast) {
                 _syncConditions.RemoveAt(i);
+                i--;
             }
     }
 
@@ -258,6 +259,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
         for (int i = 0; i < _appliedConditions.Count; i++)
             if (_appliedConditions[i]._scriptableCondition._cancelOnAttack) {
                 _syncConditions.RemoveAt(i);
+                i--;
             }
     }
 
@@ -1480,6 +1482,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
                 ConditionData _conData = _appliedConditions[_i];
                 if (_conData._scriptableCondition._cancelOnHit) {
                     _syncConditions.RemoveAt(_i);
+                    _i--;
                 }
             }
         }
