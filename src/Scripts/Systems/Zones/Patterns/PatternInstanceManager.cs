@@ -235,7 +235,7 @@ public class PatternInstanceManager : NetworkBehaviour
             {
                 Renderer[] _setRenderers = _setLocalObject.gameObject.GetComponentsInChildren<Renderer>();
                 for (int i = 0; i < _setRenderers.Length; ++i)
-                    _setRenderers[i].enabled = Player._mainPlayer.gameObject.scene == gameObject.scene;
+                    _setRenderers[i].enabled = Player._mainPlayer && Player._mainPlayer.gameObject.scene == gameObject.scene;
             }
         }
 
