@@ -224,7 +224,7 @@ public class PlayerCasting : NetworkBehaviour
         }
 
         //RacialSkills!
-        if (_scriptRace._racialSkills.Length != 0)
+        if (_scriptRace && _scriptRace._racialSkills.Length != 0)
         {
             for (int i = 0; i < _scriptRace._racialSkills.Length; i++)
             {
