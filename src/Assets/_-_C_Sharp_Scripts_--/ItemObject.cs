@@ -199,7 +199,7 @@ public class ItemObject : MonoBehaviour, IInteractable
 		if (_isPickedUp && _pickupDestination) {
 			_physicsCollider.enabled = false;
 			Vector3 directionTarget = (_pickupDestination.position - transform.position);
-			_rb.AddRelativeForce(directionTarget.normalized * 14.5f, ForceMode.Force);
+			_rb.AddForce(directionTarget.normalized * 14.5f, ForceMode.Force);
 		}
 
 		Handle_CheckItemObjectCollider();
