@@ -465,7 +465,7 @@ public class InGameUI : MonoBehaviour {
 	public void Init_MapTitleDisplay() {
 		_mapInstanceTitleGroup.alpha = 0f;
 		StopCoroutine("MapTitleDisplay");
-		StartCoroutine(MapTitleDisplay());
+		StartCoroutine("MapTitleDisplay");
 	}
 
 	IEnumerator MapTitleDisplay() {
