@@ -1019,7 +1019,7 @@ public class PlayerMove : NetworkBehaviour
 		if (_currentJumps > 1)
 		{
 			StopCoroutine("Init_DoubleJumpAnimPrompt");
-			StartCoroutine(Init_DoubleJumpAnimPrompt());
+			StartCoroutine("Init_DoubleJumpAnimPrompt");
 		}
         else
         {
