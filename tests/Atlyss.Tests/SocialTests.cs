@@ -156,7 +156,7 @@ public class SocialTests
         Assert.Same(_guest, _party.Network_partyLeaderPlayer);
         Assert.Equal(2, _party._syncPartyPeers.Count);
         Play.Frames(2);
-        Assert.Contains(PartyUIManager._current._partyDataEntries, e => e._player == _guest);
+        Assert.Equal(Vector3.one, PartyUIManager._current._partyDataEntries.Single(e => e._player == _guest).transform.localScale); // shown, not left at the cleared scale 0
 
         Play.Frames(200); // the who menu's command buffer runs out
         Click(Play.Field<UnityEngine.UI.Button>(_who, "_leavePartyButton"));
