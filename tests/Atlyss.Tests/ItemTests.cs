@@ -145,6 +145,17 @@ public class ItemTests
         Press(InputControlManager.current._consumableSlot_0);
         Assert.Equal(1, _potions._quantity);
         Assert.True(_player._statusEntity._currentHealth >= 50);
+
+        // hurt as a creep's hit would, then the last potion: its Regeneration heals 4 once a second
+        Play.Frames(300); // the cooldown and the running Regeneration end
+        _player.Cmd_SceneTransport(GameScene._fieldMap, "respawnPoint", ZoneDifficulty.NORMAL); // as a portal to the field does (the hub keeps health full)
+        Play.Until(() => _player._playerZoneType == ZoneType.Field && !_player._bufferingStatus, 3000, "the field");
+        _player._statusEntity.Cmd_TakeDamage(_player._statusEntity._currentHealth - 10, 0f, DamageWeight.LIGHT, _player.transform.position, Vector3.forward);
+        Press(InputControlManager.current._consumableSlot_0);
+        int _healed = _player._statusEntity._currentHealth;
+        Play.Frames(75); // 1.5 s of 0.02 s frames
+        Assert.Equal(_healed + 4, _player._statusEntity._currentHealth);
+        Play.NoErrorsFrom("StatusEntity", "ScriptableStatusCondition", "ScriptableStatusConsumable");
     }
 
     static DialogTrigger Talk(string _nameTag)
@@ -225,6 +236,8 @@ public class ItemTests
         Assert.Equal(2, _player._pInventory._heldItems.First(i => i._itemName == "Illusion Stone")._quantity);
         Assert.NotEqual(_hair, _player._pVisual._playerAppearanceStruct._hairStyleID);
         Assert.Equal(_player._pVisual._playerAppearanceStruct._hairStyleID, ProfileDataManager._current._characterFile._appearanceProfile._setHairStyle);
+        Assert.False(_player._pVisual._playerAppearanceStruct._hideCape); // the cape setting is kept (off for a new character), not the preview's
+        Assert.False(ProfileDataManager._current._characterFile._appearanceProfile._hideCape);
         Assert.False(_mirror._isOpen);
     }
 
@@ -287,5 +300,28 @@ public class ItemTests
         Play.Frames(3);
         Assert.Equal(5, Potions(_player));
         Assert.True(_inventory._heldCurrency < _afterSale);
+    }
+
+    [Fact]
+    public void Shop_LimitedStock_StopsAtTheStock()
+    {
+        Player _player = InGame();
+        PlayerInventory _inventory = _player._pInventory;
+        _inventory.Network_heldCurrency = 1000;
+        ShopkeepManager _shop = OpenShop(_player);
+        Play.Frames(2);
+
+        ShopListDataEntry _tears = _shop._listDataEntries.First(e => e._scriptableItem._itemName == "Angela's Tear"); // stock 2, 250 each
+        Assert.Equal("2", _tears._stockQuantityText.text);
+        for (int i = 0; i < 3; i++)
+        {
+            Click(_tears, PointerEventData.InputButton.Right);
+            Play.Field<UnityEngine.UI.Button>(_shop, "_purchaseButton").onClick.Invoke();
+            Play.Frames(2);
+            Assert.Equal($"{System.Math.Max(1 - i, 0)}", _tears._stockQuantityText.text);
+        }
+        Assert.Equal(2, _inventory._heldItems.Where(i => i._itemName == "Angela's Tear").Sum(i => i._quantity));
+        Assert.Equal(500, _inventory._heldCurrency);
+        Play.NoErrorsFrom("PlayerInventory", "ShopkeepManager", "ShopListDataEntry");
     }
 }
