@@ -76,6 +76,17 @@ public class ServerTests
     }
 
     [Fact]
+    public void J06_HostWithEmptyMaxConnections_StillHosts()
+    {
+        Play.Boot();
+        Play.CreateCharacter("Hosty");
+        HostWindow("Open", "", ""); // the player cleared the field
+        Play.EnterWorld(1);
+        Assert.True(NetworkServer.active);
+        Assert.DoesNotContain(StandIn.Errors, e => e is FormatException);
+    }
+
+    [Fact]
     public void J06_HostWithPassword_HostItselfEntersTheWorld()
     {
         Play.Boot();
@@ -230,6 +241,18 @@ public class ServerTests
         string _maps = Type("/maplist");
         Assert.Contains("1 map instances found.", _maps);
         Assert.Contains("Sanctum", _maps);
+    }
+
+    [Fact]
+    public void J12_DedicatedServer_GuestInField_CreepsThrowNothing()
+    {
+        Server();
+        Player _guest = Join("Guest");
+        _guest.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL); // the guest goes to the field
+        Wait(() => _guest._playerZoneType == ZoneType.Field && !_guest._bufferingStatus, 30, "the guest in the field");
+        CombatTests.ActiveCreep();
+        Play.Frames(50);
+        Play.NoErrorsFrom("Creep"); // no main player on a dedicated server
     }
 
     [Fact]
