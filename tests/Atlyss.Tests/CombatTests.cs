@@ -109,6 +109,17 @@ public class CombatTests
         Assert.True(_creep._statusEntity._currentHealth < _health);
         Assert.Equal(_player, _creep._playerTagged);
         Assert.Equal(_player.netIdentity, _creep._aggroedNetObj); // the hit draws its aggro
+
+        // two swings in quick succession (the swing clip's event, 0.08 s apart): the hitbox stays open for the second's full time (0.15 s)
+        PlayerModelAnimManager _anim = _player.GetComponent<PlayerVisual>()._raceModelAnimManager;
+        _anim.Init_HitboxCollider();
+        Play.Frames(4);
+        _anim.Init_HitboxCollider();
+        Play.Frames(5); // past the first swing's 0.15 s, within the second's
+        Assert.True(_combat._meleeHitBox.enabled, "the second swing's hitbox is still open");
+        Play.Frames(5);
+        Assert.False(_combat._meleeHitBox.enabled); // then it closes
+        Play.NoErrorsFrom("PlayerModelAnimManager", "PlayerCombat");
     }
 
     /// <summary>The physics engine's part: the player's trigger collider stays inside the creep's line-of-sight capsule.</summary>
