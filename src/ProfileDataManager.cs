@@ -154,44 +154,44 @@ public class ProfileDataManager : MonoBehaviour
 			{
 				return;
 			}
-			PlayerStats component = Player._mainPlayer.GetComponent<PlayerStats>();
-			PlayerInventory component2 = Player._mainPlayer.GetComponent<PlayerInventory>();
-			PlayerEquipment component3 = Player._mainPlayer.GetComponent<PlayerEquipment>();
-			PlayerCombat component4 = Player._mainPlayer.GetComponent<PlayerCombat>();
-			PlayerCasting component5 = Player._mainPlayer.GetComponent<PlayerCasting>();
-			PlayerVisual component6 = Player._mainPlayer.GetComponent<PlayerVisual>();
-			PlayerQuesting component7 = Player._mainPlayer.GetComponent<PlayerQuesting>();
+			PlayerStats _pStats = Player._mainPlayer.GetComponent<PlayerStats>();
+			PlayerInventory _pInventory = Player._mainPlayer.GetComponent<PlayerInventory>();
+			PlayerEquipment _pEquipment = Player._mainPlayer.GetComponent<PlayerEquipment>();
+			PlayerCombat _pCombat = Player._mainPlayer.GetComponent<PlayerCombat>();
+			PlayerCasting _pCasting = Player._mainPlayer.GetComponent<PlayerCasting>();
+			PlayerVisual _pVisual = Player._mainPlayer.GetComponent<PlayerVisual>();
+			PlayerQuesting _pQuest = Player._mainPlayer.GetComponent<PlayerQuesting>();
 			_characterFile._nickName = Player._mainPlayer._nickname;
 			_characterFile._version = Application.version;
-			component.Apply_ToStatProfile();
-			_characterFile._appearanceProfile._hideHelm = component6._playerAppearanceStruct._hideHelm;
-			_characterFile._appearanceProfile._hideCape = component6._playerAppearanceStruct._hideCape;
-			_characterFile._appearanceProfile._hideChest = component6._playerAppearanceStruct._hideChest;
-			_characterFile._appearanceProfile._hideLeggings = component6._playerAppearanceStruct._hideLeggings;
-			_characterFile._appearanceProfile._helmDyeIndex = component6._playerAppearanceStruct._helmDyeIndex;
-			_characterFile._appearanceProfile._capeDyeIndex = component6._playerAppearanceStruct._capeDyeIndex;
-			_characterFile._appearanceProfile._chestDyeIndex = component6._playerAppearanceStruct._chestDyeIndex;
-			_characterFile._appearanceProfile._legsDyeIndex = component6._playerAppearanceStruct._legsDyeIndex;
-			_characterFile._currency = component2._heldCurrency;
-			_characterFile._inventoryProfile = component2._heldItems.ToArray();
-			_characterFile._skillsProfile._setSkillsProfile = component5._playerSkillStructs.ToArray();
-			_characterFile._skillsProfile._bonusSkillProfile = component5._bonusSkillTags.ToArray();
-			_characterFile._isAltWeaponEquipped = component4._isUsingAltWeapon;
-			_characterFile._vanityStruct = component3._vanitySyncStruct;
-			QuestProgressStruct[] array = new QuestProgressStruct[component7._questProgressData.Count];
-			for (int i = 0; i < component7._questProgressData.Count; i++)
+			_pStats.Apply_ToStatProfile();
+			_characterFile._appearanceProfile._hideHelm = _pVisual._playerAppearanceStruct._hideHelm;
+			_characterFile._appearanceProfile._hideCape = _pVisual._playerAppearanceStruct._hideCape;
+			_characterFile._appearanceProfile._hideChest = _pVisual._playerAppearanceStruct._hideChest;
+			_characterFile._appearanceProfile._hideLeggings = _pVisual._playerAppearanceStruct._hideLeggings;
+			_characterFile._appearanceProfile._helmDyeIndex = _pVisual._playerAppearanceStruct._helmDyeIndex;
+			_characterFile._appearanceProfile._capeDyeIndex = _pVisual._playerAppearanceStruct._capeDyeIndex;
+			_characterFile._appearanceProfile._chestDyeIndex = _pVisual._playerAppearanceStruct._chestDyeIndex;
+			_characterFile._appearanceProfile._legsDyeIndex = _pVisual._playerAppearanceStruct._legsDyeIndex;
+			_characterFile._currency = _pInventory._heldCurrency;
+			_characterFile._inventoryProfile = _pInventory._heldItems.ToArray();
+			_characterFile._skillsProfile._setSkillsProfile = _pCasting._playerSkillStructs.ToArray();
+			_characterFile._skillsProfile._bonusSkillProfile = _pCasting._bonusSkillTags.ToArray();
+			_characterFile._isAltWeaponEquipped = _pCombat._isUsingAltWeapon;
+			_characterFile._vanityStruct = _pEquipment._vanitySyncStruct;
+			QuestProgressStruct[] _questProgressStructs = new QuestProgressStruct[_pQuest._questProgressData.Count];
+			for (int i = 0; i < _pQuest._questProgressData.Count; i++)
 			{
-				array[i] = component7._questProgressData[i];
+				_questProgressStructs[i] = _pQuest._questProgressData[i];
 			}
-			_characterFile._questProgressProfile._questProgressStructs = array;
-			string[] finishedQuests = component7._finishedQuests.Keys.ToArray();
+			_characterFile._questProgressProfile._questProgressStructs = _questProgressStructs;
+			string[] finishedQuests = _pQuest._finishedQuests.Keys.ToArray();
 			_characterFile._questProgressProfile._finishedQuests = finishedQuests;
-			string[] array2 = new string[5];
-			for (int j = 0; j < array2.Length; j++)
+			string[] _quickItemSlotNames = new string[5];
+			for (int j = 0; j < _quickItemSlotNames.Length; j++)
 			{
-				array2[j] = QuickItemActionBarGUI._current._quickItemSlots[j]._setItemName;
+				_quickItemSlotNames[j] = QuickItemActionBarGUI._current._quickItemSlots[j]._setItemName;
 			}
-			_characterFile._quickItemSlotProfile = array2;
+			_characterFile._quickItemSlotProfile = _quickItemSlotNames;
 			_characterFile._dialogIntroProfile = DialogManager._current._dialogIntroductionTags.ToArray();
 			_characterFile._waypointAttunementProfile = Player._mainPlayer._waypointAttunements.ToArray();
 		}
@@ -235,9 +235,9 @@ public class ProfileDataManager : MonoBehaviour
 			return;
 		}
 		File.Delete(_dataPath + $"/characterProfile_{_selectedFileIndex}");
-		CharacterFile obj = _characterFiles[_selectedFileIndex];
-		obj._nickName = string.Empty;
-		obj._currency = 0;
+		CharacterFile _clearedFile = _characterFiles[_selectedFileIndex];
+		_clearedFile._nickName = string.Empty;
+		_clearedFile._currency = 0;
 		PlayerStats_Profile statsProfile = new PlayerStats_Profile
 		{
 			_classID = string.Empty,
@@ -292,15 +292,15 @@ public class ProfileDataManager : MonoBehaviour
 			_questProgressStructs = new QuestProgressStruct[0],
 			_finishedQuests = new string[0]
 		};
-		obj._inventoryProfile = new ItemData[0];
-		obj._vanityStruct = default(EquipSyncStruct);
-		obj._quickItemSlotProfile = new string[0];
-		obj._dialogIntroProfile = new string[0];
-		obj._waypointAttunementProfile = new string[0];
-		obj._statsProfile = statsProfile;
-		obj._appearanceProfile = appearanceProfile;
-		obj._skillsProfile = skillsProfile;
-		obj._questProgressProfile = questProgressProfile;
+		_clearedFile._inventoryProfile = new ItemData[0];
+		_clearedFile._vanityStruct = default(EquipSyncStruct);
+		_clearedFile._quickItemSlotProfile = new string[0];
+		_clearedFile._dialogIntroProfile = new string[0];
+		_clearedFile._waypointAttunementProfile = new string[0];
+		_clearedFile._statsProfile = statsProfile;
+		_clearedFile._appearanceProfile = appearanceProfile;
+		_clearedFile._skillsProfile = skillsProfile;
+		_clearedFile._questProgressProfile = questProgressProfile;
 		Cache_CharacterFiles();
 		_charSelectManager.Clear_SelectEntries();
 		_charSelectManager.Initalize_CharacterFiles(_characterFiles);
