@@ -103,8 +103,8 @@ public class CharacterSelectManager : MonoBehaviour
 		{
 			return;
 		}
-		ProfileDataManager current = ProfileDataManager._current;
-		PlayerAppearance_Profile appearanceProfile = current._characterFile._appearanceProfile;
+		ProfileDataManager _pdm = ProfileDataManager._current;
+		PlayerAppearance_Profile appearanceProfile = _pdm._characterFile._appearanceProfile;
 		CharacterCreationManager ccm = base.GetComponent<CharacterCreationManager>();
 		for (int i = 0; i < ccm._raceDisplayModels.Length; i++)
 		{
@@ -112,7 +112,7 @@ public class CharacterSelectManager : MonoBehaviour
 		}
 		for (int j = 0; j < ccm._scriptablePlayerRaces.Length; j++)
 		{
-			if (current._characterFile._appearanceProfile._setRaceTag == ccm._scriptablePlayerRaces[j]._raceName)
+			if (_pdm._characterFile._appearanceProfile._setRaceTag == ccm._scriptablePlayerRaces[j]._raceName)
 			{
 				ccm._raceDisplayModels[j].gameObject.SetActive(true);
 				Update_DisplayModel(ccm._raceDisplayModels[j]);
@@ -216,23 +216,23 @@ public class CharacterSelectManager : MonoBehaviour
 		{
 			return;
 		}
-		ProfileDataManager current = ProfileDataManager._current;
-		PlayerAppearance_Profile appearanceProfile = current._characterFile._appearanceProfile;
-		Animator componentInChildren = this._setRaceModelED.GetComponentInChildren<Animator>();
+		ProfileDataManager _pdm = ProfileDataManager._current;
+		PlayerAppearance_Profile appearanceProfile = _pdm._characterFile._appearanceProfile;
+		Animator _modelAnimator = this._setRaceModelED.GetComponentInChildren<Animator>();
 		this._setRaceModelED.Remove_HelmDisplay();
 		this._setRaceModelED.Remove_WeaponDisplay();
 		this._setRaceModelED.Remove_CapeDisplay();
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
+		bool _hasChestpiece = false;
+		bool _hasLeggings = false;
+		bool _hasShield = false;
 		ScriptableWeapon scriptableWeapon = null;
-		for (int i = 0; i < current._characterFile._inventoryProfile.Length; i++)
+		for (int i = 0; i < _pdm._characterFile._inventoryProfile.Length; i++)
 		{
-			if (!current._characterFile._inventoryProfile[i]._isEquipped)
+			if (!_pdm._characterFile._inventoryProfile[i]._isEquipped)
 			{
 				continue;
 			}
-			ScriptableItem scriptableItem = GameManager._current.LocateItem(current._characterFile._inventoryProfile[i]._itemName);
+			ScriptableItem scriptableItem = GameManager._current.LocateItem(_pdm._characterFile._inventoryProfile[i]._itemName);
 			if (!scriptableItem)
 			{
 				continue;
@@ -259,29 +259,29 @@ public class CharacterSelectManager : MonoBehaviour
 					{
 						continue;
 					}
-					if (scriptableArmor.GetType() == typeof(ScriptableHelm) && !string.IsNullOrEmpty(current._characterFile._vanityStruct._helmTag))
+					if (scriptableArmor.GetType() == typeof(ScriptableHelm) && !string.IsNullOrEmpty(_pdm._characterFile._vanityStruct._helmTag))
 					{
-						scriptableArmor = (ScriptableArmor)GameManager._current.LocateItem(current._characterFile._vanityStruct._helmTag);
+						scriptableArmor = (ScriptableArmor)GameManager._current.LocateItem(_pdm._characterFile._vanityStruct._helmTag);
 					}
-					if (scriptableArmor.GetType() == typeof(ScriptableCape) && !string.IsNullOrEmpty(current._characterFile._vanityStruct._capeTag))
+					if (scriptableArmor.GetType() == typeof(ScriptableCape) && !string.IsNullOrEmpty(_pdm._characterFile._vanityStruct._capeTag))
 					{
-						scriptableArmor = (ScriptableArmor)GameManager._current.LocateItem(current._characterFile._vanityStruct._capeTag);
+						scriptableArmor = (ScriptableArmor)GameManager._current.LocateItem(_pdm._characterFile._vanityStruct._capeTag);
 					}
-					if (scriptableArmor.GetType() == typeof(ScriptableChestpiece) && !string.IsNullOrEmpty(current._characterFile._vanityStruct._chestTag))
+					if (scriptableArmor.GetType() == typeof(ScriptableChestpiece) && !string.IsNullOrEmpty(_pdm._characterFile._vanityStruct._chestTag))
 					{
-						scriptableArmor = (ScriptableArmor)GameManager._current.LocateItem(current._characterFile._vanityStruct._chestTag);
+						scriptableArmor = (ScriptableArmor)GameManager._current.LocateItem(_pdm._characterFile._vanityStruct._chestTag);
 					}
-					if (scriptableArmor.GetType() == typeof(ScriptableLeggings) && !string.IsNullOrEmpty(current._characterFile._vanityStruct._leggingTag))
+					if (scriptableArmor.GetType() == typeof(ScriptableLeggings) && !string.IsNullOrEmpty(_pdm._characterFile._vanityStruct._leggingTag))
 					{
-						scriptableArmor = (ScriptableArmor)GameManager._current.LocateItem(current._characterFile._vanityStruct._leggingTag);
+						scriptableArmor = (ScriptableArmor)GameManager._current.LocateItem(_pdm._characterFile._vanityStruct._leggingTag);
 					}
-					if (!flag)
+					if (!_hasChestpiece)
 					{
-						flag = (scriptableArmor.GetType() == typeof(ScriptableChestpiece));
+						_hasChestpiece = (scriptableArmor.GetType() == typeof(ScriptableChestpiece));
 					}
-					if (!flag2)
+					if (!_hasLeggings)
 					{
-						flag2 = (scriptableArmor.GetType() == typeof(ScriptableLeggings));
+						_hasLeggings = (scriptableArmor.GetType() == typeof(ScriptableLeggings));
 					}
 					this._setRaceModelED.Apply_ArmorDisplay(scriptableArmor);
 				}
@@ -293,43 +293,43 @@ public class CharacterSelectManager : MonoBehaviour
 			if (scriptableItem.GetType() == typeof(ScriptableShield))
 			{
 				ScriptableShield scriptableShield = (ScriptableShield)scriptableItem;
-				if (!string.IsNullOrEmpty(current._characterFile._vanityStruct._shieldTag))
+				if (!string.IsNullOrEmpty(_pdm._characterFile._vanityStruct._shieldTag))
 				{
-					scriptableShield = (ScriptableShield)GameManager._current.LocateItem(current._characterFile._vanityStruct._shieldTag);
+					scriptableShield = (ScriptableShield)GameManager._current.LocateItem(_pdm._characterFile._vanityStruct._shieldTag);
 				}
-				this._setRaceModelED.Apply_ShieldDisplay(scriptableShield, current._characterFile._inventoryProfile[i]._modifierIndex);
-				this._setRaceModelED.Display_TakenOutShield(current._characterFile._inventoryProfile[i]._modifierIndex);
-				if (!flag3)
+				this._setRaceModelED.Apply_ShieldDisplay(scriptableShield, _pdm._characterFile._inventoryProfile[i]._modifierIndex);
+				this._setRaceModelED.Display_TakenOutShield(_pdm._characterFile._inventoryProfile[i]._modifierIndex);
+				if (!_hasShield)
 				{
-					flag3 = true;
+					_hasShield = true;
 				}
 			}
 			if (scriptableItem.GetType() == typeof(ScriptableWeapon))
 			{
-				if (current._characterFile._inventoryProfile[i]._isAltWeapon && current._characterFile._isAltWeaponEquipped)
+				if (_pdm._characterFile._inventoryProfile[i]._isAltWeapon && _pdm._characterFile._isAltWeaponEquipped)
 				{
 					scriptableWeapon = (ScriptableWeapon)scriptableItem;
-					this._setRaceModelED.Apply_WeaponDisplay(scriptableWeapon, current._characterFile._inventoryProfile[i]._modifierIndex);
+					this._setRaceModelED.Apply_WeaponDisplay(scriptableWeapon, _pdm._characterFile._inventoryProfile[i]._modifierIndex);
 				}
-				if (!current._characterFile._inventoryProfile[i]._isAltWeapon && !current._characterFile._isAltWeaponEquipped)
+				if (!_pdm._characterFile._inventoryProfile[i]._isAltWeapon && !_pdm._characterFile._isAltWeaponEquipped)
 				{
 					scriptableWeapon = (ScriptableWeapon)scriptableItem;
-					this._setRaceModelED.Apply_WeaponDisplay(scriptableWeapon, current._characterFile._inventoryProfile[i]._modifierIndex);
+					this._setRaceModelED.Apply_WeaponDisplay(scriptableWeapon, _pdm._characterFile._inventoryProfile[i]._modifierIndex);
 				}
 			}
 			if (scriptableWeapon)
 			{
 				if (!scriptableWeapon.weaponType._allowShield)
 				{
-					if (componentInChildren.isActiveAndEnabled)
+					if (_modelAnimator.isActiveAndEnabled)
 					{
-						componentInChildren.CrossFade("Hold_None", 0f, 4);
+						_modelAnimator.CrossFade("Hold_None", 0f, 4);
 					}
 					this._setRaceModelED.Remove_ShieldDisplay();
 				}
-				else if (componentInChildren.isActiveAndEnabled && flag3)
+				else if (_modelAnimator.isActiveAndEnabled && _hasShield)
 				{
-					componentInChildren.CrossFade("Hold_Shield", 0f, 4);
+					_modelAnimator.CrossFade("Hold_Shield", 0f, 4);
 				}
 			}
 		}
@@ -337,15 +337,15 @@ public class CharacterSelectManager : MonoBehaviour
 		this._setRaceModelED._chestDyeIndex = appearanceProfile._chestDyeIndex;
 		this._setRaceModelED._legsDyeIndex = appearanceProfile._legsDyeIndex;
 		this._setRaceModelED._capeDyeIndex = appearanceProfile._capeDyeIndex;
-		if (!flag)
+		if (!_hasChestpiece)
 		{
 			this._setRaceModelED.Remove_ChestPieceDisplay();
 		}
-		if (!flag2)
+		if (!_hasLeggings)
 		{
 			this._setRaceModelED.Remove_LeggingsDisplay();
 		}
-		if (!flag3)
+		if (!_hasShield)
 		{
 			this._setRaceModelED.Remove_ShieldDisplay();
 		}
@@ -353,14 +353,14 @@ public class CharacterSelectManager : MonoBehaviour
 
 	private CharacterSelectListDataEntry Generate_CharacterSelectListEntry(CharacterFile _characterFile)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this._characterSelectPrefab);
-		gameObject.transform.SetParent(this._characterSelectListContent);
-		gameObject.transform.position = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		CharacterSelectListDataEntry component = gameObject.GetComponent<CharacterSelectListDataEntry>();
-		component._characterFileData = _characterFile;
-		this._characterSelectEntries.Add(component);
-		return component;
+		GameObject _entryObject = UnityEngine.Object.Instantiate<GameObject>(this._characterSelectPrefab);
+		_entryObject.transform.SetParent(this._characterSelectListContent);
+		_entryObject.transform.position = Vector3.zero;
+		_entryObject.transform.localScale = Vector3.one;
+		CharacterSelectListDataEntry _entry = _entryObject.GetComponent<CharacterSelectListDataEntry>();
+		_entry._characterFileData = _characterFile;
+		this._characterSelectEntries.Add(_entry);
+		return _entry;
 	}
 
 	public void Init_DeleteCharacterPrompt(bool isTrue)
