@@ -164,18 +164,18 @@ public class Portal : NetworkBehaviour
 
 	private void Handle_QuestOverrideConditions(Player _p)
 	{
-		PlayerQuesting component = _p.GetComponent<PlayerQuesting>();
-		if (!component)
+		PlayerQuesting _pQuest = _p.GetComponent<PlayerQuesting>();
+		if (!_pQuest)
 		{
 			return;
 		}
 		if (_openPortalIfQuestComplete)
 		{
-			if (component._finishedQuests.Count <= 0)
+			if (_pQuest._finishedQuests.Count <= 0)
 			{
 				_isPortalOpen = false;
 			}
-			else if (component._finishedQuests.ContainsKey(_scriptQuestOverride._questName))
+			else if (_pQuest._finishedQuests.ContainsKey(_scriptQuestOverride._questName))
 			{
 				_isPortalOpen = true;
 				return;
@@ -184,7 +184,7 @@ public class Portal : NetworkBehaviour
 		}
 		if ((bool)_scriptQuestOverride && _openPortalIfOnQuest)
 		{
-			_isPortalOpen = component._scriptableQuests.Contains(_scriptQuestOverride);
+			_isPortalOpen = _pQuest._scriptableQuests.Contains(_scriptQuestOverride);
 		}
 	}
 
@@ -192,10 +192,10 @@ public class Portal : NetworkBehaviour
 	public void Server_InteractPortal(NetworkIdentity _netID, ZoneDifficulty _setDifficulty)
 	{
 		MapInstancingManager mapInstanceManager = AtlyssNetworkManager._current._mapInstanceManager;
-		Player component = _netID.GetComponent<Player>();
+		Player _player = _netID.GetComponent<Player>();
 		if (_scenePortal._subScene != string.Empty)
 		{
-			mapInstanceManager.Init_SendPeer_ToScene(_netID.connectionToClient, component.gameObject.scene.path, _scenePortal._subScene, _scenePortal._spawnPointTag, _setDifficulty);
+			mapInstanceManager.Init_SendPeer_ToScene(_netID.connectionToClient, _player.gameObject.scene.path, _scenePortal._subScene, _scenePortal._spawnPointTag, _setDifficulty);
 		}
 		else
 		{

@@ -83,10 +83,10 @@ public class MainMenuManager : MonoBehaviour
 		}
 		if ((byte)_index == 2)
 		{
-			CharacterCreationManager component = base.GetComponent<CharacterCreationManager>();
-			component.SelectCustomizationTab(0);
-			component.SelectRace(Random.Range(0, component._raceDisplayModels.Length));
-			component.ClearCharacterNameInputField();
+			CharacterCreationManager _creationManager = base.GetComponent<CharacterCreationManager>();
+			_creationManager.SelectCustomizationTab(0);
+			_creationManager.SelectRace(Random.Range(0, _creationManager._raceDisplayModels.Length));
+			_creationManager.ClearCharacterNameInputField();
 		}
 		if ((byte)_index == 5)
 		{
