@@ -696,22 +696,22 @@ public class PatternInstanceManager : NetworkBehaviour
             GeneratedSyncVarDeserialize(ref _dungeonKeysAquired, On_DungeonKeyChange, reader.ReadInt());
             return;
         }
-        long num = (long)reader.ReadULong();
-        if ((num & 1L) != 0L)
+        long _dirtyBits = (long)reader.ReadULong();
+        if ((_dirtyBits & 1L) != 0L)
             GeneratedSyncVarDeserialize_NetworkBehaviour<PartyObjectBehavior>(ref _instanceParty, null, reader, ref ____instancePartyNetId);
-        if ((num & 2L) != 0L)
+        if ((_dirtyBits & 2L) != 0L)
             GeneratedSyncVarDeserialize(ref _instancePatternID, null, reader.ReadInt());
-        if ((num & 4L) != 0L)
+        if ((_dirtyBits & 4L) != 0L)
             GeneratedSyncVarDeserialize(ref _setDungeonDifficulty, null, GeneratedNetworkCode._Read_ZoneDifficulty(reader));
-        if ((num & 8L) != 0L)
+        if ((_dirtyBits & 8L) != 0L)
             GeneratedSyncVarDeserialize(ref _allArenasBeaten, null, reader.ReadBool());
-        if ((num & 16L) != 0L)
+        if ((_dirtyBits & 16L) != 0L)
             GeneratedSyncVarDeserialize(ref _isBossEngaged, null, reader.ReadBool());
-        if ((num & 32L) != 0L)
+        if ((_dirtyBits & 32L) != 0L)
             GeneratedSyncVarDeserialize(ref _isBossDefeated, null, reader.ReadBool());
-        if ((num & 64L) != 0L)
+        if ((_dirtyBits & 64L) != 0L)
             GeneratedSyncVarDeserialize(ref _generatingPattern, null, reader.ReadBool());
-        if ((num & 128L) != 0L)
+        if ((_dirtyBits & 128L) != 0L)
             GeneratedSyncVarDeserialize(ref _dungeonKeysAquired, On_DungeonKeyChange, reader.ReadInt());
     }
 
