@@ -43,8 +43,8 @@ public class SteamAchievementManager : MonoBehaviour
         if(!SteamManager.Initialized) return;
         if(disableThis) return;
 
-        SteamUserStats.GetAchievement(achievementTag, out bool _get);
-        if(_get) return; // if earned return.
+        SteamUserStats.GetAchievement(achievementTag, out bool _isAchieved);
+        if(_isAchieved) return; // if earned return.
         print(achievementTag);
         SteamUserStats.SetAchievement(achievementTag);
         SteamUserStats.StoreStats();

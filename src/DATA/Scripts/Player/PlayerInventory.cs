@@ -676,7 +676,7 @@ public class PlayerInventory : NetworkBehaviour
             _quantity = 1;
 
         // Await Message
-        string _t1 = string.Format("Picked up {0}. (+{1})", _findScriptItem._itemName, _quantity);
+        string _pickupMessage = string.Format("Picked up {0}. (+{1})", _findScriptItem._itemName, _quantity);
 
         // Check the Item Type and Follow Protocol;
         switch (_findScriptItem._itemType)
@@ -720,7 +720,7 @@ public class PlayerInventory : NetworkBehaviour
         }
 
         // Log Message
-        _cb.Init_GameLogicMessage(_t1);
+        _cb.Init_GameLogicMessage(_pickupMessage);
 
         // Run Through the Item for Quest Progression
         _pQuesting.Apply_QuestItemProgress(_findScriptItem);
