@@ -271,12 +271,12 @@ public class NetTrigger : NetworkBehaviour, IInteractable
 
                 if (_requireDungeonKey)
                 {
-                    Player _hasDungeonKey = other.gameObject.GetComponentInParent<Player>();
+                    Player _player = other.gameObject.GetComponentInParent<Player>();
                     ChatBehaviour _noKeyMsg = other.gameObject.GetComponentInParent<ChatBehaviour>();
-                    if (_hasDungeonKey == null) { return; }
+                    if (_player == null) { return; }
 
 
-                    if (_hasDungeonKey._playerMapInstance._patternInstance._dungeonKeysAquired <= 0)
+                    if (_player._playerMapInstance._patternInstance._dungeonKeysAquired <= 0)
                     {
                         _noKeyMsg.Target_RecieveMessage("The door is locked. It requires a Dungeon Key.");
                         return;
