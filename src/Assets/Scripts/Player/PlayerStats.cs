@@ -147,14 +147,14 @@ public class PlayerStats : NetworkBehaviour
     }
 
     // called by the stats menu's client-side projection: adds to the projected stats.
-    public void Apply_EquipmentStats(StatStruct _statStruct)
+    public void Apply_EquipmentStats(StatStruct _projection)
     {
-        Set_Projection(Add_StatStruct(_statStruct, Calculate_EquipmentStats()));
+        Set_Projection(Add_StatStruct(_projection, Calculate_EquipmentStats()));
     }
 
-    public void Apply_BonusStats(StatStruct _statStruct)
+    public void Apply_BonusStats(StatStruct _projection)
     {
-        Set_Projection(Add_StatStruct(_statStruct, _bonusStatStruct));
+        Set_Projection(Add_StatStruct(_projection, _bonusStatStruct));
     }
 
     void Set_Projection(StatStruct _projected)
