@@ -303,7 +303,7 @@ public class ItemMenuCell : TabMenuCell
         _cancelPromptButton.gameObject.SetActive(true);
 
         _itemPromptWindowElement.isEnabled = true;
-        _itemPromptWindowElement.transform.position = new Vector3(Input.mousePosition.x, Input.mousePosition.y, Input.mousePosition.z) + _promptOffsetPosition;
+        _itemPromptWindowElement.transform.position = Input.mousePosition + _promptOffsetPosition;
     }
 
     public void Cancel_ItemPromptWindow()
