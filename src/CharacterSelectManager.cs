@@ -468,7 +468,7 @@ public class CharacterSelectManager : MonoBehaviour
 		yield return new WaitForSeconds(0.08f);
 		this._initSelectEffectObject.SetActive(true);
 		yield return new WaitForSeconds(2.3f);
-		this._mainMenuManager.Set_MenuCondition(5);
+		this._mainMenuManager.Set_MenuCondition((int)MainMenuCondition.In_Game);
 		AtlyssNetworkManager._current._profileDataSender.Client_SendCharacterFileData();
 		yield return new WaitForSeconds(0.85f);
 		this._isSendingCharacterFile = false;
@@ -482,7 +482,7 @@ public class CharacterSelectManager : MonoBehaviour
 			AtlyssNetworkManager._current.StopHost();
 		}
 		NetworkClient.Disconnect();
-		this._mainMenuManager.Set_MenuCondition(0);
+		this._mainMenuManager.Set_MenuCondition((int)MainMenuCondition.MainMenu);
 	}
 
 	private void Handle_DeletePrompt()

@@ -26,11 +26,11 @@ public class MainMenuManager : MonoBehaviour
 	}
 	private void Start()
 	{
-		this.Set_MenuCondition(0);
+		this.Set_MenuCondition((int)MainMenuCondition.MainMenu);
 	}
 	public void Reset_MainMenuConditions()
 	{
-		this.Set_MenuCondition(0);
+		this.Set_MenuCondition((int)MainMenuCondition.MainMenu);
 	}
 	public void Quit_Game()
 	{
@@ -240,7 +240,7 @@ public class MainMenuManager : MonoBehaviour
 			AtlyssNetworkManager._current._soloMode = false;
 			AtlyssNetworkManager._current._serverMode = true;
 			AtlyssNetworkManager._current.StartServer();
-			this.Set_MenuCondition(3);
+			this.Set_MenuCondition((int)MainMenuCondition.ServerMenu);
 		}
 	}
 	public void Connect_ToServer()
@@ -290,7 +290,7 @@ public class MainMenuManager : MonoBehaviour
 		else
 		{
 			HostConsole._current.Init_NetworkStatusMessage("Connection to server failed. (" + _setAddress + ")");
-			this.Set_MenuCondition(0);
+			this.Set_MenuCondition((int)MainMenuCondition.MainMenu);
 		}
 	}
 	[Header("Main Menu Management")]
