@@ -228,7 +228,7 @@ public class LobbyListManager : MonoBehaviour
     {
         _lobbyHostWindow_element.isEnabled = false;
         MainMenuManager._current.Set_MenuCondition((int)MainMenuCondition.CharacterSelect);
-        MainMenuManager._current.Set_HostMode((byte)NetworkInitCondition.Host_Multiplayer);
+        MainMenuManager._current.Set_HostMode((int)NetworkInitCondition.Host_Multiplayer);
     }
     #endregion
 
