@@ -132,11 +132,11 @@ namespace UnityEngine
             var l = new List<GameObject>(); void Walk(GameObject g) { l.Add(g); foreach (var c in g.transform._children) Walk(c.gameObject); }
             Walk(go); return l;
         }
-        internal static IEnumerable<Component> Down(GameObject go, bool includeInactive, bool unused)
+        internal static IEnumerable<Component> Down(GameObject go, bool includeInactive)
         {
             if (!includeInactive && !go.ActiveLocal) yield break;
             foreach (var c in go._comps.ToArray()) if (!c._destroyed) yield return c;
-            foreach (var ch in go.transform._children.ToArray()) foreach (var c in Down(ch.gameObject, includeInactive, false)) yield return c;
+            foreach (var ch in go.transform._children.ToArray()) foreach (var c in Down(ch.gameObject, includeInactive)) yield return c;
         }
         internal static IEnumerable<Component> Up(GameObject go, bool includeInactive)
         {

@@ -96,13 +96,13 @@ namespace UnityEngine
         public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => _comps.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-        public T GetComponentInChildren<T>(bool includeInactive) { foreach (var x in Engine.Down(this, includeInactive, true)) if (x is T t) return t; return default; }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => Engine.Down(this, includeInactive, true).FirstOrDefault(type.IsInstanceOfType);
+        public T GetComponentInChildren<T>(bool includeInactive) { foreach (var x in Engine.Down(this, includeInactive)) if (x is T t) return t; return default; }
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) => Engine.Down(this, includeInactive).FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.Down(this, includeInactive, false).OfType<T>().ToArray();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.Down(this, includeInactive).OfType<T>().ToArray();
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
         public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Engine.Down(this, includeInactive, false).Where(type.IsInstanceOfType).ToArray();
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Engine.Down(this, includeInactive).Where(type.IsInstanceOfType).ToArray();
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) { foreach (var x in Engine.Up(this, includeInactive)) if (x is T t) return t; return default; }
         public Component GetComponentInParent(Type type, bool includeInactive = false) => Engine.Up(this, includeInactive).FirstOrDefault(type.IsInstanceOfType);
@@ -110,7 +110,7 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive) => Engine.Up(this, includeInactive).OfType<T>().ToArray();
         public void SendMessage(string method) => SendMessage(method, null);
         public void SendMessage(string method, object value) { foreach (var c in _comps.ToArray()) if (c is MonoBehaviour mb) Engine.CallArg(mb, method, value); }
-        public void BroadcastMessage(string method, object value = null) { foreach (var c in Engine.Down(this, false, false).ToArray()) if (c is MonoBehaviour mb) Engine.CallArg(mb, method, value); }
+        public void BroadcastMessage(string method, object value = null) { foreach (var c in Engine.Down(this, false).ToArray()) if (c is MonoBehaviour mb) Engine.CallArg(mb, method, value); }
         public static GameObject Find(string name)
         {
             foreach (var go in Engine.AllObjects(false))
