@@ -84,34 +84,34 @@ namespace Mirror
 
     public static class NetworkWriterExtensions
     {
-        static void N<T>(NetworkWriter w, T? v, Action<NetworkWriter, T> f) where T : struct { w.bw.Write(v.HasValue); if (v.HasValue) f(w, v.Value); }
+        static void WriteNullable<T>(NetworkWriter w, T? v, Action<NetworkWriter, T> f) where T : struct { w.bw.Write(v.HasValue); if (v.HasValue) f(w, v.Value); }
 
         public static void WriteByte(this NetworkWriter w, byte v) => w.bw.Write(v);
-        public static void WriteByteNullable(this NetworkWriter w, byte? v) => N(w, v, WriteByte);
+        public static void WriteByteNullable(this NetworkWriter w, byte? v) => WriteNullable(w, v, WriteByte);
         public static void WriteSByte(this NetworkWriter w, sbyte v) => w.bw.Write(v);
-        public static void WriteSByteNullable(this NetworkWriter w, sbyte? v) => N(w, v, WriteSByte);
+        public static void WriteSByteNullable(this NetworkWriter w, sbyte? v) => WriteNullable(w, v, WriteSByte);
         public static void WriteChar(this NetworkWriter w, char v) => w.bw.Write((ushort)v);
-        public static void WriteCharNullable(this NetworkWriter w, char? v) => N(w, v, WriteChar);
+        public static void WriteCharNullable(this NetworkWriter w, char? v) => WriteNullable(w, v, WriteChar);
         public static void WriteBool(this NetworkWriter w, bool v) => w.bw.Write(v);
-        public static void WriteBoolNullable(this NetworkWriter w, bool? v) => N(w, v, WriteBool);
+        public static void WriteBoolNullable(this NetworkWriter w, bool? v) => WriteNullable(w, v, WriteBool);
         public static void WriteShort(this NetworkWriter w, short v) => w.bw.Write(v);
-        public static void WriteShortNullable(this NetworkWriter w, short? v) => N(w, v, WriteShort);
+        public static void WriteShortNullable(this NetworkWriter w, short? v) => WriteNullable(w, v, WriteShort);
         public static void WriteUShort(this NetworkWriter w, ushort v) => w.bw.Write(v);
-        public static void WriteUShortNullable(this NetworkWriter w, ushort? v) => N(w, v, WriteUShort);
+        public static void WriteUShortNullable(this NetworkWriter w, ushort? v) => WriteNullable(w, v, WriteUShort);
         public static void WriteInt(this NetworkWriter w, int v) => w.bw.Write(v);
-        public static void WriteIntNullable(this NetworkWriter w, int? v) => N(w, v, WriteInt);
+        public static void WriteIntNullable(this NetworkWriter w, int? v) => WriteNullable(w, v, WriteInt);
         public static void WriteUInt(this NetworkWriter w, uint v) => w.bw.Write(v);
-        public static void WriteUIntNullable(this NetworkWriter w, uint? v) => N(w, v, WriteUInt);
+        public static void WriteUIntNullable(this NetworkWriter w, uint? v) => WriteNullable(w, v, WriteUInt);
         public static void WriteLong(this NetworkWriter w, long v) => w.bw.Write(v);
-        public static void WriteLongNullable(this NetworkWriter w, long? v) => N(w, v, WriteLong);
+        public static void WriteLongNullable(this NetworkWriter w, long? v) => WriteNullable(w, v, WriteLong);
         public static void WriteULong(this NetworkWriter w, ulong v) => w.bw.Write(v);
-        public static void WriteULongNullable(this NetworkWriter w, ulong? v) => N(w, v, WriteULong);
+        public static void WriteULongNullable(this NetworkWriter w, ulong? v) => WriteNullable(w, v, WriteULong);
         public static void WriteFloat(this NetworkWriter w, float v) => w.bw.Write(v);
-        public static void WriteFloatNullable(this NetworkWriter w, float? v) => N(w, v, WriteFloat);
+        public static void WriteFloatNullable(this NetworkWriter w, float? v) => WriteNullable(w, v, WriteFloat);
         public static void WriteDouble(this NetworkWriter w, double v) => w.bw.Write(v);
-        public static void WriteDoubleNullable(this NetworkWriter w, double? v) => N(w, v, WriteDouble);
+        public static void WriteDoubleNullable(this NetworkWriter w, double? v) => WriteNullable(w, v, WriteDouble);
         public static void WriteDecimal(this NetworkWriter w, decimal v) => w.bw.Write(v);
-        public static void WriteDecimalNullable(this NetworkWriter w, decimal? v) => N(w, v, WriteDecimal);
+        public static void WriteDecimalNullable(this NetworkWriter w, decimal? v) => WriteNullable(w, v, WriteDecimal);
         // null string: size 0; otherwise size+1 then UTF8 bytes
         public static void WriteString(this NetworkWriter w, string v)
         {
@@ -130,33 +130,33 @@ namespace Mirror
             WriteBytesAndSizeSegment(w, new ArraySegment<byte>(v));
         }
         public static void WriteVector2(this NetworkWriter w, Vector2 v) { w.bw.Write(v.x); w.bw.Write(v.y); }
-        public static void WriteVector2Nullable(this NetworkWriter w, Vector2? v) => N(w, v, WriteVector2);
+        public static void WriteVector2Nullable(this NetworkWriter w, Vector2? v) => WriteNullable(w, v, WriteVector2);
         public static void WriteVector3(this NetworkWriter w, Vector3 v) { w.bw.Write(v.x); w.bw.Write(v.y); w.bw.Write(v.z); }
-        public static void WriteVector3Nullable(this NetworkWriter w, Vector3? v) => N(w, v, WriteVector3);
+        public static void WriteVector3Nullable(this NetworkWriter w, Vector3? v) => WriteNullable(w, v, WriteVector3);
         public static void WriteVector4(this NetworkWriter w, Vector4 v) { w.bw.Write(v.x); w.bw.Write(v.y); w.bw.Write(v.z); w.bw.Write(v.w); }
-        public static void WriteVector4Nullable(this NetworkWriter w, Vector4? v) => N(w, v, WriteVector4);
+        public static void WriteVector4Nullable(this NetworkWriter w, Vector4? v) => WriteNullable(w, v, WriteVector4);
         public static void WriteVector2Int(this NetworkWriter w, Vector2Int v) { w.bw.Write(v.x); w.bw.Write(v.y); }
-        public static void WriteVector2IntNullable(this NetworkWriter w, Vector2Int? v) => N(w, v, WriteVector2Int);
+        public static void WriteVector2IntNullable(this NetworkWriter w, Vector2Int? v) => WriteNullable(w, v, WriteVector2Int);
         public static void WriteVector3Int(this NetworkWriter w, Vector3Int v) { w.bw.Write(v.x); w.bw.Write(v.y); w.bw.Write(v.z); }
-        public static void WriteVector3IntNullable(this NetworkWriter w, Vector3Int? v) => N(w, v, WriteVector3Int);
+        public static void WriteVector3IntNullable(this NetworkWriter w, Vector3Int? v) => WriteNullable(w, v, WriteVector3Int);
         public static void WriteColor(this NetworkWriter w, Color v) { w.bw.Write(v.r); w.bw.Write(v.g); w.bw.Write(v.b); w.bw.Write(v.a); }
-        public static void WriteColorNullable(this NetworkWriter w, Color? v) => N(w, v, WriteColor);
+        public static void WriteColorNullable(this NetworkWriter w, Color? v) => WriteNullable(w, v, WriteColor);
         public static void WriteColor32(this NetworkWriter w, Color32 v) { w.bw.Write(v.r); w.bw.Write(v.g); w.bw.Write(v.b); w.bw.Write(v.a); }
-        public static void WriteColor32Nullable(this NetworkWriter w, Color32? v) => N(w, v, WriteColor32);
+        public static void WriteColor32Nullable(this NetworkWriter w, Color32? v) => WriteNullable(w, v, WriteColor32);
         public static void WriteQuaternion(this NetworkWriter w, Quaternion v) { w.bw.Write(v.x); w.bw.Write(v.y); w.bw.Write(v.z); w.bw.Write(v.w); }
-        public static void WriteQuaternionNullable(this NetworkWriter w, Quaternion? v) => N(w, v, WriteQuaternion);
+        public static void WriteQuaternionNullable(this NetworkWriter w, Quaternion? v) => WriteNullable(w, v, WriteQuaternion);
         public static void WriteRect(this NetworkWriter w, Rect v) { w.bw.Write(v.x); w.bw.Write(v.y); w.bw.Write(v.width); w.bw.Write(v.height); }
-        public static void WriteRectNullable(this NetworkWriter w, Rect? v) => N(w, v, WriteRect);
+        public static void WriteRectNullable(this NetworkWriter w, Rect? v) => WriteNullable(w, v, WriteRect);
         public static void WritePlane(this NetworkWriter w, Plane v) { WriteVector3(w, v.normal); w.bw.Write(v.distance); }
-        public static void WritePlaneNullable(this NetworkWriter w, Plane? v) => N(w, v, WritePlane);
+        public static void WritePlaneNullable(this NetworkWriter w, Plane? v) => WriteNullable(w, v, WritePlane);
         public static void WriteRay(this NetworkWriter w, Ray v) { WriteVector3(w, v.origin); WriteVector3(w, v.direction); }
-        public static void WriteRayNullable(this NetworkWriter w, Ray? v) => N(w, v, WriteRay);
+        public static void WriteRayNullable(this NetworkWriter w, Ray? v) => WriteNullable(w, v, WriteRay);
         public static void WriteMatrix4x4(this NetworkWriter w, Matrix4x4 v) { for (int c = 0; c < 4; c++) for (int r = 0; r < 4; r++) w.bw.Write(v[r, c]); }
-        public static void WriteMatrix4x4Nullable(this NetworkWriter w, Matrix4x4? v) => N(w, v, WriteMatrix4x4);
+        public static void WriteMatrix4x4Nullable(this NetworkWriter w, Matrix4x4? v) => WriteNullable(w, v, WriteMatrix4x4);
         public static void WriteGuid(this NetworkWriter w, Guid v) => w.bw.Write(v.ToByteArray());
-        public static void WriteGuidNullable(this NetworkWriter w, Guid? v) => N(w, v, WriteGuid);
+        public static void WriteGuidNullable(this NetworkWriter w, Guid? v) => WriteNullable(w, v, WriteGuid);
         public static void WriteDateTime(this NetworkWriter w, DateTime v) => w.bw.Write(v.ToOADate());
-        public static void WriteDateTimeNullable(this NetworkWriter w, DateTime? v) => N(w, v, WriteDateTime);
+        public static void WriteDateTimeNullable(this NetworkWriter w, DateTime? v) => WriteNullable(w, v, WriteDateTime);
         public static void WriteUri(this NetworkWriter w, Uri v) => WriteString(w, v?.ToString());
         public static void WriteNetworkIdentity(this NetworkWriter w, NetworkIdentity v) => w.bw.Write(v == null ? 0u : v.netId);
         public static void WriteNetworkBehaviour(this NetworkWriter w, NetworkBehaviour v)
@@ -178,34 +178,34 @@ namespace Mirror
 
     public static class NetworkReaderExtensions
     {
-        static T? N<T>(NetworkReader r, Func<NetworkReader, T> f) where T : struct => r.br.ReadBoolean() ? f(r) : (T?)null;
+        static T? ReadNullable<T>(NetworkReader r, Func<NetworkReader, T> f) where T : struct => r.br.ReadBoolean() ? f(r) : (T?)null;
 
         public static byte ReadByte(this NetworkReader r) => r.br.ReadByte();
-        public static byte? ReadByteNullable(this NetworkReader r) => N(r, ReadByte);
+        public static byte? ReadByteNullable(this NetworkReader r) => ReadNullable(r, ReadByte);
         public static sbyte ReadSByte(this NetworkReader r) => r.br.ReadSByte();
-        public static sbyte? ReadSByteNullable(this NetworkReader r) => N(r, ReadSByte);
+        public static sbyte? ReadSByteNullable(this NetworkReader r) => ReadNullable(r, ReadSByte);
         public static char ReadChar(this NetworkReader r) => (char)r.br.ReadUInt16();
-        public static char? ReadCharNullable(this NetworkReader r) => N(r, ReadChar);
+        public static char? ReadCharNullable(this NetworkReader r) => ReadNullable(r, ReadChar);
         public static bool ReadBool(this NetworkReader r) => r.br.ReadBoolean();
-        public static bool? ReadBoolNullable(this NetworkReader r) => N(r, ReadBool);
+        public static bool? ReadBoolNullable(this NetworkReader r) => ReadNullable(r, ReadBool);
         public static short ReadShort(this NetworkReader r) => r.br.ReadInt16();
-        public static short? ReadShortNullable(this NetworkReader r) => N(r, ReadShort);
+        public static short? ReadShortNullable(this NetworkReader r) => ReadNullable(r, ReadShort);
         public static ushort ReadUShort(this NetworkReader r) => r.br.ReadUInt16();
-        public static ushort? ReadUShortNullable(this NetworkReader r) => N(r, ReadUShort);
+        public static ushort? ReadUShortNullable(this NetworkReader r) => ReadNullable(r, ReadUShort);
         public static int ReadInt(this NetworkReader r) => r.br.ReadInt32();
-        public static int? ReadIntNullable(this NetworkReader r) => N(r, ReadInt);
+        public static int? ReadIntNullable(this NetworkReader r) => ReadNullable(r, ReadInt);
         public static uint ReadUInt(this NetworkReader r) => r.br.ReadUInt32();
-        public static uint? ReadUIntNullable(this NetworkReader r) => N(r, ReadUInt);
+        public static uint? ReadUIntNullable(this NetworkReader r) => ReadNullable(r, ReadUInt);
         public static long ReadLong(this NetworkReader r) => r.br.ReadInt64();
-        public static long? ReadLongNullable(this NetworkReader r) => N(r, ReadLong);
+        public static long? ReadLongNullable(this NetworkReader r) => ReadNullable(r, ReadLong);
         public static ulong ReadULong(this NetworkReader r) => r.br.ReadUInt64();
-        public static ulong? ReadULongNullable(this NetworkReader r) => N(r, ReadULong);
+        public static ulong? ReadULongNullable(this NetworkReader r) => ReadNullable(r, ReadULong);
         public static float ReadFloat(this NetworkReader r) => r.br.ReadSingle();
-        public static float? ReadFloatNullable(this NetworkReader r) => N(r, ReadFloat);
+        public static float? ReadFloatNullable(this NetworkReader r) => ReadNullable(r, ReadFloat);
         public static double ReadDouble(this NetworkReader r) => r.br.ReadDouble();
-        public static double? ReadDoubleNullable(this NetworkReader r) => N(r, ReadDouble);
+        public static double? ReadDoubleNullable(this NetworkReader r) => ReadNullable(r, ReadDouble);
         public static decimal ReadDecimal(this NetworkReader r) => r.br.ReadDecimal();
-        public static decimal? ReadDecimalNullable(this NetworkReader r) => N(r, ReadDecimal);
+        public static decimal? ReadDecimalNullable(this NetworkReader r) => ReadNullable(r, ReadDecimal);
         public static string ReadString(this NetworkReader r)
         {
             ushort size = r.br.ReadUInt16();
@@ -222,38 +222,38 @@ namespace Mirror
             return count == 0 ? null : r.br.ReadBytes((int)(count - 1));
         }
         public static Vector2 ReadVector2(this NetworkReader r) => new Vector2(r.br.ReadSingle(), r.br.ReadSingle());
-        public static Vector2? ReadVector2Nullable(this NetworkReader r) => N(r, ReadVector2);
+        public static Vector2? ReadVector2Nullable(this NetworkReader r) => ReadNullable(r, ReadVector2);
         public static Vector3 ReadVector3(this NetworkReader r) => new Vector3(r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle());
-        public static Vector3? ReadVector3Nullable(this NetworkReader r) => N(r, ReadVector3);
+        public static Vector3? ReadVector3Nullable(this NetworkReader r) => ReadNullable(r, ReadVector3);
         public static Vector4 ReadVector4(this NetworkReader r) => new Vector4(r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle());
-        public static Vector4? ReadVector4Nullable(this NetworkReader r) => N(r, ReadVector4);
+        public static Vector4? ReadVector4Nullable(this NetworkReader r) => ReadNullable(r, ReadVector4);
         public static Vector2Int ReadVector2Int(this NetworkReader r) => new Vector2Int(r.br.ReadInt32(), r.br.ReadInt32());
-        public static Vector2Int? ReadVector2IntNullable(this NetworkReader r) => N(r, ReadVector2Int);
+        public static Vector2Int? ReadVector2IntNullable(this NetworkReader r) => ReadNullable(r, ReadVector2Int);
         public static Vector3Int ReadVector3Int(this NetworkReader r) => new Vector3Int(r.br.ReadInt32(), r.br.ReadInt32(), r.br.ReadInt32());
-        public static Vector3Int? ReadVector3IntNullable(this NetworkReader r) => N(r, ReadVector3Int);
+        public static Vector3Int? ReadVector3IntNullable(this NetworkReader r) => ReadNullable(r, ReadVector3Int);
         public static Color ReadColor(this NetworkReader r) => new Color(r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle());
-        public static Color? ReadColorNullable(this NetworkReader r) => N(r, ReadColor);
+        public static Color? ReadColorNullable(this NetworkReader r) => ReadNullable(r, ReadColor);
         public static Color32 ReadColor32(this NetworkReader r) => new Color32(r.br.ReadByte(), r.br.ReadByte(), r.br.ReadByte(), r.br.ReadByte());
-        public static Color32? ReadColor32Nullable(this NetworkReader r) => N(r, ReadColor32);
+        public static Color32? ReadColor32Nullable(this NetworkReader r) => ReadNullable(r, ReadColor32);
         public static Quaternion ReadQuaternion(this NetworkReader r) => new Quaternion(r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle());
-        public static Quaternion? ReadQuaternionNullable(this NetworkReader r) => N(r, ReadQuaternion);
+        public static Quaternion? ReadQuaternionNullable(this NetworkReader r) => ReadNullable(r, ReadQuaternion);
         public static Rect ReadRect(this NetworkReader r) => new Rect(r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle(), r.br.ReadSingle());
-        public static Rect? ReadRectNullable(this NetworkReader r) => N(r, ReadRect);
+        public static Rect? ReadRectNullable(this NetworkReader r) => ReadNullable(r, ReadRect);
         public static Plane ReadPlane(this NetworkReader r) => new Plane(ReadVector3(r), r.br.ReadSingle());
-        public static Plane? ReadPlaneNullable(this NetworkReader r) => N(r, ReadPlane);
+        public static Plane? ReadPlaneNullable(this NetworkReader r) => ReadNullable(r, ReadPlane);
         public static Ray ReadRay(this NetworkReader r) => new Ray(ReadVector3(r), ReadVector3(r));
-        public static Ray? ReadRayNullable(this NetworkReader r) => N(r, ReadRay);
+        public static Ray? ReadRayNullable(this NetworkReader r) => ReadNullable(r, ReadRay);
         public static Matrix4x4 ReadMatrix4x4(this NetworkReader r)
         {
             var m = new Matrix4x4();
             for (int c = 0; c < 4; c++) for (int row = 0; row < 4; row++) m[row, c] = r.br.ReadSingle();
             return m;
         }
-        public static Matrix4x4? ReadMatrix4x4Nullable(this NetworkReader r) => N(r, ReadMatrix4x4);
+        public static Matrix4x4? ReadMatrix4x4Nullable(this NetworkReader r) => ReadNullable(r, ReadMatrix4x4);
         public static Guid ReadGuid(this NetworkReader r) => new Guid(r.br.ReadBytes(16));
-        public static Guid? ReadGuidNullable(this NetworkReader r) => N(r, ReadGuid);
+        public static Guid? ReadGuidNullable(this NetworkReader r) => ReadNullable(r, ReadGuid);
         public static DateTime ReadDateTime(this NetworkReader r) => DateTime.FromOADate(r.br.ReadDouble());
-        public static DateTime? ReadDateTimeNullable(this NetworkReader r) => N(r, ReadDateTime);
+        public static DateTime? ReadDateTimeNullable(this NetworkReader r) => ReadNullable(r, ReadDateTime);
         public static Uri ReadUri(this NetworkReader r) { string s = ReadString(r); return string.IsNullOrWhiteSpace(s) ? null : new Uri(s); }
         public static NetworkIdentity ReadNetworkIdentity(this NetworkReader r)
         {
