@@ -392,16 +392,16 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
         public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
-        public static float MoveTowards(float c, float t, float d) => Math.Abs(t - c) <= d ? t : c + Sign(t - c) * d;
+        public static float MoveTowards(float current, float target, float maxDelta) => Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
-        public static float SmoothDamp(float c, float t, ref float vel, float time, float maxSpeed = Infinity) => SmoothDamp(c, t, ref vel, time, maxSpeed, Time.deltaTime);
-        public static float SmoothDamp(float c, float t, ref float vel, float time, float maxSpeed, float dt)
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float time, float maxSpeed = Infinity) => SmoothDamp(current, target, ref currentVelocity, time, maxSpeed, Time.deltaTime);
+        public static float SmoothDamp(float current, float target, ref float currentVelocity, float time, float maxSpeed, float dt)
         {
-            time = Math.Max(0.0001f, time); float o = 2f / time, x = o * dt, e = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float ch = c - t, orig = t, maxCh = maxSpeed * time; ch = Clamp(ch, -maxCh, maxCh); t = c - ch;
-            float tmp = (vel + o * ch) * dt; vel = (vel - o * tmp) * e; float r = t + (ch + tmp) * e;
-            if (orig - c > 0 == r > orig) { r = orig; vel = (r - orig) / dt; }
-            return r;
+            time = Math.Max(0.0001f, time); float omega = 2f / time, x = omega * dt, exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+            float change = current - target, originalTo = target, maxChange = maxSpeed * time; change = Clamp(change, -maxChange, maxChange); target = current - change;
+            float temp = (currentVelocity + omega * change) * dt; currentVelocity = (currentVelocity - omega * temp) * exp; float output = target + (change + temp) * exp;
+            if (originalTo - current > 0 == output > originalTo) { output = originalTo; currentVelocity = (output - originalTo) / dt; }
+            return output;
         }
     }
 
