@@ -10,7 +10,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>(), _prev = new HashSet<KeyCode>(), _down = new HashSet<KeyCode>(), _up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> _axes = new Dictionary<string, float>(), _axesPrev = new Dictionary<string, float>(), _axesNow = new Dictionary<string, float>();
         internal static Vector3 _mouse;
-        static string _str = "";
+        static string _inputString = "";
         internal static void SetKey(KeyCode k, bool held) { if (held) _held.Add(k); else _held.Remove(k); }
         internal static void SetAxis(string a, float v) => _axes[a] = v;
         internal static void NewFrame()
@@ -21,10 +21,10 @@ namespace UnityEngine
             _prev.Clear(); _prev.UnionWith(_held);
             _axesPrev.Clear(); foreach (var kv in _axesNow) _axesPrev[kv.Key] = kv.Value;
             _axesNow.Clear(); foreach (var kv in _axes) _axesNow[kv.Key] = kv.Value;
-            _str = string.Concat(_down.Select(Char).Where(c => c != '\0'));
+            _inputString = string.Concat(_down.Select(Char).Where(c => c != '\0'));
         }
         static char Char(KeyCode k) => k >= KeyCode.A && k <= KeyCode.Z ? (char)k : k >= KeyCode.Alpha0 && k <= KeyCode.Alpha9 ? (char)k : k == KeyCode.Space ? ' ' : k == KeyCode.Return ? '\n' : k == KeyCode.Backspace ? '\b' : '\0';
-        internal static void Reset() { _held.Clear(); _prev.Clear(); _down.Clear(); _up.Clear(); _axes.Clear(); _axesPrev.Clear(); _axesNow.Clear(); _mouse = default; _str = ""; }
+        internal static void Reset() { _held.Clear(); _prev.Clear(); _down.Clear(); _up.Clear(); _axes.Clear(); _axesPrev.Clear(); _axesNow.Clear(); _mouse = default; _inputString = ""; }
 
         public static bool GetKey(KeyCode key) => _held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
