@@ -229,24 +229,24 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static Dictionary<string, string> _d;
+        static Dictionary<string, string> _prefs;
         static string FilePath => Path.Combine(StandIn.DataFolder, "playerprefs.json");
-        static Dictionary<string, string> D
+        static Dictionary<string, string> Prefs
         {
             get
             {
-                if (_d != null) return _d;
-                _d = new Dictionary<string, string>();
-                try { if (File.Exists(FilePath)) _d = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? _d; } catch { }
-                return _d;
+                if (_prefs != null) return _prefs;
+                _prefs = new Dictionary<string, string>();
+                try { if (File.Exists(FilePath)) _prefs = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) ?? _prefs; } catch { }
+                return _prefs;
             }
         }
-        internal static void Unload() => _d = null;
-        static void Set(string k, string v) { D[k] = v; Save(); }
-        static string Get(string k) => D.TryGetValue(k, out var v) ? v : null;
+        internal static void Unload() => _prefs = null;
+        static void Set(string k, string v) { Prefs[k] = v; Save(); }
+        static string Get(string k) => Prefs.TryGetValue(k, out var v) ? v : null;
         public static void SetFloat(string key, float value) => Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
         public static float GetFloat(string key, float defaultValue = 0) => Get(key) is string v && v.StartsWith("f:") ? float.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key) is string v && v.StartsWith("s:") ? v.Substring(2) : defaultValue;
-        public static void Save() { try { File.WriteAllText(FilePath, JsonSerializer.Serialize(D)); } catch (IOException) { } }
+        public static void Save() { try { File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs)); } catch (IOException) { } }
     }
 }
