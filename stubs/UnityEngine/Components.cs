@@ -82,11 +82,11 @@ namespace UnityEngine
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        readonly Dictionary<string, AnimationClip> _o = new Dictionary<string, AnimationClip>();
+        readonly Dictionary<string, AnimationClip> _overrides = new Dictionary<string, AnimationClip>();
         public AnimatorOverrideController() { }
         public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-        public AnimationClip this[string name] { get => _o.TryGetValue(name, out var c) ? c : null; set => _o[name] = value; }
-        public AnimationClip this[AnimationClip clip] { get => clip ? this[clip.name] : null; set { if (clip) _o[clip.name] = value; } }
+        public AnimationClip this[string name] { get => _overrides.TryGetValue(name, out var c) ? c : null; set => _overrides[name] = value; }
+        public AnimationClip this[AnimationClip clip] { get => clip ? this[clip.name] : null; set { if (clip) _overrides[clip.name] = value; } }
     }
     public class AnimationClip : Object { public float length { get; set; } = 1f; }
     public class TerrainData : Object { public Vector3 size { get; set; } }
