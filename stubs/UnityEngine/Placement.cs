@@ -107,11 +107,11 @@ namespace UnityEngine
             if (t.IsValueType)
             {
                 if (IsStandIn(t) || t.Namespace == "System") return v;
-                object box = v; // already a boxed copy
+                // v is already a boxed copy, so its fields are set in place
                 foreach (var f in SerializedFields(t))
                     if (!f.FieldType.IsPrimitive && !f.FieldType.IsEnum)
-                    { var x = CopyValue(f.GetValue(box), f.FieldType, map, depth + 1); if (x != NoCopy) f.SetValue(box, x); }
-                return box;
+                    { var x = CopyValue(f.GetValue(v), f.FieldType, map, depth + 1); if (x != NoCopy) f.SetValue(v, x); }
+                return v;
             }
             if (v is Array arr)
             {
@@ -146,7 +146,7 @@ namespace UnityEngine
                 if (ft == typeof(string)) { if (v == null) f.SetValue(target, ""); }
                 else if (ft.IsArray) { if (v == null && ft.GetArrayRank() == 1) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); else if (v is Array a) DefaultsIn(a, depth); }
                 else if (IsList(ft)) { if (v == null) f.SetValue(target, Activator.CreateInstance(ft)); else DefaultsIn((IList)v, depth); }
-                else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && !IsStandIn(ft) && ft.Namespace != "System" && depth < 8) { var box = f.GetValue(target); ApplyDefaults(box, depth + 1); f.SetValue(target, box); }
+                else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && !IsStandIn(ft) && ft.Namespace != "System" && depth < 8) { ApplyDefaults(v, depth + 1); f.SetValue(target, v); }
                 else if (IsSerializableClass(ft) && !ft.IsGenericTypeDefinition && depth < 8)
                 {
                     if (v == null && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) f.SetValue(target, v = Activator.CreateInstance(ft, true));
