@@ -175,14 +175,13 @@ namespace UnityEngine.SceneManagement
             if (index >= 0 && index < StandIn.BuildScenes.Count) return StandIn.BuildScenes[index];
             Debug.LogError($"Scene with build index {index} couldn't be loaded: not in StandIn.BuildScenes."); return null;
         }
-        static string NameOf(string n) => n;
-        public static void LoadScene(string sceneName) => Engine.Load(NameOf(sceneName), LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.Load(NameOf(sceneName), mode);
-        public static Scene LoadScene(string sceneName, LoadSceneParameters parameters) => Engine.Load(NameOf(sceneName), parameters.loadSceneMode);
+        public static void LoadScene(string sceneName) => Engine.Load(sceneName, LoadSceneMode.Single);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.Load(sceneName, mode);
+        public static Scene LoadScene(string sceneName, LoadSceneParameters parameters) => Engine.Load(sceneName, parameters.loadSceneMode);
         public static void LoadScene(int sceneBuildIndex) => Engine.Load(NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Engine.Load(NameOf(sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { var n = NameOf(sceneName); return n == null ? null : Engine.Later(() => Engine.Load(n, mode)); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return sceneName == null ? null : Engine.Later(() => Engine.Load(sceneName, mode)); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters parameters) => LoadSceneAsync(sceneName, parameters.loadSceneMode);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(NameOf(sceneBuildIndex), LoadSceneMode.Single);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(NameOf(sceneBuildIndex), mode);
