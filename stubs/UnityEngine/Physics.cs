@@ -140,7 +140,7 @@ namespace UnityEngine
         {
             Vector3 v = velocity + (useGravity ? Physics.gravity * dt : Vector3.zero);
             v *= Math.Max(0f, 1f - drag * dt);
-            for (int i = 0; i < 3; i++) if (((int)constraints & (2 << i)) != 0) v[i] = 0;
+            for (int i = 0; i < 3; i++) if (((int)constraints & ((int)RigidbodyConstraints.FreezePositionX << i)) != 0) v[i] = 0;
             Vector3 from = transform.position, to = from + v * dt;
             if (v.y <= 0 && Physics.Cast(gameObject.scene._d, from, Vector3.down, from.y - to.y, Physics.AllLayers, QueryTriggerInteraction.Ignore, out RaycastHit ground,
                 c => c.attachedRigidbody == null && !c.GetComponentInParent<CharacterController>()))
