@@ -168,7 +168,7 @@ namespace UnityEngine
                 if (n == null) return (true, null);
                 return n is JsonValue sv && sv.TryGetValue<string>(out var nm) ? (true, resolve(nm, t)) : (false, null);
             }
-            if (n == null) return t.IsValueType ? (false, null) : (true, t == typeof(string) ? null : null);
+            if (n == null) return t.IsValueType ? (false, null) : (true, null);
             if (t == typeof(string)) return (true, n is JsonValue ? Raw(n, true) : n.ToJsonString());
             if (t.IsEnum)
             {
