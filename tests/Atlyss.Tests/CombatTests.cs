@@ -91,7 +91,7 @@ public class CombatTests
     #endregion
 
     [Fact]
-    public void J20_WeaponSwing_HitsCreep_AndDamagesIt()
+    public void WeaponSwing_HitsCreep_AndDamagesIt()
     {
         Player _player = EnterField();
         EquipWeapon(_player, "Wood Sword");
@@ -127,7 +127,7 @@ public class CombatTests
         _creep.GetComponentInChildren<CreepLineOfSight>().gameObject.SendMessage("OnTriggerStay", _player.transform.Find("_triggerCollider").GetComponent<Collider>());
 
     [Fact]
-    public void J35_CreepLineOfSight_FindsPlayerInFront_AndAggroes()
+    public void CreepLineOfSight_FindsPlayerInFront_AndAggroes()
     {
         Player _player = EnterField();
         Creep _creep = ActiveCreep();
@@ -140,7 +140,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J35_Slime_LandsOnGround_ChasesPlayerWhoWalksAway_AndItsAttackReaches()
+    public void Slime_LandsOnGround_ChasesPlayerWhoWalksAway_AndItsAttackReaches()
     {
         Player _player = EnterField();
         Creep _creep = ActiveCreep();
@@ -164,7 +164,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J20_RangedWeapon_FiresAProjectile_ThatDamagesTheCreep()
+    public void RangedWeapon_FiresAProjectile_ThatDamagesTheCreep()
     {
         Player _player = EnterField();
         EquipWeapon(_player, "Slime Wand");
@@ -188,7 +188,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J35_SpawnerSpawnsSlimes_KilledOneGivesExp_AndRespawns()
+    public void SpawnerSpawnsSlimes_KilledOneGivesExp_AndRespawns()
     {
         Player _player = EnterField();
         PlayerStats _stats = _player.GetComponent<PlayerStats>();
@@ -211,7 +211,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J35_BossBehaviors_MekboarCharges_GeistLordSummonsItsMinions()
+    public void BossBehaviors_MekboarCharges_GeistLordSummonsItsMinions()
     {
         // the field's Mekboar: hit once (aggroed), next to its target it revs up and charges with its push collider off
         Player _player = EnterField();
@@ -242,7 +242,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J23_KillLevelsUp_PointsApplied_WeaponRaisesAttack()
+    public void KillLevelsUp_PointsApplied_WeaponRaisesAttack()
     {
         Player _player = EnterField(1, 90);
         PlayerStats _stats = _player.GetComponent<PlayerStats>();
@@ -269,7 +269,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J23_EquippingWeapon_RaisesAttackPower()
+    public void EquippingWeapon_RaisesAttackPower()
     {
         Player _player = Enter();
         PlayerStats _stats = _player.GetComponent<PlayerStats>();
@@ -285,7 +285,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J23_ClassTome_InTheHub_MakesAFighter()
+    public void ClassTome_InTheHub_MakesAFighter()
     {
         Player _player = Enter(10);
         PlayerStats _stats = _player.GetComponent<PlayerStats>();
@@ -299,7 +299,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J25_OpenChest_DropsLootTaggedToTheOpener()
+    public void OpenChest_DropsLootTaggedToTheOpener()
     {
         Player _player = EnterField();
         ItemDropEntity_Chest _chest = Object.FindObjectOfType<ItemDropEntity_Chest>();
@@ -339,7 +339,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J36_AngelasTear_HeldOnDeath_RevivesInPlace()
+    public void AngelasTear_HeldOnDeath_RevivesInPlace()
     {
         Player _player = EnterField();
         Give(_player, "Angela's Tear");
@@ -354,7 +354,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J36_KilledByCreep_ReleaseSoul_RespawnsInTheHub()
+    public void KilledByCreep_ReleaseSoul_RespawnsInTheHub()
     {
         Player _player = EnterField();
         Creep _creep = ActiveCreep();
@@ -371,7 +371,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J36_DiedInDungeon_ReleaseSoul_RespawnsAtThePatternsRespawnPoint()
+    public void DiedInDungeon_ReleaseSoul_RespawnsAtThePatternsRespawnPoint()
     {
         Player _player = Enter();
         _player.Cmd_SceneTransport(GameScene._dungeonMap, "startPoint", ZoneDifficulty.NORMAL);
@@ -395,7 +395,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void J36_SoulPearl_RevivesADeadPlayerNearby()
+    public void SoulPearl_RevivesADeadPlayerNearby()
     {
         Play.Boot();
         Play.CreateCharacter("Host");

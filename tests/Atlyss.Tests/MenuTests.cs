@@ -30,7 +30,7 @@ public class MenuTests
     #endregion
 
     [Fact] // J01
-    public void J01_Boot_NavigatesMenus_OpensSettings_AndQuits()
+    public void Boot_NavigatesMenus_OpensSettings_AndQuits()
     {
         Play.Boot();
         Assert.Equal(MainMenuCondition.MainMenu, Menu._mainMenuCondition);
@@ -77,7 +77,7 @@ public class MenuTests
     }
 
     [Fact] // J02
-    public void J02_CreateCharacter_SavesRaceNameLooksAttributesAndStartingGear()
+    public void CreateCharacter_SavesRaceNameLooksAttributesAndStartingGear()
     {
         string _folder = NewFolder();
         Boot(_folder);
@@ -122,7 +122,7 @@ public class MenuTests
     }
 
     [Fact] // J03
-    public void J03_CharacterSelect_ListsSavedSlots_AndSelectingShowsTheCharacter()
+    public void CharacterSelect_ListsSavedSlots_AndSelectingShowsTheCharacter()
     {
         string _folder = NewFolder();
         Boot(_folder);
@@ -152,7 +152,7 @@ public class MenuTests
     }
 
     [Fact] // J04
-    public void J04_DeleteCharacter_NeedsTheTypedName()
+    public void DeleteCharacter_NeedsTheTypedName()
     {
         Play.Boot();
         CreateNamed("Pip");
@@ -179,7 +179,7 @@ public class MenuTests
     }
 
     [Fact] // J11
-    public void J11_DisconnectGame_SavesTheCharacter_AndReturnsToTheMenu()
+    public void DisconnectGame_SavesTheCharacter_AndReturnsToTheMenu()
     {
         Play.Boot();
         Play.CreateCharacter("Pip");
@@ -212,7 +212,7 @@ public class MenuTests
     }
 
     [Fact] // J11: the loading screen gives up after 12.65 s without a player
-    public void J11_LoadingWithoutAPlayer_TimesOutToTheMenu()
+    public void LoadingWithoutAPlayer_TimesOutToTheMenu()
     {
         Play.Boot();
         Play.CreateCharacter("Pip");
@@ -239,7 +239,7 @@ public class MenuTests
     }
 
     [Fact] // J41
-    public void J41_TutorialTip_ShowsOnce_RememberedAcrossSessions()
+    public void TutorialTip_ShowsOnce_RememberedAcrossSessions()
     {
         string _folder = NewFolder();
         Boot(_folder);
@@ -264,7 +264,7 @@ public class MenuTests
     }
 
     [Fact] // J42
-    public void J42_SettingsAndKeyRebinding_PersistAcrossSessions()
+    public void SettingsAndKeyRebinding_PersistAcrossSessions()
     {
         string _folder = NewFolder();
         Boot(_folder);

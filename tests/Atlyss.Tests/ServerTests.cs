@@ -36,7 +36,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J05_Singleplayer_SoloHost_WithoutServerInfo()
+    public void Singleplayer_SoloHost_WithoutServerInfo()
     {
         Play.Boot();
         Play.CreateCharacter("Solo");
@@ -47,7 +47,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J10_EnterWorld_SoloAndHost_ActionBarThrowsNothing()
+    public void EnterWorld_SoloAndHost_ActionBarThrowsNothing()
     {
         foreach (int _mode in new[] { 0, 1 })
         {
@@ -60,7 +60,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J06_HostMultiplayer_SavesHostSettings_SpawnsServerInfo()
+    public void HostMultiplayer_SavesHostSettings_SpawnsServerInfo()
     {
         Play.Boot();
         Play.CreateCharacter("Hosty");
@@ -76,7 +76,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J06_HostWithEmptyMaxConnections_StillHosts()
+    public void HostWithEmptyMaxConnections_StillHosts()
     {
         Play.Boot();
         Play.CreateCharacter("Hosty");
@@ -87,7 +87,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J06_HostWithPassword_HostItselfEntersTheWorld()
+    public void HostWithPassword_HostItselfEntersTheWorld()
     {
         Play.Boot();
         Play.CreateCharacter("Hosty");
@@ -97,7 +97,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J08_JoinByIp_ToAnotherAddress_FailsAndReturnsToMenu()
+    public void JoinByIp_ToAnotherAddress_FailsAndReturnsToMenu()
     {
         Play.Boot();
         Play.CreateCharacter("Joiner");
@@ -130,7 +130,7 @@ public class ServerTests
     static Player Find(string _nickname) => UnityEngine.Object.FindObjectsOfType<Player>().FirstOrDefault(p => p._nickname == _nickname);
 
     [Fact]
-    public void J10_SecondPlayer_IsAdmitted_AndSpawned()
+    public void SecondPlayer_IsAdmitted_AndSpawned()
     {
         Play.Boot();
         Play.CreateCharacter("Hosty");
@@ -147,7 +147,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J10_WrongPassword_IsKicked()
+    public void WrongPassword_IsKicked()
     {
         Play.Boot();
         Play.CreateCharacter("Hosty");
@@ -193,7 +193,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J12_DedicatedServer_StartsHeadless_AndTakesConsoleCommands()
+    public void DedicatedServer_StartsHeadless_AndTakesConsoleCommands()
     {
         Server();
         Assert.True(NetworkServer.active);
@@ -203,7 +203,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J13_PlainLine_IsBroadcast_AndLogged()
+    public void PlainLine_IsBroadcast_AndLogged()
     {
         Play.Boot();
         Play.CreateCharacter("Hosty");
@@ -228,7 +228,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J16_Help_Clients_Maplist()
+    public void Help_Clients_Maplist()
     {
         Server();
         Assert.Contains("/clearbanlist - clears the list of bans", Type("/help"));
@@ -244,7 +244,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J12_DedicatedServer_GuestInField_CreepsThrowNothing()
+    public void DedicatedServer_GuestInField_CreepsThrowNothing()
     {
         Server();
         Player _guest = Join("Guest");
@@ -256,7 +256,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J14_Kick_Ban_ClearBanList()
+    public void Kick_Ban_ClearBanList()
     {
         Server();
         Player _guest = Join("Guest");
@@ -278,7 +278,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J15_Shutdown_Countdown_Cancel_AndStop()
+    public void Shutdown_Countdown_Cancel_AndStop()
     {
         Server();
         Assert.Contains("The server will be shutting down soon (Set Timer: 30).", Type("/shutdown 30"));
@@ -295,7 +295,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J17_SaveLog_AndClear()
+    public void SaveLog_AndClear()
     {
         Server();
         Type("Audit me");
@@ -324,7 +324,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J07_HostSteamLobby_ListsTheServerName()
+    public void HostSteamLobby_ListsTheServerName()
     {
         Play.Boot(_steam: true);
         Play.CreateCharacter("Hosty");
@@ -349,7 +349,7 @@ public class ServerTests
         Assert.Equal("Players: 1 / 6", _entry._lobbyPlayerCountText.text);
     }
     [Fact]
-    public void J09_BrowseSteamLobbies_JoinOne_AndPasswordCheck()
+    public void BrowseSteamLobbies_JoinOne_AndPasswordCheck()
     {
         Play.Boot(_steam: true);
         Play.CreateCharacter("Joiner");
@@ -394,7 +394,7 @@ public class ServerTests
 
     #region AFK, latency, Steam stats
     [Fact]
-    public void J45_IdleHost_GoesAfk_AndBackOnAKey()
+    public void IdleHost_GoesAfk_AndBackOnAKey()
     {
         Play.Boot();
         Play.CreateCharacter("Sleepy");
@@ -409,7 +409,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J45_HighLatencyClient_IsDropped()
+    public void HighLatencyClient_IsDropped()
     {
         Server();
         Player _laggy = Join("Laggy");
@@ -422,7 +422,7 @@ public class ServerTests
     }
 
     [Fact]
-    public void J47_SteamAchievement_AndStat_NotWipedByF5InARelease()
+    public void SteamAchievement_AndStat_NotWipedByF5InARelease()
     {
         Play.Boot();
         Play.Frames(60); // the stats download

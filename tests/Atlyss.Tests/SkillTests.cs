@@ -56,7 +56,7 @@ public class SkillTests
     }
 
     [Fact]
-    public void J21_ActionBarKey_CastsStrike_ItsHitDamagesASlime_AndRunsItsCooldown()
+    public void ActionBarKey_CastsStrike_ItsHitDamagesASlime_AndRunsItsCooldown()
     {
         Player _player = EnterWithSkillPoints();
         LearnStrike();
@@ -102,7 +102,7 @@ public class SkillTests
     }
 
     [Fact]
-    public void J22_SkillsMenu_RanksUpStrike_DragsItToAnotherSlot_AndUnassignsIt()
+    public void SkillsMenu_RanksUpStrike_DragsItToAnotherSlot_AndUnassignsIt()
     {
         Player _player = EnterWithSkillPoints();
         PlayerStats _stats = _player._pStats;
@@ -141,7 +141,7 @@ public class SkillTests
     }
 
     [Fact]
-    public void J32_Recall_FromField_GoesToHub_AndRecallPortal_ReturnsToField()
+    public void Recall_FromField_GoesToHub_AndRecallPortal_ReturnsToField()
     {
         Play.Boot();
         Play.CreateCharacter("Traveller");
