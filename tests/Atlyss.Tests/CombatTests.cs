@@ -1,4 +1,4 @@
-// Jobs of combat: weapons (J20), attribute points and class (J23), chests and loot (J25), creeps (J35), death and respawn (J36).
+// Combat: weapons, attribute points and class, chests and loot, creeps, death and respawn.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs of the items: inventory tab, pick-up, consumables, shop, bank, vanity mirror.
+// The items: inventory tab, pick-up, consumables, shop, bank, vanity mirror.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;

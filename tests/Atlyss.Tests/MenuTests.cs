@@ -1,4 +1,4 @@
-// Jobs of the menus: boot and navigation, character creation, select and delete, leaving the game, tutorial tips,
+// The menus: boot and navigation, character creation, select and delete, leaving the game, tutorial tips,
 // settings and key bindings. Each test boots fresh and acts through the game's own widgets, keys and public methods.
 using System;
 using System.Collections.Generic;
@@ -29,7 +29,7 @@ public class MenuTests
     static readonly string[] InWorldMenuCode = { "TutorialManager", "TutorialTrigger", "ProfileDataManager", "InGameUI", "LoadSceneManager", "MainMenuManager", "CharacterSelectManager", "AtlyssNetworkManager", "SettingsManager" };
     #endregion
 
-    [Fact] // J01
+    [Fact]
     public void Boot_NavigatesMenus_OpensSettings_AndQuits()
     {
         Play.Boot();
@@ -76,7 +76,7 @@ public class MenuTests
         StandIn.Frame();
     }
 
-    [Fact] // J02
+    [Fact]
     public void CreateCharacter_SavesRaceNameLooksAttributesAndStartingGear()
     {
         string _folder = NewFolder();
@@ -121,7 +121,7 @@ public class MenuTests
         NoGameErrors();
     }
 
-    [Fact] // J03
+    [Fact]
     public void CharacterSelect_ListsSavedSlots_AndSelectingShowsTheCharacter()
     {
         string _folder = NewFolder();
@@ -151,7 +151,7 @@ public class MenuTests
         NoGameErrors();
     }
 
-    [Fact] // J04
+    [Fact]
     public void DeleteCharacter_NeedsTheTypedName()
     {
         Play.Boot();
@@ -178,7 +178,7 @@ public class MenuTests
         NoGameErrors();
     }
 
-    [Fact] // J11
+    [Fact]
     public void DisconnectGame_SavesTheCharacter_AndReturnsToTheMenu()
     {
         Play.Boot();
@@ -197,7 +197,7 @@ public class MenuTests
         NoGameErrors(InWorldMenuCode);
     }
 
-    [Fact] // J11: Ctrl+F5 leaves a hosted game at once (no save)
+    [Fact] // Ctrl+F5 leaves a hosted game at once (no save)
     public void CtrlF5_StopsTheHost_AndReturnsToTheMenu()
     {
         Play.Boot();
@@ -211,7 +211,7 @@ public class MenuTests
         Assert.Equal("Stopped hosting Atlyss Server.", Play.Field<Text>(HostConsole._current, "_networkStatusMessage").text);
     }
 
-    [Fact] // J11: the loading screen gives up after 12.65 s without a player
+    [Fact] // The loading screen gives up after 12.65 s without a player
     public void LoadingWithoutAPlayer_TimesOutToTheMenu()
     {
         Play.Boot();
@@ -238,7 +238,7 @@ public class MenuTests
         return _trigger;
     }
 
-    [Fact] // J41
+    [Fact]
     public void TutorialTip_ShowsOnce_RememberedAcrossSessions()
     {
         string _folder = NewFolder();
@@ -263,7 +263,7 @@ public class MenuTests
         NoGameErrors(InWorldMenuCode);
     }
 
-    [Fact] // J42
+    [Fact]
     public void SettingsAndKeyRebinding_PersistAcrossSessions()
     {
         string _folder = NewFolder();
@@ -301,8 +301,8 @@ public class MenuTests
         NoGameErrors();
     }
 
-    #region Rules the jobs rest on
-    [Fact] // J01: the main menu loads the saved host settings, cleaning a bad name and clamping the slots
+    #region Rules the menus rest on
+    [Fact] // The main menu loads the saved host settings, cleaning a bad name and clamping the slots
     public void MainMenu_LoadsHostSettings_CleansNameAndClampsConnections()
     {
         string _folder = NewFolder();
@@ -317,7 +317,7 @@ public class MenuTests
         Assert.Equal("pw", Play.Field<InputField>(Menu, "_serverPasswordInput").text);
     }
 
-    [Fact] // J02: creation opens on a random race with an empty name; no name or unspent points keep "Create" off
+    [Fact] // Creation opens on a random race with an empty name; no name or unspent points keep "Create" off
     public void Creation_NeedsANameAndAllPointsSpent()
     {
         Play.Boot();
@@ -340,7 +340,7 @@ public class MenuTests
         Assert.True(_create.interactable);
     }
 
-    [Fact] // J02: a character file is written only while creating (or for the player in game)
+    [Fact] // A character file is written only while creating (or for the player in game)
     public void SaveProfile_OutsideCreationWithoutAPlayer_WritesNothing()
     {
         Play.Boot();
@@ -349,7 +349,7 @@ public class MenuTests
         Assert.False(File.Exists(Application.dataPath + "/profileCollections/characterProfile_0"));
     }
 
-    [Fact] // J03: holding the right mouse button turns the preview
+    [Fact] // Holding the right mouse button turns the preview
     public void CharacterSelect_RightMouseTurnsThePreview()
     {
         Play.Boot();
@@ -369,7 +369,7 @@ public class MenuTests
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
     }
 
-    [Fact] // J04: cancelling the prompt clears the typed name and keeps the file
+    [Fact] // Cancelling the prompt clears the typed name and keeps the file
     public void DeletePrompt_Cancel_KeepsTheCharacter()
     {
         Play.Boot();
@@ -385,7 +385,7 @@ public class MenuTests
         Assert.True(File.Exists(Application.dataPath + "/profileCollections/characterProfile_0"));
     }
 
-    [Fact] // J42: a key taken from another input unbinds it; closing without saving discards edits; reset restores defaults
+    [Fact] // A key taken from another input unbinds it; closing without saving discards edits; reset restores defaults
     public void KeyBinding_TakenKeyUnbindsTheOther_CloseDiscards_ResetRestores()
     {
         Play.Boot();

@@ -1,4 +1,4 @@
-// Jobs of moving on foot (J18), controlling the camera (J19), and the game manager's static lookups (J48).
+// Moving on foot, controlling the camera, and the game manager's static lookups.
 using UnityEngine;
 using Xunit;
 

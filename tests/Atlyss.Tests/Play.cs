@@ -27,7 +27,7 @@ public static class Play
 
     public static void Frames(int _count) => StandIn.Frames(_count);
 
-    /// <summary>No game exception thrown from the named classes (the job's own code).</summary>
+    /// <summary>No game exception thrown from the named classes (the code under test).</summary>
     public static void NoErrorsFrom(params string[] _classes)
     {
         var _errors = StandIn.Errors.FindAll(e => Array.Exists(_classes, c => e.StackTrace != null && e.StackTrace.Contains(" " + c + ".")));

@@ -1,4 +1,4 @@
-// Jobs of hosting, joining and running a server: singleplayer, listen host, Steam lobbies, join by IP,
+// Hosting, joining and running a server: singleplayer, listen host, Steam lobbies, join by IP,
 // admission of a second player, the dedicated server's console, AFK/latency, Steam stats.
 using System;
 using System.IO;

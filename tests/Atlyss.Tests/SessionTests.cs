@@ -1,4 +1,4 @@
-// Jobs of the main menu and the game session: boot, create a character, enter the world.
+// The main menu and the game session: boot, create a character, enter the world.
 using UnityEngine;
 using Xunit;
 

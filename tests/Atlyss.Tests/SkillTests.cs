@@ -1,4 +1,4 @@
-// Jobs of skills: cast from the action bar (J21), manage skills (J22), recall and return (J32).
+// Skills: cast from the action bar, manage skills, recall and return.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Jobs of playing together: chat, party, PvP flag, HUD and in-game menus.
+// Playing together: chat, party, PvP flag, HUD and in-game menus.
 using System.Linq;
 using Mirror;
 using UnityEngine;

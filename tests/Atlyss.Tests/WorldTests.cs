@@ -1,4 +1,4 @@
-// Jobs of the world: talk to NPCs, quests, travel between maps, waypoints, dungeons, puzzles, lexicon, day/night.
+// The world: talk to NPCs, quests, travel between maps, waypoints, dungeons, puzzles, lexicon, day/night.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -294,7 +294,7 @@ public class WorldTests
         StandIn.SetKey(InputControlManager.current._interact, true);
         Play.Until(() => _player._pInventory._heldItems.Where(i => i._itemName == _name).Sum(i => i._quantity) > _held, 300, "the loot picked up");
         StandIn.SetKey(InputControlManager.current._interact, false);
-        Assert.DoesNotContain(StandIn.Errors, e => new[] { "CreepBehavior", "CreepArena", "BossRoomTeleporter", "BeamStatue", "ItemDropEntity", "ItemObject" }.Any(e.StackTrace.Contains)); // none in this job's code
+        Assert.DoesNotContain(StandIn.Errors, e => new[] { "CreepBehavior", "CreepArena", "BossRoomTeleporter", "BeamStatue", "ItemDropEntity", "ItemObject" }.Any(e.StackTrace.Contains)); // none in the code under test
     }
 
     /// <summary>Takes the hub's dungeon portal on HARD and waits for the pattern.</summary>
@@ -371,7 +371,7 @@ public class WorldTests
         Assert.True(_pot == null);
     }
 
-    [Fact] // J48: the designer's "Generate Dialog File" action, run a second time, keeps the file's text
+    [Fact] // The designer's "Generate Dialog File" action, run a second time, keeps the file's text
     public void DialogFile_GeneratedTwice_KeepsItsText()
     {
         InHub();
