@@ -1,4 +1,4 @@
-// The start's engine part: a map scene holds its MapInstance with spawn points and zone type, and what the jobs reach there.
+// The start's engine part: a map scene holds its MapInstance with spawn points and zone type, and the pieces the game uses there.
 using System.Collections.Generic;
 using Mirror;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The start's engine part: the world pieces of the jobs that play in a map (the hub's tutorial tip, rope, pool and arena portal;
+// The start's engine part: the world pieces the game uses in a map (the hub's tutorial tip, rope, pool and arena portal;
 // the field's teleporter, trigger quest, weather and visual override zone; the dungeon's timed trap), wired as the scene files would hold them.
 using Mirror;
 using UnityEngine;
