@@ -83,6 +83,17 @@ public class MovementTests
         StandIn.SetKey(KeyCode.W, false);
         Assert.False(_climb._isClimbing);
         Play.Until(() => _move._currentMovementAction == MovementAction.IDLE, 500, "landing off the rope");
+        // climbing again and leaving through the end cap (physics calls the player's OnTriggerExit with the cap's collider) jumps off too, and the caps go off
+        _player.transform.position = _rope.transform.position + new Vector3(0f, 0f, -0.5f);
+        _player.gameObject.SendMessage("OnTriggerEnter", _rope);
+        StandIn.SetKey(KeyCode.W, true);
+        Play.Frames(30);
+        StandIn.SetKey(KeyCode.W, false);
+        Assert.True(_top.gameObject.activeSelf);
+        _player.gameObject.SendMessage("OnTriggerExit", _top.GetComponent<Collider>());
+        Assert.False(_climb._isClimbing);
+        Assert.False(_top.gameObject.activeSelf);
+        Play.Until(() => _move._currentMovementAction == MovementAction.IDLE, 500, "landing off the rope");
 
         // swim in the hub's pool: physics calls the player's water trigger (OnTriggerStay) while inside; in water the jumps are not limited
         Collider _pool = System.Array.Find(Object.FindObjectsOfType<Collider>(), c => c.gameObject.layer == LayerMask.NameToLayer("Water"));

@@ -254,11 +254,11 @@ public class PlayerClimbing : NetworkBehaviour
         if(other.gameObject.layer != LayerMask.NameToLayer("Rope")) { return; }
         if(!other.gameObject.GetComponent<LadderEndCap>()) { return; }
 
+        Init_JumpOffRope(15.5f, -12.5f);
         _onRope = false;
         _isClimbing = false;
         _ropeParent = null;
         _isGoingDown = false;
-        Init_JumpOffRope(15.5f, -12.5f);
         _climbAttachBuffer = _climbInitBuffer;
     }
 
