@@ -307,7 +307,7 @@ public class NetTrigger : NetworkBehaviour, IInteractable
                 if (_deactivateTrigger) { return; }
                 if (_requireInteractionKey) { return; }
                 if (_currentCounter != _maxCounter) { return; }
-                if (_timerBuffer) { return; }
+                if (_timerBuffer && _resetTimer > 0) { return; }
 
 
                 bool _hasOtherLayer = false;
