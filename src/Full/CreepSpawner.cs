@@ -480,7 +480,7 @@ public class CreepSpawner : NetworkBehaviour {
 		bool _canApplyModifier = _creepArena && _creepArena._oneTimeArena || _currentKillCount >= 10 || _creepArena && _playersWithinSpawnerRadius.Count > 1;
 		if(_canApplyModifier) {
 			// Creep arenas w/t multiple players do not get multiple modded creeps.
-			if(_creepArena && _creepArena._setArenaSlot._zoneDifficulty != ZoneDifficulty.EASY) {
+			if(!_creepArena || _creepArena._setArenaSlot._zoneDifficulty != ZoneDifficulty.EASY) {
 				if (_creepModifierSlots != null && _creepModifierSlots.Length != 0) {
 					for(int i = 0; i < _creepModifierSlots.Length; i++) {
 						float _chance = UnityEngine.Random.Range(0f, 1f);
