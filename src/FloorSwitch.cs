@@ -89,7 +89,7 @@ public class FloorSwitch : NetworkBehaviour
         if (!other.gameObject.GetComponent<PushBlock>() && _floorSwitchType == FloorSwitchType.PUSHBLOCK_STEP) return;
         if (other.gameObject.scene != gameObject.scene) return;
 
-        if (other.gameObject.GetComponentInParent<Player>() && _floorSwitchType == FloorSwitchType.PLAYER_STEP)
+        if (other.gameObject.GetComponentInParent<Player>() && _floorSwitchType != FloorSwitchType.PUSHBLOCK_STEP)
         {
             if (!_peersOnSwitch.Contains(other.gameObject.GetComponentInParent<Player>()))
             {                
@@ -107,7 +107,7 @@ public class FloorSwitch : NetworkBehaviour
             }
         }
 
-        if (other.gameObject.GetComponentInParent<PushBlock>() && _floorSwitchType == FloorSwitchType.PUSHBLOCK_STEP)
+        if (other.gameObject.GetComponentInParent<PushBlock>() && _floorSwitchType != FloorSwitchType.PLAYER_STEP)
         {            
             _isPressed = true;
         }
@@ -122,7 +122,7 @@ public class FloorSwitch : NetworkBehaviour
         if (!other.gameObject.GetComponent<PushBlock>() && _floorSwitchType == FloorSwitchType.PUSHBLOCK_STEP) return;
         if (other.gameObject.scene != gameObject.scene) return;
 
-        if (other.gameObject.GetComponentInParent<Player>() && _floorSwitchType == FloorSwitchType.PLAYER_STEP)
+        if (other.gameObject.GetComponentInParent<Player>() && _floorSwitchType != FloorSwitchType.PUSHBLOCK_STEP)
         {
             if (_peersOnSwitch.Contains(other.gameObject.GetComponentInParent<Player>()))
             {
@@ -130,7 +130,7 @@ public class FloorSwitch : NetworkBehaviour
             }                
         }
 
-        if (other.gameObject.GetComponentInParent<PushBlock>() && _floorSwitchType == FloorSwitchType.PUSHBLOCK_STEP)
+        if (other.gameObject.GetComponentInParent<PushBlock>() && _floorSwitchType != FloorSwitchType.PLAYER_STEP)
         {
             _isPressed = false;
         }
