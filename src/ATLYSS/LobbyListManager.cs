@@ -236,12 +236,6 @@ public class LobbyListManager : MonoBehaviour
     private void Join_PasswordLobby()
     {
         if(_joinLobbyPasswordInput.text == string.Empty) return;
-        if(SteamMatchmaking.GetLobbyData((CSteamID)_heldCSteamID.m_SteamID, "password") != _joinLobbyPasswordInput.text)
-        {
-            HostConsole._current.Init_NetworkStatusMessage("Wrong Password");
-            _joinLobbyPasswordInput.text = string.Empty;
-            return;
-        }
         AtlyssNetworkManager._current._sentPassword = _joinLobbyPasswordInput.text;
         SteamLobby._current.JoinLobby(_heldCSteamID);
         _isPasswordInput = false;

@@ -63,7 +63,7 @@ public class SteamLobby : MonoBehaviour
         SteamMatchmaking.SetLobbyMemberLimit(new CSteamID(_callback.m_ulSteamIDLobby), AtlyssNetworkManager._current.maxConnections);
         SteamMatchmaking.SetLobbyData(new CSteamID(_callback.m_ulSteamIDLobby), _hostAddressKey, SteamUser.GetSteamID().ToString());
         SteamMatchmaking.SetLobbyData(new CSteamID(_callback.m_ulSteamIDLobby), "name", AtlyssNetworkManager._current._serverName);
-        SteamMatchmaking.SetLobbyData(new CSteamID(_callback.m_ulSteamIDLobby), "password", _password);
+        SteamMatchmaking.SetLobbyData(new CSteamID(_callback.m_ulSteamIDLobby), "password", _password == string.Empty ? string.Empty : "1");
         SteamMatchmaking.SetLobbyData(new CSteamID(_callback.m_ulSteamIDLobby), "AtlyssGame", "1");
         SteamMatchmaking.SetLobbyData(new CSteamID(_callback.m_ulSteamIDLobby), "ver", Application.version ?? "");
         SteamMatchmaking.SetLobbyData(new CSteamID(_callback.m_ulSteamIDLobby), "lobbyType", $"{LobbyListManager._current._lobbyFocusDropdown.value}");

@@ -328,7 +328,7 @@ public class ServerTests
     {
         Play.Boot(_steam: true);
         Play.CreateCharacter("Hosty");
-        LobbyListManager _lobbies = SteamHostWindow("Steam Room", "");
+        LobbyListManager _lobbies = SteamHostWindow("Steam Room", "secret");
         _lobbies._hostLobbyButton.onClick.Invoke();
         Assert.Equal(NetworkInitCondition.Host_Multiplayer, MainMenuManager._current._networkInitCondition);
         MainMenuManager._current.GetComponent<CharacterSelectManager>().Select_CharacterFile();
@@ -337,6 +337,7 @@ public class ServerTests
         CSteamID _lobby = new CSteamID(SteamLobby._current._currentLobbyID);
         Assert.Equal("Steam Room", SteamMatchmaking.GetLobbyData(_lobby, "name"));
         Assert.Equal(SteamUser.GetSteamID().ToString(), SteamMatchmaking.GetLobbyData(_lobby, "HostAddress"));
+        Assert.Equal("1", SteamMatchmaking.GetLobbyData(_lobby, "password")); // only a mark that a password is set; the password stays with the host
         Assert.Equal(6, SteamMatchmaking.GetLobbyMemberLimit(_lobby));
         Assert.Equal("Be nice", ServerInfoObject._current._serverMOTD);
 
@@ -356,7 +357,7 @@ public class ServerTests
         CSteamID _owner = new CSteamID(76561190000000777UL);
         (string, string)[] Data(string _name, string _password, string _version) => new[] { ("HostAddress", _owner.ToString()), ("name", _name), ("password", _password), ("AtlyssGame", "1"), ("ver", _version), ("lobbyType", "0") };
         CSteamID _open = SteamMatchmaking.AddOtherUsersLobby(_owner, ELobbyType.k_ELobbyTypePublic, 4, Data("Open Room", "", Application.version));
-        CSteamID _locked = SteamMatchmaking.AddOtherUsersLobby(_owner, ELobbyType.k_ELobbyTypePublic, 4, Data("Locked Room", "pw", Application.version));
+        CSteamID _locked = SteamMatchmaking.AddOtherUsersLobby(_owner, ELobbyType.k_ELobbyTypePublic, 4, Data("Locked Room", "1", Application.version));
         SteamMatchmaking.AddOtherUsersLobby(_owner, ELobbyType.k_ELobbyTypePublic, 4, Data("Old Room", "", "0.0.1"));
 
         MainMenuManager._current.Set_HostMode((int)NetworkInitCondition.Join_Multiplayer);
@@ -371,14 +372,23 @@ public class ServerTests
         Assert.False(Entry("Old Room")._joinLobbyButton.interactable);
         Assert.Equal("Different Version", Entry("Old Room")._joinLobbyButton.GetComponentInChildren<Text>().text);
 
-        // a password lobby asks for its password; a wrong one is refused on the spot
+        // a password lobby asks for its password and joins with it; the host's server judges it (not reachable here: the client fails)
         Entry("Locked Room")._joinLobbyButton.onClick.Invoke();
         Assert.True(_lobbies._isPasswordInput);
         _lobbies._joinLobbyPasswordInput.text = "nope";
         F<Button>(_lobbies, "_joinPasswordLobbyButton").onClick.Invoke();
-        Assert.Equal("Wrong Password", Toast);
+        Play.Until(() => NetworkClient.isConnecting, 100, "the connection to the locked lobby's host");
+        Assert.Equal(_locked.m_SteamID, SteamLobby._current._currentLobbyID);
+        Assert.Equal("nope", AtlyssNetworkManager._current._sentPassword);
+        Play.Until(() => !NetworkClient.active, 100, "the failed connection");
         Assert.Equal(1, SteamMatchmaking.GetNumLobbyMembers(_locked));
-        F<Button>(_lobbies, "_cancelPasswordLobbyButton").onClick.Invoke();
+        // back in the main menu, the player opens the lobby list again
+        MainMenuManager._current.Set_HostMode((int)NetworkInitCondition.Join_Multiplayer);
+        MainMenuManager._current.Set_MenuCondition(1);
+        Play.Frames(1);
+        MainMenuManager._current.GetComponent<CharacterSelectManager>().Select_CharacterFile();
+        _lobbies = LobbyListManager._current;
+        Play.Until(() => _lobbies._lobbyListEntries.Count == 3, 10, "the lobby list");
 
         // joining the open lobby enters it and connects to its host's address (not reachable here: the client fails and returns to the menu)
         Entry("Open Room")._joinLobbyButton.onClick.Invoke();
