@@ -46,6 +46,26 @@ public class Tutorial_Profile
 }
 public class ProfileDataManager : MonoBehaviour
 {
+	private class ProfileFileBinder : SerializationBinder
+	{
+		private static readonly Type[] _profileTypes = new Type[12]
+		{
+			typeof(CharacterFile), typeof(PlayerAppearance_Profile), typeof(ColorAdjustShader_Profile), typeof(PlayerStats_Profile),
+			typeof(AttributeStruct), typeof(PlayerCasting_SkillsProfile), typeof(SkillStruct), typeof(QuestProgressProfile),
+			typeof(QuestProgressStruct), typeof(ItemData), typeof(EquipSyncStruct), typeof(ItemStorage_Profile)
+		};
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = typeof(CharacterFile).Assembly.GetType(typeName);
+			if (Array.IndexOf(_profileTypes, type) < 0)
+			{
+				throw new SerializationException("Type not allowed in a profile file: " + typeName);
+			}
+			return type;
+		}
+	}
+
 	public static ProfileDataManager _current;
 
 	[SerializeField]
@@ -214,7 +234,7 @@ public class ProfileDataManager : MonoBehaviour
 			_characterFiles[_index]._isEmptySlot = true;
 			return;
 		}
-		IFormatter formatter = new BinaryFormatter();
+		IFormatter formatter = new BinaryFormatter { Binder = new ProfileFileBinder() };
 		Stream serializationStream = new FileStream(_dataPath + $"/characterProfile_{_index}", FileMode.Open, FileAccess.Read);
 		CharacterFile characterFile = (CharacterFile)formatter.Deserialize(serializationStream);
 		serializationStream.Close();
@@ -327,7 +347,7 @@ public class ProfileDataManager : MonoBehaviour
 		{
 			return;
 		}
-		IFormatter formatter = new BinaryFormatter();
+		IFormatter formatter = new BinaryFormatter { Binder = new ProfileFileBinder() };
 		Stream serializationStream = new FileStream(_dataPath + "/itemBank", FileMode.Open, FileAccess.Read);
 		_itemStorageProfile = (ItemStorage_Profile)formatter.Deserialize(serializationStream);
 		serializationStream.Close();

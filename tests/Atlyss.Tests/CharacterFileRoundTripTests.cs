@@ -1,12 +1,23 @@
-// A CharacterFile holding items, appearance and attributes goes through ProfileDataManager's save (BinaryFormatter) and load unchanged.
+// A CharacterFile holding items, appearance and attributes goes through ProfileDataManager's save (BinaryFormatter) and load unchanged;
+// a file holding any other type is refused before that type is made.
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
 
 public class CharacterFileRoundTripTests
 {
+    /// <summary>A type from outside the game's profile files; it notes when a load makes one.</summary>
+    [Serializable]
+    public class Foreign : IDeserializationCallback
+    {
+        public static bool _made;
+        public void OnDeserialization(object _sender) => _made = true;
+    }
+
     [Fact]
     public void CharacterFile_SurvivesSaveAndLoad()
     {
@@ -75,5 +86,13 @@ public class CharacterFileRoundTripTests
         Assert.Equal(99, _loaded._inventoryProfile[1]._maxQuantity);
         Assert.Equal("Leather Cap", _loaded._vanityStruct._helmTag);
         Assert.True(File.Exists(Application.dataPath + "/profileCollections//characterProfile_3"));
+
+        // a file from elsewhere holding another type is refused (as a corrupt file is), in the character slots and the item bank
+        using (FileStream _stream = File.Create(Application.dataPath + "/profileCollections/characterProfile_4"))
+            new BinaryFormatter().Serialize(_stream, new Foreign());
+        File.Copy(Application.dataPath + "/profileCollections/characterProfile_4", Application.dataPath + "/profileCollections/itemBank");
+        Assert.Throws<SerializationException>(() => _pdm.Load_ProfileData(4));
+        Assert.Throws<SerializationException>(() => _pdm.Load_ItemStorageData());
+        Assert.False(Foreign._made);
     }
 }
