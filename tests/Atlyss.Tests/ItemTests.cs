@@ -295,6 +295,10 @@ public class ItemTests
         Assert.True(_afterSale > 140);
         ShopListDataEntry _buyback = null;
         Play.Until(() => (_buyback = _shop._listDataEntries.FirstOrDefault(e => e._isbuybackItem)) != null, 200, "the buyback listing");
+        // a sale of none or of a negative count pays nothing and leaves the buyback stock as it is
+        foreach (int _none in new[] { 0, -1 }) _inventory.Cmd_SellItem(_shop._shopKeepNPC.netIdentity, _inventory._heldItems.First(i => i._itemName == "Health Potion"), _none);
+        Assert.Equal(_afterSale, _inventory._heldCurrency);
+        Assert.Equal(1, _shop._shopKeepNPC._syncBuybackItems["Health Potion"]._stockQuantity);
         Click(_buyback, PointerEventData.InputButton.Right);
         Play.Field<UnityEngine.UI.Button>(_shop, "_purchaseButton").onClick.Invoke();
         Play.Frames(3);

@@ -394,6 +394,8 @@ public class PlayerInventory : NetworkBehaviour
         // Adjust Quantity to the Source Quantity if Quantity is higher;
         if (_quantity > _itemData._quantity)
         _quantity = _itemData._quantity;
+        if (_quantity <= 0)
+            return;
 
         // Add locally as a buyback item;
         int _addedStock = _quantity;
