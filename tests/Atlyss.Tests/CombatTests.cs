@@ -343,6 +343,12 @@ public class CombatTests
     {
         Player _player = EnterField();
         Give(_player, "Angela's Tear");
+        // while alive, the replenish command heals nothing: the tear is for the dead
+        _player._statusEntity.Cmd_TakeDamage(10, 0f, DamageWeight.LIGHT, _player.transform.position, Vector3.zero);
+        int _hurt = _player._statusEntity._currentHealth;
+        Assert.True(_hurt < _player.GetComponent<PlayerStats>()._statStruct._maxHealth);
+        _player._statusEntity.Cmd_ReplenishAll();
+        Assert.Equal(_hurt, _player._statusEntity._currentHealth);
         Creep _creep = ActiveCreep();
         for (int i = 0; i < 60 && _player._currentPlayerCondition != PlayerCondition.DEAD; i++) CreepHits(_creep, _player);
         Assert.Equal(PlayerCondition.DEAD, _player._currentPlayerCondition);

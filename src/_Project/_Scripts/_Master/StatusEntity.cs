@@ -365,6 +365,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
 
     [Command]
     public void Cmd_ReplenishAll() {
+        if (_isPlayer._currentPlayerCondition != PlayerCondition.DEAD) { return; }
         Replenish_All();
         Rpc_AngelaTearEffect();
     }
