@@ -414,12 +414,19 @@ public class CombatTests
         typeof(Player).GetMethod("Cmd_SetLatency", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(_conn.identity.GetComponent<Player>(), new object[] { 40 });
         Player _guest = _conn.identity.GetComponent<Player>();
         Play.Until(() => _guest._currentGameCondition == GameCondition.IN_GAME, 3000, "the guest in game");
-        foreach (Player _p in new[] { _host, _guest }) _p.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL);
-        Play.Until(() => new[] { _host, _guest }.All(p => p._playerZoneType == ZoneType.Field && p._currentGameCondition == GameCondition.IN_GAME && !p._bufferingStatus), 3000, "both in the field");
-        Give(_host, "Soul Pearl");
-
+        _guest.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => _guest._playerZoneType == ZoneType.Field && _guest._currentGameCondition == GameCondition.IN_GAME && !_guest._bufferingStatus, 3000, "the guest in the field");
         _guest._statusEntity.Cmd_TakeDamage(10000, 0f, DamageWeight.LIGHT, _guest.transform.position, Vector3.zero);
         Play.Until(() => _guest._currentPlayerCondition == PlayerCondition.DEAD && _guest._interactColliderObject.activeSelf, 100, "the guest dead");
+        // the revive command reaches no one outside the reviver's map, and a missing target is let be
+        _host._statusEntity.Cmd_RevivePlayer(_guest);
+        _host._statusEntity.Cmd_RevivePlayer(null);
+        Play.Frames(2);
+        Assert.Equal(PlayerCondition.DEAD, _guest._currentPlayerCondition);
+
+        _host.Cmd_SceneTransport(GameScene._fieldMap, "startPoint", ZoneDifficulty.NORMAL);
+        Play.Until(() => new[] { _host, _guest }.All(p => p._playerZoneType == ZoneType.Field && p._currentGameCondition == GameCondition.IN_GAME && !p._bufferingStatus), 3000, "both in the field");
+        Give(_host, "Soul Pearl");
         _guest.transform.position = _host.transform.position + new Vector3(1f, 0f, 0f);
         Play.Frames(2);
         StandIn.SetKey(InputControlManager.current._interact, true);
@@ -427,6 +434,12 @@ public class CombatTests
         StandIn.SetKey(InputControlManager.current._interact, false);
         Assert.Equal(_guest._pStats._statStruct._maxHealth, _guest._statusEntity._currentHealth);
         Assert.DoesNotContain(_host._pInventory._heldItems, i => i._itemName == "Soul Pearl");
+        // nor does it heal a living player
+        _guest._statusEntity.Cmd_TakeDamage(10, 0f, DamageWeight.LIGHT, _guest.transform.position, Vector3.zero);
+        int _hurt = _guest._statusEntity._currentHealth;
+        Assert.True(_hurt < _guest._pStats._statStruct._maxHealth);
+        _host._statusEntity.Cmd_RevivePlayer(_guest);
+        Assert.Equal(_hurt, _guest._statusEntity._currentHealth);
         Dump();
     }
 }

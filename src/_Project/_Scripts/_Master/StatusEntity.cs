@@ -372,6 +372,7 @@ public partial class StatusEntity : NetworkBehaviour, ITakeDamage {
 
     [Command]
     public void Cmd_RevivePlayer(Player _p) {
+        if (!_p || _p._currentPlayerCondition != PlayerCondition.DEAD || _p.Network_playerMapInstance != _isPlayer.Network_playerMapInstance) { return; }
         _p._statusEntity.Replenish_All();
         _p._statusEntity.Rpc_AngelaTearEffect();
     }
